@@ -1,0 +1,73 @@
+namespace YZSocket
+{
+    public partial class Constant
+    {
+        public delegate void CallBack_Assets_Delegate(Message msg);
+        public delegate void CallBack_Bid_For_Family_Delegate(Message msg);
+        public delegate void CallBack_Create_Family_Delegate(Message msg);
+        public delegate void CallBack_Delete_Driver_Delegate(Message msg);
+        public delegate void CallBack_Dissolution_Delegate(Message msg);
+        public delegate void CallBack_Driver_Auction_Delegate(Message msg);
+        public delegate void CallBack_Driver_Shop_Delegate(Message msg);
+        public delegate void CallBack_Enemy_Delegate(Message msg);
+        public delegate void CallBack_Enter_Room_Delegate(Message msg);
+        public delegate void CallBack_Exchange_Medal_Delegate(Message msg);
+        public delegate void CallBack_Exchange_points_Delegate(Message msg);
+        public delegate void CallBack_Family_Rank_Delegate(Message msg);
+        public delegate void CallBack_Family_Recruit_Rank_Delegate(Message msg);
+        public delegate void CallBack_Friend_Apply_Delegate(Message msg);
+        public delegate void CallBack_Friend_Delegate(Message msg);
+        public delegate void CallBack_game_Delegate(Message msg);
+        public delegate void CallBack_Get_Crystal_Game_State_Delegate(Message msg);
+        public delegate void CallBack_Get_Driver_Data_Delegate(Message msg);
+        public delegate void CallBack_Get_Goldmine_Delegate(Message msg);
+        public delegate void CallBack_Get_Message_Gift_Delegate(Message msg);
+        public delegate void CallBack_Get_Points_Lottery_List_Delegate(Message msg);
+        public delegate void CallBack_Get_Rank_List_Delegate(Message msg);
+        public delegate void CallBack_Get_Recharge_Rank_Delegate(Message msg);
+        public delegate void CallBack_Get_Room_User_Delegate(Message msg);
+        public delegate void CallBack_Get_Trade_Data_Delegate(Message msg);
+        public delegate void CallBack_Gift_Exchange_Delegate(Message msg);
+        public delegate void CallBack_Give_Driver_Delegate(Message msg);
+        public delegate void CallBack_Give_Driver_Friend_List_Delegate(Message msg);
+        public delegate void CallBack_Gold_Change_Delegate(Message msg);
+        public delegate void CallBack_Invite_Bind_Delegate(Message msg);
+        public delegate void CallBack_Invite_Bind_Info_Delegate(Message msg);
+        public delegate void CallBack_Invite_Info_Delegate(Message msg);
+        public delegate void CallBack_Invite_Reward_Delegate(Message msg);
+        public delegate void CallBack_Invite_User_List_Delegate(Message msg);
+        public delegate void CallBack_Join_Family_Delegate(Message msg);
+        public delegate void CallBack_level_up_Delegate(Message msg);
+        public delegate void CallBack_Login_Delegate(Message msg);
+        public delegate void CallBack_Login_Prize_Delegate(Message msg);
+        public delegate void CallBack_Message_Report_Delegate(Message msg);
+        public delegate void CallBack_My_Driver_Acution_Delegate(Message msg);
+        public delegate void CallBack_No_Evaluate_Delegate(Message msg);
+        public delegate void CallBack_PlaysituationList_Delegate(Message msg);
+        public delegate void CallBack_Purchase_Gold_Delegate(Message msg);
+        public delegate void CallBack_Purchase_Props_Delegate(Message msg);
+        public delegate void CallBack_Push_Data_Delegate(Message msg);
+        public delegate void CallBack_Push_Listener_Delegate(Message msg);
+        public delegate void CallBack_Quit_Family_Delegate(Message msg);
+        public delegate void CallBack_recharge_success_Delegate(Message msg);
+        public delegate void CallBack_reconnect_Delegate(Message msg);
+        public delegate void CallBack_request_recharge_Delegate(Message msg);
+        public delegate void CallBack_Search_Family_Delegate(Message msg);
+        public delegate void CallBack_Sell_Gift_Delegate(Message msg);
+        public delegate void CallBack_Send_Broadcast_Delegate(Message msg);
+        public delegate void CallBack_Sign_In_Delegate(Message msg);
+        public delegate void CallBack_Start_Points_Lottery_Delegate(Message msg);
+        public delegate void CallBack_StoreGolds_Delegate(Message msg);
+        public delegate void CallBack_Submit_Feedback_Delegate(Message msg);
+        public delegate void CallBack_SubmitEvaluate_Delegate(Message msg);
+        public delegate void CallBack_Task_Prize_Delegate(Message msg);
+        public delegate void CallBack_Ticket_Delegate(Message msg);
+        public delegate void CallBack_ticket_win_Delegate(Message msg);
+        public delegate void CallBack_TicketRecords_Delegate(Message msg);
+        public delegate void CallBack_Tips_Delegate(Message msg);
+        public delegate void CallBack_Treasure_Rank_Delegate(Message msg);
+        public delegate void CallBack_Use_Props_Delegate(Message msg);
+        public delegate void CallBack_User_And_Gift_Info_Delegate(Message msg);
+        public delegate void CallBack_win_lottery_Delegate(Message msg);
+    }
+}

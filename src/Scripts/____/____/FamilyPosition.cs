@@ -1,0 +1,12 @@
+namespace SYNEVAN
+{
+    /// <summary>
+    /// 家族职位
+    /// </summary>
+    public enum FamilyPosition
+    {
+        kFamilyPosMember = 0,   // 成员
+        kFamilyPosShaikh = 1,   // 副族长
+        kFamilyPosCap = 2,      // 族长
+    }
+}

@@ -1,0 +1,48 @@
+// Replacement for NGUI: UIInput, a text field holding what the player typed.
+using System.Text;
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+    public enum Validation { None, Integer }
+
+    /// <summary>The hint shown while the field is empty.</summary>
+    public string defaultText = "";
+    /// <summary>The most characters the field keeps (0: no limit).</summary>
+    public int characterLimit;
+    /// <summary>Which characters the field accepts.</summary>
+    public Validation validation = Validation.None;
+
+    [SerializeField] string mValue = "";
+
+    /// <summary>The text in the field: characters the validation refuses are dropped, and it is cut to the limit.</summary>
+    public string value
+    {
+        get { return mValue; }
+        set { mValue = Validate(value ?? ""); }
+    }
+
+    string Validate(string text)
+    {
+        if (validation == Validation.Integer)
+        {
+            var sb = new StringBuilder();
+            foreach (char c in text)
+                if ((c >= '0' && c <= '9') || (c == '-' && sb.Length == 0)) sb.Append(c);
+            text = sb.ToString();
+        }
+        if (characterLimit > 0 && text.Length > characterLimit) text = text.Substring(0, characterLimit);
+        return text;
+    }
+
+    /// <summary>Whether the field has the input focus (UICamera.selectedObject).</summary>
+    public bool isSelected
+    {
+        get { return gameObject != null && UICamera.selectedObject == gameObject; }
+        set
+        {
+            if (value) UICamera.selectedObject = gameObject;
+            else if (UICamera.selectedObject == gameObject) UICamera.selectedObject = null;
+        }
+    }
+}

@@ -1,0 +1,222 @@
+// Stand-in for the Unity player's part: the program's start. It loads the first scene and each scene the game's
+// Loader asks for (no scene files: it holds each scene's root scripts), runs frames on the simulated clock,
+// drains the socket's messages on the main thread, and takes typed commands (shared/DESIGN.md, "The start").
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Player
+{
+    /// <summary>Each scene's objects (paths from a root) and the scripts they carry: what the scene files would hold.
+    /// An object listed without scripts is a plain visible object of the scene.</summary>
+    public static readonly Dictionary<string, (string path, string[] scripts)[]> Scenes = new Dictionary<string, (string, string[])[]>
+    {
+        ["loading"] = new[] { ("Global", new[] { "GlobalObject" }), ("LoadScript", new[] { "LoadScript" }) },
+        ["login"] = new[] { ("Camera", new[] { "UnityEngine.Camera", "SYNEVAN.SdkScript" }), ("UIRoot", new[] { "SYNEVAN.LoginScript" }) },
+        ["hall"] = new[] { ("Camera", new[] { "UnityEngine.Camera", "SYNEVAN.SdkScript" }),
+            ("UIRoot", new[] { "WidgetMgr", "SYNEVAN.PushListener", "SYNEVAN.StartShow", "HallScene" }),
+            ("UIRoot/_UIContainer/bottom/user_info/labUserName", new string[0]),
+            ("UIRoot/_UIContainer/bottom/user_info/labGoldCoins", new string[0]),
+            ("UIRoot/_UIContainer/bottom/user_info/labCrystal", new string[0]),
+            ("UIRoot/_UIContainer/bottom/user_info", new[] { "SYNEVAN.UserInfoMgr" }) },
+        ["game"] = new[] { ("Camera", new[] { "UnityEngine.Camera", "SYNEVAN.SdkScript" }),
+            ("UIRoot/playCtx", new[] { "GameScript", "GameDataReciver" }) },
+    };
+
+    /// <summary>Real milliseconds slept after each frame, so that the socket and WWW have time to answer.</summary>
+    public static int FrameSleepMs = 3;
+
+    static System.Type GameType(string name)
+    {
+        System.Type t = System.Type.GetType(name + ", Assembly-CSharp") ?? System.Type.GetType(name + ", UnityEngine")
+            ?? typeof(YZSocket.SocketClient).Assembly.GetTypes().FirstOrDefault(x => x.Name == name);
+        if (t == null) throw new InvalidOperationException("no script " + name);
+        return t;
+    }
+
+    /// <summary>Makes the scene's objects, inactive, adds their scripts, then activates the roots (Awake, OnEnable).</summary>
+    static void BuildScene(string scene)
+    {
+        if (!Scenes.TryGetValue(scene, out var objects)) { UnityEngine.Debug.LogError("no scene " + scene); return; }
+        var roots = new List<GameObject>();
+        foreach (var (path, scripts) in objects)
+        {
+            string[] parts = path.Split('/');
+            GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
+            if (root == null)
+            {
+                root = new GameObject(parts[0]);
+                root.SetActive(false);
+                roots.Add(root);
+            }
+            GameObject go = parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+            foreach (string s in scripts)
+            {
+                try { go.AddComponent(GameType(s)); }
+                catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); }
+            }
+        }
+        foreach (GameObject root in roots) root.SetActive(true);
+    }
+
+    /// <summary>Starts the player: settings, the frame hooks and the first scene.</summary>
+    public static void Start(string firstScene = "loading")
+    {
+        EngineLoop.Reset();
+        EngineLoop.SceneBuilder = BuildScene;
+        EngineLoop.BeforeUpdate += () => YZSocket.SocketClient.GetInstance().dispatch();
+        EngineLoop.LoadScene(firstScene);
+        EngineLoop.Tick();
+    }
+
+    public static void Wait(float seconds)
+    {
+        int frames = Math.Max(1, (int)Math.Round(seconds / EngineLoop.FrameSeconds));
+        for (int i = 0; i < frames; i++) { EngineLoop.Tick(); if (FrameSleepMs > 0) Thread.Sleep(FrameSleepMs); }
+    }
+
+    /// <summary>Runs frames until the condition holds or the game time runs out; true when it held.</summary>
+    public static bool WaitUntil(Func<bool> condition, float seconds = 10f)
+    {
+        for (float t = 0; t < seconds; t += EngineLoop.FrameSeconds)
+        {
+            if (condition()) return true;
+            Wait(EngineLoop.FrameSeconds);
+        }
+        return condition();
+    }
+
+    /// <summary>The object at a path of names joined by '/' (active objects first); null when there is none.</summary>
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Trim('/').Split('/');
+        IEnumerable<Transform> level = EngineLoop.Roots.Select(r => r.transform);
+        Transform found = null;
+        foreach (string part in parts)
+        {
+            found = level.Where(t => t.name == part).OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
+            if (found == null) return null;
+            level = found.Cast<Transform>();
+        }
+        return found?.gameObject;
+    }
+
+    static GameObject Need(string path)
+    {
+        GameObject go = Find(path);
+        if (go == null) throw new ArgumentException("no object at " + path);
+        return go;
+    }
+
+    /// <summary>What a hall button does: shows the screen with that script (made if the scene has none yet).</summary>
+    public static GameObject Open(string typeName)
+    {
+        System.Type type = GameType(typeName);
+        var screen = EngineLoop.AllObjects().SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c));
+        GameObject go;
+        if (screen != null) go = screen.gameObject;
+        else
+        {
+            Transform root = (Find("UIRoot") ?? new GameObject("UIRoot")).transform;
+            go = root.Find(type.Name).gameObject;
+            go.SetActive(false);
+            go.AddComponent(type);
+        }
+        for (Transform t = go.transform.parent; t != null; t = t.parent) t.gameObject.SetActive(true);
+        go.SetActive(true);
+        EngineLoop.Tick();
+        return go;
+    }
+
+    /// <summary>A tap: the object's OnClick on each of its scripts (UIEventListener, UIButton, the game's own).</summary>
+    public static void Click(string path)
+    {
+        Need(path).SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        EngineLoop.Tick();
+    }
+
+    /// <summary>Text into the input: it is selected, takes the text, then loses the focus.</summary>
+    public static void Type(string path, string text)
+    {
+        UIInput input = Need(path).GetComponent<UIInput>();
+        if (input == null) throw new ArgumentException("no input at " + path);
+        UICamera.selectedObject = input.gameObject;
+        EngineLoop.Tick();
+        input.value = text;
+        EngineLoop.Tick();
+        UICamera.selectedObject = null;
+        EngineLoop.Tick();
+    }
+
+    /// <summary>The active objects under the path, with what each widget shows.</summary>
+    public static string Dump(string path = null)
+    {
+        var sb = new StringBuilder();
+        if (string.IsNullOrEmpty(path)) foreach (GameObject r in EngineLoop.Roots) DumpTree(r.transform, 0, sb);
+        else DumpTree(Need(path).transform, 0, sb);
+        return sb.ToString();
+    }
+
+    static void DumpTree(Transform t, int depth, StringBuilder sb)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        sb.Append(' ', depth * 2).Append(t.name);
+        foreach (Component c in t.GetComponents<Component>())
+        {
+            switch (c)
+            {
+                case UILabel l: sb.Append(" [label \"").Append(l.text).Append("\"]"); break;
+                case UISprite s: sb.Append(" [sprite ").Append(s.spriteName).Append(']'); break;
+                case UIInput i: sb.Append(" [input \"").Append(i.value).Append("\"]"); break;
+                case UIToggle g: sb.Append(g.value ? " [toggle on]" : " [toggle off]"); break;
+                case UIButton b: sb.Append(b.isEnabled ? " [button]" : " [button disabled]"); break;
+            }
+        }
+        sb.Append('\n');
+        foreach (Transform child in t) DumpTree(child, depth + 1, sb);
+    }
+
+    public static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--server") Environment.SetEnvironmentVariable("GAME_SERVER", args[++i]);
+            else if (args[i] == "--data") Application.persistentDataPath = Path.GetFullPath(args[++i]);
+            else if (args[i] == "--pack") Application.dataPath = Path.GetFullPath(args[++i]);
+            else if (args[i] == "--account") Environment.SetEnvironmentVariable("SDK_ACCOUNT", args[++i]);
+        }
+        Start();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0) continue;
+            int space = line.IndexOf(' ');
+            string command = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            try
+            {
+                switch (command)
+                {
+                    case "open": Open(rest); break;
+                    case "click": Click(rest); break;
+                    case "type":
+                        int cut = rest.IndexOf(' ');
+                        Type(cut < 0 ? rest : rest.Substring(0, cut), cut < 0 ? "" : rest.Substring(cut + 1));
+                        break;
+                    case "wait": Wait(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "dump": Console.Write(Dump(rest)); break;
+                    case "quit": return 0;
+                    default: Console.WriteLine("unknown command: " + command); break;
+                }
+            }
+            catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+            Console.Out.Flush();
+        }
+        return 0;
+    }
+}

@@ -1,0 +1,257 @@
+// Stand-in for the Unity engine: the player loop on a simulated clock (Awake, OnEnable, Start, Update,
+// LateUpdate, Invoke, InvokeRepeating, coroutines and their yields, deferred Destroy) and scene loading.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public void Reset() { }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal string methodName;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal Func<bool> waitUntil;
+        internal bool atEndOfFrame, done;
+
+        internal bool Holds(IEnumerator e) { return stack.Contains(e); }
+
+        /// <summary>Runs the routine up to its next yield that must wait.</summary>
+        internal void Step()
+        {
+            while (!done)
+            {
+                if (waitUntil != null) { if (!waitUntil()) return; waitUntil = null; }
+                IEnumerator top = stack.Peek();
+                bool moved;
+                try { moved = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); Finish(); return; }
+                if (!moved)
+                {
+                    stack.Pop();
+                    if (stack.Count == 0) { Finish(); return; }
+                    continue;
+                }
+                object y = top.Current;
+                int frame = Time.frameCount;
+                switch (y)
+                {
+                    case WaitForSeconds w: { float until = Time.time + w.seconds; waitUntil = () => Time.time >= until; return; }
+                    case WaitForEndOfFrame _: atEndOfFrame = true; waitUntil = () => EngineLoop.endOfFrame; return;
+                    case Coroutine c: waitUntil = () => c.done; return;
+                    case WWW www: waitUntil = () => www.isDone; return;
+                    case AsyncOperation op: waitUntil = () => op.isDone; return;
+                    case CustomYieldInstruction cy: waitUntil = () => !cy.keepWaiting; return;
+                    case IEnumerator nested: stack.Push(nested); continue;
+                    default: waitUntil = () => Time.frameCount > frame; return;
+                }
+            }
+        }
+        void Finish() { done = true; EngineLoop.coroutines.Remove(this); }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public bool allowSceneActivation = true;
+    }
+
+    internal sealed class Invocation
+    {
+        public MonoBehaviour owner;
+        public string method;
+        public float due, repeat;
+    }
+
+    /// <summary>The frame loop that Unity's player runs; the player stand-in and the tests drive it.</summary>
+    public static class EngineLoop
+    {
+        internal static readonly List<GameObject> roots = new List<GameObject>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Object> destroyQueue = new List<Object>();
+        static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
+        internal static bool endOfFrame;
+        static string pendingScene;
+        static AsyncOperation pendingLoad;
+
+        /// <summary>Seconds of game time in one frame.</summary>
+        public static float FrameSeconds = 1f / 30f;
+        /// <summary>Runs at the start of every frame on the main thread (the player drains the socket here).</summary>
+        public static event Action BeforeUpdate;
+        /// <summary>Builds the root objects of a scene by name; set by the player.</summary>
+        public static Action<string> SceneBuilder;
+
+        public static IEnumerable<GameObject> Roots { get { return roots.ToArray(); } }
+
+        public static IEnumerable<GameObject> AllObjects()
+        {
+            var list = new List<GameObject>();
+            foreach (GameObject r in roots.ToArray()) Walk(r.transform, list);
+            return list;
+        }
+        static void Walk(Transform t, List<GameObject> list)
+        {
+            list.Add(t.gameObject);
+            foreach (Transform c in t.children.ToArray()) Walk(c, list);
+        }
+
+        internal static void Schedule(float delay, Action action) { timers.Add(new KeyValuePair<float, Action>(Time.time + delay, action)); }
+
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        {
+            invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
+        }
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            if (routine == null) return null;
+            if (!owner.gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine { owner = owner, methodName = methodName };
+            c.stack.Push(routine);
+            coroutines.Add(c);
+            c.Step();
+            return c;
+        }
+
+        static void Behaviours(GameObject go, List<Behaviour> list, bool activeOnly)
+        {
+            if (activeOnly && !go.activeSelfFlag) return;
+            list.AddRange(go.components.OfType<Behaviour>());
+            foreach (Transform c in go.transform.children.ToArray()) Behaviours(c.gameObject, list, true);
+        }
+
+        /// <summary>The object became active in the hierarchy: Awake and OnEnable what it holds.</summary>
+        internal static void Activate(GameObject go)
+        {
+            var list = new List<Behaviour>();
+            Behaviours(go, list, false);
+            foreach (Behaviour b in list)
+            {
+                if (b.destroyed || !b.gameObject.activeInHierarchy) continue;
+                if (!b.awoken) { b.awoken = true; Messages.Call(b, "Awake"); }
+                if (b.enabled && b.gameObject.activeInHierarchy && !b.destroyed) Messages.Call(b, "OnEnable");
+            }
+        }
+
+        /// <summary>The object left the active hierarchy: OnDisable, and its coroutines stop.</summary>
+        internal static void Deactivate(GameObject go)
+        {
+            var list = new List<Behaviour>();
+            Behaviours(go, list, false);
+            foreach (Behaviour b in list)
+            {
+                coroutines.RemoveAll(c => c.owner == b);
+                if (b.awoken && b.enabled && !b.destroyed) Messages.Call(b, "OnDisable");
+            }
+        }
+
+        internal static void Awaken(Behaviour b)
+        {
+            b.awoken = true;
+            Messages.Call(b, "Awake");
+            if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, "OnEnable");
+        }
+
+        static List<Behaviour> ActiveBehaviours()
+        {
+            var list = new List<Behaviour>();
+            foreach (GameObject r in roots.ToArray()) if (!r.isAsset) Behaviours(r, list, true);
+            return list;
+        }
+
+        internal static AsyncOperation RequestScene(string name)
+        {
+            pendingScene = name;
+            return pendingLoad = new AsyncOperation();
+        }
+
+        /// <summary>Unloads the scene's objects (all but DontDestroyOnLoad) and builds the named scene.</summary>
+        public static void LoadScene(string name)
+        {
+            foreach (GameObject r in roots.ToArray()) if (!r.keepOnLoad && !r.isAsset) r.DestroyNow();
+            Application.loadedLevelName = name;
+            SceneBuilder?.Invoke(name);
+        }
+
+        /// <summary>One frame.</summary>
+        public static void Tick() { Tick(FrameSeconds); }
+        public static void Tick(float dt)
+        {
+            if (pendingScene != null)
+            {
+                string name = pendingScene;
+                AsyncOperation op = pendingLoad;
+                pendingScene = null;
+                LoadScene(name);
+                op.isDone = true;
+            }
+            Time.Advance(dt);
+            BeforeUpdate?.Invoke();
+            foreach (Behaviour b in ActiveBehaviours())
+            {
+                if (b.destroyed || !b.enabled || !b.gameObject.activeInHierarchy || b.started) continue;
+                b.started = true;
+                Messages.Call(b, "Start");
+            }
+            foreach (Behaviour b in ActiveBehaviours())
+                if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, "Update");
+            foreach (Invocation i in invokes.ToArray())
+            {
+                if (Time.time < i.due || !invokes.Contains(i)) continue;
+                if (i.owner.destroyed) { invokes.Remove(i); continue; }
+                if (i.repeat > 0f) i.due += i.repeat; else invokes.Remove(i);
+                try { Messages.Invoke(i.owner, i.method, new object[0]); }
+                catch (Exception e) { Debug.LogException(e is System.Reflection.TargetInvocationException t ? t.InnerException : e); }
+            }
+            foreach (var t in timers.ToArray())
+                if (Time.time >= t.Key) { timers.Remove(t); t.Value(); }
+            foreach (Coroutine c in coroutines.ToArray()) if (!c.atEndOfFrame && coroutines.Contains(c)) c.Step();
+            foreach (Behaviour b in ActiveBehaviours())
+                if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, "LateUpdate");
+            endOfFrame = true;
+            foreach (Coroutine c in coroutines.ToArray()) if (c.atEndOfFrame && coroutines.Contains(c)) { c.atEndOfFrame = false; c.Step(); }
+            endOfFrame = false;
+            foreach (Object o in destroyQueue.ToArray()) o.DestroyNow();
+            destroyQueue.Clear();
+        }
+
+        /// <summary>Runs frames for the given seconds of game time.</summary>
+        public static void Run(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / FrameSeconds));
+            for (int i = 0; i < frames; i++) Tick();
+        }
+
+        /// <summary>Forgets every object, timer and scene: a fresh player.</summary>
+        public static void Reset()
+        {
+            foreach (GameObject r in roots.ToArray()) r.DestroyNow();
+            roots.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); timers.Clear();
+            pendingScene = null; pendingLoad = null; BeforeUpdate = null; SceneBuilder = null;
+            Time.Reset();
+        }
+    }
+}

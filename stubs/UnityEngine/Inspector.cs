@@ -1,0 +1,102 @@
+// Stand-in for the Unity engine: what the scene data would have set in the Inspector
+// (shared/DESIGN.md, "Scenes without scene files"), and Instantiate's copy of serialized fields.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Inspector
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        internal static bool IsStandIn(Type t)
+        {
+            string asm = t.Assembly.GetName().Name;
+            return asm == "UnityEngine" || asm == "NGUI";
+        }
+
+        static IEnumerable<FieldInfo> Serialized(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsInitOnly && !f.IsNotSerialized
+                        && !f.IsDefined(typeof(HideInInspector), true) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        yield return f;
+        }
+
+        static Transform Child(Transform t, string name)
+        {
+            return t.children.FirstOrDefault(c => c.name == name);
+        }
+
+        /// <summary>Each null reference field that the Inspector would fill gets an object of the scene.</summary>
+        internal static void Fill(MonoBehaviour mb)
+        {
+            if (IsStandIn(mb.GetType())) return;
+            foreach (FieldInfo f in Serialized(mb.GetType()))
+            {
+                object value = f.GetValue(mb);
+                if (value != null && !(value is Object o && o == null)) continue;
+                object filled = Make(mb, f.Name, f.FieldType);
+                if (filled != null) f.SetValue(mb, filled);
+            }
+        }
+
+        static object Make(MonoBehaviour mb, string name, Type type)
+        {
+            if (type == typeof(string)) return "";
+            if (type == typeof(GameObject))
+                return (Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, false).transform).gameObject;
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract) return null;
+                if (!IsStandIn(type))
+                {
+                    Component existing = EngineLoop.AllObjects().SelectMany(g => g.components)
+                        .FirstOrDefault(c => type.IsInstanceOfType(c) && c != mb);
+                    if (existing != null) return existing;
+                }
+                Transform child = Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, IsStandIn(type)).transform;
+                return child.gameObject.GetComponent(type) ?? child.gameObject.AddComponent(type);
+            }
+            if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type, true);
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            return null;
+        }
+
+        /// <summary>Instantiate: serialized values copied; references into the copied hierarchy point at the copy.</summary>
+        internal static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
+        {
+            for (Type t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized) continue;
+                    object v = f.GetValue(src);
+                    Type ft = f.FieldType;
+                    if (v == null || ft.IsValueType || ft == typeof(string)) f.SetValue(dst, v);
+                    else if (v is Object o) f.SetValue(dst, map.TryGetValue(o, out Object m) ? m : o);
+                    else if (v is Array arr)
+                    {
+                        Array copy = Array.CreateInstance(ft.GetElementType(), arr.Length);
+                        for (int i = 0; i < arr.Length; i++) copy.SetValue(Mapped(arr.GetValue(i), map), i);
+                        f.SetValue(dst, copy);
+                    }
+                    else if (v is IList list && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        var copy = (IList)Activator.CreateInstance(ft);
+                        foreach (object item in list) copy.Add(Mapped(item, map));
+                        f.SetValue(dst, copy);
+                    }
+                }
+        }
+
+        static object Mapped(object v, Dictionary<Object, Object> map)
+        {
+            return v is Object o && map.TryGetValue(o, out Object m) ? m : v;
+        }
+    }
+}

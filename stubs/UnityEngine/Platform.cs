@@ -1,0 +1,227 @@
+// Stand-in for the Unity engine: the application, its files and prefs, assets (blank placeholders),
+// WWW (really fetches its URL), the camera and animator components, and the Android bridge.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
+
+    public static class Application
+    {
+        /// <summary>Where the game's packed files lie (the player's setting).</summary>
+        public static string dataPath = Path.Combine(Path.GetTempPath(), "game-player", "Data");
+        /// <summary>Where the game writes (the player's setting).</summary>
+        public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-player", "persistent");
+        public static string streamingAssetsPath { get { return dataPath; } }
+        public static string loadedLevelName { get; internal set; } = "";
+        public static RuntimePlatform platform = RuntimePlatform.Android;
+        public static int targetFrameRate = 30;
+        public static bool runInBackground;
+        public static string version = "1.0";
+        public static bool isQuitting { get; private set; }
+
+        public static void LoadLevel(string name) { EngineLoop.RequestScene(name); }
+        public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.RequestScene(name); }
+        public static void Quit() { isQuitting = true; }
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+    }
+
+    /// <summary>Keys kept in a file under the player's data path.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> values;
+        static string loadedFrom;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (values == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
+                    values = File.Exists(loadedFrom)
+                        ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(loadedFrom))
+                        : new Dictionary<string, string>();
+                }
+                return values;
+            }
+        }
+
+        static void Set(string key, string value)
+        {
+            Values[key] = value;
+            Save();
+        }
+        public static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+        }
+
+        public static void SetInt(string key, int value) { Set(key, value.ToString()); }
+        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
+        public static void SetString(string key, string value) { Set(key, value ?? ""); }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue)
+        {
+            return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
+        }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+    }
+
+    public class Texture : Object
+    {
+        public int width = 1, height = 1;
+    }
+    public class Texture2D : Texture
+    {
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
+    }
+    public class TextAsset : Object
+    {
+        public string text = "";
+        public byte[] bytes = new byte[0];
+    }
+
+    /// <summary>No art ships: every asset loads as a blank placeholder.</summary>
+    public static class Resources
+    {
+        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path, Type type)
+        {
+            string name = path.Split('/').Last();
+            if (type == typeof(GameObject) || type == typeof(Object))
+            {
+                GameObject go = GameObject.Made(name, null, true);
+                go.isAsset = true;
+                EngineLoop.roots.Remove(go);
+                return go;
+            }
+            if (type == typeof(Texture)) type = typeof(Texture2D);
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
+        }
+        public static void UnloadUnusedAssets() { }
+    }
+
+    /// <summary>Fetches its URL (http, https, file or a plain path) in the background.</summary>
+    public class WWW : IDisposable
+    {
+        static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        volatile bool done;
+        byte[] data = new byte[0];
+        string err;
+
+        public string url { get; private set; }
+        public WWW(string url)
+        {
+            this.url = url;
+            if (url.StartsWith("http://") || url.StartsWith("https://")) Task.Run(Fetch);
+            else Read();
+        }
+
+        void Read()
+        {
+            string path = url.StartsWith("file://") ? url.Substring(7) : url;
+            try { data = File.ReadAllBytes(path); }
+            catch (Exception e) { err = "Couldn't open file " + path + ": " + e.Message; }
+            done = true;
+        }
+
+        async Task Fetch()
+        {
+            try
+            {
+                using (HttpResponseMessage r = await http.GetAsync(url))
+                {
+                    data = await r.Content.ReadAsByteArrayAsync();
+                    if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
+                }
+            }
+            catch (Exception e) { err = e.Message; }
+            done = true;
+        }
+
+        public bool isDone { get { return done; } }
+        public float progress { get { return done ? 1f : 0f; } }
+        public string error { get { return done ? err : null; } }
+        public byte[] bytes { get { return done ? data : new byte[0]; } }
+        public string text
+        {
+            get
+            {
+                if (!done) return "";
+                string s = Encoding.UTF8.GetString(data);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+        public Texture2D texture { get { return new Texture2D(); } }
+        public void Dispose() { }
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
+        public static Camera main { get { return allCameras.FirstOrDefault(); } }
+    }
+
+    public class Animator : Behaviour
+    {
+        public string playing;
+        public float speed = 1f;
+        public void Play(string stateName) { playing = stateName; }
+    }
+
+    /// <summary>The call into Java on the phone; the platform plugin's stand-in (stubs/Sdk) answers it.</summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        /// <summary>The plugin: class name, method, arguments -> result.</summary>
+        public static Func<string, string, object[], object> Plugin;
+
+        static AndroidJavaObject()
+        {
+            try { RuntimeHelpers.RunModuleConstructor(Assembly.Load("Sdk").ManifestModule.ModuleHandle); }
+            catch (Exception) { }
+        }
+
+        protected readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+
+        protected object Send(string method, object[] args)
+        {
+            if (Plugin == null) throw new InvalidOperationException("no platform plugin for " + className);
+            return Plugin(className, method, args ?? new object[0]);
+        }
+        public void Call(string method, params object[] args) { Send(method, args); }
+        public T Call<T>(string method, params object[] args) { return (T)Send(method, args); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+        public void CallStatic(string method, params object[] args) { Send(method, args); }
+        public T CallStatic<T>(string method, params object[] args) { return (T)Send(method, args); }
+    }
+}

@@ -1,0 +1,80 @@
+// Test helpers: the server stand-in in its own process on a free loopback port, and the player started against it.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class Server : IDisposable
+{
+    readonly Process process;
+    readonly List<string> lines = new List<string>();
+    public readonly string RepliesPath = Path.Combine(Path.GetTempPath(), "replies-" + Guid.NewGuid().ToString("N") + ".json");
+    public int Port { get; }
+
+    /// <summary>Starts stubs/GameServer with these replies (REPLIES.json's text).</summary>
+    public Server(string replies)
+    {
+        File.WriteAllText(RepliesPath, replies);
+        string dll = Path.Combine(AppContext.BaseDirectory, "GameServer.dll");
+        process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" 0 \"{RepliesPath}\"")
+        {
+            RedirectStandardOutput = true, RedirectStandardInput = true, UseShellExecute = false
+        });
+        string first = process.StandardOutput.ReadLine();
+        Port = int.Parse(first.Substring(first.LastIndexOf(':') + 1));
+        new Thread(() =>
+        {
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null) lock (lines) lines.Add(line);
+        }) { IsBackground = true }.Start();
+    }
+
+    public string Address { get { return "127.0.0.1:" + Port; } }
+    public void SetReplies(string replies) { File.WriteAllText(RepliesPath, replies); }
+    public string[] Lines { get { lock (lines) return lines.ToArray(); } }
+    /// <summary>The data of each request the server received with that cid.</summary>
+    public string[] Received(int cid) { return Lines.Where(l => l.StartsWith("recv " + cid + " ")).Select(l => l.Substring(6 + cid.ToString().Length)).ToArray(); }
+
+    public void Dispose()
+    {
+        try { process.Kill(true); } catch (Exception) { }
+        File.Delete(RepliesPath);
+    }
+}
+
+public static class Game
+{
+    /// <summary>A fresh player on fresh data folders, talking to the server, signed in as the account; loads the scene.</summary>
+    public static void Start(Server server, string scene, string account = "1001")
+    {
+        Prepare(server, account);
+        Player.Start(scene);
+    }
+
+    /// <summary>The settings and fresh data folders, before the player starts.</summary>
+    public static void Prepare(Server server, string account = "1001")
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
+        Environment.SetEnvironmentVariable("SDK_ACCOUNT", account);
+        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = Path.Combine(dir, "persistent");
+        Application.dataPath = Path.Combine(dir, "Data");
+        Directory.CreateDirectory(Application.persistentDataPath);
+        Directory.CreateDirectory(Application.dataPath);
+        YZSocket.SocketClient.GetInstance().close();
+    }
+
+    /// <summary>Runs frames until the condition holds; fails the test when it never does.</summary>
+    public static void Until(Func<bool> condition, string what, float seconds = 10f)
+    {
+        Assert.True(Player.WaitUntil(condition, seconds), "timed out waiting for " + what + "\n" + Player.Dump());
+    }
+
+    public static UILabel Label(string path) { return Player.Find(path)?.GetComponent<UILabel>(); }
+}
