@@ -11,22 +11,6 @@ using UnityEngine;
 
 public static class Player
 {
-    /// <summary>Each scene's objects (paths from a root) and the scripts they carry: what the scene files would hold.
-    /// An object listed without scripts is a plain visible object of the scene.</summary>
-    public static readonly Dictionary<string, (string path, string[] scripts)[]> Scenes = new Dictionary<string, (string, string[])[]>
-    {
-        ["loading"] = new[] { ("Global", new[] { "GlobalObject" }), ("LoadScript", new[] { "LoadScript" }) },
-        ["login"] = new[] { ("Camera", new[] { "UnityEngine.Camera", "SYNEVAN.SdkScript" }), ("UIRoot", new[] { "SYNEVAN.LoginScript" }) },
-        ["hall"] = new[] { ("Camera", new[] { "UnityEngine.Camera", "SYNEVAN.SdkScript" }),
-            ("UIRoot", new[] { "WidgetMgr", "SYNEVAN.PushListener", "SYNEVAN.StartShow", "HallScene" }),
-            ("UIRoot/_UIContainer/bottom/user_info/labUserName", new string[0]),
-            ("UIRoot/_UIContainer/bottom/user_info/labGoldCoins", new string[0]),
-            ("UIRoot/_UIContainer/bottom/user_info/labCrystal", new string[0]),
-            ("UIRoot/_UIContainer/bottom/user_info", new[] { "SYNEVAN.UserInfoMgr" }) },
-        ["game"] = new[] { ("Camera", new[] { "UnityEngine.Camera", "SYNEVAN.SdkScript" }),
-            ("UIRoot/playCtx", new[] { "GameScript", "GameDataReciver" }) },
-    };
-
     /// <summary>Real milliseconds slept after each frame, so that the socket and WWW have time to answer.</summary>
     public static int FrameSleepMs = 3;
 
@@ -38,14 +22,21 @@ public static class Player
         return t;
     }
 
+    /// <summary>Each scene's objects and scripts, read from scenes.txt.</summary>
+    static string[][] SceneLines()
+    {
+        using (var reader = new StreamReader(typeof(Player).Assembly.GetManifestResourceStream("scenes.txt")))
+            return reader.ReadToEnd().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"))
+                .Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
+    }
+
     /// <summary>Makes the scene's objects, inactive, adds their scripts, then activates the roots (Awake, OnEnable).</summary>
     static void BuildScene(string scene)
     {
-        if (!Scenes.TryGetValue(scene, out var objects)) { UnityEngine.Debug.LogError("no scene " + scene); return; }
         var roots = new List<GameObject>();
-        foreach (var (path, scripts) in objects)
+        foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
-            string[] parts = path.Split('/');
+            string[] parts = words[1].Split('/');
             GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
             if (root == null)
             {
@@ -54,12 +45,14 @@ public static class Player
                 roots.Add(root);
             }
             GameObject go = parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
-            foreach (string s in scripts)
+            foreach (string word in words.Skip(2))
             {
-                try { go.AddComponent(GameType(s)); }
+                if (word == "inactive") { go.SetActive(false); continue; }
+                try { go.AddComponent(GameType(word)); }
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); }
             }
         }
+        if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
     }
 

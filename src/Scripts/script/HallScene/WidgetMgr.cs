@@ -13,6 +13,12 @@ public partial class WidgetMgr : MonoBehaviour
     // 提示
     public ToastWidget toastWidget;
 
+    // 家族界面
+    public GameObject familyWidget;
+
+    // 座驾弹幕
+    public DriverBulletScreenWidget driverBulletScreenWidget;
+
     public static WidgetMgr getInstance()
     {
         return _instance;
@@ -47,5 +53,36 @@ public partial class WidgetMgr : MonoBehaviour
     public void showToastWidget(string strContent, bool bShowIcon)
     {
         toastWidget.showToast(strContent, bShowIcon);
+    }
+
+    /// <summary>
+    /// 显示错误码对应的提示
+    /// </summary>
+    public void showToastWidget(int nCode, bool bShowIcon)
+    {
+        toastWidget.showErrorToast(nCode, bShowIcon);
+    }
+
+    public bool getFamilyWidgetActive()
+    {
+        return familyWidget.activeInHierarchy;
+    }
+
+    /// <summary>
+    /// 播放座驾弹幕,正在播放时等这条播完
+    /// </summary>
+    public void showDriverBulletScreen()
+    {
+        DriverBulletScreenInfo info = null;
+        while (!driverBulletScreenWidget.gameObject.activeSelf && (info = DriverBulletScreenMgr.getInstance().getDriverBulletScreen()) != null)
+        {
+            driverBulletScreenWidget.showDriverBulletScreen(info.nDriverTypeID, info.strContent, onDriverBulletScreenFinish);
+        }
+    }
+
+    private void onDriverBulletScreenFinish()
+    {
+        driverBulletScreenWidget.gameObject.SetActive(false);
+        showDriverBulletScreen();
     }
 }

@@ -35,7 +35,7 @@ namespace SYNEVAN
 		private GameObject m_goItem;
 		private bool m_bInitControl = false;
 		private bool m_bInitListener = false;
-		private Dictionary<int, NoticeItem> m_dictNoticeItem = new Dictionary<int, NoticeItem>(); // 公告列表
+		private Dictionary<int, global::NoticeItem> m_dictNoticeItem = new Dictionary<int, global::NoticeItem>(); // 公告列表
 
 		public static bool bHasShow = false;
 
@@ -177,7 +177,7 @@ namespace SYNEVAN
                     GameObject notice = NGUITools.AddChild( noticeList, m_goItem);
 					if ( null != notice )
 					{
-						NoticeItem itemMgr = notice.GetComponent<NoticeItem>();
+						global::NoticeItem itemMgr = notice.GetComponent<global::NoticeItem>();
 
 						NoticeItemInfo info = new NoticeItemInfo();
 						info.m_nID = id;
@@ -222,7 +222,7 @@ namespace SYNEVAN
             GameObject notice = NGUITools.AddChild(noticeList,m_goItem);
 			if ( null != notice )
 			{
-				NoticeItem itemMgr = notice.GetComponent<NoticeItem>();
+				global::NoticeItem itemMgr = notice.GetComponent<global::NoticeItem>();
 				itemMgr.setData( info );
 				itemMgr.updateContentLabel();
 

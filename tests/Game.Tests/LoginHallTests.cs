@@ -1,0 +1,47 @@
+using UnityEngine;
+using Xunit;
+
+public class LoginHallTests
+{
+    const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":123456,\"sex\":1}";
+    const string GoldLabel = "UIRoot/_UIContainer/bottom/user_info/labGoldCoins";
+
+    [Fact]
+    public void LoginWithTheAccountOpensTheHallWithTheUsersNameAndGold()
+    {
+        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}]}}"))
+        {
+            Game.Start(server, "login", "1001");
+            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+            Game.Until(() => Game.Label(GoldLabel)?.text == "123,456", "the gold");
+            Assert.Contains("Alice", Game.Label("UIRoot/_UIContainer/bottom/user_info/labUserName").text);
+            Assert.Contains("\"uid\":\"1001\"", Assert.Single(server.Received(11000)));
+        }
+    }
+
+    [Fact]
+    public void APushChangesTheGoldTheHallShows()
+    {
+        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}],"
+            + "\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"code\":1,\"user\":{\"gold\":999}}}]}}"))
+        {
+            Game.Start(server, "login");
+            Game.Until(() => Game.Label(GoldLabel)?.text == "123,456", "the gold of the login");
+            Game.Until(() => Game.Label(GoldLabel).text == "999", "the gold of the push");
+            Assert.Single(server.Received(1100));
+        }
+    }
+
+    [Fact]
+    public void ARefusedLoginStaysOnTheLoginSceneAndSaysWhy()
+    {
+        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":-3}]}}"))
+        {
+            Game.Start(server, "login");
+            Game.Until(() => Game.Label("UIRoot/labTips")?.text.Length > 0, "the refusal");
+            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Label("UIRoot/labTips").text);
+            Player.Wait(2);
+            Assert.Equal("login", Application.loadedLevelName);
+        }
+    }
+}
