@@ -60,6 +60,7 @@ namespace SYNEVAN
 		// Use this for initialization
 		void Start ()
 		{
+			Extends.findComponent<UIButton>(transform, "btnSubmit").onClick.Add(new EventDelegate(this, "submit"));
 
 		}
 
