@@ -93,4 +93,117 @@ public class HallCommonTests
             Assert.False(Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Shown("UIRoot/BroadcastSwitch/widget/top"));
         }
     }
+
+    // ---- feedback
+
+    [Fact]
+    public void FeedbackSendsTheTextAndContactThenThanks()
+    {
+        using (var server = Hall(",\"1004\":[{\"code\":1}]"))
+        {
+            Player.Open("FeedbackWidget");
+            Player.Type("UIRoot/FeedbackWidget/inputSuggest", "more tables");
+            Player.Type("UIRoot/FeedbackWidget/inputContact", "qq 123");
+            Player.Click("UIRoot/FeedbackWidget/btnSubmit");
+            Game.Until(() => Shown(Tip), "the thanks");
+            Assert.Equal("反馈成功，谢谢您的参与，我们将更努力做得更好！", Game.Label(Tip).text);
+            string sent = Assert.Single(server.Received(1004));
+            Assert.Contains("\"contact\":\"qq 123\"", sent);
+            Assert.Contains("\"content\":\"more tables\"", sent);
+            Assert.Equal("", Player.Find("UIRoot/FeedbackWidget/inputSuggest").GetComponent<UIInput>().value);
+        }
+    }
+
+    [Fact]
+    public void EmptyFeedbackIsRefusedAndAFailedOneKeepsTheText()
+    {
+        using (var server = Hall(",\"1004\":[{\"code\":0}]"))
+        {
+            Player.Open("FeedbackWidget");
+            Player.Type("UIRoot/FeedbackWidget/inputContact", "qq 123");
+            Player.Click("UIRoot/FeedbackWidget/btnSubmit");
+            Assert.Equal("请输入要反馈的的内容", Game.Label(Tip).text);
+            Game.Until(() => !Shown(Tip), "the tip to close");
+
+            Player.Type("UIRoot/FeedbackWidget/inputSuggest", "slow");
+            Player.Click("UIRoot/FeedbackWidget/btnSubmit");
+            Game.Until(() => Shown(Tip), "the failure");
+            Assert.Equal("网络异常，请稍候再试！", Game.Label(Tip).text);
+            Assert.Single(server.Received(1004));
+            Assert.Equal("slow", Player.Find("UIRoot/FeedbackWidget/inputSuggest").GetComponent<UIInput>().value);
+        }
+    }
+
+    // ---- settings
+
+    [Fact]
+    public void SettingsShowAndSwitchTheMusicAndEffects()
+    {
+        using (var server = Hall())
+        {
+            PlayerPrefs.SetInt("effSound", 1);
+            Player.Open("SettingWidget");
+            Assert.True(Shown("UIRoot/SettingWidget/game_musicV/on") && Shown("UIRoot/SettingWidget/game_effectV/off"));
+            Assert.False(Shown("UIRoot/SettingWidget/game_musicV/off") || Shown("UIRoot/SettingWidget/game_effectV/on"));
+
+            Player.Click("UIRoot/SettingWidget/game_musicV");
+            Player.Click("UIRoot/SettingWidget/game_effectV");
+            Assert.True(Shown("UIRoot/SettingWidget/game_musicV/off") && Shown("UIRoot/SettingWidget/game_effectV/on"));
+            Assert.Equal(1, PlayerPrefs.GetInt("bgSound"));
+            Assert.Equal(0, PlayerPrefs.GetInt("effSound"));
+        }
+    }
+
+    // ---- notices
+
+    const string Notices = "UIRoot/noticeWidget/noticeList/";
+    const string Likes = "UIRoot/noticeWidget/noticeList/7/imgTitle/likeWidget/";
+    const string LikeInfo = ",\"10100\":[{\"code\":1,\"info\":[{\"id\":7,\"assist\":5,\"tread\":2}]}]";
+
+    static void AddNotices()
+    {
+        YZAccessDB.QueryConfig("insert into notice values(7,'Rules','Be nice',1,'2000-01-01','2999-01-01',1);"
+            + "insert into notice values(8,'Update','New tables',0,'2000-01-01','2999-01-01',2);"
+            + "insert into notice values(9,'Old','Gone',1,'2000-01-01','2001-01-01',3)");
+    }
+
+    [Fact]
+    public void NoticesShowTheCurrentOnesWithTheirLikesAndALikeCounts()
+    {
+        using (var server = Hall(LikeInfo + ",\"10101\":[{\"code\":1,\"id\":7,\"flag\":1}]"))
+        {
+            AddNotices();
+            Player.Open("NoticeWidget");
+            Game.Until(() => Game.Label(Likes + "labLikeNum")?.text == "5", "the likes");
+            Assert.Equal("2", Game.Label(Likes + "labDisLikeNum").text);
+            Assert.Equal(new[] { "8", "7" }, Player.Find("UIRoot/noticeWidget/noticeList").transform.Cast<Transform>().Select(t => t.name));
+            Assert.Equal("Be nice", Game.Label(Notices + "7/labContent").text);
+            Assert.Equal("New tables", Game.Label(Notices + "8/labContent").text);
+            Assert.False(Shown(Notices + "8/imgTitle/likeWidget"));
+
+            Player.Click(Likes + "btnLike");
+            Game.Until(() => Game.Label(Likes + "labLikeNum").text == "6", "the like");
+            Assert.Equal("{\"flag\":1,\"id\":7}", Assert.Single(server.Received(10101)));
+            Assert.False(Player.Find(Likes + "btnDisLike").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    [Fact]
+    public void ANoticeAlreadyRatedKeepsItsButtonsOff()
+    {
+        using (var server = Hall(LikeInfo + ",\"10101\":[{\"code\":-650,\"id\":7}]"))
+        {
+            AddNotices();
+            Player.Open("NoticeWidget");
+            Game.Until(() => Game.Label(Likes + "labLikeNum")?.text == "5", "the likes");
+            Player.Click(Likes + "btnDisLike");
+            Game.Until(() => server.Received(10101).Length == 1 && !Shown("UIRoot/loadingWidget"), "the answer");
+
+            Player.Find("UIRoot/noticeWidget").SetActive(false);
+            Player.Open("NoticeWidget");
+            Game.Until(() => server.Received(10100).Length == 2 && !Shown("UIRoot/loadingWidget"), "the likes again");
+            Assert.Equal("2", Game.Label(Likes + "labDisLikeNum").text);
+            Assert.False(Player.Find(Likes + "btnLike").GetComponent<UIButton>().isEnabled);
+        }
+    }
 }
