@@ -55,7 +55,7 @@ namespace SYNEVAN
 
             if (listener != null)
             {
-                listener.SendMessage("executeRecharge", info, SendMessageOptions.DontRequireReceiver);
+                listener.SendMessageUpwards("executeRecharge", info, SendMessageOptions.DontRequireReceiver);
             }
         }
 

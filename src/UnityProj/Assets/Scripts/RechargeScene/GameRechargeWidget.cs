@@ -60,6 +60,7 @@ public class GameRechargeWidget : AbstractNetCallback
         }
 
         systemRecharge = transform.parent.findComponent<systemRechargeScript>("headTool/buy_btn");
+        systemRecharge.callback = WidgetMgr.getInstance().showRechargeSucceedWidget;
 
         labCommonUserTips = this.transform.findComponent<UILabel>("tips");
         imgCommonUserVip = this.transform.findComponent<UISprite>("tips/vip_icon");

@@ -52,9 +52,9 @@ public class RechargeConfirmWidget : MonoBehaviour {
 	
 	public void showWidget(string strContent, string strCancleText, string strOKText, string strCancleDesc, string strOkDesc, EndWidgetDelegate closeCallback)
 	{
+		callback = closeCallback;
 		if(!bInitControl)
 		{
-			callback = closeCallback;
 			initControl();
 			
 			bInitControl = true;

@@ -118,6 +118,7 @@ namespace SYNEVAN
 			if(m_bInitControl)
 				return;
 			m_bInitControl = true;
+			systemRecharge.callback = WidgetMgr.getInstance().showRechargeSucceedWidget;
 
 			rechargeButton1 = Extends.findComponent<RechargeButton>(transform, "Grid/recharge10");
 			rechargeButton2 = Extends.findComponent<RechargeButton>(transform, "Grid/recharge30");
