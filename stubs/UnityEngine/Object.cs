@@ -108,6 +108,8 @@ namespace UnityEngine
         internal bool keepOnLoad;
         /// <summary>made by the stand-in for want of scene data: GetComponent adds what is asked for.</summary>
         internal bool madeByStandIn;
+        /// <summary>made for a game script's field that the scene did not fill: an existing scene object is preferred to it.</summary>
+        internal bool madeByFill;
         /// <summary>a loaded asset (Resources.Load), not in the scene.</summary>
         internal bool isAsset;
         Transform trans;
