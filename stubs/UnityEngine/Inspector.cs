@@ -56,10 +56,15 @@ namespace UnityEngine
                 if (!IsStandIn(type))
                 {
                     Component existing = EngineLoop.AllObjects().SelectMany(g => g.components)
-                        .FirstOrDefault(c => type.IsInstanceOfType(c) && c != mb);
+                        .Where(c => type.IsInstanceOfType(c) && c != mb).OrderBy(c => c.gameObject.madeByFill ? 1 : 0).FirstOrDefault();
                     if (existing != null) return existing;
                 }
-                Transform child = Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, IsStandIn(type)).transform;
+                Transform child = Child(mb.transform, name);
+                if (child == null)
+                {
+                    child = GameObject.Made(name, mb.transform, IsStandIn(type)).transform;
+                    child.gameObject.madeByFill = !IsStandIn(type);
+                }
                 return child.gameObject.GetComponent(type) ?? child.gameObject.AddComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type, true);
