@@ -86,6 +86,33 @@ namespace SYNEVAN
             _instance.showTips(strTips);
         }
 
+        // 各界面的提示(另一版本的调用方式), 都经由 showTips 显示
+        public void operaterFailed() { showTip(TIPS_OPERATERFAILED); }
+        public void getDataError() { showTip("加载数据时发生错误,请检查网络后重试!"); }
+        public void noEnoughtGold() { showTip("对不起，您的金币不足!"); }
+        public void noEnoughtTax() { showTip("出售金币失败，您的金币不足以支付出售手续费。"); }
+        public void noEnoughtCrystal() { showTip("对不起，您的黄钻不足!"); }
+        public void noEnoughtPoints() { showTip("对不起，您的积分不足!"); }
+        public void canNotExchangeTwice() { showTip("您已经有此坐驾了，不需要重复兑换！"); }
+        public void dataMustGaterThanOne() { showTip("输入的数值不能小于1!"); }
+        public void priceIsTooHeight(long nMaxCrystal) { showTip(string.Format("您设置的出售的价格己超出最高售价{0}", nMaxCrystal)); }
+        public void sellOffGoldSucceed() { showTip("金币已经上架，祝早日遇到买家。"); }
+        public void purchaseSuccess() { showTip("购买成功!"); }
+        public void putoffSucceed(long nGold) { showTip(string.Format("金币已成功下架,返还[fff100][金币+{0}][-]", nGold.addUnit())); }
+        public void goodHadSelledOut() { showTip("已经被别的玩家买走了，看看别的吧！"); }
+        public void goodNotExist() { showTip("商品不存在"); }
+        public void goodHadPutOff() { showTip("商品已经下架了，看看别的吧！"); }
+        public void goodOutOfDate() { showTip("商品已经过期了，看看别的吧！"); }
+        public void sellOffGiftSucceed() { showTip("出售成功。"); }
+        public void giftNotExist() { showTip("礼物不存在"); }
+        public void giveGiftToUserSucceed() { showTip("赠送成功！"); }
+        public void storeInSuccess(long lCanStore) { showTip(string.Format("存入金币成功,当前用户级别,还可以存入{0}", lCanStore.addUnit())); }
+        public void storeOutSuccess(long lCanStore) { showTip(string.Format("取出金币成功,当前用户级别,还可以存入{0}", lCanStore.addUnit())); }
+        public void storeOoutError() { showTip("取出金币失败，取出的金币数大于钱包的金币数。"); }
+        public void addFriendSuccess() { showTip("添加成功"); }
+        public void alreadyFriends() { showTip("此ID已在您的好友列表中。"); }
+        public void userNotExist() { showTip("对不起，您查找的用户不存在。"); }
+
         void closeMessage()
         {
             SYNEVAN.Extends.findGameObject(transform, "Panel").SetActive(false);

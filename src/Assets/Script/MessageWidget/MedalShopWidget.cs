@@ -319,7 +319,7 @@ namespace SYNEVAN
 			}
 			else
 			{
-				TipsWidget.showTip();
+				TipsWidget.showTip(0);
 			}
 		}
 

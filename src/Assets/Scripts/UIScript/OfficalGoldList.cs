@@ -152,7 +152,7 @@ namespace SYNEVAN
                 }
 
                 String strTips = String.Format("恭喜，您成功购买了[fff100]{0}[-]金币，您迈向富豪又近了一步！",nGold.addUnit());
-                tipsMgr.showTips(strTips);
+                TipsWidget.showTip(strTips);
             }
             else
             {

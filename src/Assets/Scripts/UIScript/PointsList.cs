@@ -77,7 +77,7 @@ namespace SYNEVAN
                     parseUserInfo(outValue);
                 }
                 String strTips = "购买成功 已到您的\"名下资产\"中。";
-                tipsMgr.showTips(strTips);
+                TipsWidget.showTip(strTips);
 
                 Int32 nType = 0;
                 if(data.TryGetValue("type",out outValue))

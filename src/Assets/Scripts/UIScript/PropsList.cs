@@ -201,7 +201,7 @@ namespace SYNEVAN
                 {
                     parseUserInfo(outValue);
                     String strTips = "购买成功 已到您的\"名下资产\"中。";
-                    tipsMgr.showTips(strTips);
+                    TipsWidget.showTip(strTips);
                     confirmWidget.SetActive(false);
 
                     FlagInfo flagInfo = new FlagInfo();

@@ -256,5 +256,28 @@ namespace SYNEVAN
             
             return nIconID;
         }
+
+        /** the gift and props data of json.net (the other version's callers), as LitJson */
+        public void addGiftInfoByJsonData(Newtonsoft.Json.Linq.JObject dataObject) { addGiftInfoByJsonData(LitJson.JsonMapper.ToObject(dataObject.ToString())); }
+        public void addPropsInfoByJsonData(Newtonsoft.Json.Linq.JObject dataObject) { addPropsInfoByJsonData(LitJson.JsonMapper.ToObject(dataObject.ToString())); }
+
+        // 资产变化后, 大厅(场景一)的资产显示需要刷新
+        private bool m_bNeedUpdateInSenceOne = false;
+
+        /** mark the assets shown changed */
+        public void waitForUpdateAll()
+        {
+            m_bNeedUpdateInSenceOne = true;
+        }
+
+        public bool isNeedUpdateInSenceOne()
+        {
+            return m_bNeedUpdateInSenceOne;
+        }
+
+        public void finishUpdateInSenceOne()
+        {
+            m_bNeedUpdateInSenceOne = false;
+        }
     };
 }
