@@ -119,7 +119,7 @@ namespace SYNEVAN
                     UILabel lbl = giftTf.FindChild("num").GetComponent<UILabel>();
                     if(lbl != null)
                     {
-                        lbl.text = assetsInfo.getGiftNum(nIndex).ToString();
+                        lbl.text = assetsInfo.getGiftNum(nIndex + 1).ToString();
                     }
                 }
             }

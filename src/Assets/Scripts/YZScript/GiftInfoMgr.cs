@@ -108,7 +108,7 @@ namespace SYNEVAN
             AssetsInfo assetsInfo = AssetsInfo.getInstance();
             for (int i = 0; i < giftCount; i++)
             {
-                giftMax[i] = assetsInfo.getGiftNum((giftID[i]-1));
+                giftMax[i] = assetsInfo.getGiftNum(giftID[i]);
                 giftNum[i] = 0;
             }
         }
