@@ -821,7 +821,6 @@ public class ShopTradeTests
         using (var server = Hall(",'5100':[{'code':1,'gold':1000,'user':{'gold':124456}}]"
             + ",'1003':[{'cid':108,'data':{'amount':30,'days':30,'user':{'gold':124456,'crystal':20}}}]"))
         {
-            Open<systemRechargeScript>();
             var mine = Open<GoldmineWidgetScript>();
             mine.openWidget();
             Assert.True(mine.buyView.activeSelf);
