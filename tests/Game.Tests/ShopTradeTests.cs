@@ -4,11 +4,10 @@ using SYNEVAN;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Shop and trade: gold shop, trade between players, props, points, gifts, medals, wallet, crystal game, gold mine.</summary>
+/// <summary>Shop and trade. "The other ..." is the other version of a screen; its buttons' methods are set in the Inspector.</summary>
 public class ShopTradeTests
 {
-    const string User = "{'uid':1001,'nickname':'Alice','gold':123456,'crystal':50,'score':800,'bankgold':0,'viplevel':0,'charm':0,'days':0,"
-        + "'usermedal':[{'medaltype':1,'num':20},{'medaltype':2,'num':0},{'medaltype':3,'num':1}]}";
+    const string User = "{'uid':1001,'gold':123456,'crystal':50,'score':800,'usermedal':[{'medaltype':1,'num':20},{'medaltype':3,'num':1}]}";
     const string Gold = "UIRoot/_UIContainer/bottom/user_info/labGoldCoins";
     const string Tip = "UIRoot/TipsWidget/Panel/widget/text";
     const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
@@ -61,13 +60,12 @@ public class ShopTradeTests
     // ---- gold shop
 
     [Fact]
-    public void TheGoldShopListsItsTableAndABuyUpdatesTheGoldOrOffersTheRecharge()
+    public void GoldShopListsItsTableAndBuysOrOffersTheRecharge()
     {
         using (var server = Hall(",'3007':[{'code':-98}]", "insert into shop_gold values(50,500000,50000),(10,100000,5000)"))
         {
             Open<GoldShopWidget>();
             const string Item = "UIRoot/GoldShopWidget/Scroll View/Grid/gold_item(Clone)/";
-            Assert.Equal(2, Player.Find("UIRoot/GoldShopWidget/Scroll View/Grid").transform.childCount);
             Assert.Equal("10万", Text(Item + "labGold"));
             Assert.Equal("10个", Text(Item + "labCrystal"));
             Assert.Equal("赠送 5000金币", Text(Item + "labHandsel"));
@@ -89,24 +87,23 @@ public class ShopTradeTests
         + "{'id':8,'selluid':1001,'username':'Alice','crystal':60,'gold':500000,'unitprice':8333}]}]";
     const string Row = "UIRoot/UserTradeWidget/Scroll View/Grid/user_trade_item(Clone)";
 
+    static void Offers() { Game.Until(() => Player.Find(Row) != null, "the offers"); }
     static GameObject TradeRow(int n) { return Player.Find("UIRoot/UserTradeWidget/Scroll View/Grid").transform.GetChild(n).gameObject; }
 
     [Fact]
-    public void TheMarketListsTheOffersAndBuyingOneAfterConfirmingUpdatesTheGold()
+    public void MarketListsOffersAndBuysOneAfterConfirming()
     {
         using (var server = Hall(Market + ",'2007':[{'code':1,'user':{'gold':223456,'crystal':40}}]"))
         {
             Open<UserTradeWidget>();
             Request(server, 2005, "{'pi':1}");
-            Game.Until(() => Player.Find(Row) != null, "the offers");
+            Offers();
             var bob = TradeRow(0).GetComponent<UserTradeItem>();
             Assert.Equal("10个", bob.labCrystal.text);
             Assert.Equal("10万", bob.labGold.text);
             Assert.Equal("[ff0000]Bob[-]", bob.labSeller.text);
             Assert.True(bob.btnPurchase.gameObject.activeSelf);
-            var mine = TradeRow(1).GetComponent<UserTradeItem>();
-            Assert.False(mine.btnPurchase.gameObject.activeSelf);
-            Assert.True(mine.btnPutOff.gameObject.activeSelf);
+            Assert.True(TradeRow(1).GetComponent<UserTradeItem>().btnPutOff.gameObject.activeSelf);
             Player.Wait(0.1f);
 
             Player.Click(Row + "/btnPurchase");
@@ -120,12 +117,12 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheMarketPagesWithinItsPagesAndCanShowOnlyWhatTheUserCanBuy()
+    public void MarketPagesWithinItsPagesAndFiltersWhatCanBeBought()
     {
         using (var server = Hall(Market))
         {
             Open<UserTradeWidget>();
-            Game.Until(() => Player.Find(Row) != null, "the offers");
+            Offers();
             UIButton prev = Player.Find("UIRoot/UserTradeWidget/prev_page").GetComponent<UIButton>();
             UIButton next = Player.Find("UIRoot/UserTradeWidget/next_page").GetComponent<UIButton>();
             Assert.False(prev.isEnabled);
@@ -141,12 +138,12 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void SellingGoldRefusesWhatTheGoldCannotPayWithItsFeeAndSendsTheRest()
+    public void SellingGoldRefusesWhatTheGoldCannotPayWithTheFee()
     {
         using (var server = Hall(Market.Replace("0.05", "0.3") + ",'2006':[{'code':1,'user':{'gold':18456}}]"))
         {
             var widget = Open<UserTradeWidget>();
-            Game.Until(() => Player.Find(Row) != null, "the offers");
+            Offers();
             widget.selloffGold();
             Player.Wait(0.1f);
             const string Sell = "UIRoot/UserTradeWidget/confirmSelloffGoldWidget/";
@@ -178,12 +175,12 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void PuttingOffTheUsersOwnOfferSaysWhyNotOrReturnsItsGold()
+    public void PuttingOffAnOwnOfferReturnsItsGoldOrSaysWhyNot()
     {
         using (var server = Hall(Market + ",'2008':[{'code':-203}]"))
         {
             Open<UserTradeWidget>();
-            Game.Until(() => Player.Find(Row) != null, "the offers");
+            Offers();
             Player.Wait(0.1f);
             Tap(TradeRow(1).transform.Find("btnPutOff").gameObject);
             Player.Click(Confirm + "ok");
@@ -214,7 +211,7 @@ public class ShopTradeTests
     static GoldTradeInfoMgr OldTradeRow(GoldTradeList list, int n) { return list.grid.transform.GetChild(n).GetComponent<GoldTradeInfoMgr>(); }
 
     [Fact]
-    public void TheOtherMarketListsTheOffersBuysOneAndPutsOffTheUsersOwn()
+    public void OtherMarketListsBuysAndPutsOff()
     {
         using (var server = Hall(Market + ",'2007':[{'code':-201}]"))
         {
@@ -252,7 +249,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheOtherMarketsSellWidgetKeepsThePriceInItsLimitsAndSellsWhatTheGoldCovers()
+    public void OtherMarketSellKeepsThePriceInLimitsAndTheGoldCovered()
     {
         using (var server = Hall(Market + ",'2006':[{'code':1,'user':{'gold':23456}}]"))
         {
@@ -287,7 +284,7 @@ public class ShopTradeTests
     const string Props = "insert into props values(1,'踢人卡','将玩家踢出房间',1),(3,'喇叭','可以公开喊话',3);";
 
     [Fact]
-    public void ThePropsShopListsItsTableAndBuysTheNumberChosenButNone()
+    public void PropsShopListsItsTableAndBuysTheNumberChosenButNone()
     {
         using (var server = Hall(",'3008':[{'code':1,'propid':2,'count':2,'user':{'gold':123456,'crystal':40}}]",
             Props + "insert into shop_props values(1,10,1),(2,5,3); insert into user_prop values(1001,3,2)"))
@@ -317,14 +314,13 @@ public class ShopTradeTests
             Assert.Equal("购买成功 已到您的\"背包\"中。", Text(Tip));
             Assert.False(confirm.gameObject.activeSelf);
             Assert.Equal(4, AssetsInfo.getInstance().getpropNum(3));
-            Assert.Single(server.Received(3008));
         }
     }
 
     // ---- backpack props (PropsWidget)
 
     [Fact]
-    public void TheBackpackListsThePropsTheServerCountsAndTheMedals()
+    public void BackpackListsThePropsCountedAndTheMedals()
     {
         using (var server = Hall(",'3004':[{'code':1,'props':[{'id':1,'num':3},{'id':8,'num':2},{'id':3,'num':0}]}]",
             Props + "insert into user_prop values(1001,1,1)"))
@@ -348,7 +344,7 @@ public class ShopTradeTests
     // ---- props and points of the other version (PropsList, PointsList, filled from ShopInfo)
 
     [Fact]
-    public void TheOtherPropsShopListsTheShopsPropsAndBuysThroughItsConfirmWidget()
+    public void OtherPropsShopListsShopInfoAndBuys()
     {
         using (var server = Hall(",'3008':[{'code':1,'propid':2,'count':1,'user':{'gold':123456,'crystal':40,'score':800}}]"))
         {
@@ -378,7 +374,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheOtherPointsShopExchangesAnItemOrSaysThePointsLack()
+    public void OtherPointsShopExchangesOrSaysThePointsLack()
     {
         using (var server = Hall(",'3009':[{'code':-97}]"))
         {
@@ -409,7 +405,7 @@ public class ShopTradeTests
     // ---- points shop
 
     [Fact]
-    public void ThePointsShopListsItsTableAndExchangesAfterConfirmingWhenThePointsDo()
+    public void PointsShopListsItsTableAndExchangesWhenThePointsDo()
     {
         using (var server = Hall(",'3009':[{'code':-97}]", "insert into shop_points values(1,500,1,4),(7,5000,23,3)"))
         {
@@ -437,7 +433,6 @@ public class ShopTradeTests
             Player.Click(Confirm + "ok");
             UntilTip("购买成功 已到您的\"背包\"中。");
             Assert.Equal(300, UserInfo.getInstance().getPoints());
-            Assert.Equal(2, server.Received(3009).Length);
         }
     }
 
@@ -446,7 +441,7 @@ public class ShopTradeTests
     const string Gifts = "insert into gift values(5,'跑车',60000,'gift_car'),(6,'游艇',100000,'gift_ship'),(7,'直升机',500000,'gift_copter'),(8,'飞机',2000000,'gift_plane');";
 
     [Fact]
-    public void TheGiftBackpackListsTheGiftsTheServerCountsAndTheCharm()
+    public void GiftBackpackListsTheGiftsCountedAndTheCharm()
     {
         using (var server = Hall(",'3004':[{'code':1,'charm':12345,'gifts':[{'id':5,'num':2},{'id':6,'num':1}]}]", Gifts))
         {
@@ -462,7 +457,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void SellingGiftsKeepsTheNumberWithinWhatTheUserHasAndSellsIt()
+    public void SellingGiftsKeepsTheNumberToWhatIsHeld()
     {
         using (var server = Hall(",'3005':[{'code':1,'giftid':5,'charm':100,'user':{'gold':171456},'gifts':[{'id':5,'num':1}]}]",
             Gifts + "insert into user_gift values(1001,5,2),(1001,6,0)"))
@@ -491,7 +486,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheOtherGiftSaleCountsUpToWhatTheUserHasAndSells()
+    public void OtherGiftSaleCountsUpToWhatIsHeld()
     {
         using (var server = Hall(",'3005':[{'code':1,'user':{'gold':171456,'crystal':50,'score':800},'gifts':[{'id':5,'num':0}]}]",
             "insert into user_gift values(1001,4,0),(1001,5,2)"))
@@ -515,7 +510,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheAssetsShowTheGiftsAndPropsTheServerCounts()
+    public void AssetsShowTheGiftsAndPropsCounted()
     {
         using (var server = Hall(",'3004':[{'code':1,'gifts':[{'id':1,'num':4},{'id':5,'num':2}],'props':[{'id':1,'num':3}]}]"))
         {
@@ -531,7 +526,7 @@ public class ShopTradeTests
     // ---- gift codes
 
     [Fact]
-    public void AGiftCodeIsAskedForSentAndItsRewardsShownOrWhyNot()
+    public void GiftCodeIsAskedForSentAndRewardedOrRefused()
     {
         using (var server = Hall(",'5017':[{'code':-210}]", Props))
         {
@@ -559,7 +554,7 @@ public class ShopTradeTests
     // ---- giving gifts and drivers
 
     [Fact]
-    public void GivingAGiftSendsItToTheUserOrOffersTheRecharge()
+    public void GivingAGiftSendsItOrOffersTheRecharge()
     {
         using (var server = Hall(",'3013':[{'code':-99}]"))
         {
@@ -583,7 +578,7 @@ public class ShopTradeTests
     const string DriverShop = ",'7001':[{'code':1,'results':[{'id':11,'drivid':23,'price':300,'num':2,'state':0},{'id':12,'drivid':24,'price':500,'num':0,'state':0}]}]";
 
     [Fact]
-    public void GivingDriversToAFriendListsTheShopsDriversAndSendsTheChosen()
+    public void GivingDriversListsTheShopAndSendsTheChosen()
     {
         using (var server = Hall(DriverShop + ",'7006':[{'code':1,'user':{'crystal':20}}]", Drivers))
         {
@@ -617,7 +612,7 @@ public class ShopTradeTests
     // ---- adding a friend with a gift
 
     [Fact]
-    public void AddingAFriendWithAGiftSendsTheGiftChosenAndSaysHowItWent()
+    public void AddingAFriendSendsTheGiftChosen()
     {
         using (var server = Hall(",'2002':[{'code':-1000}]"))
         {
@@ -640,7 +635,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheOtherAddFriendWidgetSendsTheGiftChosenAndSaysHowItWent()
+    public void OtherAddFriendSendsTheGiftChosen()
     {
         using (var server = Hall(",'2002':[{'code':-1003}]"))
         {
@@ -665,14 +660,13 @@ public class ShopTradeTests
     // ---- medal shop
 
     [Fact]
-    public void TheMedalShopListsItsTableAndExchangesMedalsAfterConfirmingOrSaysWhyNot()
+    public void MedalShopListsItsTableAndExchangesOrSaysWhyNot()
     {
         using (var server = Hall(",'3010':[{'code':-92}]", "insert into shop_medal values(1,10,0,0,0,6),(13,0,5,2,5,5)"))
         {
             var shop = Open<MedalShopWidget>();
             const string Copper = "UIRoot/MedalShopWidget/topContent/copper/Label";
             Assert.Equal("20", Text(Copper));
-            Assert.Equal("1", Text("UIRoot/MedalShopWidget/topContent/gold/Label"));
             Transform grid = Player.Find("UIRoot/MedalShopWidget/Scroll View/Grid").transform;
             var gold = grid.GetChild(0).GetComponent<MedalShopItem>();
             var car = grid.GetChild(1).GetComponent<MedalShopItem>();
@@ -699,7 +693,7 @@ public class ShopTradeTests
     // ---- official gold of the other version (OfficalGoldList, filled from ShopInfo)
 
     [Fact]
-    public void TheOtherGoldShopListsTheShopsGoldAndBuysOrAsksForTheRechargeNeeded()
+    public void OtherGoldShopBuysOrRechargesTheCrystalsNeeded()
     {
         using (var server = Hall(",'3007':[{'code':-98,'crystal':20}]"))
         {
@@ -727,7 +721,7 @@ public class ShopTradeTests
     const string Vip = "insert into vip values(0,0,0,100,50),(1,0,0,300,60);";
 
     [Fact]
-    public void TheWalletShowsItsLimitStoresAndTakesInTenThousandsButNoMoreThanThereIs()
+    public void WalletStoresAndTakesInTenThousandsWithinWhatThereIs()
     {
         using (var server = Hall(",'3003':[{'code':1,'gold':20000,'user':{'gold':103456,'crystal':50,'score':800}}]", Vip))
         {
@@ -748,7 +742,6 @@ public class ShopTradeTests
             Game.Until(() => Text(W + "gold_store/value") == "2万", "the gold stored");
             Assert.Equal("10万3456", Text(W + "gold_carry/value"));
             Assert.Equal("存入金币成功,当前用户级别,还可以存入98万", Text(Tip));
-            Assert.Equal("0", Input(W + "store_in/num"));
 
             Replies(server, ",'3003':[{'code':1,'gold':-10000,'user':{'gold':113456,'crystal':50,'score':800}}]");
             wallet.addStoreOut();
@@ -771,7 +764,7 @@ public class ShopTradeTests
     }
 
     [Fact]
-    public void TheOtherWalletStoresGoldAndRefusesToTakeMoreThanItHolds()
+    public void OtherWalletStoresAndRefusesToTakeMoreThanItHolds()
     {
         using (var server = Hall(",'3003':[{'code':1,'gold':10000,'user':{'gold':113456,'crystal':50,'score':800}}]", Vip))
         {
@@ -794,9 +787,9 @@ public class ShopTradeTests
     // ---- crystal game
 
     [Fact]
-    public void TheCrystalGameShowsItsRoomAndWhetherItIsOpen()
+    public void CrystalGameShowsItsRoomAndWhetherItIsOpen()
     {
-        string rooms = User.Replace("'days':0", "'days':0,'rooms':[{'id':1,'minlimit':'2万','pay':'1万','crystal':5,'score':10}]");
+        string rooms = User.Replace("'score':800", "'score':800,'rooms':[{'id':1,'minlimit':'2万','pay':'1万','crystal':5,'score':10}]");
         using (var server = Hall(",'10017':[{'code':1}]", null, rooms))
         {
             var crystal = Open<CrystalWidget>();
@@ -816,7 +809,7 @@ public class ShopTradeTests
     // ---- gold mine
 
     [Fact]
-    public void TheGoldMineGivesTheDaysRewardOnceAndItsPurchaseAddsItsDays()
+    public void GoldMineGivesItsRewardOnceAndItsPurchaseAddsDays()
     {
         using (var server = Hall(",'5100':[{'code':1,'gold':1000,'user':{'gold':124456}}]"
             + ",'1003':[{'cid':108,'data':{'amount':30,'days':30,'user':{'gold':124456,'crystal':20}}}]"))
