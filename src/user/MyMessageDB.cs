@@ -16,7 +16,7 @@ namespace SYNEVAN
 		public string m_strSendTime;
 	}
 	
-	public class MyMessageDB
+	public partial class MyMessageDB
 	{
 		private static MyMessageDB _instance = null;
 		public static MyMessageDB getInstance()

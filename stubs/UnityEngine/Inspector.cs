@@ -39,9 +39,29 @@ namespace UnityEngine
             foreach (FieldInfo f in Serialized(mb.GetType()))
             {
                 object value = f.GetValue(mb);
+                if (value is Array sized) { FillEntries(mb, f.Name, sized); continue; }
                 if (value != null && !(value is Object o && o == null)) continue;
                 object filled = Make(mb, f.Name, f.FieldType);
                 if (filled != null) f.SetValue(mb, filled);
+            }
+        }
+
+        /// <summary>An array the script makes at its size (new GameObject[5]): each empty entry is an object that the scene
+        /// lists under the script's child named after the field, made when the scene has none (as a single field's is).</summary>
+        static void FillEntries(MonoBehaviour mb, string name, Array array)
+        {
+            Type element = array.GetType().GetElementType();
+            if (!(element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)) || element.IsAbstract) return;
+            Transform holder = null;
+            for (int i = 0; i < array.Length; i++)
+            {
+                object entry = array.GetValue(i);
+                if (entry != null && !(entry is Object o && o == null)) continue;
+                holder = holder ?? Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, true).transform;
+                Transform child = i < holder.childCount ? holder.GetChild(i)
+                    : GameObject.Made(name + i, holder, element != typeof(GameObject) && IsStandIn(element)).transform;
+                array.SetValue(element == typeof(GameObject) ? (object)child.gameObject
+                    : child.gameObject.GetComponent(element) ?? child.gameObject.AddComponent(element), i);
             }
         }
 
@@ -63,9 +83,28 @@ namespace UnityEngine
                 return child.gameObject.GetComponent(type) ?? child.gameObject.AddComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type, true);
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type.IsArray) return Elements(mb, name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), 0));
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Elements(mb, name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type));
             return null;
+        }
+
+        /// <summary>An array or list of objects or components: the children of the script's child named after the field
+        /// (what the scene lists under it), each as the element type; none when the scene has no such child.</summary>
+        static object Elements(MonoBehaviour mb, string name, Type element, IList empty)
+        {
+            Transform holder = Child(mb.transform, name);
+            if (holder == null || !(element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))) return empty;
+            var items = holder.children.Select(c => element == typeof(GameObject) ? (object)c.gameObject
+                : c.gameObject.GetComponent(element) ?? c.gameObject.AddComponent(element)).ToList();
+            if (empty is Array)
+            {
+                Array array = Array.CreateInstance(element, items.Count);
+                for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            foreach (object item in items) empty.Add(item);
+            return empty;
         }
 
         /// <summary>Instantiate: serialized values copied; references into the copied hierarchy point at the copy.</summary>

@@ -109,6 +109,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {
+            if (path == null) return null;
             string name = path.Split('/').Last();
             if (type == typeof(GameObject) || type == typeof(Object))
             {

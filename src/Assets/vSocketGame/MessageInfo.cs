@@ -16,7 +16,7 @@ namespace SYNEVAN
 
         private int m_nMessageCount;
         private long m_nCurrMsgID;
-        private List<MessageItem> messageList = new List<MessageItem>();
+        private List<MyMessageItem> messageList = new List<MyMessageItem>();
 
         public static MessageInfo getInstance()
         {
@@ -76,7 +76,7 @@ namespace SYNEVAN
                 m_nCurrMsgID = 0;
                 while (reader.Read())
                 {
-                    MessageItem item = new MessageItem();
+                    MyMessageItem item = new MyMessageItem();
                     item.m_nUID = reader.GetInt64(0);
                     item.m_nMessageID = reader.GetInt64(1);
                     item.m_strMessage = reader.GetString(2);
@@ -101,7 +101,7 @@ namespace SYNEVAN
 
         public long addeMessage(string strMsg)
         {
-            MessageItem item = new MessageItem();
+            MyMessageItem item = new MyMessageItem();
             item.m_nUID = UserInfo.getInstance().getUserId();
             item.m_strMessage = strMsg;
 
@@ -127,7 +127,7 @@ namespace SYNEVAN
             }
         }
 
-        void updateMessageDB(MessageItem item)
+        void updateMessageDB(MyMessageItem item)
         {
             try
             {
@@ -153,9 +153,9 @@ namespace SYNEVAN
             }
         }
 
-        public List<MessageItem> getMessageList()
+        public List<MyMessageItem> getMessageList()
         {
-            List<MessageItem> newMsgList = new List<MessageItem>();
+            List<MyMessageItem> newMsgList = new List<MyMessageItem>();
 
             lock (locker)
             {
@@ -172,7 +172,7 @@ namespace SYNEVAN
 
             for (int i = 0; i < messageList.Count; i++)
             {
-                MessageItem item = messageList[i];
+                MyMessageItem item = messageList[i];
                 if (item.m_nMessageID == nMsgID)
                 {
                     messageList.Remove(item);

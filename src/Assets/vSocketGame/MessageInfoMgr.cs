@@ -30,7 +30,7 @@ namespace SYNEVAN
 
         }
 
-        public void setMessageInfo(MessageItem item)
+        public void setMessageInfo(MyMessageItem item)
         {
             m_nMsgID = item.m_nMessageID;
             if (labInfo != null)

@@ -82,10 +82,10 @@ namespace SYNEVAN
                 msgInfo = MessageInfo.getInstance();
             }
 
-            List<MessageItem> messageList = msgInfo.getMessageList();
+            List<MyMessageItem> messageList = msgInfo.getMessageList();
             for (int i = 0; i < messageList.Count; i++)
             {
-                MessageItem nullItem = messageList[i];
+                MyMessageItem nullItem = messageList[i];
                 GameObject childNull = NGUITools.AddChild(grid, messagePrefabs);
                 childNull.GetComponent<MessageInfoMgr>().setMessageInfo(nullItem);
             }
@@ -111,7 +111,7 @@ namespace SYNEVAN
             }
         }
 
-        void ReceivUserMessage(MessageItem item)
+        void ReceivUserMessage(MyMessageItem item)
         {
             GameObject messageObj = NGUITools.AddChild(grid, messagePrefabs);
             messageObj.GetComponent<MessageInfoMgr>().setMessageInfo(item);

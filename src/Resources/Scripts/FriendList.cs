@@ -7,7 +7,7 @@ using YZSocket;
 
 namespace SYNEVAN
 {
-    public class FriendList : AbstractNetCallback
+    public partial class FriendList : AbstractNetCallback
     {
         private GameObject grid = null;
         private GameObject friendPrefabs = null;

@@ -13,6 +13,18 @@ CREATE TABLE IF NOT EXISTS userMessage (
 	sendtime VARCHAR(64)
 );
 
+-- 私聊记录 (user/MyMessageDB.Chat.cs: ownid 本人, uid 聊天对象, send 1 为本人发出)
+CREATE TABLE IF NOT EXISTS userChat (
+	ownid INTEGER,
+	uid INTEGER,
+	send INTEGER,
+	uname TEXT,
+	img TEXT,
+	sex INTEGER,
+	content TEXT,
+	sendtime VARCHAR(64)
+);
+
 -- 数据库版本 (user/MyMessageDB.cs)
 CREATE TABLE IF NOT EXISTS dbver (
 	ver INT

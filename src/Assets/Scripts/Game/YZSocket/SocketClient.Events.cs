@@ -226,11 +226,12 @@ namespace YZSocket
                     fire(msg, CallBack_Give_Driver_Friend_List_Event);
                     break;
 
-                // friends: 2001 friend list (FriendList), 2002 add friend, 2003 delete friend,
-                // 2010 join a friend's / enemy's game (MessageID.kJoinFriendGame)
+                // friends: 2001 friend list (FriendList), 2002 add friend, 2003 delete friend, 2004 send a chat line
+                // (MyChatDetailScript), 2010 join a friend's / enemy's game (MessageID.kJoinFriendGame)
                 case (int)MessageID.kGetFriendList:
                 case 2002:
                 case 2003:
+                case 2004:
                 case 2010:
                     fire(msg, CallBack_Friend_Event);
                     break;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Common.Utility;
 using YZSocket;
 using System.Collections.Generic;
 using System.Collections;
