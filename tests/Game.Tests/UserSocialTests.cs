@@ -19,11 +19,17 @@ public class UserSocialTests
             + "\"cansend\":1,\"rank\":5,\"winrank\":9,\"winnum\":4" + more + "}";
     }
 
-    /// <summary>Login to the hall with these more replies (",\"cid\":[...]").</summary>
+    /// <summary>The replies file: the login and these more replies (",\"cid\":[...]").</summary>
+    static string Replies(string replies)
+    {
+        return "{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":"
+            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"sex\":1}}]" + replies + "}}";
+    }
+
+    /// <summary>Login to the hall with these more replies.</summary>
     static Server Hall(string replies = "")
     {
-        var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":"
-            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"sex\":1}}]" + replies + "}}");
+        var server = new Server(Replies(replies));
         Game.Start(server, "login");
         ToHall();
         return server;
@@ -39,11 +45,34 @@ public class UserSocialTests
 
     static string Text(string path) { return Game.Label(path)?.text; }
 
-    /// <summary>The texts of the labels on the children of the object (a list's items), in their order.</summary>
+    /// <summary>The child at the path of names, without making it (null when there is none).</summary>
+    static Transform Get(Transform t, string path)
+    {
+        foreach (string part in path.Split('/', System.StringSplitOptions.RemoveEmptyEntries))
+            if ((t = t?.Cast<Transform>().FirstOrDefault(c => c.name == part)) == null) return null;
+        return t;
+    }
+
+    /// <summary>The texts of the label (at that path in each) on the active children of a list, in their order.</summary>
     static string[] Items(string path, string label = "")
     {
         return Player.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy)
-            .Select(t => (label == "" ? t : t.Find(label)).GetComponent<UILabel>().text).ToArray();
+            .Select(t => Get(t, label)?.GetComponent<UILabel>()).Where(l => l != null).Select(l => l.text).ToArray();
+    }
+
+    /// <summary>How many active children of a list show the object at that path.</summary>
+    static int Count(string path, string child)
+    {
+        return Player.Find(path).transform.Cast<Transform>().Count(t => Get(t, child)?.gameObject.activeInHierarchy == true);
+    }
+
+    /// <summary>The tip shown by the action, after the last one went (a tip shows for two seconds, the next waits).</summary>
+    static string TipOf(System.Action action)
+    {
+        Game.Until(() => !Shown(Tip), "the last tip to go");
+        action();
+        Game.Until(() => Shown(Tip), "the tip");
+        return Text(Tip);
     }
 
     static void ShowBob()
@@ -150,6 +179,193 @@ public class UserSocialTests
             Player.Click(Info + "btnSendMessage");
             Assert.True(Shown(Chat));
             Assert.False(Shown(Chat + "bottom/inputMsg") || Shown(Chat + "bottom/btnSend"));
+        }
+    }
+
+    // ---- friends
+
+    const string Friends = "UIRoot/playerInfoWidget/friendList/";
+    const string FriendPage1 = ",\"2001\":[{\"code\":1,\"tp\":2,\"results\":[{\"fuid\":2002,\"nickname\":\"Bob\",\"color\":\"ff0000\","
+        + "\"online\":2,\"roomname\":\"Room A\",\"roomuser\":3},{\"fuid\":2003,\"nickname\":\"Cat\",\"online\":0}]}]";
+
+    [Fact]
+    public void TheFriendListShowsAPageOfFriendsAndTurnsToTheNext()
+    {
+        using (var server = Hall(FriendPage1))
+        {
+            Player.Open("SYNEVAN.FriendList");
+            Game.Until(() => Items(Friends + "Scroll View/Grid", "labName").Length == 2, "the friends");
+            Assert.Equal(new[] { "[ff0000]Bob[-]", "[ffffff]Cat[-]" }, Items(Friends + "Scroll View/Grid", "labName"));
+            Assert.Equal(new[] { "Room A (3人)", "离线" }, Items(Friends + "Scroll View/Grid", "labState"));
+            Assert.Equal(1, Count(Friends + "Scroll View/Grid", "btnJoinGame"));
+            Assert.Contains("\"pi\":1", Assert.Single(server.Received(2001)));
+            Assert.False(Player.Find(Friends + "prev_page").GetComponent<UIButton>().isEnabled);
+
+            server.SetReplies(Replies(",\"2001\":[{\"code\":1,\"tp\":2,\"results\":[{\"fuid\":2004,\"nickname\":\"Dan\",\"online\":1}]}]"));
+            Player.Click(Friends + "next_page");
+            Game.Until(() => server.Received(2001).Length == 2, "the next page's request");
+            Game.Until(() => Items(Friends + "Scroll View/Grid", "labName").Length == 1, "the next page");
+            Assert.Equal("在线", Items(Friends + "Scroll View/Grid", "labState")[0]);
+            Assert.Contains("\"pi\":2", server.Received(2001)[1]);
+            Assert.True(Player.Find(Friends + "prev_page").GetComponent<UIButton>().isEnabled);
+            Assert.False(Player.Find(Friends + "next_page").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    [Fact]
+    public void JoiningAFriendsGameThatHeLeftSaysSo()
+    {
+        using (var server = Hall(FriendPage1 + ",\"2010\":[{\"code\":-108}]"))
+        {
+            Player.Open("SYNEVAN.FriendList");
+            Game.Until(() => Count(Friends + "Scroll View/Grid", "btnJoinGame") == 1, "the friends");
+            Player.Wait(0.1f);
+            Player.Click(Friends + "Scroll View/Grid/friend_item(Clone)/btnJoinGame");
+            Game.Until(() => Shown(Tip), "the tip");
+            Assert.Equal("您的好友己退出游戏房间，加入游戏失败!", Text(Tip));
+            Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2010)));
+            Assert.Equal("hall", Application.loadedLevelName);
+        }
+    }
+
+    [Fact]
+    public void TheCustomServiceIsEvaluatedOnlyWhenTheServerAllowsIt()
+    {
+        using (var server = Hall(FriendPage1 + ",\"2016\":[{\"code\":-421}]"))
+        {
+            const string Evaluate = Friends + "evaluateWidget/";
+            Player.Open("SYNEVAN.FriendList");
+            Game.Until(() => Shown(Friends + "Scroll View/Grid/custom_service(Clone)"), "the custom service");
+            Player.Wait(0.1f);
+            Assert.Equal("今日未接受客服服务，无需评价", TipOf(() => Player.Click(Friends + "Scroll View/Grid/custom_service(Clone)/btnEvaluate")));
+            Assert.False(Shown(Evaluate));
+
+            server.SetReplies(Replies(",\"2016\":[{\"code\":1}],\"2015\":[{\"code\":-420}]"));
+            Player.Click(Friends + "Scroll View/Grid/custom_service(Clone)/btnEvaluate");
+            Game.Until(() => Shown(Evaluate), "the evaluation");
+            Player.Wait(0.1f);
+            Assert.Equal("您没有输入任何内容", TipOf(() => Player.Click(Evaluate + "butSubmit")));
+            Player.Type(Evaluate + "input", "great");
+            Assert.Equal("您今天已经评价过了", TipOf(() => Player.Click(Evaluate + "butSubmit")));
+            Assert.Contains("\"content\":\"great\"", Assert.Single(server.Received(2015)));
+            Assert.Equal(2, server.Received(2016).Length);
+
+            Player.Click(Friends + "Scroll View/Grid/custom_service(Clone)/btnContact");
+            Assert.True(Shown(Chat));
+        }
+    }
+
+    // ---- enemies
+
+    [Fact]
+    public void TheEnemyListShowsTheEnemiesAndAnEnemyIsForgivenFromHisInfo()
+    {
+        const string Enemies = "UIRoot/playerInfoWidget/enemyList/";
+        using (var server = Hall(",\"2101\":[{\"code\":1,\"results\":[{\"fuid\":2002,\"nickname\":\"Bob\",\"online\":2,"
+            + "\"roomname\":\"Room A\",\"roomuser\":3,\"egold\":1500}]}],\"3014\":[" + Bob(",\"enemys\":1") + "],"
+            + "\"2102\":[{\"code\":1,\"fuid\":2002}]"))
+        {
+            Player.Open("SYNEVAN.EnemyList");
+            Game.Until(() => Items(Enemies + "Scroll View/Grid", "labName").Length == 1, "the enemies");
+            Assert.Equal("Room A (3人)", Items(Enemies + "Scroll View/Grid", "labState")[0]);
+            Assert.Equal("1,500", Items(Enemies + "Scroll View/Grid", "laMoney")[0]);
+            Assert.False(Shown(Enemies + "no_enemy_tips"));
+            Assert.Contains("\"uid\":1001", Assert.Single(server.Received(2101)));
+            Player.Find(Enemies).SetActive(false);
+
+            server.SetReplies(Replies(",\"2101\":[{\"code\":1,\"results\":[]}],\"3014\":[" + Bob(",\"enemys\":1") + "],"
+                + "\"2102\":[{\"code\":1,\"fuid\":2002}]"));
+            Player.Open("SYNEVAN.EnemyList");
+            Game.Until(() => Shown(Enemies + "no_enemy_tips"), "no enemies");
+            Player.Find(Enemies).SetActive(false);
+            Player.Find("UIRoot/playerInfoWidget").SetActive(false);
+
+            ShowBob();
+            Assert.True(Shown(Info + "btnDeleteEnemy"));
+            Assert.False(Shown(Info + "btnAddFriend") || Shown(Info + "btnDeleteFriend"));
+            Player.Click(Info + "btnDeleteEnemy");
+            Assert.Equal("仇人关系己解除!", TipOf(() => Player.Click(Confirm + "ok")));
+            Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2102)));
+            Assert.False(Shown(Info + "btnDeleteEnemy"));
+            Assert.True(Shown(Info + "btnAddFriend"));
+        }
+    }
+
+    // ---- friend applications and adding a friend
+
+    [Fact]
+    public void ApplicationsAreAcceptedOrRefusedAndLeaveTheList()
+    {
+        const string Applies = "UIRoot/FriendApplyList/";
+        using (var server = Hall(",\"2012\":[{\"code\":1,\"tp\":1,\"results\":[{\"fuid\":2006,\"nickname\":\"Fay\",\"giftid\":5,\"id\":77},"
+            + "{\"fuid\":2007,\"nickname\":\"Gus\",\"giftid\":1,\"id\":78}]}],\"2009\":[{\"code\":1,\"flag\":0,\"fuid\":2006,\"applyid\":77}],"
+            + "\"3014\":[{\"code\":1,\"result\":{\"uid\":2006}}]"))
+        {
+            Player.Open("SYNEVAN.FriendApplyList");
+            Game.Until(() => Items(Applies + "Scroll View/Grid", "labName").Length == 2, "the applications");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "[ffffff]Fay[-]", "[ffffff]Gus[-]" }, Items(Applies + "Scroll View/Grid", "labName"));
+            Assert.Equal("gift5", Player.Find(Applies + "Scroll View/Grid/apply_item(Clone)/spriteGift").GetComponent<UISprite>().spriteName);
+            Assert.Contains("\"pagesize\":10", Assert.Single(server.Received(2012)));
+
+            Player.Click(Applies + "Scroll View/Grid/apply_item(Clone)/texIcon");
+            Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2006[-]", "the applicant's info");
+            Player.Find("UIRoot/playerInfoWidget").SetActive(false);
+
+            Player.Click(Applies + "Scroll View/Grid/apply_item(Clone)/btnAgree");
+            Game.Until(() => Items(Applies + "Scroll View/Grid", "labName").Length == 1, "Fay accepted");
+            string agree = Assert.Single(server.Received(2009));
+            Assert.Contains("\"flag\":0", agree);
+            Assert.Contains("\"applyid\":77", agree);
+
+            server.SetReplies(Replies(",\"2009\":[{\"code\":1,\"flag\":1,\"applyid\":78}]"));
+            Player.Click(Applies + "Scroll View/Grid/apply_item(Clone)/btnRefuse");
+            Game.Until(() => Shown(Applies + "no_apply_tips"), "none left");
+            Assert.Contains("\"flag\":1", server.Received(2009)[1]);
+        }
+    }
+
+    [Fact]
+    public void AFullFriendListOffersRechargeInsteadOfAccepting()
+    {
+        const string Applies = "UIRoot/FriendApplyList/";
+        using (var server = Hall(",\"2012\":[{\"code\":1,\"results\":[{\"fuid\":2006,\"nickname\":\"Fay\",\"id\":77}]}],"
+            + "\"2009\":[{\"code\":-1003,\"fuid\":2006}]"))
+        {
+            Player.Open("SYNEVAN.FriendApplyList");
+            Game.Until(() => Items(Applies + "Scroll View/Grid", "labName").Length == 1, "the application");
+            Player.Wait(0.1f);
+            Player.Click(Applies + "Scroll View/Grid/apply_item(Clone)/btnAgree");
+            Game.Until(() => Shown(Confirm + "content"), "the question");
+            Assert.Contains("你的好友人数己达上限", Text(Confirm + "content"));
+            Assert.Single(Items(Applies + "Scroll View/Grid", "labName"));
+        }
+    }
+
+    [Fact]
+    public void AddingAFriendRefusesNoIdOrOnesOwnAndSaysWhyTheServerRefused()
+    {
+        const string Add = "UIRoot/AddFriendWidget";
+        using (var server = Hall(",\"2002\":[{\"code\":-1200}]"))
+        {
+            Player.Open("SYNEVAN.AddFriendWidget");
+            GameObject widget = Player.Find(Add);
+            Assert.Equal("请输入要添加的用户ID", TipOf(() => widget.SendMessage("addFriend")));
+            Player.Type(Add + "/inputFriendID", "1001");
+            Assert.Equal("不能添加自己为好友", TipOf(() => widget.SendMessage("addFriend")));
+            Assert.Empty(server.Received(2002));
+
+            Player.Type(Add + "/inputFriendID", "2002");
+            widget.SendMessage("selectCar");
+            Assert.Equal("该玩家是您的仇人，请先解除仇人关系。", TipOf(() => widget.SendMessage("addFriend")));
+            string sent = Assert.Single(server.Received(2002));
+            Assert.Contains("\"fuid\":\"2002\"", sent);
+            Assert.Contains("\"giftid\":5", sent);
+
+            server.SetReplies(Replies(",\"2002\":[{\"code\":1,\"user\":{\"gold\":400}}]"));
+            Assert.Equal("添加成功", TipOf(() => widget.SendMessage("addFriend")));
+            Assert.Equal("", Player.Find(Add + "/inputFriendID").GetComponent<UIInput>().value);
+            Assert.Equal("400", Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
         }
     }
 }
