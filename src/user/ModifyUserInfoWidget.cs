@@ -166,6 +166,7 @@ namespace SYNEVAN
 			UserInfo userInfo = UserInfo.getInstance();
 
 			if(nameWidget != null) {
+				nameWidget.eventListener = gameObject;
 				nameWidget.updateWidgetState(false);
 			}
 			if(comboxSext != null)

@@ -20,16 +20,16 @@ public class UserSocialTests
     }
 
     /// <summary>The replies file: the login and these more replies (",\"cid\":[...]").</summary>
-    static string Replies(string replies)
+    static string Replies(string replies, string user = "")
     {
         return "{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":"
-            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"sex\":1}}]" + replies + "}}";
+            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"sex\":1" + user + "}}]" + replies + "}}";
     }
 
     /// <summary>Login to the hall with these more replies.</summary>
-    static Server Hall(string replies = "")
+    static Server Hall(string replies = "", string user = "")
     {
-        var server = new Server(Replies(replies));
+        var server = new Server(Replies(replies, user));
         Game.Start(server, "login");
         ToHall();
         return server;
@@ -56,7 +56,7 @@ public class UserSocialTests
     /// <summary>The texts of the label (at that path in each) on the active children of a list, in their order.</summary>
     static string[] Items(string path, string label = "")
     {
-        return Player.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy)
+        return Player.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
             .Select(t => Get(t, label)?.GetComponent<UILabel>()).Where(l => l != null).Select(l => l.text).ToArray();
     }
 
@@ -366,6 +366,128 @@ public class UserSocialTests
             Assert.Equal("添加成功", TipOf(() => widget.SendMessage("addFriend")));
             Assert.Equal("", Player.Find(Add + "/inputFriendID").GetComponent<UIInput>().value);
             Assert.Equal("400", Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+        }
+    }
+
+    // ---- the user's own info
+
+    const string Me = ",\"viplevel\":5,\"crystal\":3,\"score\":40,\"win\":12,\"lose\":8,\"comment\":\"hello\",\"contact\":\"qq 1\",\"addr\":\"Town\","
+        + "\"birth\":\"1990-05-06\",\"age\":36,\"maxcards\":\"4,5,6\"";
+
+    [Fact]
+    public void TheUserCentreShowsTheUsersOwnInfoAndHisRanks()
+    {
+        const string Centre = "UIRoot/UserCenterWidget/";
+        using (var server = Hall(",\"5008\":[{\"code\":1,\"rank\":7,\"winrank\":120000,\"winnum\":30}]", Me))
+        {
+            Player.Open("SYNEVAN.UserCenterWidget");
+            Assert.Equal("1001", Text(Centre + "labUUID"));
+            Assert.Equal("[ff0000]Alice[-]    [ffff00]36岁[-]", Text(Centre + "labName"));
+            Assert.Equal("hello", Text(Centre + "labComment"));
+            Assert.Equal("Town", Text(Centre + "labAddr"));
+            Assert.Equal("40", Text(Centre + "labPoints"));
+            Assert.Equal("L2", Text(Centre + "labGameLevel"));
+            Assert.Equal(1, Player.Find(Centre).GetComponent<SYNEVAN.UserCenterWidget>().gameLevel.arrLevel.Count(s => s.activeSelf));
+            Assert.Equal("60%(12胜/8负)", Text(Centre + "labRecord"));
+            Assert.Equal("VIP等级:5", Text(Centre + "labVipLevel"));
+            Assert.True(Shown(Centre + "btnVipPriviage"));
+            Assert.False(Shown(Centre + "btnBecomeVip"));
+            Assert.Equal("poker_6", Player.Find(Centre + "spriteCards/spriteCards2").GetComponent<UISprite>().spriteName);
+
+            Game.Until(() => Text(Centre + "labTreasureRank") == "[b]7[-]", "the ranks");
+            Assert.Equal("????", Text(Centre + "content/top/winTimes/treasure_rank_num"));
+            Assert.Equal("[ffff00]30[-][681e0d] 次[-]", Text(Centre + "content/bottom/winTimesV"));
+            Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(5008)));
+            Assert.Equal(SYNEVAN.UserInfo.getInstance().getApplicationVersion(),
+                Player.Open("SYNEVAN.UserVersionMgr").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
+    public void TheUsersDetailsAreChangedAfterTheServerAgreesAndSensitiveWordsAreRefused()
+    {
+        const string Modify = "UIRoot/ModifyUserInfoWidget";
+        using (var server = Hall(",\"3101\":[{\"code\":-1005}]", Me))
+        {
+            Player.Open("SYNEVAN.ModifyUserInfoWidget");
+            Assert.Equal("hello", Player.Find(Modify + "/inputComment").GetComponent<UIInput>().value);
+            Assert.Equal("qq 1", Player.Find(Modify + "/inputContact").GetComponent<UIInput>().value);
+            Player.Type(Modify + "/inputComment", "bad word");
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo")));
+            Assert.True(Shown(Modify));
+            Assert.Equal("hello", SYNEVAN.UserInfo.getInstance().getComment());
+
+            server.SetReplies(Replies(",\"3101\":[{\"code\":1,\"age\":37}]", Me));
+            Player.Type(Modify + "/inputComment", "good day");
+            Player.Type(Modify + "/inputAddr", "City");
+            Assert.Equal("修改成功", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo")));
+            Assert.False(Shown(Modify));
+            string sent = server.Received(3101)[1];
+            Assert.Contains("\"comment\":\"good day\"", sent);
+            Assert.Contains("\"addr\":\"City\"", sent);
+            Assert.Contains("\"uid\":1001", sent);
+            Assert.Equal("good day", SYNEVAN.UserInfo.getInstance().getComment());
+            Assert.Equal(37, SYNEVAN.UserInfo.getInstance().getUserAge());
+        }
+    }
+
+    [Fact]
+    public void AnEmptyNameIsRefusedAndANewNameIsShownAfterTheServerAgrees()
+    {
+        const string Name = "UIRoot/ModifyUserInfoWidget/nameWidget/";
+        using (var server = Hall(",\"3102\":[{\"code\":-1101}]"))
+        {
+            Player.Open("SYNEVAN.ModifyUserInfoWidget");
+            Player.Open("SYNEVAN.NameModifyWidget");
+            Assert.Equal("Alice", Text(Name + "labName"));
+            Player.Click(Name + "btnModify");
+            Assert.True(Shown(Name + "inputName"));
+            Player.Type(Name + "inputName", "");
+            Assert.Equal("用户昵称不能为空!", TipOf(() => Player.Click(Name + "btnOK")));
+            Assert.Empty(server.Received(3102));
+
+            Player.Type(Name + "inputName", "Alicia");
+            Assert.Equal("此昵称己经存在,请更换后再重试!", TipOf(() => Player.Click(Name + "btnOK")));
+            server.SetReplies(Replies(",\"3102\":[{\"code\":1}]"));
+            Assert.Equal("你的昵称己修改!", TipOf(() => Player.Click(Name + "btnOK")));
+            string sent = server.Received(3102)[1];
+            Assert.Contains("\"nickname\":\"Alicia\"", sent);
+            Assert.Contains("\"state\":1", sent);
+            Assert.Equal("Alicia", Text(Name + "labName"));
+            Assert.False(Shown(Name + "inputName"));
+            Assert.Contains("Alicia", Text("UIRoot/_UIContainer/bottom/user_info/labUserName"));
+        }
+    }
+
+    // ---- ranks
+
+    [Fact]
+    public void TheAbilityRankListsThePlayersInRankOrderAndAPlayersInfoOpensFromIt()
+    {
+        const string Ranks = "UIRoot/AbilityList/";
+        using (var server = Hall(",\"5004\":[{\"code\":1,\"ranktype\":5,\"results\":[{\"uid\":2002,\"nickname\":\"Bob\",\"rank\":2,"
+            + "\"val\":\"30\",\"sex\":0},{\"uid\":2003,\"nickname\":\"Cat\",\"rank\":1,\"val\":\"50\"},{\"uid\":2004,\"nickname\":\"Dan\","
+            + "\"rank\":4,\"val\":\"9\"}]}],\"3014\":[" + Bob() + "]"))
+        {
+            // the scene's rank grid sorts by rank and the list shows the player that is tapped
+            GameObject list = Player.Open("SYNEVAN.AbilityList");
+            GameObject grid = Player.Find(Ranks + "grid");
+            grid.SetActive(true);
+            grid.AddComponent<SYNEVAN.RankSort>();
+            list.AddComponent<SYNEVAN.RankUserInfo>();
+            Game.Until(() => Items(Ranks + "grid", "labelName").Length == 3, "the ranks");
+            Assert.Contains("\"ranktype\":5", Assert.Single(server.Received(5004)));
+            Player.Wait(0.1f);
+            BetterList<Transform> order = grid.GetComponent<UIGrid>().GetChildList();
+            Assert.Equal(new[] { "[ffffff]Cat[-]", "[ffffff]Bob[-]", "[ffffff]Dan[-]" },
+                Enumerable.Range(0, order.size).Select(i => Get(order[i], "labelName").GetComponent<UILabel>().text));
+            Assert.Equal("参赛场次 : 50", Get(order[0], "labelDesc").GetComponent<UILabel>().text);
+            Assert.Equal("rank1", Get(order[0], "spriteRank").GetComponent<UISprite>().spriteName);
+            Assert.False(Get(order[2], "spriteRank").gameObject.activeSelf);
+            Assert.Equal("4", Get(order[2], "labelRank").GetComponent<UILabel>().text);
+
+            order[1].SendMessage("OnClick");
+            Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2002[-]", "Bob's info");
         }
     }
 }

@@ -83,7 +83,7 @@ namespace SYNEVAN
             setWinTimes(0);
             setWinTimesRank(0);
 
-            setGameLevel(userInfo.getUserLevel());
+            setGameLevel(userInfo.getGameLevel());
             setSkillLevel(userInfo.getSkillLevel());
             setwealthLevel(userInfo.getWealthLevel(), userInfo.getWealthLevelName());
             setRecord(userInfo.getRecordString());
