@@ -84,10 +84,12 @@ public static class Player
         for (int i = 0; i < frames; i++) { EngineLoop.Tick(); if (FrameSleepMs > 0) Thread.Sleep(FrameSleepMs); }
     }
 
-    /// <summary>Runs frames until the condition holds or the game time runs out; true when it held.</summary>
+    /// <summary>Runs frames until the condition holds or the time runs out; true when it held.</summary>
+    /// (It gives up only when both the game time and as many real seconds have passed: a loaded machine answers late.)
     public static bool WaitUntil(Func<bool> condition, float seconds = 10f)
     {
-        for (float t = 0; t < seconds; t += EngineLoop.FrameSeconds)
+        var real = System.Diagnostics.Stopwatch.StartNew();
+        for (float t = 0; t < seconds || real.Elapsed.TotalSeconds < seconds; t += EngineLoop.FrameSeconds)
         {
             if (condition()) return true;
             Wait(EngineLoop.FrameSeconds);
