@@ -45,15 +45,27 @@ public static class Player
                 roots.Add(root);
             }
             GameObject go = parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+            Component last = null;
             foreach (string word in words.Skip(2))
             {
                 if (word == "inactive") { go.SetActive(false); continue; }
-                try { go.AddComponent(GameType(word)); }
-                catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); }
+                int eq = word.IndexOf('=');
+                if (eq > 0 && last != null) { SetField(last, word.Substring(0, eq), word.Substring(eq + 1)); continue; }
+                try { last = go.AddComponent(GameType(word)); }
+                catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
             }
         }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
+    }
+
+    /// <summary>An Inspector value of the script just added (FIELD=VALUE in scenes.txt).</summary>
+    static void SetField(Component script, string name, string value)
+    {
+        var field = script.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        if (field == null) { UnityEngine.Debug.LogError("no field " + name + " on " + script.GetType().Name); return; }
+        field.SetValue(script, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value)
+            : Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
     }
 
     /// <summary>Starts the player: settings, the frame hooks and the first scene.</summary>
