@@ -1,5 +1,6 @@
 // Test helpers: the server stand-in in its own process on a free loopback port, and the player started against it.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -68,6 +69,7 @@ public static class Game
         Directory.CreateDirectory(Application.persistentDataPath);
         Directory.CreateDirectory(Application.dataPath);
         YZSocket.SocketClient.GetInstance().close();
+        Statics.Reset();
     }
 
     /// <summary>Runs frames until the condition holds; fails the test when it never does.</summary>
@@ -77,4 +79,36 @@ public static class Game
     }
 
     public static UILabel Label(string path) { return Player.Find(path)?.GetComponent<UILabel>(); }
+}
+
+/// <summary>The game's static state as a fresh process has it: each test's player starts as the program does.</summary>
+static class Statics
+{
+    static List<(System.Reflection.FieldInfo field, object value, bool emptyCollection)> first;
+
+    public static void Reset()
+    {
+        if (first == null) { first = Take(); return; }
+        foreach (var (field, value, empty) in first)
+        {
+            if (empty) value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
+            if (!field.IsInitOnly) field.SetValue(null, value);
+        }
+    }
+
+    static List<(System.Reflection.FieldInfo, object, bool)> Take()
+    {
+        var list = new List<(System.Reflection.FieldInfo, object, bool)>();
+        var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic
+            | System.Reflection.BindingFlags.DeclaredOnly;
+        foreach (var asm in new[] { typeof(YZSocket.SocketClient).Assembly, typeof(UILabel).Assembly, typeof(PayCallback.CallbackCenter).Assembly })
+            foreach (Type type in asm.GetTypes().Where(t => !t.ContainsGenericParameters))
+                foreach (var field in type.GetFields(flags).Where(f => !f.IsLiteral))
+                {
+                    object value = field.GetValue(null);
+                    bool empty = value is ICollection c && c.Count == 0 && value.GetType().GetMethod("Clear", Type.EmptyTypes) != null;
+                    list.Add((field, value, empty));
+                }
+        return list;
+    }
 }
