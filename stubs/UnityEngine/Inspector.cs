@@ -63,9 +63,28 @@ namespace UnityEngine
                 return child.gameObject.GetComponent(type) ?? child.gameObject.AddComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type, true);
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type.IsArray) return Elements(mb, name, type.GetElementType(), Array.CreateInstance(type.GetElementType(), 0));
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Elements(mb, name, type.GetGenericArguments()[0], (IList)Activator.CreateInstance(type));
             return null;
+        }
+
+        /// <summary>An array or list of objects or components: the children of the script's child named after the field
+        /// (what the scene lists under it), each as the element type; none when the scene has no such child.</summary>
+        static object Elements(MonoBehaviour mb, string name, Type element, IList empty)
+        {
+            Transform holder = Child(mb.transform, name);
+            if (holder == null || !(element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))) return empty;
+            var items = holder.children.Select(c => element == typeof(GameObject) ? (object)c.gameObject
+                : c.gameObject.GetComponent(element) ?? c.gameObject.AddComponent(element)).ToList();
+            if (empty is Array)
+            {
+                Array array = Array.CreateInstance(element, items.Count);
+                for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            foreach (object item in items) empty.Add(item);
+            return empty;
         }
 
         /// <summary>Instantiate: serialized values copied; references into the copied hierarchy point at the copy.</summary>

@@ -136,7 +136,7 @@ public class GameUserScript : MonoBehaviour
             UserInfo.getInstance().setGoldCoinsCarry(totalgold);
     }
 
-    public void setGolds(long gold, bool bSync)
+    public void setGolds(long gold, bool bSync = false)
     {
         this.gold = gold;
         lbl_coin.text = Extends.ToGold(this.gold);

@@ -1021,7 +1021,7 @@ public class GameScript : AbstractNetCallback
 
         Hashtable param = new Hashtable();
         param.Add("roomid", 0);
-        YZSocket.sclient.send(10014, param);
+        sclient.send(10014, param);
 
     }
     #endregion
@@ -1708,7 +1708,7 @@ public class GameScript : AbstractNetCallback
     /// </summary>
     public void Click_doReady()
     {
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.ready_game_10002, new Hashtable());
+        sclient.send((int)YZSocket.Constant.GameCid.ready_game_10002, new Hashtable());
     }
 
     /// <summary>
@@ -1723,7 +1723,7 @@ public class GameScript : AbstractNetCallback
         Hashtable param = new Hashtable();
         param.Add("grid", grId);
         param.Add("roomid", roomId);
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.change_room_10014, param);
+        sclient.send((int)YZSocket.Constant.GameCid.change_room_10014, param);
     }
 
     /// <summary>
@@ -1735,7 +1735,7 @@ public class GameScript : AbstractNetCallback
         {
             isMyRound = false;
             hideCompareBtn();
-            YZSocket.sclient.send((int)YZSocket.Constant.GameCid.betsAll_10011, new Hashtable());
+            sclient.send((int)YZSocket.Constant.GameCid.betsAll_10011, new Hashtable());
         }else
         {
             tipsMgr.show("抱歉，【初级场】无法使用全押功能。\n请到【中级场】以上的房间玩全押玩法！");
@@ -1751,7 +1751,7 @@ public class GameScript : AbstractNetCallback
         hideCompareBtn();
         Hashtable param = new Hashtable();
         param.Add("idx", curBetsMoneyIdx);
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.bets_game_10010, param);
+        sclient.send((int)YZSocket.Constant.GameCid.bets_game_10010, param);
     }
 
     /// <summary>
@@ -1768,7 +1768,7 @@ public class GameScript : AbstractNetCallback
     /// </summary>
     public void Click_doLookCard()
     {
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.look_cards_10003, new Hashtable());
+        sclient.send((int)YZSocket.Constant.GameCid.look_cards_10003, new Hashtable());
     }
 
     /// <summary>
@@ -1819,7 +1819,7 @@ public class GameScript : AbstractNetCallback
         Hashtable param = new Hashtable();
         param.Add("uid", selfuuid);
         param.Add("targetuuid", uuid);
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.compare_card_user_10004, param);
+        sclient.send((int)YZSocket.Constant.GameCid.compare_card_user_10004, param);
     }
 
 	/// <summary>
@@ -1828,7 +1828,7 @@ public class GameScript : AbstractNetCallback
     public void Click_doGiveup()
     {
         hideCompareBtn();
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.give_up_10005, new Hashtable());
+        sclient.send((int)YZSocket.Constant.GameCid.give_up_10005, new Hashtable());
     }
 
     /// <summary>
@@ -1836,7 +1836,7 @@ public class GameScript : AbstractNetCallback
     /// </summary>
     public void Click_doExit(bool yes,object o)
     {
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.exit_game_10001, new Hashtable());
+        sclient.send((int)YZSocket.Constant.GameCid.exit_game_10001, new Hashtable());
         loading();
         if (users[0] != null && users[0].playing && !users[0].failed && !users[0].giveup)
         {
@@ -1848,7 +1848,7 @@ public class GameScript : AbstractNetCallback
 
     public void doExitRoom()
     {
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.exit_game_10001, new Hashtable());
+        sclient.send((int)YZSocket.Constant.GameCid.exit_game_10001, new Hashtable());
         loading();
         Loader.GetInstance().LoadHallSence(this);
     }
@@ -1925,7 +1925,7 @@ public class GameScript : AbstractNetCallback
     {
         Hashtable param = new Hashtable();
         param.Add("gold", gold);
-        YZSocket.sclient.send((int)YZSocket.Constant.GameCid.Purchase_Gold_3007, param);
+        sclient.send((int)YZSocket.Constant.GameCid.Purchase_Gold_3007, param);
     }
     #endregion
 
@@ -1947,7 +1947,7 @@ public class GameScript : AbstractNetCallback
 	#region 在线奖励界面
 	public void Click_online_reward()
 	{
-		YZSocket.sclient.send((int)YZSocket.Constant.GameCid.online_reward_10019, new Hashtable());
+		sclient.send((int)YZSocket.Constant.GameCid.online_reward_10019, new Hashtable());
 	}
 	#endregion
 
@@ -1959,7 +1959,7 @@ public class GameScript : AbstractNetCallback
         this.isPause = isPause;
         if (!isPause)
         {
-            YZSocket.sclient.checkConn();
+            sclient.checkConn();
         }
     }
 

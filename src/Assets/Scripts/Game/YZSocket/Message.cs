@@ -10,7 +10,7 @@ namespace YZSocket
     {
         public int cid;
 
-        public int code;
+        public int sid;
 
         /// <summary>
         /// 收到时程序是否在后台
@@ -19,10 +19,10 @@ namespace YZSocket
 
         private JsonData m_oData;
 
-        public Message(int cid, int code, JsonData data)
+        public Message(int cid, int sid, JsonData data)
         {
             this.cid = cid;
-            this.code = code;
+            this.sid = sid;
             this.m_oData = data;
         }
 

@@ -40,13 +40,13 @@ namespace YZSocket
         }
 
         /// <summary>
-        /// 发送消息,未连接时先连接
+        /// 发送消息,未连接时先连接; 返回发出的字节数, 未发出为 0
         /// </summary>
-        public void send(int cid, Hashtable data)
+        public int send(int cid, Hashtable data)
         {
             if (!checkConn())
             {
-                return;
+                return 0;
             }
             Hashtable ht = new Hashtable();
             ht.Add("cid", cid);
@@ -60,11 +60,13 @@ namespace YZSocket
                     m_oStream.Write(head, 0, 4);
                     m_oStream.Write(body, 0, body.Length);
                 }
+                return head.Length + body.Length;
             }
             catch (Exception e)
             {
                 YZDebug.Log("send " + cid + " failed:" + e.Message);
                 closeSocket(true);
+                return 0;
             }
         }
 

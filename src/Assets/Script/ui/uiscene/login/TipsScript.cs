@@ -268,7 +268,7 @@ public class TipsScript : MonoBehaviour {
 		}
 	}
 
-	public	void show(string msg, CallBack_before_Delegate callback) {
+	public	void show(string msg, CallBack_before_Delegate callback = null) {
         initControl();
         label.text = processMsg(msg);
         if (alertPicPanel != null) {

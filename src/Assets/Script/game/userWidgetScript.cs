@@ -1,0 +1,96 @@
+using System.Collections;
+using UnityEngine;
+using LitJson;
+using SYNEVAN;
+
+/// <summary>
+/// 牌局中点玩家头像弹出的玩家信息, 以及交友, 送礼, 卖礼物的结果
+/// </summary>
+public class userWidgetScript : MonoBehaviour
+{
+    public GameDataReciver net;
+    public UILabel lbl_name;
+    public UILabel lbl_gold;
+    public UILabel lbl_vip;
+
+    private int m_nUid;
+
+    /// <summary>
+    /// 查看玩家信息(3014)
+    /// </summary>
+    public void showIt(int uid)
+    {
+        m_nUid = uid;
+        Hashtable req = new Hashtable();
+        req.Add("userid", uid);
+        net.send(3014, req);
+    }
+
+    /// <summary>
+    /// 玩家信息返回, 显示弹框
+    /// </summary>
+    public void showWin(JsonData data)
+    {
+        if (ConvertUtil.ToInt32(data["code"]) != 1 || data["result"] == null)
+        {
+            return;
+        }
+        JsonData user = data["result"];
+        UserVo vo = UserInfo.parseUserVo(user);
+        if (vo.m_nUID != m_nUid)
+        {
+            return;
+        }
+        lbl_name.text = string.Format("[{0}]{1}[-]", vo.m_strNameColor, vo.m_strName);
+        lbl_gold.text = user.getData<long>("gold").ToGold();
+        lbl_vip.text = "VIP" + user.getData<int>("viplevel");
+        gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// 加好友的结果(2002)
+    /// </summary>
+    public void addFriends(JsonData data)
+    {
+        showResult(data, "好友申请已发出");
+    }
+
+    /// <summary>
+    /// 送礼的结果(3013)
+    /// </summary>
+    public void sendGift(JsonData data)
+    {
+        showResult(data, "赠送成功");
+    }
+
+    /// <summary>
+    /// 卖礼物的结果(3005)
+    /// </summary>
+    public void sellGift(JsonData data)
+    {
+        showResult(data, "出售成功");
+    }
+
+    /// <summary>
+    /// 成功时更新自己的金币并提示, 失败时提示原因
+    /// </summary>
+    private void showResult(JsonData data, string strOK)
+    {
+        int code = ConvertUtil.ToInt32(data["code"]);
+        if (code != 1)
+        {
+            TipsWidget.showTip(InfoMgr.getInstance().getErrorInfo(code));
+            return;
+        }
+        if (data["user"] != null)
+        {
+            UserInfo.getInstance().updateUserInfoByJson(data["user"]);
+        }
+        TipsWidget.showTip(strOK);
+    }
+
+    public void reset()
+    {
+        gameObject.SetActive(false);
+    }
+}
