@@ -8,8 +8,8 @@ public class GameRoomTests
     const string Ctx = "UIRoot/playCtx/";
     const string Alice = """{"uid":1001,"idx":0,"nickname":"Alice","color":"ffffff","gold":123456,"sex":1}""";
     const string Bob = """{"uid":2002,"idx":1,"nickname":"Bob","color":"ffffff","gold":50000,"sex":0}""";
-    const string AlicePlaying = """{"uid":1001,"idx":0,"nickname":"Alice","gold":123356,"sex":1,"playing":true,"bets":100}""";
-    const string BobPlaying = """{"uid":2002,"idx":1,"nickname":"Bob","gold":49900,"sex":0,"playing":true,"bets":100}""";
+    const string AlicePlaying = """{"uid":1001,"idx":0,"nickname":"Alice","color":"ffffff","gold":123356,"sex":1,"playing":true,"bets":100}""";
+    const string BobPlaying = """{"uid":2002,"idx":1,"nickname":"Bob","color":"ffffff","gold":49900,"sex":0,"playing":true,"bets":100}""";
 
     /// <summary>The server's replies: login, room entry and room info, with the test's own cids over them.</summary>
     static string Replies(params (int cid, string replies)[] own)
@@ -31,19 +31,29 @@ public class GameRoomTests
     }
 
     /// <summary>A hand starts (10013): the two players, the pot, whose turn and which round.</summary>
-    static string Start(int round = 1)
+    static string Start(int round = 1, int times = 15, int match = 0)
     {
-        return "{\"cid\":10013,\"data\":{\"code\":1,\"totalBets\":200,\"lastWinIdx\":0,\"admission\":100,\"curBetsUserIdx\":0,\"round\":" + round
-            + ",\"times\":15,\"curBetsMoneyIdx\":0,\"users\":[" + AlicePlaying + "," + BobPlaying + ",{},{},{}]}}";
+        return "{\"cid\":10013,\"data\":{\"code\":1,\"mr\":" + match + ",\"totalBets\":200,\"lastWinIdx\":0,\"admission\":100,\"curBetsUserIdx\":0,\"round\":" + round
+            + ",\"times\":" + times + ",\"curBetsMoneyIdx\":0,\"users\":[" + AlicePlaying + "," + BobPlaying + ",{},{},{}]}}";
     }
 
     const string Ready = """{"code":1,"uuid":1001}""";
 
     /// <summary>Login, the hall, the middle rooms, a tap on room 4: the game scene with its seats.</summary>
-    static GameScript Enter(Server server, string room = "midLevel/btn_4")
+    static GameScript Enter(Server server)
+    {
+        Hall(server);
+        return EnterFromHall();
+    }
+
+    static void Hall(Server server)
     {
         Game.Start(server, "login");
         Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+    }
+
+    static GameScript EnterFromHall(string room = "midLevel/btn_4")
+    {
         Player.Open("RoomWidgetScript");
         Player.Click("UIRoot/room_widget/bg/" + room);
         Game.Until(() => Game.Label(Ctx + "users/user1/lbl_name")?.text == "[ffffff]Bob[-]", "the seats");
@@ -71,6 +81,7 @@ public class GameRoomTests
 
     static void Tap(string path)
     {
+        Player.Wait(0.1f);
         GameObject go = Player.Find(path);
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
@@ -97,8 +108,7 @@ public class GameRoomTests
     {
         using (var server = new Server(Replies((10000, """[{"code":-99,"roomtype":4}]"""))))
         {
-            Game.Start(server, "login");
-            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+            Hall(server);
             Player.Open("RoomWidgetScript");
             Player.Click("UIRoot/room_widget/bg/midLevel/btn_4");
             Game.Until(() => Game.Label("UIRoot/joinGame/rechargeConfirmWidget/widget/content")?.text.Length > 0, "the recharge offer");
@@ -121,8 +131,7 @@ public class GameRoomTests
         string rooms = """[{"code":1,"rooms":[{"id":2,"c":1},{"id":3,"c":12},{"id":4,"c":5},{"id":5,"c":7},{"id":6,"c":2000}],"ticket":3}]""";
         using (var server = new Server(Replies((5101, rooms))))
         {
-            Game.Start(server, "login");
-            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+            Hall(server);
             string primary = "UIRoot/_UIContainer/rooms/room_primary/onlinePeople/";
             Game.Until(() => Game.Label(primary + "labNum4")?.text == "2", "the primary room's count");
             Assert.Equal("0012", string.Concat(Enumerable.Range(1, 4).Select(i => Game.Label(primary + "labNum" + i).text)));
@@ -149,6 +158,7 @@ public class GameRoomTests
             Assert.Single(Sent(server, 10002));
             Assert.Equal("200", Game.Label(Ctx + "scoreMgr/lbl_total").text);
             Assert.Equal(3, game.users[0].cards.Length);
+            Assert.False(Enabled(Ctx + "playTool/playBtn/compare"));
 
             Player.Click(Ctx + "playTool/playBtn/follow");
             Game.Until(() => Game.Label(Ctx + "users/user0/lbl_use_coin").text == "200", "the bet");
@@ -171,6 +181,7 @@ public class GameRoomTests
             Assert.Equal("poker_bg", Player.Find(Ctx + "winWindowMgr/users/user0/card_0").GetComponent<UISprite>().spriteName);
             Assert.Equal("poker_10", Player.Find(Ctx + "winWindowMgr/users/user1/card_0").GetComponent<UISprite>().spriteName);
             Assert.Contains("lose", game.musicMgr.effects);
+            Assert.True(Active(Ctx + "users/user1/head/winAnim"));
             Assert.True(Active(Ctx + "playTool/holdBtn/ready"));
         }
     }
@@ -191,6 +202,371 @@ public class GameRoomTests
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/quit");
             Game.Until(() => Application.loadedLevelName == "hall", "the hall");
             Assert.Single(Sent(server, 10001));
+        }
+    }
+
+    [Fact]
+    public void WhenTheGoldRunsOutTheNoGoldWindowShowsAndItsButtonOpensTheGoldShop()
+    {
+        using (var server = new Server(Replies((10002, """[{"code":-99}]"""))))
+        {
+            Enter(server);
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Active(Ctx + "noGoldMgr"), "the no-gold window");
+            Assert.StartsWith("您的金币不足,很快面临破产", Game.Label(Ctx + "noGoldMgr/lbl").text);
+            Player.Wait(0.1f);
+            Player.Click(Ctx + "noGoldMgr/btnOk");
+            Assert.False(Active(Ctx + "noGoldMgr"));
+            Assert.True(Active(Ctx + "buyWidget"));
+            Assert.Equal("0", Game.Label(Ctx + "buyWidget/lbl_crystal").text);
+        }
+    }
+
+    [Fact]
+    public void ABrokePlayerInThePrimaryRoomIsOfferedAPhoneRechargeThatThePlatformLeavesUnpaid()
+    {
+        string broke = """{"uid":1001,"idx":0,"nickname":"Alice","color":"ffffff","gold":0,"sex":1}""";
+        using (var server = new Server(Replies((10012, Room(3, broke + "," + Bob)), (10002, """[{"code":-99}]"""),
+            (1003, """[{"code":1,"orderid":"o7","uid":"1001","amount":"10","nature":"1"}]"""))))
+        {
+            Enter(server);
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Active(Ctx + "noGoldMgr"), "the no-gold window");
+            Assert.Equal("抱歉,您已经破产了,充值100000金币,打个漂亮的翻身仗!", Game.Label(Ctx + "noGoldMgr/lbl").text);
+            PayCallback.CallbackCenter.Calls.Clear();
+            Player.Wait(0.1f);
+            Player.Click(Ctx + "noGoldMgr/btnOk");
+            string order = Sent(server, 1003)[0];
+            Assert.Contains("\"amount\":10", order);
+            Assert.Contains("\"nature\":1", order);
+            Game.Until(() => PayCallback.CallbackCenter.Calls.Any(c => c.StartsWith("startPay")), "the payment");
+            Assert.Contains("startPay Camera|1001|o7|10|1|", PayCallback.CallbackCenter.Calls);
+        }
+    }
+
+    [Fact]
+    public void InTheCrystalMatchTheGoldShortageIsATipAndThePlayersWaitForTheRest()
+    {
+        using (var server = new Server(Replies((10012, Room(1)), (10002, """[{"code":-99}]"""))))
+        {
+            Enter(server);
+            Assert.Equal("还差3人开始比赛", Game.Label(Ctx + "animPerfab(Clone)/waitUser/label").text);
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Active("UIRoot/TipsWidget/Panel"), "the tip");
+            Assert.Equal("您的金币不足", Game.Label("UIRoot/TipsWidget/Panel/widget/text").text);
+            Assert.False(Active(Ctx + "noGoldMgr"));
+        }
+    }
+
+    const string TicketInfo = """{"nextTime":90,"period":51,"outcom":0,"totalgold":60000,"ponggold":20000,"betcount":2}""";
+
+    [Fact]
+    public void TheHallsLotteryShowsThePeriodAndATapBuysOneTicketOfThatSuit()
+    {
+        string bet = """[{"code":1,"user":{"uid":1001,"gold":103456},"period":51,"model":2,"count":1}]""";
+        using (var server = new Server(Replies((5006, "[{\"code\":1,\"reg\":1,\"info\":" + TicketInfo + "}]"), (5005, bet))))
+        {
+            Hall(server);
+            Player.Open("HallticketWidgetScript").GetComponent<HallticketWidgetScript>().openWin();
+            string w = "UIRoot/ticket_widget/";
+            Game.Until(() => Game.Label(w + "lbl_poker").text == "未开奖", "the lottery");
+            Assert.Equal("{\"reg\":1}", Sent(server, 5006)[0]);
+            Assert.Equal("总奖池：[fff100]60000[-]", Game.Label(w + "lbl_total_gold").text);
+            Assert.Equal("20,000", Game.Label(w + "lbl_bet_gold").text);
+            Player.Wait(0.1f);
+            Assert.StartsWith("01：2", Game.Label(w + "lbl_time").text);
+
+            Tap(w + "btns/poker2");
+            Game.Until(() => Game.Label(w + "buyLbl/lbl2").text == "1次", "the ticket");
+            Assert.Contains("\"model\":2", Sent(server, 5005)[0]);
+            Assert.Equal("您已押注，可重复押注目前您已押注金额20000金币", Game.Label(w + "lbl_bet_state").text);
+            Assert.Equal("103,456", Game.Label("UIRoot/_UIContainer/bottom/user_info/labGoldCoins").text);
+            Assert.False(Enabled(w + "btns/poker1"));
+            Assert.True(Enabled(w + "btns/poker2"));
+
+            GameObject more = Player.Find(w + "btns/poker2");
+            more.SendMessage("OnPress", true);
+            Player.Wait(0.5f);
+            Assert.True(Active(w + "buy_more_bet_widget"));
+            Assert.False(Enabled(w + "buy_more_bet_widget/ok"));
+            Player.Click(w + "buy_more_bet_widget/btnAdd10");
+            Player.Click(w + "buy_more_bet_widget/btnMinus");
+            Assert.Equal("9", Player.Find(w + "buy_more_bet_widget/num").GetComponent<UIInput>().value);
+            Player.Click(w + "buy_more_bet_widget/ok");
+            string many = Sent(server, 5005, 2)[1];
+            Assert.Contains("\"model\":2", many);
+            Assert.Contains("\"count\":9", many);
+        }
+    }
+
+    [Fact]
+    public void TheLotteryRecordsShowEachPeriodsCards()
+    {
+        string records = """[{"code":1,"total":2,"results":[[{"cardId":12,"cardType":"4"}],[{"cardId":0,"cardType":"1"},{"cardId":9,"cardType":"2"}]]}]""";
+        using (var server = new Server(Replies((10031, records))))
+        {
+            Hall(server);
+            Player.Open("HallticketWidgetScript").GetComponent<HallticketWidgetScript>().OpenTicketRecords();
+            string rows = "UIRoot/ticket_widget/objTicketRecords/lTicketRecordsArray/";
+            Game.Until(() => Active(rows + "period1"), "the records");
+            Assert.Equal("{\"uid\":1001}", Sent(server, 10031)[0]);
+            Assert.False(Active(rows + "period2"));
+            Assert.Equal("A", Game.Label(rows + "period0/TicketItem/card0/labNumber").text);
+            Assert.Equal("poker4", Player.Find(rows + "period0/TicketItem/card0/sprPoker").GetComponent<UISprite>().spriteName);
+            Assert.False(Active(rows + "period0/TicketItem/card1"));
+            Assert.Equal("2", Game.Label(rows + "period1/TicketItem/card0/labNumber").text);
+            Assert.Equal("J", Game.Label(rows + "period1/TicketItem/card1/labNumber").text);
+        }
+    }
+
+    [Fact]
+    public void TheLotteryInTheGameBuysThroughTheRoomAndClosesItsScreenAtTheServer()
+    {
+        string bet = """[{"code":1,"user":{"uid":1001,"gold":103456},"period":51,"model":4,"count":1}]""";
+        using (var server = new Server(Replies((5006, "[{\"code\":1,\"reg\":1,\"info\":" + TicketInfo + "}]"), (5005, bet))))
+        {
+            GameScript game = Enter(server);
+            game.ticketMgr.Click_open_ticket_Callback();
+            Game.Until(() => Active(Ctx + "ticketMgr"), "the lottery");
+            Assert.Equal("请选择一个牌型进行押注，每次押注20000金币", Game.Label(Ctx + "ticketMgr/lbl_bet_state").text);
+            Tap(Ctx + "ticketMgr/btns/poker4");
+            Game.Until(() => Game.Label(Ctx + "ticketMgr/lbl_my_betsCount").text == "1", "the ticket");
+            Assert.Equal("103,456", Game.Label(Ctx + "users/user0/lbl_coin").text);
+
+            game.ticketMgr.closeIt();
+            Assert.Equal("{\"reg\":0}", Sent(server, 5006, 2)[1]);
+            Assert.False(Active(Ctx + "ticketMgr"));
+        }
+    }
+
+    [Fact]
+    public void TheSituationWidgetListsThePlayersHands()
+    {
+        string list = """[{"code":1,"results":{"total":"12","gold":"3400","detail":[{"cards":"12,25,38","gold":500,"type":10,"islooked":1},{"cards":"0,14,28","gold":100,"type":9,"islooked":0}]}}]""";
+        using (var server = new Server(Replies((10030, list))))
+        {
+            GameScript game = Enter(server);
+            game.Click_open_situation_widget();
+            string w = Ctx + "situation_widget/widget/";
+            Game.Until(() => Game.Label(w + "border/Labels/Money_Label")?.text == "金币总数:3400", "the situation");
+            Assert.Equal("{\"uid\":1001}", Sent(server, 10030)[0]);
+            Assert.Equal("12", Game.Label(w + "border/Labels/RoundsplayedCount_Label").text);
+            Transform grid = Player.Find(w + "list/ctx/Scroll View/Grid").transform;
+            Assert.Equal(2, grid.childCount);
+            Transform first = grid.GetChild(0);
+            Assert.Equal("豹子", first.Find("Handpatterns").GetComponent<UILabel>().text);
+            Assert.Equal("A", first.Find("PokerNumber2").GetComponent<UILabel>().text);
+            Assert.Equal("poker2", first.Find("HandPoker2").GetComponent<UISprite>().spriteName);
+            Assert.True(first.Find("isLook").gameObject.activeSelf);
+            Transform second = grid.GetChild(1);
+            Assert.Equal("同花顺", second.Find("Handpatterns").GetComponent<UILabel>().text);
+            Assert.Equal("2", second.Find("PokerNumber1").GetComponent<UILabel>().text);
+            Assert.True(second.Find("notLook").gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void TheOnlineRewardIsOfferedWhenTheSavedTimeRunsOutAndTakenAtTheServer()
+    {
+        using (var server = new Server(Replies((10019, """[{"code":1}]"""))))
+        {
+            Hall(server);
+            PlayerPrefs.SetFloat("1001endSecond", 2f);
+            GameScript game = EnterFromHall();
+            Assert.True(Active(Ctx + "onlineMgr/timingBtn"));
+            Player.Wait(2.5f);
+            Assert.True(Active(Ctx + "onlineMgr/getBtn"));
+            Assert.False(Active(Ctx + "onlineMgr/timingBtn"));
+            game.Click_online_reward();
+            Game.Until(() => Active(Ctx + "onlineMgr/timingBtn"), "the reward");
+            Assert.Single(Sent(server, 10019));
+            Assert.Equal("金币+1000", Game.Label("UIRoot/TipsWidget/Panel/widget/text").text);
+            Assert.False(Active(Ctx + "onlineMgr/getBtn"));
+        }
+    }
+
+    [Fact]
+    public void LookingShowsTheOwnCardsAndFromTheSecondRoundACompareMarksTheLoser()
+    {
+        string look = """[{"code":1,"uuid":1001,"cards":[12,25,38]}]""";
+        string compare = """[{"code":1,"uuid":1001,"targetUuid":2002,"gold":200,"g":123156,"win":1001,"lose":2002,"curBetsUserIdx":0,"round":2,"times":15}]""";
+        using (var server = new Server(Replies((10002, "[" + Ready + "," + Start(2) + "]"), (10003, look), (10004, compare))))
+        {
+            Deal(server);
+            Game.Until(() => Enabled(Ctx + "playTool/playBtn/compare"), "the compare button");
+            Assert.Equal("可以比牌了", Game.Label(Ctx + "animPerfab(Clone)/tips/label").text);
+
+            Player.Click(Ctx + "playTool/playBtn/look");
+            Game.Until(() => !Enabled(Ctx + "playTool/playBtn/look"), "the cards");
+            Assert.Single(Sent(server, 10003));
+            Assert.Equal("poker_12", Player.Find(Ctx + "animPerfab(Clone)/playPoker/card4").GetComponent<UISprite>().spriteName);
+            Assert.Equal("poker_38", Player.Find(Ctx + "animPerfab(Clone)/playPoker/card0").GetComponent<UISprite>().spriteName);
+
+            Player.Click(Ctx + "playTool/playBtn/compare");
+            Game.Until(() => Active(Ctx + "animPerfab(Clone)/compare"), "the compare");
+            Assert.Contains("\"targetuuid\":2002", Sent(server, 10004)[0]);
+            Assert.Equal("[ffffff]Alice[-] VS [ffffff]Bob[-]", Game.Label(Ctx + "animPerfab(Clone)/compare/label").text);
+            Game.Until(() => Player.Find(Ctx + "users/user1/user_cards").GetComponent<UISprite>().spriteName == "poker_vs_failed", "the loser");
+            Assert.Equal("400", Game.Label(Ctx + "scoreMgr/lbl_total").text);
+        }
+    }
+
+    [Fact]
+    public void WhenTheTurnTimeRunsOutTheRoomAsksTheServerWhichToolsStillHold()
+    {
+        string sync = """[{"code":1,"uid":1001,"bbta":true,"badb":false,"bcmp":true}]""";
+        using (var server = new Server(Replies((10002, "[" + Ready + "," + Start(1, 2) + "]"), (10020, sync))))
+        {
+            Deal(server);
+            Assert.True(Active(Ctx + "timeMgr"));
+            Assert.True(Enabled(Ctx + "playTool/playBtn/add"));
+            Game.Until(() => Enabled(Ctx + "playTool/playBtn/compare"), "the synced tools");
+            Assert.Single(Sent(server, 10020));
+            Assert.True(Enabled(Ctx + "playTool/playBtn/betsAll"));
+            Assert.False(Enabled(Ctx + "playTool/playBtn/add"));
+            Assert.Equal("0", Game.Label(Ctx + "timeMgr/lbl_time").text);
+        }
+    }
+
+    [Fact]
+    public void ChatMessagesShowOverTheSeatAndInTheHistory()
+    {
+        string chat = """{"cid":10007,"data":{"code":1,"uuid":2002,"msg":"你好"}},{"cid":10007,"data":{"code":1,"uuid":1001,"msg":"::face::smile"}}""";
+        using (var server = new Server(Replies((10012, Room(4).TrimEnd(']') + "," + chat + "]"))))
+        {
+            GameScript game = Enter(server);
+            Game.Until(() => Game.Label(Ctx + "users/user1/lbl_chat").text == "你好", "the message");
+            Game.Until(() => game.chatMgr.lbl_history.text.Contains("[表情]"), "the face");
+            Assert.Equal("[ff6ca8][ffffff]Bob[-][-]: 你好\n[3a9dff][ffffff]Alice[-][-]: [表情]", game.chatMgr.lbl_history.text);
+            Player.Wait(0.5f);
+            UISprite face = Player.Find(Ctx + "users/user0/Sprite").GetComponent<UISprite>();
+            Assert.StartsWith("smile_expression_", face.spriteName);
+            Assert.NotNull(face.GetComponent<YZSpriteAnimation>());
+            Player.Wait(5);
+            Assert.False(Active(Ctx + "users/user1/lbl_chat"));
+            Assert.Null(Player.Find(Ctx + "users/user0/Sprite"));
+        }
+    }
+
+    [Fact]
+    public void ATapOnASeatShowsThatPlayersInfoFromTheServer()
+    {
+        string info = """[{"code":1,"result":{"uid":2002,"nickname":"Bob","color":"ffffff","gold":50000,"viplevel":3}}]""";
+        using (var server = new Server(Replies((3014, info))))
+        {
+            GameScript game = Enter(server);
+            game.users[1].clickIt();
+            Game.Until(() => Active(Ctx + "userInfoMgr"), "the player's info");
+            Assert.Equal("{\"userid\":2002}", Sent(server, 3014)[0]);
+            Assert.Equal("[ffffff]Bob[-]", Game.Label(Ctx + "userInfoMgr/lbl_name").text);
+            Assert.Equal("50,000", Game.Label(Ctx + "userInfoMgr/lbl_gold").text);
+            Assert.Equal("VIP3", Game.Label(Ctx + "userInfoMgr/lbl_vip").text);
+        }
+    }
+
+    [Fact]
+    public void TheLastHandOfAMatchShowsTheRankingAndOnlyTheExit()
+    {
+        string end = """{"cid":10008,"data":{"code":1,"win":2002,"wg":99900,"win_cid":10005,"uuid":1001,"exit":1,"crystal":4,"score":5,"users":[""" +
+            """{"uuid":2002,"nickname":"Bob","bets":1100},{"uuid":1001,"nickname":"Alice","bets":-1100}],""" +
+            """ "wins":[{"g":99900,"i":"","n":"Bob","s":"0","u":2002},{"g":0,"i":"","n":"Alice","s":"1","u":1001}]}}""";
+        using (var server = new Server(Replies((10012, Room(1)), (10002, "[" + Ready + "," + Start(1, 15, 1) + "]"), (10005, """[{"code":1,"uuid":1001},""" + end + "]"))))
+        {
+            Deal(server);
+            Player.Click(Ctx + "playTool/playBtn/giveup");
+            Game.Until(() => Active(Ctx + "winWindowMgr/matchWinMgr"), "the ranking");
+            string lines = Ctx + "winWindowMgr/matchWinMgr/lines/";
+            Assert.Equal("Bob", Game.Label(lines + "line0/name").text);
+            Assert.Equal("99900", Game.Label(lines + "line0/gold").text);
+            Assert.Equal("+4", Game.Label(lines + "line0/crystal").text);
+            Assert.Equal("red_bg", Player.Find(lines + "line1").GetComponent<UISprite>().spriteName);
+            Assert.False(Active(lines + "line2"));
+            Assert.True(Active(Ctx + "winWindowMgr/matchWinMgr/loseTitle"));
+            Assert.Equal(2, SYNEVAN.UserInfo.getInstance().getGameRankNumber());
+            Assert.True(Active(Ctx + "winWindowMgr/btns/exit"));
+            Assert.False(Active(Ctx + "winWindowMgr/btns/again"));
+            Assert.Equal("比赛第1局", Game.Label(Ctx + "scoreMgr/lbl_match").text);
+            Assert.False(Active(Ctx + "animPerfab(Clone)/waitUser"));
+        }
+    }
+
+    [Fact]
+    public void TheOlderRoomEntryAsksForTheRoomOfItsButtonAndShowsTheTooRichRefusal()
+    {
+        using (var server = new Server(Replies((10000, """[{"code":-95,"param":"500000"}]"""))))
+        {
+            Hall(server);
+            var entry = Player.Open("joinGameScript").GetComponent<joinGameScript>();
+            entry.doQuickEnterRoom();
+            Game.Until(() => Active("UIRoot/joinGameScript/topGradeWidget"), "the refusal");
+            Assert.Equal("{\"roomtype\":0}", Sent(server, 10000)[0]);
+            Assert.Contains("携带金币数额超过500000", Game.Label("UIRoot/joinGameScript/topGradeWidget/desc").text);
+            Assert.False(Active("UIRoot/joinGameScript/loadingWidget"));
+
+            server.SetReplies(Replies());
+            entry.doEnterRoom(new GameObject("room5"));
+            Game.Until(() => Application.loadedLevelName == "game", "the game");
+            Assert.Equal("{\"roomtype\":\"5\"}", Sent(server, 10000, 2)[1]);
+        }
+    }
+
+    [Fact]
+    public void AReconnectThatFindsThePlayerOutOfTheRoomReturnsToTheHall()
+    {
+        using (var server = new Server(Replies((10012, Room(4).TrimEnd(']') + ",{\"cid\":999,\"data\":{\"inRoom\":false}}]"))))
+        {
+            Enter(server);
+            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+        }
+    }
+
+    [Fact]
+    public void TheGoldShopOfTheNoGoldWindowBuysGoldWithCrystals()
+    {
+        string bought = """[{"code":1,"uid":1001,"user":{"uid":1001,"gold":223456,"crystal":5}}]""";
+        using (var server = new Server(Replies((10002, """[{"code":-99}]"""), (3007, bought))))
+        {
+            Hall(server);
+            YZAccessDB.QueryTask("insert into shop_gold values (10, 100000, 20000)");
+            GameScript game = EnterFromHall();
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Active(Ctx + "noGoldMgr"), "the no-gold window");
+            Player.Wait(0.1f);
+            Player.Click(Ctx + "noGoldMgr/btnOk");
+            Transform item = Player.Find(Ctx + "buyWidget/goldGrid").transform.GetChild(0);
+            Assert.Equal("[6a2213]10万[-][97622f](赠送2万)[-]", item.Find("lbl_gold").GetComponent<UILabel>().text);
+            item.GetComponent<itemTapedScript>().onClicked(item.gameObject);
+            Game.Until(() => Game.Label(Ctx + "users/user0/lbl_coin").text == "223,456", "the gold");
+            Assert.Equal("{\"gold\":100000}", Sent(server, 3007)[0]);
+            Assert.Equal("5", Game.Label(Ctx + "buyWidget/lbl_crystal").text);
+            Assert.Equal("[582100]购买成功！[-]", Game.Label(Ctx + "tipsMgr/alert/widget/Label").text);
+        }
+    }
+
+    [Fact]
+    public void PropsComeFromTheBagAndAMissingOneIsOfferedForSale()
+    {
+        string bag = """[{"code":1,"props":[{"id":6,"num":1},{"id":4,"num":0}]}]""";
+        string used = """[{"code":1,"propid":6,"uuid":1001}]""";
+        using (var server = new Server(Replies((10012, Room(2)), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used))))
+        {
+            GameScript game = Deal(server);
+            game.propsMgr.click_open_Props();
+            Game.Until(() => Active(Ctx + "propsMgr"), "the props");
+            Assert.Single(Sent(server, 3004));
+            Assert.Equal("1", Game.Label(Ctx + "propsMgr/lbl_prop_2").text);
+            Assert.False(Player.Find(Ctx + "propsMgr/btn_prop1").GetComponent<UIButton>().isEnabled);
+
+            game.propsMgr.useProps_2Callback();
+            Game.Until(() => Player.Find(Ctx + "users/user0/propStat").GetComponent<UISprite>().spriteName == "props6", "the prop's mark");
+            Assert.Contains("\"propid\":6", Sent(server, 10006)[0]);
+            Assert.False(Active(Ctx + "propsMgr"));
+            Assert.Equal(0, SYNEVAN.AssetsInfo.getInstance().getpropNum(6));
+
+            game.propsMgr.useProps_3Callback();
+            Assert.Equal("[512605]道具数量不足，确认购买吗?[-]", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
+            Assert.Contains("\"marketid\":\"4\"", Sent(server, 3008)[0]);
         }
     }
 }
