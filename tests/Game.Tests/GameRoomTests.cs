@@ -569,4 +569,65 @@ public class GameRoomTests
             Assert.Contains("\"marketid\":\"4\"", Sent(server, 3008)[0]);
         }
     }
+
+    [Fact]
+    public void FromAnotherPlayersInfoTheChosenGiftIsSentAsAGiftOrWithAFriendRequest()
+    {
+        string info = """[{"code":1,"result":{"uid":2002,"nickname":"Bob","color":"ffffff","gold":50000}}]""";
+        using (var server = new Server(Replies((3014, info), (3013, """[{"code":1,"user":{"uid":1001,"gold":120000}}]"""),
+            (2002, """[{"code":-3}]"""))))
+        {
+            GameScript game = Enter(server);
+            game.users[1].clickIt();
+            Game.Until(() => Active(Ctx + "userInfoMgr"), "the player's info");
+            Assert.False(Active(Ctx + "userInfoMgr/btnSell"));
+            string gifts = Ctx + "userInfoMgr/giftMgr";
+            Player.Click(Ctx + "userInfoMgr/btnGift");
+            Assert.True(Active(gifts + "/choosePanel"));
+            game.userMgr.giftMgr.click_choosed_callback(new GameObject("gift3"));
+            Game.Until(() => Game.Label("UIRoot/TipsWidget/Panel/widget/text")?.text == "赠送成功", "the gift");
+            Assert.False(Active(gifts));
+            string gift = Sent(server, 3013)[0];
+            Assert.Contains("\"fuid\":2002", gift);
+            Assert.Contains("\"giftid\":3", gift);
+            Assert.Equal(120000, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
+
+            Player.Wait(2.1f);
+            Player.Click(Ctx + "userInfoMgr/btnFriend");
+            game.userMgr.giftMgr.click_choosed_callback(new GameObject("gift5"));
+            Game.Until(() => Active("UIRoot/TipsWidget/Panel"), "the refusal");
+            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Label("UIRoot/TipsWidget/Panel/widget/text").text);
+            Assert.Contains("\"giftid\":5", Sent(server, 2002)[0]);
+        }
+    }
+
+    [Fact]
+    public void OnTheOwnInfoGiftsAreSoldNoMoreThanTheBagHoldsAtTheirPrice()
+    {
+        string info = """[{"code":1,"result":{"uid":1001,"nickname":"Alice","color":"ffffff","gold":123456}}]""";
+        using (var server = new Server(Replies((3014, info))))
+        {
+            Hall(server);
+            YZAccessDB.QueryTask("insert into user_gift values (1001, 1, 2)");
+            YZAccessDB.QueryTask("insert into gift values (1, 'rose', 1000, '')");
+            GameScript game = EnterFromHall();
+            game.users[0].clickIt();
+            Game.Until(() => Active(Ctx + "userInfoMgr"), "the own info");
+            Assert.False(Active(Ctx + "userInfoMgr/btnGift"));
+            Player.Click(Ctx + "userInfoMgr/btnSell");
+            string rose = Ctx + "userInfoMgr/giftMgr/sellGifts/gift1/";
+            Assert.True(Active(Ctx + "userInfoMgr/giftMgr/sellPanel"));
+            Assert.False(Enabled(rose + "sell"));
+            giftScript item = Player.Find(rose).GetComponent<giftScript>();
+            item.incr();
+            item.incr();
+            item.incr();
+            Assert.Equal("2", Game.Label(rose + "lbl_num").text);
+            Assert.Equal("1,600", Game.Label(rose + "lbl_gold").text);
+            Assert.False(Enabled(rose + "num_add"));
+            Assert.True(Enabled(rose + "sell"));
+            item.decr();
+            Assert.Equal("800", Game.Label(rose + "lbl_gold").text);
+        }
+    }
 }
