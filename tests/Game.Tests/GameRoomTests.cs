@@ -521,7 +521,7 @@ public class GameRoomTests
     }
 
     [Fact]
-    public void TheGoldShopOfTheNoGoldWindowBuysGoldWithCrystals()
+    public void TheGoldShopOfTheNoGoldWindowBuysGoldWithCrystalsOrAQuickRecharge()
     {
         string bought = """[{"code":1,"uid":1001,"user":{"uid":1001,"gold":223456,"crystal":5}}]""";
         using (var server = new Server(Replies((10002, """[{"code":-99}]"""), (3007, bought))))
@@ -540,6 +540,15 @@ public class GameRoomTests
             Assert.Equal("{\"gold\":100000}", Sent(server, 3007)[0]);
             Assert.Equal("5", Game.Label(Ctx + "buyWidget/lbl_crystal").text);
             Assert.Equal("[582100]购买成功！[-]", Game.Label(Ctx + "tipsMgr/alert/widget/Label").text);
+
+            PayCallback.CallbackCenter.Calls.Clear();
+            game.buyWidget.quickRecharge();
+            Assert.Contains("GameLog 1|4", PayCallback.CallbackCenter.Calls);
+            Player.Click(Ctx + "quick_recharge_widget/btnRecharge");
+            string order = Sent(server, 1003)[0];
+            Assert.Contains("\"nature\":2", order);
+            Assert.Contains("\"amount\":10", order);
+            Assert.False(Active(Ctx + "quick_recharge_widget"));
         }
     }
 
