@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using System.Collections.Generic;
-using Common.Utility;
 
 namespace SYNEVAN
 {
