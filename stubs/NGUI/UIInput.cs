@@ -1,4 +1,5 @@
 // Replacement for NGUI: UIInput, a text field holding what the player typed.
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -15,11 +16,20 @@ public class UIInput : MonoBehaviour
 
     [SerializeField] string mValue = "";
 
+    /// <summary>Run when the text changes.</summary>
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
     /// <summary>The text in the field: characters the validation refuses are dropped, and it is cut to the limit.</summary>
     public string value
     {
         get { return mValue; }
-        set { mValue = Validate(value ?? ""); }
+        set
+        {
+            string text = Validate(value ?? "");
+            if (text == mValue) return;
+            mValue = text;
+            EventDelegate.Execute(onChange);
+        }
     }
 
     string Validate(string text)

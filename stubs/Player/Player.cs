@@ -36,7 +36,7 @@ public static class Player
         var roots = new List<GameObject>();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
-            string[] parts = words[1].Split('/');
+            string[] parts = words[1].Replace("%20", " ").Split('/');
             GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
             if (root == null)
             {
@@ -49,6 +49,7 @@ public static class Player
             foreach (string word in words.Skip(2))
             {
                 if (word == "inactive") { go.SetActive(false); continue; }
+                if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
                 if (eq > 0 && last != null) { SetField(last, word.Substring(0, eq), word.Substring(eq + 1)); continue; }
                 try { last = go.AddComponent(GameType(word)); }

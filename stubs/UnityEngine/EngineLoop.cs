@@ -188,6 +188,9 @@ namespace UnityEngine
             return pendingLoad = new AsyncOperation();
         }
 
+        /// <summary>The scene data lists every game script the object carries: a GetComponent of another finds none.</summary>
+        public static void ListsAllScripts(GameObject go) { go.sceneScripts = true; }
+
         /// <summary>Unloads the scene's objects (all but DontDestroyOnLoad) and builds the named scene.</summary>
         public static void LoadScene(string name)
         {

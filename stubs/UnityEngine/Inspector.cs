@@ -69,7 +69,11 @@ namespace UnityEngine
         {
             if (type == typeof(string)) return "";
             if (type == typeof(GameObject))
-                return (Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, false).transform).gameObject;
+            {
+                GameObject held = (Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, false).transform).gameObject;
+                held.prefab = true;
+                return held;
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;

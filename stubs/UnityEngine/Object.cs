@@ -112,6 +112,11 @@ namespace UnityEngine
         internal bool madeByFill;
         /// <summary>a loaded asset (Resources.Load), not in the scene.</summary>
         internal bool isAsset;
+        /// <summary>held by an Inspector field (a GameObject, or a script made for one): a prefab, whose copies start active;
+        /// the copies of the scene's inactive templates stay inactive.</summary>
+        internal bool prefab;
+        /// <summary>the scene data lists every game script it carries: GetComponent adds no other game script to it.</summary>
+        internal bool sceneScripts;
         Transform trans;
 
         public string tag = "Untagged";
@@ -131,7 +136,7 @@ namespace UnityEngine
 
         internal static GameObject Made(string name, Transform parent, bool active)
         {
-            var go = new GameObject(name) { madeByStandIn = true, activeSelfFlag = active };
+            var go = new GameObject(name) { madeByStandIn = true, activeSelfFlag = active, prefab = !active };
             if (parent != null) go.transform.SetParentQuiet(parent);
             return go;
         }
@@ -184,7 +189,8 @@ namespace UnityEngine
         Component Want(Type type)
         {
             foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-            if (madeByStandIn && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type))
+            if (madeByStandIn && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type)
+                && (Inspector.IsStandIn(type) || !sceneScripts))
                 return AddComponent(type);
             return null;
         }
@@ -306,7 +312,8 @@ namespace UnityEngine
             var go = new GameObject(top ? src.name + "(Clone)" : src.name)
             {
                 madeByStandIn = src.madeByStandIn,
-                activeSelfFlag = (top && src.madeByStandIn) || src.activeSelfFlag,
+                sceneScripts = src.sceneScripts,
+                activeSelfFlag = (top && src.prefab) || src.activeSelfFlag,
                 tag = src.tag,
                 layer = src.layer
             };

@@ -128,7 +128,7 @@ namespace SYNEVAN
 					if(state)
 					{
 						MedalInfo info = m_oInfo.m_listMedal[0];
-						FamilyMedalTips.showWidget(info.m_nID, info.m_nState, go);
+						FamilyMedalTips.showWidget(info.m_nID, info.m_nTimes, go);
 					}
 					else
 					{

@@ -13,9 +13,6 @@ public partial class WidgetMgr : MonoBehaviour
     // 提示
     public ToastWidget toastWidget;
 
-    // 家族界面
-    public GameObject familyWidget;
-
     // 座驾弹幕
     public DriverBulletScreenWidget driverBulletScreenWidget;
 
@@ -61,11 +58,6 @@ public partial class WidgetMgr : MonoBehaviour
     public void showToastWidget(int nCode, bool bShowIcon)
     {
         toastWidget.showErrorToast(nCode, bShowIcon);
-    }
-
-    public bool getFamilyWidgetActive()
-    {
-        return familyWidget.activeInHierarchy;
     }
 
     /// <summary>

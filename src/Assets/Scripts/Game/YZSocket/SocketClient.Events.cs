@@ -180,8 +180,8 @@ namespace YZSocket
                     break;
 
                 // assets and gifts
-                case 3004: // props / assets list; also MessageID.kGiftList (GiftWidget), REQ_COMMANDS.SC_BAG
-                    fire(msg, CallBack_Assets_Event);
+                case 3004: // props / assets list; also MessageID.kGiftList (GiftWidget), REQ_COMMANDS.SC_BAG; CmdID.kGiftInfo (FamilyHomeWidget through FamilyMineWidget)
+                    fire(msg, CallBack_Assets_Event, CallBack_Search_Family_Event);
                     break;
                 case 3005: // sell gift
                     fire(msg, CallBack_Sell_Gift_Event);
@@ -352,18 +352,36 @@ namespace YZSocket
                 case 8001: // join family
                     fire(msg, CallBack_Join_Family_Event);
                     break;
-                case 8008: // family info (YZConstant.FAMILY_INFO_GET, NewCmd.GET_FAMILY_JESICA_INFO_CID), sent through FamilyArenaWidget (which dispatches by cid)
+                // sent through FamilyArenaWidget / FamilyMineWidget (which dispatch by cid): 8008 family info (YZConstant.FAMILY_INFO_GET,
+                // NewCmd.GET_FAMILY_JESICA_INFO_CID), 8004 members, 8005 name, 8006 donate, 8007 upgrade, 8009 handle apply, 8010 prefix,
+                // 8011 manifesto, 8012 appoint, 8013 removal, 8014 kick out, 8015 transfer, 8017 prestige, 8018 chat, 8021 notice, 8022 red packet
+                case 8004:
+                case 8005:
+                case 8006:
+                case 8007:
+                case 8008:
+                case 8009:
+                case 8010:
+                case 8011:
+                case 8012:
+                case 8013:
+                case 8014:
+                case 8015:
+                case 8017:
+                case 8018:
+                case 8021:
+                case 8022:
                     fire(msg, CallBack_Search_Family_Event);
                     break;
                 // family recruit (FamilyRecruitWidget; FamilyBidWidget for the recruit rank)
                 case SYNEVAN.YZConstant.CREATE_FAMILY: // 8002
                     fire(msg, CallBack_Create_Family_Event);
                     break;
-                case SYNEVAN.YZConstant.QUIT_FAMILY: // 8003
-                    fire(msg, CallBack_Quit_Family_Event);
+                case SYNEVAN.YZConstant.QUIT_FAMILY: // 8003, also CmdID.kFamilyQuit (FamilyHomeWidget through FamilyMineWidget)
+                    fire(msg, CallBack_Quit_Family_Event, CallBack_Search_Family_Event);
                     break;
-                case SYNEVAN.YZConstant.DISSOLUTION_FAMILY: // 8016
-                    fire(msg, CallBack_Dissolution_Event);
+                case SYNEVAN.YZConstant.DISSOLUTION_FAMILY: // 8016, also FamilyMemberManagerWidget through FamilyMineWidget
+                    fire(msg, CallBack_Dissolution_Event, CallBack_Search_Family_Event);
                     break;
                 case SYNEVAN.YZConstant.FAMILY_RECRUIT_RANK: // 8019, also NewCmd.GET_FAMILY_RECRUIT_RANK
                     fire(msg, CallBack_Family_Recruit_Rank_Event);

@@ -231,7 +231,7 @@ namespace SYNEVAN
 					return;
 				}
 
-				FamilyTransferWidget.showWidget(viceShaikhName.ToArray(), viceShaikhUID.ToArray(), delegate(string strTargetID, bool bOK) 
+				FamilyTransferWidget.showWidget(viceShaikhUID.ToArray(), viceShaikhName.ToArray(), delegate(string strTargetID, bool bOK) 
 				{
 					if(bOK)
 					{
