@@ -50,6 +50,11 @@ public static class Player
             {
                 if (word == "inactive") { go.SetActive(false); continue; }
                 int eq = word.IndexOf('=');
+                if (word.StartsWith("onClick=") && last is MonoBehaviour target)
+                {
+                    go.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, word.Substring(8)));
+                    continue;
+                }
                 if (eq > 0 && last != null) { SetField(last, word.Substring(0, eq), word.Substring(eq + 1)); continue; }
                 try { last = go.AddComponent(GameType(word)); }
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }

@@ -44,4 +44,17 @@ public class LoginHallTests
             Assert.Equal("login", Application.loadedLevelName);
         }
     }
+
+    [Fact]
+    public void SwitchingTheAccountGoesBackToTheLoginWhichSignsInAgain()
+    {
+        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}]}}"))
+        {
+            Game.Start(server, "login");
+            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+            Player.Click("UIRoot/_UIContainer/top/btnSwitchAccount");
+            Game.Until(() => server.Received(11000).Length == 2, "the second sign-in");
+            Game.Until(() => Application.loadedLevelName == "hall", "the hall again");
+        }
+    }
 }

@@ -35,6 +35,8 @@ public class StartTests
             Assert.DoesNotContain(server.Lines, l => l.StartsWith("http GET /res/hallres.unity3d"));
 
             Game.Until(() => Application.loadedLevelName == "login", "the login scene");
+            Assert.NotNull(Player.Find("Global"));
+            Assert.Null(Player.Find("LoadScript"));
         }
     }
 }
