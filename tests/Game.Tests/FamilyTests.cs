@@ -69,6 +69,18 @@ public class FamilyTests
     }
 
     [Fact]
+    public void APushedHonourChangeReachesTheFamilyHome()
+    {
+        using (var server = Hall(Leader, Info + ",'1100':[{'code':1},{'cid':111,'data':{'code':1,'option':8,'fid':77,'honor':2000,"
+            + "'msg':'honour','sendtime':'2026-12-10 10:00:00','state':0,'id':1}}]"))
+        {
+            Player.Open("SYNEVAN.FamilyWidget");
+            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Label(Home + "honour/labName").text == "2000", "the pushed honour");
+        }
+    }
+
+    [Fact]
     public void AMemberMayOnlyQuitAndTheQuitIsConfirmedFirst()
     {
         using (var server = Hall(Member, Info + ",'8003':[{'code':1}]"))

@@ -670,7 +670,7 @@ namespace SYNEVAN
                     {
                         if (data["honor"] != null)
                         {
-                            long nHonor = ConvertUtil.ToInt32(data["honour"]);
+                            long nHonor = ConvertUtil.ToInt32(data["honor"]);
                             HonourChangeDelegate kHonourChangeDelegate = getPushEventDelegate<HonourChangeDelegate>(PushEvent.kFamilyHonourChange);
                             if (kHonourChangeDelegate != null)
                             {
