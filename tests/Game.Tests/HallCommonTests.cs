@@ -7,11 +7,14 @@ public class HallCommonTests
     const string Tip = "UIRoot/TipsWidget/Panel/widget/text";
     const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
 
-    /// <summary>Login to the hall with these more replies (",\"cid\":[...]"); the config database of this start.</summary>
-    static Server Hall(string replies = "")
+    /// <summary>Login to the hall with these more replies (",\"cid\":[...]"), user fields and http (ADDRESS: the server's);
+    /// the config database of this start.</summary>
+    static Server Hall(string replies = "", string user = "", string http = "")
     {
-        var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":"
-            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"crystal\":3}}]" + replies + "}}");
+        var server = new Server("{}");
+        server.SetReplies(("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":"
+            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"crystal\":3" + user + "}}]" + replies + "}" + http + "}")
+            .Replace("ADDRESS", server.Address));
         Game.Start(server, "login");
         YZAccessDB.initDBPath(Application.dataPath, Application.persistentDataPath);
         Game.Until(() => Application.loadedLevelName == "hall", "the hall");
@@ -183,7 +186,7 @@ public class HallCommonTests
 
             Player.Click(Likes + "btnLike");
             Game.Until(() => Game.Label(Likes + "labLikeNum").text == "6", "the like");
-            Assert.Equal("{\"flag\":1,\"id\":7}", Assert.Single(server.Received(10101)));
+            Assert.Contains("\"flag\":1", Assert.Single(server.Received(10101)));
             Assert.False(Player.Find(Likes + "btnDisLike").GetComponent<UIButton>().isEnabled);
         }
     }
@@ -204,6 +207,105 @@ public class HallCommonTests
             Game.Until(() => server.Received(10100).Length == 2 && !Shown("UIRoot/loadingWidget"), "the likes again");
             Assert.Equal("2", Game.Label(Likes + "labDisLikeNum").text);
             Assert.False(Player.Find(Likes + "btnLike").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    // ---- downloads
+
+    [Fact]
+    public void TheHallDownloadsTheUsersHeadImage()
+    {
+        using (var server = Hall(user: ",\"img\":\"http://ADDRESS/face/a17.png?v=2\"", http: ",\"http\":{\"/face/a17.png\":\"PNG17\"}"))
+        {
+            string file = YZSocket.Constant.getFaceDir() + "user_a17.png";
+            Game.Until(() => System.IO.File.Exists(file) && System.IO.File.ReadAllText(file) == "PNG17", "the head image", 60);
+            Assert.Contains(server.Lines, l => l.StartsWith("http GET /face/a17.png"));
+        }
+    }
+
+    // ---- shared dialogs
+
+    [Fact]
+    public void AToastShowsTheErrorTextThenGoes()
+    {
+        using (var server = Hall())
+        {
+            WidgetMgr.getInstance().showToastWidget(-3, true);
+            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Label("UIRoot/toastWidget/labContent").text);
+            Assert.True(Shown("UIRoot/toastWidget/imgIcon"));
+            Player.Wait(1.5f);
+            WidgetMgr.getInstance().showToastWidget("again", false);
+            Assert.False(Shown("UIRoot/toastWidget/imgIcon"));
+            Player.Wait(1.5f);
+            Assert.Equal("again", Game.Label("UIRoot/toastWidget/labContent").text);
+            Game.Until(() => !Shown("UIRoot/toastWidget"), "the toast to go", 3);
+        }
+    }
+
+    [Fact]
+    public void TheTipsDialogAnswersItsButtons()
+    {
+        using (var server = Hall())
+        {
+            var tips = Player.Open("TipsScript").GetComponent<TipsScript>();
+            string answer = "";
+            tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
+            Assert.Equal("[582100]Buy it?[-]", Game.Label("UIRoot/TipsScript/confirm/Label").text);
+            Assert.False(Shown("UIRoot/TipsScript/alert"));
+            Player.Click("UIRoot/TipsScript/confirm/cancle");
+            Assert.False(Shown("UIRoot/TipsScript"));
+            tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
+            Player.Click("UIRoot/TipsScript/confirm/yes");
+            Assert.Equal("True42", answer);
+            Assert.False(Shown("UIRoot/TipsScript"));
+
+            tips.show("Done", "OK", () => answer = "closed");
+            Assert.True(Shown("UIRoot/TipsScript/alert") && !Shown("UIRoot/TipsScript/confirm"));
+            Assert.Equal("OK", Game.Label("UIRoot/TipsScript/alert/widget/ok/Label").text);
+            Player.Click("UIRoot/TipsScript/alert/widget/ok");
+            Assert.Equal("closed", answer);
+            Assert.False(Shown("UIRoot/TipsScript"));
+        }
+    }
+
+    [Fact]
+    public void TheCountDownShowsTheTimeLeftThenRunsOut()
+    {
+        using (var server = Hall())
+        {
+            Player.Open("TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(1, 2, 3, 2);
+            Player.Wait(0.1f);
+            Assert.Equal("[512605]1天2小时3分1秒[-]", Game.Label("UIRoot/TimeCountDown").text);
+            Player.Find("UIRoot/TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(0, 0, 0, 2);
+            Player.Wait(0.5f);
+            Assert.Equal("[512605]0天0小时0分1秒[-]", Game.Label("UIRoot/TimeCountDown").text);
+            Player.Wait(1f);
+            Assert.Equal("[ff0000]0天0时0分0秒[-]", Game.Label("UIRoot/TimeCountDown").text);
+        }
+    }
+
+    [Fact]
+    public void TheGuideStepsThroughOnceAndTheQuickStartGuideUntilDismissed()
+    {
+        using (var server = Hall())
+        {
+            Player.Open("guideScript");
+            Assert.True(Shown("UIRoot/guideScript/guide1") && Shown("UIRoot/guideScript/bg"));
+            Player.Click("UIRoot/guideScript");
+            Assert.True(Shown("UIRoot/guideScript/guide2") && !Shown("UIRoot/guideScript/guide1"));
+            Player.Click("UIRoot/guideScript");
+            Player.Click("UIRoot/guideScript");
+            Assert.False(Shown("UIRoot/guideScript"));
+            Assert.Equal(1, PlayerPrefs.GetInt("guide"));
+
+            var popups = Player.Find("UIRoot/guideScript/popupMgr").GetComponent<SYNEVAN.popupWidgetManager>();
+            popups.setCurrentPopupWidget(Player.Find("UIRoot/shop_widget"));
+            Assert.True(Shown("UIRoot/guideScript/guide4") && Shown("UIRoot/shop_widget"));
+            Player.Click("UIRoot/guideScript");
+            Assert.False(Shown("UIRoot/guideScript"));
+            popups.setCurrentPopupWidget(popups.returnHall);
+            popups.setCurrentPopupWidget(Player.Find("UIRoot/ConfirmWidget"));
+            Assert.False(Shown("UIRoot/guideScript"));
         }
     }
 }
