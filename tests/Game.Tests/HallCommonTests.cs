@@ -308,4 +308,51 @@ public class HallCommonTests
             Assert.False(Shown("UIRoot/guideScript"));
         }
     }
+
+    // ---- helpers
+
+    [Fact]
+    public void TheAddFriendDialogRefusesNoIdAndSendsTheChosenGift()
+    {
+        using (var server = Hall())
+        {
+            Player.Open("RadioButtonMgr");
+            Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
+            Game.Until(() => Shown(Tip), "the tip");
+            Assert.Equal("请输入要添加的用户ID", Game.Label(Tip).text);
+
+            Player.Type("UIRoot/RadioButtonMgr/friendId", "2046");
+            Player.Click("UIRoot/RadioButtonMgr/ship");
+            Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
+            Player.Click("UIRoot/RadioButtonMgr/car");
+            Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
+            Game.Until(() => server.Received(2002).Length == 2, "the requests");
+            Assert.Contains("\"giftid\":5", server.Received(2002)[0]);
+            Assert.Contains("\"giftid\":2", server.Received(2002)[1]);
+            Assert.Contains("\"fuid\":2046", server.Received(2002)[0]);
+        }
+    }
+
+    [Fact]
+    public void InputVerifyTellsFocusOnceEachWayAndDropsQuotes()
+    {
+        using (var server = Hall())
+        {
+            var verify = Player.Open("InputVerify").GetComponent<SYNEVAN.InputVerify>();
+            var log = new GameObject("listener").AddComponent<FocusLog>();
+            verify.eventListener = log.gameObject;
+            Player.Type("UIRoot/InputVerify", "say \"hi\"");
+            Player.Wait(0.2f);
+            Assert.Equal("get;lost;", log.text);
+            verify.textVerify();
+            Assert.Equal("say hi", Player.Find("UIRoot/InputVerify").GetComponent<UIInput>().value);
+        }
+    }
+}
+
+public class FocusLog : MonoBehaviour
+{
+    public string text = "";
+    void inputGetFocus() { text += "get;"; }
+    void inputLostFocus() { text += "lost;"; }
 }
