@@ -239,6 +239,11 @@ public class HallCommonTests
             Player.Wait(1.5f);
             Assert.Equal("again", Game.Label("UIRoot/toastWidget/labContent").text);
             Game.Until(() => !Shown("UIRoot/toastWidget"), "the toast to go", 3);
+
+            Player.Open("toastScript").GetComponent<toastScript>().toast("saved");
+            Assert.Equal("saved", Game.Label("UIRoot/toastScript").text);
+            Player.Wait(4.1f);
+            Assert.False(Shown("UIRoot/toastScript"));
         }
     }
 
@@ -330,6 +335,32 @@ public class HallCommonTests
             Assert.Contains("\"giftid\":5", server.Received(2002)[0]);
             Assert.Contains("\"giftid\":2", server.Received(2002)[1]);
             Assert.Contains("\"fuid\":2046", server.Received(2002)[0]);
+        }
+    }
+
+    [Fact]
+    public void TheClickHelpersSwitchShowAndHideTheirWidgets()
+    {
+        using (var server = Hall())
+        {
+            Player.Open("ButtonGoToSwitchWidget");
+            Player.Find("UIRoot/ButtonGoToSwitchWidget/hideWidget").SetActive(true);
+            Player.Click("UIRoot/ButtonGoToSwitchWidget");
+            Assert.True(Shown("UIRoot/shop_widget"));
+            Assert.False(Shown("UIRoot/ButtonGoToSwitchWidget/hideWidget"));
+
+            Player.Open("StateButton");
+            Assert.True(Shown("UIRoot/StateButton/left") && !Shown("UIRoot/StateButton/right"));
+            Player.Click("UIRoot/StateButton");
+            Assert.True(Shown("UIRoot/StateButton/right") && !Shown("UIRoot/StateButton/left"));
+
+            Player.Open("ClickHideObject");
+            Player.Find("UIRoot/ClickHideObject/hideObject").SetActive(true);
+            Player.Click("UIRoot/ClickHideObject");
+            Assert.False(Shown("UIRoot/ClickHideObject/hideObject"));
+            Player.Open("widgetHide");
+            Player.Click("UIRoot/widgetHide");
+            Assert.False(Shown("UIRoot/widgetHide"));
         }
     }
 
