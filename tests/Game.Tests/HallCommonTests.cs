@@ -7,8 +7,7 @@ public class HallCommonTests
     const string Tip = "UIRoot/TipsWidget/Panel/widget/text";
     const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
 
-    /// <summary>Login to the hall with these more replies (",\"cid\":[...]"), user fields and http (ADDRESS: the server's);
-    /// the config database of this start.</summary>
+    /// <summary>Login to the hall with these more replies (",\"cid\":[...]"), user fields and http (ADDRESS: the server's).</summary>
     static Server Hall(string replies = "", string user = "", string http = "")
     {
         var server = new Server("{}");
@@ -16,7 +15,6 @@ public class HallCommonTests
             + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"crystal\":3" + user + "}}]" + replies + "}" + http + "}")
             .Replace("ADDRESS", server.Address));
         Game.Start(server, "login");
-        YZAccessDB.initDBPath(Application.dataPath, Application.persistentDataPath);
         Game.Until(() => Application.loadedLevelName == "hall", "the hall");
         return server;
     }
