@@ -184,7 +184,9 @@ public class HallCommonTests
 
             Player.Click(Likes + "btnLike");
             Game.Until(() => Game.Label(Likes + "labLikeNum").text == "6", "the like");
-            Assert.Contains("\"flag\":1", Assert.Single(server.Received(10101)));
+            string like = Assert.Single(server.Received(10101));
+            Assert.Contains("\"flag\":1", like);
+            Assert.Contains("\"id\":7", like);
             Assert.False(Player.Find(Likes + "btnDisLike").GetComponent<UIButton>().isEnabled);
         }
     }
