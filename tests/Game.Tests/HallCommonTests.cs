@@ -19,6 +19,13 @@ public class HallCommonTests
         return server;
     }
 
+    /// <summary>The one request of that cid the server got (its printed line can come after the reply is read).</summary>
+    static string Sent(Server server, int cid)
+    {
+        Game.Until(() => server.Received(cid).Length > 0, "request " + cid);
+        return Assert.Single(server.Received(cid));
+    }
+
     static bool Shown(string path) { return Player.Find(path)?.activeInHierarchy == true; }
 
     // ---- broadcasts
@@ -33,7 +40,7 @@ public class HallCommonTests
             Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hello all");
             Player.Click("UIRoot/SendBroadcastWidget/btnSend");
             Game.Until(() => Game.Label("UIRoot/_UIContainer/bottom/user_info/labGoldCoins").text == "400", "the reply");
-            Assert.Equal("{\"msg\":\"hello all\"}", Assert.Single(server.Received(1002)));
+            Assert.Equal("{\"msg\":\"hello all\"}", Sent(server, 1002));
             Assert.Equal("", Player.Find("UIRoot/SendBroadcastWidget/broadcast_text").GetComponent<UIInput>().value);
             Assert.Equal(1, SYNEVAN.AssetsInfo.getInstance().getpropNum(3));
         }
@@ -108,7 +115,7 @@ public class HallCommonTests
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
             Game.Until(() => Shown(Tip), "the thanks");
             Assert.Equal("反馈成功，谢谢您的参与，我们将更努力做得更好！", Game.Label(Tip).text);
-            string sent = Assert.Single(server.Received(1004));
+            string sent = Sent(server, 1004);
             Assert.Contains("\"contact\":\"qq 123\"", sent);
             Assert.Contains("\"content\":\"more tables\"", sent);
             Assert.Equal("", Player.Find("UIRoot/FeedbackWidget/inputSuggest").GetComponent<UIInput>().value);
@@ -130,7 +137,7 @@ public class HallCommonTests
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
             Game.Until(() => Shown(Tip), "the failure");
             Assert.Equal("网络异常，请稍候再试！", Game.Label(Tip).text);
-            Assert.Single(server.Received(1004));
+            Sent(server, 1004);
             Assert.Equal("slow", Player.Find("UIRoot/FeedbackWidget/inputSuggest").GetComponent<UIInput>().value);
         }
     }
@@ -184,7 +191,7 @@ public class HallCommonTests
 
             Player.Click(Likes + "btnLike");
             Game.Until(() => Game.Label(Likes + "labLikeNum").text == "6", "the like");
-            string like = Assert.Single(server.Received(10101));
+            string like = Sent(server, 10101);
             Assert.Contains("\"flag\":1", like);
             Assert.Contains("\"id\":7", like);
             Assert.False(Player.Find(Likes + "btnDisLike").GetComponent<UIButton>().isEnabled);
