@@ -78,6 +78,9 @@ public static class Game
         Assert.True(Player.WaitUntil(condition, seconds), "timed out waiting for " + what + "\n" + Player.Dump());
     }
 
+    /// <summary>The path that Player.Find takes to this object.</summary>
+    public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
     public static UILabel Label(string path) { return Player.Find(path)?.GetComponent<UILabel>(); }
 }
 
