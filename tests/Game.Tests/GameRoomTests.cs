@@ -111,12 +111,12 @@ public class GameRoomTests
             Hall(server);
             Player.Open("RoomWidgetScript");
             Player.Click("UIRoot/room_widget/bg/midLevel/btn_4");
-            Game.Until(() => Game.Label("UIRoot/joinGame/rechargeConfirmWidget/widget/content")?.text.Length > 0, "the recharge offer");
-            Assert.Equal("你的金币不足该场最低限制2万", Game.Label("UIRoot/joinGame/rechargeConfirmWidget/widget/content").text);
-            Assert.Equal("[b]快速开始[-]", Game.Label("UIRoot/joinGame/rechargeConfirmWidget/widget/cancle/text").text);
+            Game.Until(() => Game.Label("islandRoot/islandTexture/rechargeConfirmWidget/widget/content")?.text.Length > 0, "the recharge offer");
+            Assert.Equal("你的金币不足该场最低限制2万", Game.Label("islandRoot/islandTexture/rechargeConfirmWidget/widget/content").text);
+            Assert.Equal("[b]快速开始[-]", Game.Label("islandRoot/islandTexture/rechargeConfirmWidget/widget/cancle/text").text);
 
             server.SetReplies(Replies((10000, """[{"code":-95,"param":"500000"}]""")));
-            Player.Click("UIRoot/joinGame/rechargeConfirmWidget/widget/cancle");
+            Player.Click("islandRoot/islandTexture/rechargeConfirmWidget/widget/cancle");
             Game.Until(() => Game.Label("UIRoot/ConfirmWidget/panel/widget/content")?.text.Length > 0, "the too-rich query");
             Assert.Equal("{\"roomtype\":0}", Sent(server, 10000, 2)[1]);
             Assert.Contains("超出入场限制50万", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);

@@ -230,6 +230,25 @@ public class HallCommonTests
         }
     }
 
+    // ---- little helper
+
+    [Fact]
+    public void TheLittleHelperStartsAPrimaryRoomOrCloses()
+    {
+        using (var server = Hall())
+        {
+            WidgetMgr.getInstance().showLittleHelperWidget();
+            Player.Wait(0.1f);
+            Player.Click("UIRoot/littleHelperWidget/mash");
+            Assert.False(Shown("UIRoot/littleHelperWidget"));
+
+            WidgetMgr.getInstance().showLittleHelperWidget();
+            Player.Wait(0.1f);
+            Player.Click("UIRoot/littleHelperWidget/btnStartGame");
+            Assert.Equal("{\"roomtype\":3}", Sent(server, 10000));
+        }
+    }
+
     // ---- shared dialogs
 
     [Fact]
