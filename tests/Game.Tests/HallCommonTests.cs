@@ -26,6 +26,8 @@ public class HallCommonTests
         return Assert.Single(server.Received(cid));
     }
 
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
     static bool Shown(string path) { return Player.Find(path)?.activeInHierarchy == true; }
 
     // ---- broadcasts
@@ -249,6 +251,24 @@ public class HallCommonTests
         }
     }
 
+    // ---- customer service
+
+    [Fact]
+    public void CustomServiceOpensTheChatWithTheService()
+    {
+        using (var server = Hall())
+        {
+            Player.Open("CustomServiceItem");
+            Player.Click("UIRoot/CustomServiceItem/btnContact");
+            Assert.True(Shown("UIRoot/chatWidget/bottom/inputMsg"));
+            Player.Type("UIRoot/chatWidget/bottom/inputMsg", "help");
+            Player.Click("UIRoot/chatWidget/bottom/btnSend");
+            string sent = Sent(server, 2004);
+            Assert.Contains("\"fuid\":0", sent);
+            Assert.Contains("\"content\":\"help\"", sent);
+        }
+    }
+
     // ---- shared dialogs
 
     [Fact]
@@ -279,23 +299,24 @@ public class HallCommonTests
         using (var server = Hall())
         {
             var tips = Player.Open("TipsScript").GetComponent<TipsScript>();
+            string at = PathOf(tips.transform);
             string answer = "";
             tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
-            Assert.Equal("[582100]Buy it?[-]", Game.Label("UIRoot/TipsScript/confirm/Label").text);
-            Assert.False(Shown("UIRoot/TipsScript/alert"));
-            Player.Click("UIRoot/TipsScript/confirm/cancle");
-            Assert.False(Shown("UIRoot/TipsScript"));
+            Assert.Equal("[582100]Buy it?[-]", Game.Label(at + "/confirm/Label").text);
+            Assert.False(Shown(at + "/alert"));
+            Player.Click(at + "/confirm/cancle");
+            Assert.False(Shown(at));
             tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
-            Player.Click("UIRoot/TipsScript/confirm/yes");
+            Player.Click(at + "/confirm/yes");
             Assert.Equal("True42", answer);
-            Assert.False(Shown("UIRoot/TipsScript"));
+            Assert.False(Shown(at));
 
             tips.show("Done", "OK", () => answer = "closed");
-            Assert.True(Shown("UIRoot/TipsScript/alert") && !Shown("UIRoot/TipsScript/confirm"));
-            Assert.Equal("OK", Game.Label("UIRoot/TipsScript/alert/widget/ok/Label").text);
-            Player.Click("UIRoot/TipsScript/alert/widget/ok");
+            Assert.True(Shown(at + "/alert") && !Shown(at + "/confirm"));
+            Assert.Equal("OK", Game.Label(at + "/alert/widget/ok/Label").text);
+            Player.Click(at + "/alert/widget/ok");
             Assert.Equal("closed", answer);
-            Assert.False(Shown("UIRoot/TipsScript"));
+            Assert.False(Shown(at));
         }
     }
 
