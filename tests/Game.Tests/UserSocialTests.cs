@@ -490,4 +490,154 @@ public class UserSocialTests
             Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2002[-]", "Bob's info");
         }
     }
+
+    // ---- the older versions of the user's screens
+
+    [Fact]
+    public void TheUserInfoScreenShowsThePlayerAndAsksBeforeDeletingHim()
+    {
+        const string User = "UIRoot/UserInfoWidget/";
+        using (var server = Hall(",\"3014\":[" + Bob() + "],\"2003\":[{\"code\":1,\"fuid\":0}]"))
+        {
+            GameObject widget = Player.Open("SYNEVAN.UserInfoWidget");
+            Game.Until(() => Text(User + "info_bg/uidV") == "2002", "the player");
+            Assert.Equal("[ff0000]Bob[-]", Text(User + "info_bg/user_name"));
+            Assert.Equal("75%(3胜/1负)", Text(User + "info_bg/recordV"));
+            Assert.Equal("level_vip2", Player.Find(User + "info_bg/user_level").GetComponent<UISprite>().spriteName);
+            Assert.Equal("poker_2", Player.Find(User + "info_bg/poker2").GetComponent<UISprite>().spriteName);
+            Assert.Equal("礼物数量:3", Text(User + "gift_list/num_bg/numV"));
+            Assert.Equal("1", Text(User + "gift_list/Scroll View/gifts/gift3/num"));
+
+            widget.SendMessage("deleteFriend");
+            Game.Until(() => Shown(User + "deleteConfirmWidget"), "the question");
+            Assert.Contains("您确定要删除好友", Text(User + "deleteConfirmWidget/content"));
+            Assert.Equal("删除好友失败", TipOf(() => Player.Find(User + "deleteConfirmWidget").SendMessage("ok")));
+            Assert.Contains("\"fuid\":0", Assert.Single(server.Received(2003)));
+            Assert.False(Shown(User + "deleteConfirmWidget"));
+        }
+    }
+
+    [Fact]
+    public void TheUserDetailsShowTheUsersOwnInfoAndFollowItsChanges()
+    {
+        const string Base = "UIRoot/UserDetailMgr/listRight/base_info/";
+        using (var server = Hall("", Me))
+        {
+            Player.Open("SYNEVAN.UserDetailMgr");
+            Assert.Equal("[fff100]500[-]", Text(Base + "gold_coins"));
+            Assert.Equal("男生", Text(Base + "sex_value"));
+            Assert.Equal("qq 1", Text(Base + "contactV"));
+            Assert.Equal("L2", Text(Base + "game_leveV"));
+            Assert.Equal("60%(12胜/8负)", Text(Base + "game_recordV"));
+            Assert.Equal("level_vip5", Player.Find(Base + "vip_bg/vip_levelV").GetComponent<UISprite>().spriteName);
+            Assert.False(Player.Find(Base + "vip_bg/become_vip").activeSelf);
+            Assert.Equal("poker_5", Player.Find(Base + "max_cardV/card2").GetComponent<UISprite>().spriteName);
+            Assert.Equal("1001", Text(Base + "uidV"));
+
+            SYNEVAN.UserInfo.getInstance().modifyUserInfo(0, "new words", "qq 2", "City", "1990-05-06", 36);
+            Player.Wait(0.1f);
+            Assert.Equal("女生", Text(Base + "sex_value"));
+            Assert.Equal("new words", Text(Base + "commentV"));
+        }
+    }
+
+    [Fact]
+    public void TheOlderDetailsScreenSendsTheSwitchedSexAndSaysWhatTheServerAnswered()
+    {
+        const string Modify = "UIRoot/ModifyUserInfo/";
+        using (var server = Hall(",\"3001\":[{\"code\":-1005}]", Me))
+        {
+            GameObject widget = Player.Open("SYNEVAN.ModifyUserInfo");
+            Assert.Equal("hello", Text(Modify + "comment"));
+            Assert.Equal("男生", Text(Modify + "sex/sexName"));
+            Game.Label(Modify + "comment").text = "bad word";
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => widget.SendMessage("submitUseInfo")));
+            Assert.True(widget.activeSelf);
+
+            server.SetReplies(Replies(",\"3001\":[{\"code\":1}]", Me));
+            Player.Find(Modify + "sex").GetComponent<SYNEVAN.SexSwitch>().SwitchSex();
+            Assert.Equal("sex_girl", Player.Find(Modify + "sex/sexIcon").GetComponent<UISprite>().spriteName);
+            Game.Label(Modify + "comment").text = "good day";
+            Assert.Equal("修改成功", TipOf(() => widget.SendMessage("submitUseInfo")));
+            string sent = server.Received(3001)[1];
+            Assert.Contains("\"sex\":0", sent);
+            Assert.Contains("\"comment\":\"good day\"", sent);
+            Assert.Contains("\"nickname\":\"Alice\"", sent);
+            Assert.False(widget.activeSelf);
+            Assert.False(SYNEVAN.UserInfo.getInstance().isBoy());
+            Assert.Equal("good day", SYNEVAN.UserInfo.getInstance().getComment());
+        }
+    }
+
+    // ---- mail
+
+    const string Mails = ",\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"code\":1,\"results\":["
+        + "{\"id\":11,\"content\":\"Welcome\",\"items\":\"\",\"state\":0,\"sendtime\":\"2026-12-01 10:00:00\"},"
+        + "{\"id\":12,\"content\":\"A gift\",\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\",\"state\":1,\"sendtime\":\"2026-12-02 10:00:00\"}]}}]";
+
+    /// <summary>The hall, with two mails pushed (after the hall starts its pushes) and kept.</summary>
+    static Server MailHall(string replies)
+    {
+        Server server = Hall(Mails + replies);
+        Game.Until(() => server.Received(2013).Length == 1, "the mails kept");
+        Player.Wait(0.1f);
+        return server;
+    }
+
+    [Fact]
+    public void MailIsShownFromTheDatabaseItsGiftTakenAndWhatIsLeftIsThereAfterTheGameStartsAgain()
+    {
+        const string Box = "UIRoot/MyMessageWidgetScript/";
+        const string List = Box + "widget/ctx/Scroll View/Container";
+        string news = "{\"cid\":100,\"data\":{\"code\":1,\"results\":[{\"id\":13,\"content\":\"News\",\"state\":0}]}}";
+        using (var server = MailHall(",\"2014\":[{\"code\":1,\"id\":12,\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\","
+            + "\"user\":{\"gold\":600}}," + news + "]"))
+        {
+            Player.Open("MyMessageWidgetScript");
+            Player.Open("MyMessageReciver");
+            Player.Find(Box).SendMessage("showMessageView");
+            Assert.Equal(new[] { "A gift", "Welcome" }, Items(List));
+            Transform gift = Player.Find(List).transform.GetChild(0);
+            Assert.True(Get(gift, "getBtn").gameObject.activeSelf);
+            Assert.False(Get(gift, "delBtn").gameObject.activeSelf);
+
+            gift.SendMessage("Click_Get_Reward");
+            Game.Until(() => Items(List).Length == 2 && Items(List).Contains("News"), "the news pushed");
+            Player.Wait(0.1f);
+            // the list places the pushed mail at the top
+            Assert.Equal(new[] { "News", "Welcome" }, Player.Find(List).transform.Cast<Transform>()
+                .OrderByDescending(t => t.localPosition.y).Select(t => t.GetComponent<UILabel>().text));
+            Assert.Equal("{\"msgid\":12}", Assert.Single(server.Received(2014)));
+            Assert.Equal("600", Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+            Assert.True(Shown(Box + "rewardMgr"));
+            Assert.Equal(2, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
+
+            YZSocket.SocketClient.GetInstance().close();
+            Statics.Reset();
+            Player.Start("login");
+            ToHall();
+            Player.Open("MyMessageWidgetScript").SendMessage("showMessageView");
+            Assert.Equal(new[] { "Welcome", "News" }, Items(List));
+        }
+    }
+
+    [Fact]
+    public void TheOldMessageListShowsTheKeptMessagesNewestFirstAndDeletesOne()
+    {
+        const string Grid = "UIRoot/MessageList/grid";
+        using (var server = MailHall(""))
+        {
+            // the scene's list holds its grid, which sorts the messages
+            GameObject grid = Player.Find("UIRoot").transform.Find("MessageList/grid").gameObject;
+            grid.AddComponent<SYNEVAN.MessageSort>();
+            Player.Open("SYNEVAN.MessageList");
+            BetterList<Transform> order = grid.GetComponent<UIGrid>().GetChildList();
+            Assert.Equal(new[] { "A gift", "Welcome" }, Enumerable.Range(0, order.size).Select(i => Get(order[i], "info").GetComponent<UILabel>().text));
+
+            order[0].SendMessage("deleteMessage");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "Welcome" }, Items(Grid, "info"));
+            Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
+        }
+    }
 }

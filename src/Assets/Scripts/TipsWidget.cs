@@ -112,6 +112,8 @@ namespace SYNEVAN
         public void addFriendSuccess() { showTip("添加成功"); }
         public void alreadyFriends() { showTip("此ID已在您的好友列表中。"); }
         public void userNotExist() { showTip("对不起，您查找的用户不存在。"); }
+        public void modifyUserInfoSucceed() { showTip("修改成功"); }
+        public void operaterErrorWords() { showTip("修改失败,不能包含敏感字符!"); }
 
         void closeMessage()
         {

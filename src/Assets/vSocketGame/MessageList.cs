@@ -28,6 +28,7 @@ namespace SYNEVAN
             if (msgInfo == null)
             {
                 msgInfo = MessageInfo.getInstance();
+                msgInfo.initMessageList();
             }
         }
 

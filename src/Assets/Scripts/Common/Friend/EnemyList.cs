@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Common.Utility;
 using YZSocket;
 using LitJson;
 using UnityEngine;

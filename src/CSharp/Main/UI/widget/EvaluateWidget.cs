@@ -1,4 +1,5 @@
 using UnityEngine;
+using Common.Utility;
 using YZSocket;
 using System.Collections.Generic;
 using System.Collections;
