@@ -147,6 +147,8 @@ public class UserSocialTests
             Assert.Contains("\"fuid\":2002", sent);
             Assert.Contains("\"content\":\"hello Bob\"", sent);
             Assert.Equal("", Player.Find(Chat + "bottom/inputMsg").GetComponent<UIInput>().value);
+            Player.Click(Chat + "Scroll View/Table/" + Player.Find(Chat + "Scroll View/Table").transform.GetChild(1).name + "/Texture");
+            Game.Until(() => server.Received(3014).Length == 2 && Shown(Info), "Bob's info from his line");
 
             // the player starts again on the same data folder: the lines come from the database
             YZSocket.SocketClient.GetInstance().close();
@@ -189,10 +191,13 @@ public class UserSocialTests
         + "\"online\":2,\"roomname\":\"Room A\",\"roomuser\":3},{\"fuid\":2003,\"nickname\":\"Cat\",\"online\":0}]}]";
 
     [Fact]
-    public void TheFriendListShowsAPageOfFriendsAndTurnsToTheNext()
+    public void TheFriendListShowsAPageOfFriendsWithTheirPicturesAndTurnsToTheNext()
     {
-        using (var server = Hall(FriendPage1))
+        using (var server = Hall())
         {
+            server.SetReplies(Replies(FriendPage1.Replace("\"Room A\",", "\"Room A\",\"img\":\"http://" + server.Address + "/face/bob.png\",")).TrimEnd('}')
+                + "},\"http\":{\"/face/bob.png\":\"png\"}}");
+            System.IO.Directory.CreateDirectory(YZSocket.Constant.getFaceDir());
             Player.Open("SYNEVAN.FriendList");
             Game.Until(() => Items(Friends + "Scroll View/Grid", "labName").Length == 2, "the friends");
             Assert.Equal(new[] { "[ff0000]Bob[-]", "[ffffff]Cat[-]" }, Items(Friends + "Scroll View/Grid", "labName"));
@@ -200,6 +205,10 @@ public class UserSocialTests
             Assert.Equal(1, Count(Friends + "Scroll View/Grid", "btnJoinGame"));
             Assert.Contains("\"pi\":1", Assert.Single(server.Received(2001)));
             Assert.False(Player.Find(Friends + "prev_page").GetComponent<UIButton>().isEnabled);
+            // Bob's picture is fetched, kept in the face folder and shown in place of the default one
+            Texture bob = null;
+            Game.Until(() => (bob = Get(Player.Find(Friends + "Scroll View/Grid").transform.GetChild(1), "texIcon").GetComponent<UITexture>().mainTexture).name != "user_0", "Bob's picture");
+            Assert.True(System.IO.File.Exists(YZSocket.Constant.getFaceDir() + "user_bob.png"));
 
             server.SetReplies(Replies(",\"2001\":[{\"code\":1,\"tp\":2,\"results\":[{\"fuid\":2004,\"nickname\":\"Dan\",\"online\":1}]}]"));
             Player.Click(Friends + "next_page");
