@@ -34,6 +34,7 @@ public static class Player
     static void BuildScene(string scene)
     {
         var roots = new List<GameObject>();
+        EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
             string[] parts = words[1].Split('/');
@@ -55,6 +56,7 @@ public static class Player
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
             }
         }
+        EngineLoop.EndSceneObjects();
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
     }

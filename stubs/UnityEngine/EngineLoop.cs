@@ -100,6 +100,11 @@ namespace UnityEngine
         /// <summary>Builds the root objects of a scene by name; set by the player.</summary>
         public static Action<string> SceneBuilder;
 
+        /// <summary>The player makes a scene's objects between these: the scripts' Inspector fields are filled at the end,
+        /// when the scene's objects of every line are there.</summary>
+        public static void BeginSceneObjects() { Inspector.BeginScene(); }
+        public static void EndSceneObjects() { Inspector.EndScene(); }
+
         public static IEnumerable<GameObject> Roots { get { return roots.ToArray(); } }
 
         public static IEnumerable<GameObject> AllObjects()

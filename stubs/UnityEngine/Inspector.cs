@@ -32,6 +32,25 @@ namespace UnityEngine
             return t.children.FirstOrDefault(c => c.name == name);
         }
 
+        /// <summary>The scripts added while a scene's objects are made: their fields are filled once every object of the
+        /// scene is there (as the scene file holds them all at once), so that they find the scene's objects.</summary>
+        static List<MonoBehaviour> waiting;
+
+        internal static void FillOrWait(MonoBehaviour mb)
+        {
+            if (waiting != null) waiting.Add(mb);
+            else Fill(mb);
+        }
+
+        internal static void BeginScene() { waiting = new List<MonoBehaviour>(); }
+
+        internal static void EndScene()
+        {
+            List<MonoBehaviour> list = waiting;
+            waiting = null;
+            if (list != null) foreach (MonoBehaviour mb in list) Fill(mb);
+        }
+
         /// <summary>Each null reference field that the Inspector would fill gets an object of the scene.</summary>
         internal static void Fill(MonoBehaviour mb)
         {

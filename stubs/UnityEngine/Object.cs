@@ -168,7 +168,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             Component c = AddComponentQuiet(type);
-            if (c is MonoBehaviour mb) Inspector.Fill(mb);
+            if (c is MonoBehaviour mb) Inspector.FillOrWait(mb);
             if (c is Behaviour b && activeInHierarchy) EngineLoop.Awaken(b);
             return c;
         }

@@ -186,7 +186,7 @@ public class UserSocialTests
 
     // ---- friends
 
-    const string Friends = "UIRoot/playerInfoWidget/friendList/";
+    const string Friends = "UIRoot/friendList/";
     const string FriendPage1 = ",\"2001\":[{\"code\":1,\"tp\":2,\"results\":[{\"fuid\":2002,\"nickname\":\"Bob\",\"color\":\"ff0000\","
         + "\"online\":2,\"roomname\":\"Room A\",\"roomuser\":3},{\"fuid\":2003,\"nickname\":\"Cat\",\"online\":0}]}]";
 
@@ -218,6 +218,13 @@ public class UserSocialTests
             Assert.Contains("\"pi\":2", server.Received(2001)[1]);
             Assert.True(Player.Find(Friends + "prev_page").GetComponent<UIButton>().isEnabled);
             Assert.False(Player.Find(Friends + "next_page").GetComponent<UIButton>().isEnabled);
+
+            // a friend tapped shows his info, as a friend
+            server.SetReplies(Replies(",\"3014\":[" + Bob(",\"friends\":true").Replace("2002", "2004") + "]"));
+            Player.Wait(0.1f);
+            Player.Click(Friends + "Scroll View/Grid/friend_item(Clone)");
+            Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2004[-]", "Dan's info");
+            Assert.True(Shown(Info + "btnDeleteFriend"));
         }
     }
 
@@ -267,9 +274,9 @@ public class UserSocialTests
     // ---- enemies
 
     [Fact]
-    public void TheEnemyListShowsTheEnemiesAndAnEnemyIsForgivenFromHisInfo()
+    public void TheEnemyListShowsTheEnemiesAndAnEnemyForgivenFromHisInfoLeavesIt()
     {
-        const string Enemies = "UIRoot/playerInfoWidget/enemyList/";
+        const string Enemies = "UIRoot/enemyList/";
         using (var server = Hall(",\"2101\":[{\"code\":1,\"results\":[{\"fuid\":2002,\"nickname\":\"Bob\",\"online\":2,"
             + "\"roomname\":\"Room A\",\"roomuser\":3,\"egold\":1500}]}],\"3014\":[" + Bob(",\"enemys\":1") + "],"
             + "\"2102\":[{\"code\":1,\"fuid\":2002}]"))
@@ -280,23 +287,17 @@ public class UserSocialTests
             Assert.Equal("1,500", Items(Enemies + "Scroll View/Grid", "laMoney")[0]);
             Assert.False(Shown(Enemies + "no_enemy_tips"));
             Assert.Contains("\"uid\":1001", Assert.Single(server.Received(2101)));
-            Player.Find(Enemies).SetActive(false);
+            Player.Wait(0.1f);
 
-            server.SetReplies(Replies(",\"2101\":[{\"code\":1,\"results\":[]}],\"3014\":[" + Bob(",\"enemys\":1") + "],"
-                + "\"2102\":[{\"code\":1,\"fuid\":2002}]"));
-            Player.Open("SYNEVAN.EnemyList");
-            Game.Until(() => Shown(Enemies + "no_enemy_tips"), "no enemies");
-            Player.Find(Enemies).SetActive(false);
-            Player.Find("UIRoot/playerInfoWidget").SetActive(false);
-
-            ShowBob();
+            Player.Click(Enemies + "Scroll View/Grid/enemy_item(Clone)");
+            Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2002[-]", "Bob's info");
             Assert.True(Shown(Info + "btnDeleteEnemy"));
             Assert.False(Shown(Info + "btnAddFriend") || Shown(Info + "btnDeleteFriend"));
             Player.Click(Info + "btnDeleteEnemy");
-            Assert.Equal("仇人关系己解除!", TipOf(() => Player.Click(Confirm + "ok")));
+            Assert.Equal("删除仇人成功", TipOf(() => Player.Click(Confirm + "ok")));
             Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2102)));
-            Assert.False(Shown(Info + "btnDeleteEnemy"));
-            Assert.True(Shown(Info + "btnAddFriend"));
+            Assert.False(Shown(Info));
+            Game.Until(() => Shown(Enemies + "no_enemy_tips"), "no enemies left");
         }
     }
 
