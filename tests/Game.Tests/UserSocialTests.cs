@@ -225,6 +225,14 @@ public class UserSocialTests
             Player.Click(Friends + "Scroll View/Grid/friend_item(Clone)");
             Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2004[-]", "Dan's info");
             Assert.True(Shown(Info + "btnDeleteFriend"));
+
+            // the friend panel's manager shows its widget, and a tap hides it where the scene says so
+            var mgr = Player.Open("SYNEVAN.friendMgr").GetComponent<SYNEVAN.friendMgr>();
+            mgr.show();
+            Assert.True(mgr.oWidget.activeSelf);
+            mgr.bHideByClick = true;
+            Player.Click("UIRoot/friendMgr");
+            Assert.False(mgr.oWidget.activeSelf);
         }
     }
 
@@ -397,7 +405,10 @@ public class UserSocialTests
             Assert.Equal("Town", Text(Centre + "labAddr"));
             Assert.Equal("40", Text(Centre + "labPoints"));
             Assert.Equal("L2", Text(Centre + "labGameLevel"));
-            Assert.Equal(1, Player.Find(Centre).GetComponent<SYNEVAN.UserCenterWidget>().gameLevel.arrLevel.Count(s => s.activeSelf));
+            var centre = Player.Find(Centre).GetComponent<SYNEVAN.UserCenterWidget>();
+            Assert.Equal(1, centre.gameLevel.arrLevel.Count(s => s.activeSelf));
+            Assert.Equal("L2", Text(Centre + "labSkillLevel"));
+            Assert.Equal(1, centre.skillLevel.all.Count(s => s.activeSelf) + centre.skillLevel.half.Count(s => s.activeSelf));
             Assert.Equal("60%(12胜/8负)", Text(Centre + "labRecord"));
             Assert.Equal("VIP等级:5", Text(Centre + "labVipLevel"));
             Assert.True(Shown(Centre + "btnVipPriviage"));
@@ -410,6 +421,8 @@ public class UserSocialTests
             Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(5008)));
             Assert.Equal(SYNEVAN.UserInfo.getInstance().getApplicationVersion(),
                 Player.Open("SYNEVAN.UserVersionMgr").GetComponent<UILabel>().text);
+            Player.Open("TopGradeWidget").SendMessage("yes");
+            Assert.False(Shown("UIRoot/TopGradeWidget"));
         }
     }
 
