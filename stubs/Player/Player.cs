@@ -37,7 +37,7 @@ public static class Player
         EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
-            string[] parts = words[1].Split('/');
+            string[] parts = words[1].Replace("%20", " ").Split('/');
             GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
             if (root == null)
             {
@@ -50,6 +50,7 @@ public static class Player
             foreach (string word in words.Skip(2))
             {
                 if (word == "inactive") { go.SetActive(false); continue; }
+                if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
                 if (word.StartsWith("onClick=") && last is MonoBehaviour target)
                 {
