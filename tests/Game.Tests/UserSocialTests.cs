@@ -663,4 +663,63 @@ public class UserSocialTests
             Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
         }
     }
+
+    [Fact]
+    public void EachRankListShowsOnlyItsOwnRankAndLastWeeksWhenAsked()
+    {
+        System.Func<int, string, string> rank = (type, val) => "{\"code\":1,\"ranktype\":" + type + ",\"results\":[{\"uid\":2002,"
+            + "\"nickname\":\"Bob\",\"rank\":1,\"val\":\"" + val + "\",\"familyName\":\"Wolves\",\"familyLevel\":2}]}";
+        using (var server = Hall())
+        {
+            string family = "[ffff00]家族 : [-]" + SYNEVAN.FamilyWidget.getColorName("Wolves", 2);
+            foreach (var (type, desc, n, val) in new[] { ("SYNEVAN.WealthList", "金币 : 5000", 1, "5000"), ("SYNEVAN.charmList", "本周魅力 : 20", 2, "20"),
+                ("SYNEVAN.EarningList", "本周赢取金币 : 300", 3, "300"), ("SYNEVAN.RecorderList", "总魅力值 : 40", 6, "40") })
+            {
+                // a refusal and another list's rank come first: the list keeps only its own
+                server.SetReplies(Replies(",\"5004\":[{\"code\":-208}," + rank(n == 1 ? 2 : 1, "1") + "," + rank(n, val) + "]"));
+                string grid = "UIRoot/" + type.Substring(8) + "/grid";
+                Player.Open(type);
+                Game.Until(() => Items(grid, "labelDesc").Length == 1, type);
+                Player.Wait(0.1f);
+                Assert.Equal(new[] { desc }, Items(grid, "labelDesc"));
+                Assert.Equal(new[] { family }, Items(grid, "labelDescEx"));
+            }
+            Assert.Equal(4, server.Received(5004).Length);
+
+            server.SetReplies(Replies(",\"5004\":[" + rank(2, "20") + "]"));
+            Player.Find("UIRoot/charmList").SendMessage("OnValueChange", false);
+            Game.Until(() => Items("UIRoot/charmList/grid", "labelDesc").SequenceEqual(new[] { "上周魅力 : 20" }), "last week's charm");
+            Assert.Contains("\"week\":-1", server.Received(5004)[4]);
+        }
+    }
+
+    [Fact]
+    public void TheMailWidgetShowsKeptAndPushedMailTakesTheGoodsAndDeletes()
+    {
+        const string Table = "UIRoot/MessageWidget/list/Scroll View/Table";
+        string news = "{\"cid\":100,\"data\":{\"code\":1,\"results\":[{\"id\":13,\"content\":\"News\",\"state\":0,\"sendtime\":\"2026-12-03 10:00:00\"}]}}";
+        using (var server = MailHall(",\"2014\":[{\"code\":1,\"id\":12,\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\"}," + news + "]"))
+        {
+            // the scene's item templates and the reward screen wait inactive
+            foreach (string item in new[] { "MessageWidget/list/Scroll View/content_item", "MessageWidget/list/Scroll View/good_item",
+                "MessageWidget/list/Scroll View/goto_item", "reward_get_widget" })
+                Player.Find("UIRoot").transform.Find(item).gameObject.SetActive(false);
+            Player.Open("SYNEVAN.MessageWidget");
+            Assert.Equal(new[] { "[6f2700]A gift[-]", "[6f2700]Welcome[-]" }, Items(Table, "content"));
+            Assert.Equal(1, Player.Find(Table + "/12/Grid").transform.childCount);
+            Assert.False(Shown("UIRoot/MessageWidget/list/no_message_tips"));
+
+            Player.Click(Table + "/12/btnGet");
+            Game.Until(() => Items(Table, "content").Contains("[6f2700]News[-]"), "the news pushed");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "[6f2700]Welcome[-]", "[6f2700]News[-]" }, Items(Table, "content"));
+            Assert.Equal("{\"msgid\":\"12\"}", Assert.Single(server.Received(2014)));
+            Assert.Equal("100金币", Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
+
+            Player.Click(Table + "/11/btnDelete");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "[6f2700]News[-]" }, Items(Table, "content"));
+            Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
+        }
+    }
 }
