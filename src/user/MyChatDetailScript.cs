@@ -274,7 +274,6 @@ public class MyChatDetailScript : AbstractNetCallback
 			}
 		}
 		refreshList();
-		Extends.setTipsState(TipsID.kChatMessage, NewTipsEvent.kFriendTips, 0);
 	}
 
 	public void dataCallback(Message msg)
@@ -288,9 +287,5 @@ public class MyChatDetailScript : AbstractNetCallback
 			default:
 				break;
 		}
-	}
-
-	public override void netError()
-	{
 	}
 }

@@ -13,7 +13,7 @@ namespace SYNEVAN
 		/// <summary>
 		/// 每个聊天对象读出的最近记录数
 		/// </summary>
-		public const int CHAT_LIMIT = 20;
+		private const int CHAT_LIMIT = 20;
 
 		public void addChat(MyChatEntity chat)
 		{
