@@ -632,7 +632,7 @@ public class UserSocialTests
                 .OrderByDescending(t => t.localPosition.y).Select(t => t.GetComponent<UILabel>().text));
             Assert.Equal("{\"msgid\":12}", Assert.Single(server.Received(2014)));
             Assert.Equal("600", Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
-            Assert.True(Shown(Box + "rewardMgr"));
+            Assert.True(Shown("UIRoot/reward_get_widget"));
             Assert.Equal(2, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
 
             YZSocket.SocketClient.GetInstance().close();
@@ -700,10 +700,6 @@ public class UserSocialTests
         string news = "{\"cid\":100,\"data\":{\"code\":1,\"results\":[{\"id\":13,\"content\":\"News\",\"state\":0,\"sendtime\":\"2026-12-03 10:00:00\"}]}}";
         using (var server = MailHall(",\"2014\":[{\"code\":1,\"id\":12,\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\"}," + news + "]"))
         {
-            // the scene's item templates and the reward screen wait inactive
-            foreach (string item in new[] { "MessageWidget/list/Scroll View/content_item", "MessageWidget/list/Scroll View/good_item",
-                "MessageWidget/list/Scroll View/goto_item", "reward_get_widget" })
-                Player.Find("UIRoot").transform.Find(item).gameObject.SetActive(false);
             Player.Open("SYNEVAN.MessageWidget");
             Assert.Equal(new[] { "[6f2700]A gift[-]", "[6f2700]Welcome[-]" }, Items(Table, "content"));
             Assert.Equal(1, Player.Find(Table + "/12/Grid").transform.childCount);
