@@ -34,6 +34,7 @@ public static class Player
     static void BuildScene(string scene)
     {
         var roots = new List<GameObject>();
+        EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
             string[] parts = words[1].Replace("%20", " ").Split('/');
@@ -61,6 +62,7 @@ public static class Player
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
             }
         }
+        EngineLoop.EndSceneObjects();
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
     }

@@ -147,6 +147,8 @@ public class UserSocialTests
             Assert.Contains("\"fuid\":2002", sent);
             Assert.Contains("\"content\":\"hello Bob\"", sent);
             Assert.Equal("", Player.Find(Chat + "bottom/inputMsg").GetComponent<UIInput>().value);
+            Player.Click(Chat + "Scroll View/Table/" + Player.Find(Chat + "Scroll View/Table").transform.GetChild(1).name + "/Texture");
+            Game.Until(() => server.Received(3014).Length == 2 && Shown(Info), "Bob's info from his line");
 
             // the player starts again on the same data folder: the lines come from the database
             YZSocket.SocketClient.GetInstance().close();
@@ -184,15 +186,18 @@ public class UserSocialTests
 
     // ---- friends
 
-    const string Friends = "UIRoot/playerInfoWidget/friendList/";
+    const string Friends = "UIRoot/friendList/";
     const string FriendPage1 = ",\"2001\":[{\"code\":1,\"tp\":2,\"results\":[{\"fuid\":2002,\"nickname\":\"Bob\",\"color\":\"ff0000\","
         + "\"online\":2,\"roomname\":\"Room A\",\"roomuser\":3},{\"fuid\":2003,\"nickname\":\"Cat\",\"online\":0}]}]";
 
     [Fact]
-    public void TheFriendListShowsAPageOfFriendsAndTurnsToTheNext()
+    public void TheFriendListShowsAPageOfFriendsWithTheirPicturesAndTurnsToTheNext()
     {
-        using (var server = Hall(FriendPage1))
+        using (var server = Hall())
         {
+            server.SetReplies(Replies(FriendPage1.Replace("\"Room A\",", "\"Room A\",\"img\":\"http://" + server.Address + "/face/bob.png\",")).TrimEnd('}')
+                + "},\"http\":{\"/face/bob.png\":\"png\"}}");
+            System.IO.Directory.CreateDirectory(YZSocket.Constant.getFaceDir());
             Player.Open("SYNEVAN.FriendList");
             Game.Until(() => Items(Friends + "Scroll View/Grid", "labName").Length == 2, "the friends");
             Assert.Equal(new[] { "[ff0000]Bob[-]", "[ffffff]Cat[-]" }, Items(Friends + "Scroll View/Grid", "labName"));
@@ -200,6 +205,10 @@ public class UserSocialTests
             Assert.Equal(1, Count(Friends + "Scroll View/Grid", "btnJoinGame"));
             Assert.Contains("\"pi\":1", Assert.Single(server.Received(2001)));
             Assert.False(Player.Find(Friends + "prev_page").GetComponent<UIButton>().isEnabled);
+            // Bob's picture is fetched, kept in the face folder and shown in place of the default one
+            Texture bob = null;
+            Game.Until(() => (bob = Get(Player.Find(Friends + "Scroll View/Grid").transform.GetChild(1), "texIcon").GetComponent<UITexture>().mainTexture).name != "user_0", "Bob's picture");
+            Assert.True(System.IO.File.Exists(YZSocket.Constant.getFaceDir() + "user_bob.png"));
 
             server.SetReplies(Replies(",\"2001\":[{\"code\":1,\"tp\":2,\"results\":[{\"fuid\":2004,\"nickname\":\"Dan\",\"online\":1}]}]"));
             Player.Click(Friends + "next_page");
@@ -209,6 +218,21 @@ public class UserSocialTests
             Assert.Contains("\"pi\":2", server.Received(2001)[1]);
             Assert.True(Player.Find(Friends + "prev_page").GetComponent<UIButton>().isEnabled);
             Assert.False(Player.Find(Friends + "next_page").GetComponent<UIButton>().isEnabled);
+
+            // a friend tapped shows his info, as a friend
+            server.SetReplies(Replies(",\"3014\":[" + Bob(",\"friends\":true").Replace("2002", "2004") + "]"));
+            Player.Wait(0.1f);
+            Player.Click(Friends + "Scroll View/Grid/friend_item(Clone)");
+            Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2004[-]", "Dan's info");
+            Assert.True(Shown(Info + "btnDeleteFriend"));
+
+            // the friend panel's manager shows its widget, and a tap hides it where the scene says so
+            var mgr = Player.Open("SYNEVAN.friendMgr").GetComponent<SYNEVAN.friendMgr>();
+            mgr.show();
+            Assert.True(mgr.oWidget.activeSelf);
+            mgr.bHideByClick = true;
+            Player.Click("UIRoot/friendMgr");
+            Assert.False(mgr.oWidget.activeSelf);
         }
     }
 
@@ -258,9 +282,9 @@ public class UserSocialTests
     // ---- enemies
 
     [Fact]
-    public void TheEnemyListShowsTheEnemiesAndAnEnemyIsForgivenFromHisInfo()
+    public void TheEnemyListShowsTheEnemiesAndAnEnemyForgivenFromHisInfoLeavesIt()
     {
-        const string Enemies = "UIRoot/playerInfoWidget/enemyList/";
+        const string Enemies = "UIRoot/enemyList/";
         using (var server = Hall(",\"2101\":[{\"code\":1,\"results\":[{\"fuid\":2002,\"nickname\":\"Bob\",\"online\":2,"
             + "\"roomname\":\"Room A\",\"roomuser\":3,\"egold\":1500}]}],\"3014\":[" + Bob(",\"enemys\":1") + "],"
             + "\"2102\":[{\"code\":1,\"fuid\":2002}]"))
@@ -271,23 +295,17 @@ public class UserSocialTests
             Assert.Equal("1,500", Items(Enemies + "Scroll View/Grid", "laMoney")[0]);
             Assert.False(Shown(Enemies + "no_enemy_tips"));
             Assert.Contains("\"uid\":1001", Assert.Single(server.Received(2101)));
-            Player.Find(Enemies).SetActive(false);
+            Player.Wait(0.1f);
 
-            server.SetReplies(Replies(",\"2101\":[{\"code\":1,\"results\":[]}],\"3014\":[" + Bob(",\"enemys\":1") + "],"
-                + "\"2102\":[{\"code\":1,\"fuid\":2002}]"));
-            Player.Open("SYNEVAN.EnemyList");
-            Game.Until(() => Shown(Enemies + "no_enemy_tips"), "no enemies");
-            Player.Find(Enemies).SetActive(false);
-            Player.Find("UIRoot/playerInfoWidget").SetActive(false);
-
-            ShowBob();
+            Player.Click(Enemies + "Scroll View/Grid/enemy_item(Clone)");
+            Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2002[-]", "Bob's info");
             Assert.True(Shown(Info + "btnDeleteEnemy"));
             Assert.False(Shown(Info + "btnAddFriend") || Shown(Info + "btnDeleteFriend"));
             Player.Click(Info + "btnDeleteEnemy");
-            Assert.Equal("仇人关系己解除!", TipOf(() => Player.Click(Confirm + "ok")));
+            Assert.Equal("删除仇人成功", TipOf(() => Player.Click(Confirm + "ok")));
             Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2102)));
-            Assert.False(Shown(Info + "btnDeleteEnemy"));
-            Assert.True(Shown(Info + "btnAddFriend"));
+            Assert.False(Shown(Info));
+            Game.Until(() => Shown(Enemies + "no_enemy_tips"), "no enemies left");
         }
     }
 
@@ -387,7 +405,10 @@ public class UserSocialTests
             Assert.Equal("Town", Text(Centre + "labAddr"));
             Assert.Equal("40", Text(Centre + "labPoints"));
             Assert.Equal("L2", Text(Centre + "labGameLevel"));
-            Assert.Equal(1, Player.Find(Centre).GetComponent<SYNEVAN.UserCenterWidget>().gameLevel.arrLevel.Count(s => s.activeSelf));
+            var centre = Player.Find(Centre).GetComponent<SYNEVAN.UserCenterWidget>();
+            Assert.Equal(1, centre.gameLevel.arrLevel.Count(s => s.activeSelf));
+            Assert.Equal("L2", Text(Centre + "labSkillLevel"));
+            Assert.Equal(1, centre.skillLevel.all.Count(s => s.activeSelf) + centre.skillLevel.half.Count(s => s.activeSelf));
             Assert.Equal("60%(12胜/8负)", Text(Centre + "labRecord"));
             Assert.Equal("VIP等级:5", Text(Centre + "labVipLevel"));
             Assert.True(Shown(Centre + "btnVipPriviage"));
@@ -400,6 +421,8 @@ public class UserSocialTests
             Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(5008)));
             Assert.Equal(SYNEVAN.UserInfo.getInstance().getApplicationVersion(),
                 Player.Open("SYNEVAN.UserVersionMgr").GetComponent<UILabel>().text);
+            Player.Open("TopGradeWidget").SendMessage("yes");
+            Assert.False(Shown("UIRoot/TopGradeWidget"));
         }
     }
 
@@ -488,6 +511,211 @@ public class UserSocialTests
 
             order[1].SendMessage("OnClick");
             Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2002[-]", "Bob's info");
+        }
+    }
+
+    // ---- the older versions of the user's screens
+
+    [Fact]
+    public void TheUserInfoScreenShowsThePlayerAndAsksBeforeDeletingHim()
+    {
+        const string User = "UIRoot/UserInfoWidget/";
+        using (var server = Hall(",\"3014\":[" + Bob() + "],\"2003\":[{\"code\":1,\"fuid\":0}]"))
+        {
+            GameObject widget = Player.Open("SYNEVAN.UserInfoWidget");
+            Game.Until(() => Text(User + "info_bg/uidV") == "2002", "the player");
+            Assert.Equal("[ff0000]Bob[-]", Text(User + "info_bg/user_name"));
+            Assert.Equal("75%(3胜/1负)", Text(User + "info_bg/recordV"));
+            Assert.Equal("level_vip2", Player.Find(User + "info_bg/user_level").GetComponent<UISprite>().spriteName);
+            Assert.Equal("poker_2", Player.Find(User + "info_bg/poker2").GetComponent<UISprite>().spriteName);
+            Assert.Equal("礼物数量:3", Text(User + "gift_list/num_bg/numV"));
+            Assert.Equal("1", Text(User + "gift_list/Scroll View/gifts/gift3/num"));
+
+            widget.SendMessage("deleteFriend");
+            Game.Until(() => Shown(User + "deleteConfirmWidget"), "the question");
+            Assert.Contains("您确定要删除好友", Text(User + "deleteConfirmWidget/content"));
+            Assert.Equal("删除好友失败", TipOf(() => Player.Find(User + "deleteConfirmWidget").SendMessage("ok")));
+            Assert.Contains("\"fuid\":0", Assert.Single(server.Received(2003)));
+            Assert.False(Shown(User + "deleteConfirmWidget"));
+        }
+    }
+
+    [Fact]
+    public void TheUserDetailsShowTheUsersOwnInfoAndFollowItsChanges()
+    {
+        const string Base = "UIRoot/UserDetailMgr/listRight/base_info/";
+        using (var server = Hall("", Me))
+        {
+            Player.Open("SYNEVAN.UserDetailMgr");
+            Assert.Equal("[fff100]500[-]", Text(Base + "gold_coins"));
+            Assert.Equal("男生", Text(Base + "sex_value"));
+            Assert.Equal("qq 1", Text(Base + "contactV"));
+            Assert.Equal("L2", Text(Base + "game_leveV"));
+            Assert.Equal("60%(12胜/8负)", Text(Base + "game_recordV"));
+            Assert.Equal("level_vip5", Player.Find(Base + "vip_bg/vip_levelV").GetComponent<UISprite>().spriteName);
+            Assert.False(Player.Find(Base + "vip_bg/become_vip").activeSelf);
+            Assert.Equal("poker_5", Player.Find(Base + "max_cardV/card2").GetComponent<UISprite>().spriteName);
+            Assert.Equal("1001", Text(Base + "uidV"));
+
+            SYNEVAN.UserInfo.getInstance().modifyUserInfo(0, "new words", "qq 2", "City", "1990-05-06", 36);
+            Player.Wait(0.1f);
+            Assert.Equal("女生", Text(Base + "sex_value"));
+            Assert.Equal("new words", Text(Base + "commentV"));
+        }
+    }
+
+    [Fact]
+    public void TheOlderDetailsScreenSendsTheSwitchedSexAndSaysWhatTheServerAnswered()
+    {
+        const string Modify = "UIRoot/ModifyUserInfo/";
+        using (var server = Hall(",\"3001\":[{\"code\":-1005}]", Me))
+        {
+            GameObject widget = Player.Open("SYNEVAN.ModifyUserInfo");
+            Assert.Equal("hello", Text(Modify + "comment"));
+            Assert.Equal("男生", Text(Modify + "sex/sexName"));
+            Game.Label(Modify + "comment").text = "bad word";
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => widget.SendMessage("submitUseInfo")));
+            Assert.True(widget.activeSelf);
+
+            server.SetReplies(Replies(",\"3001\":[{\"code\":1}]", Me));
+            Player.Find(Modify + "sex").GetComponent<SYNEVAN.SexSwitch>().SwitchSex();
+            Assert.Equal("sex_girl", Player.Find(Modify + "sex/sexIcon").GetComponent<UISprite>().spriteName);
+            Game.Label(Modify + "comment").text = "good day";
+            Assert.Equal("修改成功", TipOf(() => widget.SendMessage("submitUseInfo")));
+            string sent = server.Received(3001)[1];
+            Assert.Contains("\"sex\":0", sent);
+            Assert.Contains("\"comment\":\"good day\"", sent);
+            Assert.Contains("\"nickname\":\"Alice\"", sent);
+            Assert.False(widget.activeSelf);
+            Assert.False(SYNEVAN.UserInfo.getInstance().isBoy());
+            Assert.Equal("good day", SYNEVAN.UserInfo.getInstance().getComment());
+        }
+    }
+
+    // ---- mail
+
+    const string Mails = ",\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"code\":1,\"results\":["
+        + "{\"id\":11,\"content\":\"Welcome\",\"items\":\"\",\"state\":0,\"sendtime\":\"2026-12-01 10:00:00\"},"
+        + "{\"id\":12,\"content\":\"A gift\",\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\",\"state\":1,\"sendtime\":\"2026-12-02 10:00:00\"}]}}]";
+
+    /// <summary>The hall, with two mails pushed (after the hall starts its pushes) and kept.</summary>
+    static Server MailHall(string replies)
+    {
+        Server server = Hall(Mails + replies);
+        Game.Until(() => server.Received(2013).Length == 1, "the mails kept");
+        Player.Wait(0.1f);
+        return server;
+    }
+
+    [Fact]
+    public void MailIsShownFromTheDatabaseItsGiftTakenAndWhatIsLeftIsThereAfterTheGameStartsAgain()
+    {
+        const string Box = "UIRoot/MyMessageWidgetScript/";
+        const string List = Box + "widget/ctx/Scroll View/Container";
+        string news = "{\"cid\":100,\"data\":{\"code\":1,\"results\":[{\"id\":13,\"content\":\"News\",\"state\":0}]}}";
+        using (var server = MailHall(",\"2014\":[{\"code\":1,\"id\":12,\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\","
+            + "\"user\":{\"gold\":600}}," + news + "]"))
+        {
+            Player.Open("MyMessageWidgetScript");
+            Player.Open("MyMessageReciver");
+            Player.Find(Box).SendMessage("showMessageView");
+            Assert.Equal(new[] { "A gift", "Welcome" }, Items(List));
+            Transform gift = Player.Find(List).transform.GetChild(0);
+            Assert.True(Get(gift, "getBtn").gameObject.activeSelf);
+            Assert.False(Get(gift, "delBtn").gameObject.activeSelf);
+
+            gift.SendMessage("Click_Get_Reward");
+            Game.Until(() => Items(List).Length == 2 && Items(List).Contains("News"), "the news pushed");
+            Player.Wait(0.1f);
+            // the list places the pushed mail at the top
+            Assert.Equal(new[] { "News", "Welcome" }, Player.Find(List).transform.Cast<Transform>()
+                .OrderByDescending(t => t.localPosition.y).Select(t => t.GetComponent<UILabel>().text));
+            Assert.Equal("{\"msgid\":12}", Assert.Single(server.Received(2014)));
+            Assert.Equal("600", Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+            Assert.True(Shown("UIRoot/reward_get_widget"));
+            Assert.Equal(2, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
+
+            YZSocket.SocketClient.GetInstance().close();
+            Statics.Reset();
+            Player.Start("login");
+            ToHall();
+            Player.Open("MyMessageWidgetScript").SendMessage("showMessageView");
+            Assert.Equal(new[] { "Welcome", "News" }, Items(List));
+        }
+    }
+
+    [Fact]
+    public void TheOldMessageListShowsTheKeptMessagesNewestFirstAndDeletesOne()
+    {
+        const string Grid = "UIRoot/MessageList/grid";
+        using (var server = MailHall(""))
+        {
+            // the scene's list holds its grid, which sorts the messages
+            GameObject grid = Player.Find("UIRoot").transform.Find("MessageList/grid").gameObject;
+            grid.AddComponent<SYNEVAN.MessageSort>();
+            Player.Open("SYNEVAN.MessageList");
+            BetterList<Transform> order = grid.GetComponent<UIGrid>().GetChildList();
+            Assert.Equal(new[] { "A gift", "Welcome" }, Enumerable.Range(0, order.size).Select(i => Get(order[i], "info").GetComponent<UILabel>().text));
+
+            order[0].SendMessage("deleteMessage");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "Welcome" }, Items(Grid, "info"));
+            Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
+        }
+    }
+
+    [Fact]
+    public void EachRankListShowsOnlyItsOwnRankAndLastWeeksWhenAsked()
+    {
+        System.Func<int, string, string> rank = (type, val) => "{\"code\":1,\"ranktype\":" + type + ",\"results\":[{\"uid\":2002,"
+            + "\"nickname\":\"Bob\",\"rank\":1,\"val\":\"" + val + "\",\"familyName\":\"Wolves\",\"familyLevel\":2}]}";
+        using (var server = Hall())
+        {
+            string family = "[ffff00]家族 : [-]" + SYNEVAN.FamilyWidget.getColorName("Wolves", 2);
+            foreach (var (type, desc, n, val) in new[] { ("SYNEVAN.WealthList", "金币 : 5000", 1, "5000"), ("SYNEVAN.charmList", "本周魅力 : 20", 2, "20"),
+                ("SYNEVAN.EarningList", "本周赢取金币 : 300", 3, "300"), ("SYNEVAN.RecorderList", "总魅力值 : 40", 6, "40") })
+            {
+                // a refusal and another list's rank come first: the list keeps only its own
+                server.SetReplies(Replies(",\"5004\":[{\"code\":-208}," + rank(n == 1 ? 2 : 1, "1") + "," + rank(n, val) + "]"));
+                string grid = "UIRoot/" + type.Substring(8) + "/grid";
+                Player.Open(type);
+                Game.Until(() => Items(grid, "labelDesc").Length == 1, type);
+                Player.Wait(0.1f);
+                Assert.Equal(new[] { desc }, Items(grid, "labelDesc"));
+                Assert.Equal(new[] { family }, Items(grid, "labelDescEx"));
+            }
+            Assert.Equal(4, server.Received(5004).Length);
+
+            server.SetReplies(Replies(",\"5004\":[" + rank(2, "20") + "]"));
+            Player.Find("UIRoot/charmList").SendMessage("OnValueChange", false);
+            Game.Until(() => Items("UIRoot/charmList/grid", "labelDesc").SequenceEqual(new[] { "上周魅力 : 20" }), "last week's charm");
+            Assert.Contains("\"week\":-1", server.Received(5004)[4]);
+        }
+    }
+
+    [Fact]
+    public void TheMailWidgetShowsKeptAndPushedMailTakesTheGoodsAndDeletes()
+    {
+        const string Table = "UIRoot/MessageWidget/list/Scroll View/Table";
+        string news = "{\"cid\":100,\"data\":{\"code\":1,\"results\":[{\"id\":13,\"content\":\"News\",\"state\":0,\"sendtime\":\"2026-12-03 10:00:00\"}]}}";
+        using (var server = MailHall(",\"2014\":[{\"code\":1,\"id\":12,\"items\":\"[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]\"}," + news + "]"))
+        {
+            Player.Open("SYNEVAN.MessageWidget");
+            Assert.Equal(new[] { "[6f2700]A gift[-]", "[6f2700]Welcome[-]" }, Items(Table, "content"));
+            Assert.Equal(1, Player.Find(Table + "/12/Grid").transform.childCount);
+            Assert.False(Shown("UIRoot/MessageWidget/list/no_message_tips"));
+
+            Player.Click(Table + "/12/btnGet");
+            Game.Until(() => Items(Table, "content").Contains("[6f2700]News[-]"), "the news pushed");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "[6f2700]Welcome[-]", "[6f2700]News[-]" }, Items(Table, "content"));
+            Assert.Equal("{\"msgid\":\"12\"}", Assert.Single(server.Received(2014)));
+            Assert.Equal("100金币", Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
+
+            Player.Click(Table + "/11/btnDelete");
+            Player.Wait(0.1f);
+            Assert.Equal(new[] { "[6f2700]News[-]" }, Items(Table, "content"));
+            Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
         }
     }
 }
