@@ -1,0 +1,431 @@
+using System.Linq;
+using SYNEVAN;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Drivers, the driver shop, descriptions and owners, the bullet screen, auctions, gifts and the combo controls.</summary>
+public class DriverAuctionTests
+{
+    /// <summary>The user wears driver 501 (type 3).</summary>
+    const string Login = "\"11000\":[{\"code\":1,\"user\":{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":5000000,\"sex\":1,\"did\":501,\"drivid\":3}}]";
+    const string Jeep = "[ff0000]Jeep[-]", Bike = "[008000]Bike[-]", Ferrari = "[800080]Ferrari[-]";
+
+    /// <summary>Logs in to the hall with these replies besides the login's; the config database holds three driver types and two gifts.</summary>
+    static Server Hall(string replies)
+    {
+        var server = new Server("{\"login\":11000,\"replies\":{" + Login + (replies.Length > 0 ? "," : "") + replies + "}}");
+        Game.Start(server, "login");
+        YZAccessDB.initDBPath(Application.dataPath, Application.persistentDataPath);
+        YZAccessDB.QueryConfig("insert into driver values (9,'Ferrari',3,5,2,-10,-20,-30);"
+            + "insert into driver values (1,'Bike',1,1,1,0,0,0);insert into driver values (3,'Jeep',2,3,1,-5,10,20);"
+            + "insert into gift values (1,'Rose',1000,'gift_rose');insert into gift values (2,'Car',50000,'gift_car');");
+        Game.Until(() => Application.loadedLevelName == "hall", "the hall");
+        Player.Open("SYNEVAN.TipsWidget");
+        Player.Open("SYNEVAN.ConfirmWidget");
+        return server;
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+    static string PathOf(Component c) { return PathOf(c.transform); }
+    /// <summary>A tap on this object (items of a list share their names, so no path tells them apart).</summary>
+    static void Click(Transform t)
+    {
+        t.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Player.Wait(0);
+    }
+    static Transform[] Items(string grid) { return Player.Find(grid).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray(); }
+    static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
+    static bool Shown(Transform t, string path) { return t.Find(path).gameObject.activeInHierarchy; }
+
+    /// <summary>The tip on show, empty when none.</summary>
+    static string Tip()
+    {
+        Transform w = Object.FindObjectOfType<TipsWidget>().transform;
+        return Shown(w, "Panel") ? Text(w, "Panel/widget/text") : "";
+    }
+
+    static Transform ConfirmPanel() { return Object.FindObjectOfType<ConfirmWidget>().transform.Find("panel"); }
+
+    /// <summary>Waits for the confirm box with that text and taps OK (or Cancel).</summary>
+    static void Confirm(string contains, bool ok = true)
+    {
+        Game.Until(() => ConfirmPanel().gameObject.activeSelf && Text(ConfirmPanel(), "widget/content").Contains(contains), "the question " + contains);
+        Click(ConfirmPanel().Find(ok ? "widget/ok" : "widget/cancle"));
+    }
+
+    static void WaitTip(string text) { Game.Until(() => Tip() == text, "the tip " + text); }
+
+    // ---- my drivers ----
+
+    const string MyDrivers = "\"3011\":[{\"code\":1,\"results\":[{\"id\":3,\"drivid\":501,\"endday\":0,\"state\":0},{\"id\":1,\"drivid\":502,\"endday\":7,\"state\":2}]}]";
+    const string DriverGrid = "UIRoot/DriverWidget/Scroll View/drag_widget/Grid";
+
+    [Fact]
+    public void MyDriversShowTheServersDriversWithTheCurrentOneWorn()
+    {
+        using (var server = Hall(MyDrivers))
+        {
+            Player.Open("SYNEVAN.DriverWidget");
+            Game.Until(() => Items(DriverGrid).Length == 2, "the drivers");
+            Player.Wait(0.1f);
+            Transform[] items = Items(DriverGrid);
+            Assert.Equal(Jeep, Text(items[0], "driverName"));
+            Assert.Equal("driver_bg3", items[0].Find("driverBg").GetComponent<UISprite>().spriteName);
+            Assert.True(Shown(items[0], "btnPutoff") && !Shown(items[0], "btnPickup"));
+            Assert.Equal(Bike, Text(items[1], "driverName"));
+            Assert.True(Shown(items[1], "btnPickup") && !Shown(items[1], "btnPutoff"));
+            Assert.Equal("7天", Text(items[1], "labLimit"));
+            Assert.True(Shown(items[1], "spriteLock") && !Shown(items[0], "spriteLock") && !Shown(items[0], "labLimit"));
+            Assert.Single(server.Received(3011));
+        }
+    }
+
+    [Fact]
+    public void NoDriversShowsTheNoDriverTip()
+    {
+        using (var server = Hall("\"3011\":[{\"code\":1,\"results\":[]}]"))
+        {
+            Player.Open("SYNEVAN.DriverWidget");
+            Game.Until(() => !Player.Find(DriverGrid).activeSelf, "the list hidden");
+            Assert.True(Player.Find("UIRoot/DriverWidget/no_driver_tips").activeSelf);
+        }
+    }
+
+    [Fact]
+    public void WearingAnotherDriverSendsItAndMovesTheWornMark()
+    {
+        using (var server = Hall(MyDrivers + ",\"3012\":[{\"code\":1,\"id\":502,\"drivid\":1}]"))
+        {
+            Player.Open("SYNEVAN.DriverWidget");
+            Game.Until(() => Items(DriverGrid).Length == 2, "the drivers");
+            Player.Wait(0.1f);
+            Transform[] items = Items(DriverGrid);
+            Click(items[1].Find("btnPickup"));
+            Game.Until(() => Shown(items[1], "btnPutoff"), "the worn mark on the bike");
+            Assert.Contains("\"id\":502", Assert.Single(server.Received(3012)));
+            Assert.Contains("\"drivid\":1", server.Received(3012)[0]);
+            Assert.True(Shown(items[0], "btnPickup") && !Shown(items[1], "btnPickup"));
+            Assert.Equal(502, UserInfo.getInstance().getCurrentDriver());
+            Assert.Equal(1, UserInfo.getInstance().getCurrentDriverSortID());
+        }
+    }
+
+    [Fact]
+    public void DeletingADriverAsksFirstThenRemovesItOrSaysItIsGone()
+    {
+        using (var server = Hall(MyDrivers + ",\"7007\":[{\"code\":-500,\"did\":502}]"))
+        {
+            Player.Open("SYNEVAN.DriverWidget");
+            Game.Until(() => Items(DriverGrid).Length == 2, "the drivers");
+            Player.Wait(0.1f);
+            Click(Items(DriverGrid)[0].Find("btnDelete"));
+            Confirm(Jeep + " 正在装备使用", false);
+            Click(Items(DriverGrid)[1].Find("btnDelete"));
+            Confirm("您确定要删除座驾 " + Bike + " 吗?");
+            WaitTip("座驾不存在");
+            Assert.Equal(2, Items(DriverGrid).Length);
+            Assert.Contains("\"did\":502", Assert.Single(server.Received(7007)));
+
+            server.SetReplies("{\"login\":11000,\"replies\":{" + Login + ",\"7007\":[{\"code\":1,\"did\":502}]}}");
+            Player.Wait(2.5f);
+            Click(Items(DriverGrid)[1].Find("btnDelete"));
+            Confirm("删除座驾");
+            WaitTip("删除成功");
+            Game.Until(() => Items(DriverGrid).Length == 1, "the bike gone");
+            Assert.Equal(Jeep, Text(Items(DriverGrid)[0], "driverName"));
+        }
+    }
+
+    [Fact]
+    public void DriverSortPutsLowerTypesFirstThenLowerIds()
+    {
+        using (var server = Hall("\"3011\":[{\"code\":1,\"results\":[{\"id\":3,\"drivid\":9},{\"id\":1,\"drivid\":8},{\"id\":9,\"drivid\":2},{\"id\":1,\"drivid\":5}]}]"))
+        {
+            Player.Open("SYNEVAN.DriverWidget");
+            Player.Find(DriverGrid).AddComponent<DriverSort>(); // the scene's grid carries the sort
+            Game.Until(() => Items(DriverGrid).Length == 4, "the drivers");
+            BetterList<Transform> list = Player.Find(DriverGrid).GetComponent<UIGrid>().GetChildList();
+            var order = Enumerable.Range(0, list.size).Select(i => list[i].GetComponent<DriverItem>())
+                .Select(d => d.getDriverTypeID() + ":" + d.getDriverID());
+            Assert.Equal(new[] { "1:5", "1:8", "3:9", "9:2" }, order);
+        }
+    }
+
+    [Fact]
+    public void TheOlderDriverListShowsTheDriversOfTheServer()
+    {
+        using (var server = Hall(MyDrivers))
+        {
+            GameObject list = Player.Open("SYNEVAN.DriverList");
+            Game.Until(() => Items(PathOf(list.transform) + "/grid").Length == 2, "the drivers");
+            Transform[] items = Items(PathOf(list.transform) + "/grid");
+            Assert.Equal(Jeep, Text(items[0], "name"));
+            Assert.Equal("type2", items[0].Find("type").GetComponent<UISprite>().spriteName);
+            Assert.False(Shown(items[0], "endDay"));
+            Assert.Equal("7天", Text(items[1], "endDay"));
+        }
+    }
+
+    [Fact]
+    public void APlayersDriverShowsItsNameOrTheEmptyState()
+    {
+        using (var server = Hall(""))
+        {
+            PlayerDriver driver = Player.Open("SYNEVAN.PlayerDriver").GetComponent<PlayerDriver>();
+            Assert.True(driver.emptyState.activeSelf && !driver.driverState.activeSelf);
+            driver.setDriverID(9);
+            Assert.True(!driver.emptyState.activeSelf && driver.driverState.activeSelf);
+            Assert.Equal(Ferrari, driver.driverName.text);
+            Assert.Equal("driver_bg5", driver.driver_bg.spriteName);
+        }
+    }
+
+    [Fact]
+    public void TheDriverHelpListsEveryDriverTypeByLevel()
+    {
+        using (var server = Hall(""))
+        {
+            GameObject help = Player.Open("DriverScript");
+            Transform[] items = Items(PathOf(help.transform) + "/Grid");
+            Assert.Equal(new[] { Bike, Jeep, Ferrari }, items.Select(t => Text(t, "name")));
+            Assert.Equal("driver_bg5", items[2].Find("driver_bg").GetComponent<UISprite>().spriteName);
+        }
+    }
+
+    // ---- driver shop ----
+
+    const string ShopList = "\"7001\":[{\"code\":1,\"results\":[{\"id\":11,\"drivid\":3,\"price\":500,\"days\":0,\"num\":2,\"cycle\":1},"
+        + "{\"id\":12,\"drivid\":9,\"price\":9000,\"days\":0,\"num\":0,\"cycle\":0},{\"id\":13,\"drivid\":1,\"price\":50,\"days\":7,\"num\":0,\"cycle\":2}]}]";
+    const string ShopGrid = "UIRoot/DriverShopWidget/Scroll View/Grid";
+
+    [Fact]
+    public void TheDriverShopShowsPricesAndWhatRemains()
+    {
+        using (var server = Hall(ShopList))
+        {
+            Player.Open("SYNEVAN.DriverShopWidget");
+            Game.Until(() => Items(ShopGrid).Length == 3, "the shop's drivers");
+            Assert.Equal("{\"state\":0}", Assert.Single(server.Received(7001)));
+            Transform[] items = Items(ShopGrid);
+            Assert.Equal(Jeep, Text(items[0], "name"));
+            Assert.Equal("[512605]售价: [ffff00]500[-] 黄钻[-]", Text(items[0], "price"));
+            Assert.Equal("本周剩余：2辆", Text(items[0], "remain/num"));
+            Assert.Equal("己售完", Text(items[1], "remain/num"));
+            Assert.False(items[1].Find("buy").GetComponent<UIButton>().isEnabled || items[1].Find("give").GetComponent<UIButton>().isEnabled);
+            Assert.Equal("限时7天", Text(items[2], "remain/num"));
+            Assert.True(items[2].Find("buy").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    [Fact]
+    public void BuyingADriverAsksSendsAndCountsItDown()
+    {
+        using (var server = Hall(ShopList + ",\"7002\":[{\"code\":1,\"drivid\":3,\"num\":1,\"user\":{\"gold\":4000000}}]"))
+        {
+            Player.Open("SYNEVAN.DriverShopWidget");
+            Game.Until(() => Items(ShopGrid).Length == 3, "the shop's drivers");
+            Click(Items(ShopGrid)[0].Find("buy"));
+            Confirm("你确定要消费[ffff00]500[-] 黄钻购买座驾" + Jeep + "吗？");
+            WaitTip("购买座驾成功，可以在\"背包\"中查看己购买的座驾。");
+            Assert.Equal("本周剩余：1辆", Text(Items(ShopGrid)[0], "remain/num"));
+            string sent = Assert.Single(server.Received(7002));
+            Assert.Contains("\"drivid\":3", sent);
+            Assert.Contains("\"price\":500", sent);
+            Assert.Contains("\"state\":0", sent);
+            Assert.Equal(4000000, UserInfo.getInstance().getGoldCoinsCarry());
+        }
+    }
+
+    [Fact]
+    public void ARefusedPurchaseSaysWhy()
+    {
+        using (var server = Hall(ShopList + ",\"7002\":[{\"code\":-501}]"))
+        {
+            Player.Open("SYNEVAN.DriverShopWidget");
+            Game.Until(() => Items(ShopGrid).Length == 3, "the shop's drivers");
+            Click(Items(ShopGrid)[2].Find("buy"));
+            Confirm("黄钻购买限时座驾" + Bike);
+            WaitTip("该座驾己经售完,明日请早!");
+            Assert.Contains("\"state\":1", Assert.Single(server.Received(7002)));
+
+            server.SetReplies("{\"login\":11000,\"replies\":{" + Login + ",\"7002\":[{\"code\":-98}]}}");
+            Click(Items(ShopGrid)[0].Find("buy"));
+            Confirm("黄钻购买座驾");
+            Confirm("由于你的黄钻不足,购买座驾失败,是否立即充值？", false);
+            Assert.Equal(2, server.Received(7002).Length);
+        }
+    }
+
+    [Fact]
+    public void ADriverOfTheShopShowsItsDescription()
+    {
+        using (var server = Hall(ShopList))
+        {
+            Player.Open("SYNEVAN.DriverShopWidget");
+            Game.Until(() => Items(ShopGrid).Length == 3, "the shop's drivers");
+            Click(Items(ShopGrid)[0]);
+            DriverIntroductionWidget intro = Object.FindObjectOfType<DriverIntroductionWidget>();
+            Assert.True(intro.gameObject.activeInHierarchy);
+            Assert.Equal(Jeep, intro.labName.text);
+            Assert.Equal("座驾等级: 3 \n玩牌税率-0.5%\n出售金币税率+2.0%\n出售礼物价格+1.0%", intro.labDesc.text);
+            Assert.Equal("可拍卖", intro.labAuctionState.text);
+            Click(Items(ShopGrid)[2]);
+            Assert.Equal("不可拍卖", intro.labAuctionState.text);
+            Assert.Equal("座驾等级: 1 \n", intro.labDesc.text);
+        }
+    }
+
+    // ---- descriptions ----
+
+    [Fact]
+    public void TheDriverListOfDescriptionsShowsEachTypeAndItsDescription()
+    {
+        using (var server = Hall(""))
+        {
+            Player.Open("SYNEVAN.DriverDescList");
+            Transform[] items = Items("UIRoot/DriverDescList/Scroll View/Grid");
+            Assert.Equal(new[] { Bike, Jeep, Ferrari }, items.Select(t => Text(t, "driverName")));
+            Click(items[2]);
+            DriverIntroductionWidget intro = Object.FindObjectOfType<DriverIntroductionWidget>();
+            Assert.True(intro.gameObject.activeInHierarchy && !intro.auctionStateBg.activeSelf);
+            Assert.Equal("driver9", intro.spriteDriver.spriteName);
+            Assert.Equal("座驾等级: 5 \n上线广播\n玩牌税率-1.0%\n出售金币税率-3.0%\n出售礼物价格-2.0%", intro.labDesc.text);
+        }
+    }
+
+    // ---- the bullet screen ----
+
+    static DriverBulletScreenWidget Bullet() { return WidgetMgr.getInstance().driverBulletScreenWidget; }
+    static string Playing() { return Bullet().gameObject.activeSelf ? Text(Bullet().transform, "labContent") : null; }
+    static void Add(int nType, string text)
+    {
+        DriverBulletScreenMgr.getInstance().addDriverBulletScreen(new DriverBulletScreenInfo { nDriverTypeID = nType, strContent = text });
+    }
+
+    [Fact]
+    public void TheBulletScreenSkipsLowDriversAndPlaysTheNextWhenOneEnds()
+    {
+        using (var server = Hall(""))
+        {
+            DriverBulletScreenMgr.getInstance().clearList();
+            Add(3, "jeep");
+            Assert.Null(Playing());
+            Add(9, "first");
+            Add(1, "bike");
+            Add(9, "second");
+            Assert.Equal("first", Playing());
+            Assert.Equal("driver9", Bullet().transform.Find("imgDriver").GetComponent<UISprite>().spriteName);
+            Game.Until(() => Playing() == "second", "the next one", 60);
+            Game.Until(() => Playing() == null, "the end", 60);
+        }
+    }
+
+    [Fact]
+    public void TheBulletScreenKeepsTheLastHundredWaiting()
+    {
+        using (var server = Hall(""))
+        {
+            DriverBulletScreenMgr.getInstance().clearList();
+            Add(9, "playing");
+            for (int i = 0; i <= 100; i++) Add(9, "waiting" + i);
+            Game.Until(() => Playing() != "playing", "the next one", 60);
+            Assert.Equal("waiting1", Playing());
+            DriverBulletScreenMgr.getInstance().clearList();
+        }
+    }
+
+    // ---- giving a gift ----
+
+    [Fact]
+    public void ChoosingAGiftForAPlayerSendsItAndSaysItWasGiven()
+    {
+        using (var server = Hall("\"3013\":[{\"code\":1,\"user\":{\"gold\":4950000}}]"))
+        {
+            WidgetMgr.getInstance().chooseGiftToPlayer(2002);
+            ChooseGiftToPlayerWidget widget = WidgetMgr.getInstance().chooseGiftToPlayerWidget;
+            Transform[] gifts = Items(PathOf(widget) + "/widget/gift_list/Grid");
+            Assert.Equal(new[] { "1000", "5万" }, gifts.Select(t => Text(t, "price")));
+            Assert.Equal("gift_car", gifts[1].Find("icon").GetComponent<UISprite>().spriteName);
+            Click(gifts[1]);
+            WaitTip("礼物赠送成功；赠人玫瑰，手有余香哦!");
+            Assert.False(widget.gameObject.activeSelf);
+            Assert.Contains("\"giftid\":2", Assert.Single(server.Received(3013)));
+            Assert.Contains("\"fuid\":2002", server.Received(3013)[0]);
+            Assert.Equal(4950000, UserInfo.getInstance().getGoldCoinsCarry());
+        }
+    }
+
+    [Fact]
+    public void ARefusedGiftSaysWhy()
+    {
+        using (var server = Hall("\"3013\":[{\"code\":-114}]"))
+        {
+            WidgetMgr.getInstance().chooseGiftToPlayer(2002);
+            Click(Items(PathOf(WidgetMgr.getInstance().chooseGiftToPlayerWidget) + "/widget/gift_list/Grid")[0]);
+            WaitTip("礼物不存在");
+            server.SetReplies("{\"login\":11000,\"replies\":{" + Login + ",\"3013\":[{\"code\":-99}]}}");
+            WidgetMgr.getInstance().chooseGiftToPlayer(2002);
+            Click(Items(PathOf(WidgetMgr.getInstance().chooseGiftToPlayerWidget) + "/widget/gift_list/Grid")[0]);
+            Confirm("由于你的金币不足，赠送礼物失败，是否立即充值？", false);
+        }
+    }
+
+    // ---- the combo and star controls ----
+
+    [Fact]
+    public void TheStarsLightUpToTheTappedOne()
+    {
+        using (var server = Hall(""))
+        {
+            ClickStarsScript stars = Player.Open("ClickStarsScript").GetComponent<ClickStarsScript>();
+            GameObject[] star = { stars.star1, stars.star2, stars.star3, stars.star4, stars.star5 };
+            foreach (GameObject go in star) go.SetActive(true); // the stars the scene shows
+            Assert.Equal(5, stars.getClickWhichStar());
+            Click(stars.star2.transform);
+            Assert.Equal(2, stars.getClickWhichStar());
+            Assert.Equal(new[] { "level_skill_light", "level_skill_light", "level_skill_dark", "level_skill_dark", "level_skill_dark" },
+                star.Select(go => go.GetComponent<UISprite>().spriteName));
+            Assert.Equal("level_skill_dark", stars.star3.GetComponent<UIButton>().normalSprite);
+        }
+    }
+
+    [Fact]
+    public void TheComboButtonListsItsRangeAndShowsTheChosenValue()
+    {
+        using (var server = Hall(""))
+        {
+            ComboxButton combo = Player.Open("SYNEVAN.ComboxButton").GetComponent<ComboxButton>();
+            combo.strExtUnit = "月";
+            combo.resetList(1, 12);
+            Assert.Equal(12, combo.grid.transform.childCount);
+            combo.setValue("3");
+            Assert.Equal("3月", combo.labShow.text);
+            Assert.Equal("3", combo.getValue());
+            combo.setValue("5");
+            Assert.Equal("5", combo.getValue());
+            Assert.False(combo.grid.transform.Find("3").GetComponent<ComboxButtonItem>().spriteSelect.gameObject.activeSelf);
+            Assert.True(combo.grid.transform.Find("5").GetComponent<ComboxButtonItem>().spriteSelect.gameObject.activeSelf);
+            combo.resetList(3, 1);
+            Assert.Equal(new[] { "3", "2" }, combo.grid.transform.Cast<Transform>().Select(t => t.name));
+        }
+    }
+
+    [Fact]
+    public void TheComboListPopsUpAndTellsTheChoice()
+    {
+        using (var server = Hall(""))
+        {
+            UICombox combo = Player.Open("SYNEVAN.UICombox").GetComponent<UICombox>();
+            var chosen = new System.Collections.Generic.List<string>();
+            combo.initList(new[] { "1 hour", "", "1 day", "1 week" }, 2, s => chosen.Add(s));
+            Player.Click("UIRoot/UICombox/button");
+            Assert.Equal("1 day", Game.Label("UIRoot/UICombox/button/content").text);
+            Assert.Equal(new[] { "0", "2", "3" }, Items("UIRoot/UICombox/popup_list/Scroll View/Grid").Select(t => t.name));
+            Player.Click("UIRoot/UICombox/popup_list/Scroll View/Grid/3");
+            Assert.False(Player.Find("UIRoot/UICombox/popup_list").activeSelf);
+            Assert.Equal("1 week", combo.getCurrContent());
+            Assert.Equal(3, combo.getCurrIndex());
+            Assert.Equal(new[] { "1 day", "1 week" }, chosen);
+        }
+    }
+}
