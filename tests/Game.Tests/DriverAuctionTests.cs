@@ -20,8 +20,6 @@ public class DriverAuctionTests
             + "insert into driver values (1,'Bike',1,1,1,0,0,0);insert into driver values (3,'Jeep',2,3,1,-5,10,20);"
             + "insert into gift values (1,'Rose',1000,'gift_rose');insert into gift values (2,'Car',50000,'gift_car');");
         Game.Until(() => Application.loadedLevelName == "hall", "the hall");
-        Player.Open("SYNEVAN.TipsWidget");
-        Player.Open("SYNEVAN.ConfirmWidget");
         return server;
     }
 
