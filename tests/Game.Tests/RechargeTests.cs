@@ -101,7 +101,7 @@ public class RechargeTests
         using (var server = InHall(Gifts))
         {
             var confirm = Player.Open("RechargeConfirmWidget").GetComponent<RechargeConfirmWidget>();
-            const string W = "UIRoot/RechargeConfirmWidget/widget/";
+            string W = Game.PathOf(confirm.transform) + "/widget/";
             bool? first = null, second = null;
             confirm.showWidget("你的金币不足该场最低限制1万", "快速开始", "补充金币", "*降低场次", "*首充返回双倍黄钻", ok => first = ok);
             Assert.Equal("你的金币不足该场最低限制1万", Game.Label(W + "content").text);
@@ -109,14 +109,14 @@ public class RechargeTests
             Assert.Equal("*降低场次", Game.Label(W + "cancle_desc").text);
             Player.Click(W + "ok");
             Assert.True(first);
-            Assert.False(Active("UIRoot/RechargeConfirmWidget"));
+            Assert.False(confirm.gameObject.activeSelf);
 
             confirm.showWidget("你的金币不足该场最低限制10万", ok => second = ok);
             Assert.Equal("[b]取消[-]", Game.Label(W + "cancle/text").text);
             Player.Click(W + "cancle");
             Assert.False(second);
             Assert.True(first);
-            Assert.False(Active("UIRoot/RechargeConfirmWidget"));
+            Assert.False(confirm.gameObject.activeSelf);
         }
     }
 
