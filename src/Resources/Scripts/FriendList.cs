@@ -7,7 +7,7 @@ using YZSocket;
 
 namespace SYNEVAN
 {
-    public class FriendList : AbstractNetCallback
+    public partial class FriendList : AbstractNetCallback
     {
         private GameObject grid = null;
         private GameObject friendPrefabs = null;
@@ -129,6 +129,8 @@ namespace SYNEVAN
             // 添加评价客服的点击事件
             EventDelegate onClickEvaluate = new EventDelegate(this, "noEvaluate");
             btnEvaluate.onClick.Add(onClickEvaluate);
+            btnPrevPage.onClick.Add(new EventDelegate(this, "prevPage"));
+            btnNextPage.onClick.Add(new EventDelegate(this, "nextPage"));
         }
 
         private void OnDisable()
