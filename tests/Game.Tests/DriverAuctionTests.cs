@@ -140,7 +140,6 @@ public class DriverAuctionTests
         using (var server = Hall("\"3011\":[{\"code\":1,\"results\":[{\"id\":3,\"drivid\":9},{\"id\":1,\"drivid\":8},{\"id\":9,\"drivid\":2},{\"id\":1,\"drivid\":5}]}]"))
         {
             Player.Open("SYNEVAN.DriverWidget");
-            Player.Find(DriverGrid).AddComponent<DriverSort>(); // the scene's grid carries the sort
             Game.Until(() => Items(DriverGrid).Length == 4, "the drivers");
             BetterList<Transform> list = Player.Find(DriverGrid).GetComponent<UIGrid>().GetChildList();
             var order = Enumerable.Range(0, list.size).Select(i => list[i].GetComponent<DriverItem>())
@@ -212,6 +211,8 @@ public class DriverAuctionTests
             Assert.False(items[1].Find("buy").GetComponent<UIButton>().isEnabled || items[1].Find("give").GetComponent<UIButton>().isEnabled);
             Assert.Equal("限时7天", Text(items[2], "remain/num"));
             Assert.True(items[2].Find("buy").GetComponent<UIButton>().isEnabled);
+            Click(items[0].Find("give"));
+            Assert.True(Object.FindObjectOfType<GiveWidgetScript>().gameObject.activeInHierarchy);
         }
     }
 
@@ -424,6 +425,255 @@ public class DriverAuctionTests
             Assert.Equal("1 week", combo.getCurrContent());
             Assert.Equal(3, combo.getCurrIndex());
             Assert.Equal(new[] { "1 day", "1 week" }, chosen);
+        }
+    }
+
+    // ---- famous drivers and their owners ----
+
+    const string Famous = "\"7009\":[{\"code\":1,\"results\":[{\"id\":9,\"counts\":3},{\"id\":1,\"counts\":0}]}]";
+    const string FamousGrid = "UIRoot/FamousDriverWidget/Scroll View/Grid";
+
+    [Fact]
+    public void FamousDriversShowTheirSalesAndTheirDescription()
+    {
+        using (var server = Hall(Famous))
+        {
+            Player.Open("FamousDriverWidget");
+            Game.Until(() => Items(FamousGrid).Length == 2, "the famous drivers");
+            Transform[] items = Items(FamousGrid);
+            Assert.Equal(Ferrari, Text(items[0], "labDriverName"));
+            Assert.Equal("已售数量：3辆", Text(items[0], "sellNumBg/labSellNum"));
+            Assert.True(items[0].Find("btnCheckOwner").GetComponent<UIButton>().isEnabled);
+            Assert.False(items[1].Find("btnCheckOwner").GetComponent<UIButton>().isEnabled);
+            Click(items[0]);
+            DriverIntroductionWidget intro = WidgetMgr.getInstance().driverIntroductionWidget;
+            Assert.True(intro.gameObject.activeSelf);
+            Assert.Equal(Ferrari, intro.labName.text);
+            Assert.StartsWith("座驾等级: 5 \n上线广播", intro.labDesc.text);
+        }
+    }
+
+    [Fact]
+    public void TheOwnersOfAFamousDriverComePageByPage()
+    {
+        using (var server = Hall(Famous + ",\"7010\":[{\"code\":1,\"tp\":2,\"results\":[{\"uid\":2002,\"uname\":\"Bob\",\"unamecolor\":\"ff0000\","
+            + "\"lasttime\":\"2016-05-01\",\"sex\":1,\"family\":{\"fid\":7,\"fname\":\"Kings\",\"flevel\":5}}]}]"))
+        {
+            Player.Open("FamousDriverWidget");
+            Game.Until(() => Items(FamousGrid).Length == 2, "the famous drivers");
+            Click(Items(FamousGrid)[0].Find("btnCheckOwner"));
+            string owners = PathOf(WidgetMgr.getInstance().driverOwnerWidget);
+            Game.Until(() => Items(owners + "/Scroll View/Grid").Length == 1, "the owners");
+            Transform owner = Items(owners + "/Scroll View/Grid")[0];
+            Assert.Equal("[ff0000]Bob[-]", Text(owner, "labName"));
+            Assert.Equal("[ffff00]家族：[-][ffa500]Kings[-]", Text(owner, "labFamilyName"));
+            Assert.Equal("2016-05-01", Text(owner, "labTime"));
+            Assert.False(Player.Find(owners + "/btnPrevPage").GetComponent<UIButton>().isEnabled);
+            Click(owner);
+            Game.Until(() => server.Received(3014).Length == 1, "the owner's info");
+            Assert.Equal("{\"userid\":2002}", server.Received(3014)[0]);
+            Assert.True(WidgetMgr.getInstance().playerInfoWidget.gameObject.activeSelf);
+            Player.Click(owners + "/btnNextPage");
+            Game.Until(() => server.Received(7010).Length == 2, "the second page");
+            Assert.Contains("\"pi\":1", server.Received(7010)[0]);
+            Assert.Contains("\"id\":9", server.Received(7010)[0]);
+            Assert.Contains("\"pi\":2", server.Received(7010)[1]);
+        }
+    }
+
+    // ---- auctions ----
+
+    const string Auctions = "\"7000\":[{\"code\":1,\"tp\":2,\"results\":[{\"id\":71,\"uid\":2002,\"did\":601,\"drivid\":9,\"fixprice\":500000,"
+        + "\"sellprice\":120000,\"day\":1,\"uname\":\"Bob\",\"unamecolor\":\"ff0000\",\"family\":{\"id\":7,\"fname\":\"Kings\",\"flevel\":5}},"
+        + "{\"id\":72,\"uid\":1001,\"did\":501,\"drivid\":3,\"sellprice\":100000,\"hour\":5,\"uname\":\"Alice\"}]}]";
+    const string AuctionGrid = "UIRoot/AcutionDriverWidget/Scroll View/Grid";
+    const string Bid = "UIRoot/AcutionDriverWidget/buyActionDriverWidget";
+
+    static Transform[] OpenAuctions(int count = 2)
+    {
+        Player.Open("SYNEVAN.AcutionDriverWidget");
+        Game.Until(() => Items(AuctionGrid).Length == count, "the auctions");
+        Player.Wait(0.1f);
+        return Items(AuctionGrid);
+    }
+
+    [Fact]
+    public void TheAuctionsShowPricesSellersAndPages()
+    {
+        using (var server = Hall(Auctions))
+        {
+            Transform[] items = OpenAuctions();
+            Assert.Equal(Ferrari, Text(items[0], "labName"));
+            Assert.Equal("500K", Text(items[0], "labFixPrice"));
+            Assert.Equal("120K", Text(items[0], "labCurrPrice"));
+            Assert.Equal("[ff0000]Bob[-]", Text(items[0], "labSellerName"));
+            Assert.Equal("[ffa500]Kings[-]", Text(items[0], "labSellerFamilyName"));
+            Assert.True(Shown(items[0], "btnAcution") && !Shown(items[0], "btnPutOff"));
+            Assert.True(Shown(items[1], "btnPutOff") && !Shown(items[1], "btnAcution"));
+            Assert.Equal("", Text(items[1], "labFixPrice"));
+            Assert.False(Player.Find("UIRoot/AcutionDriverWidget/prev_page").GetComponent<UIButton>().isEnabled);
+            Player.Click("UIRoot/AcutionDriverWidget/next_page");
+            Game.Until(() => server.Received(7000).Length == 2, "the second page");
+            Assert.Equal(new[] { "{\"pi\":1}", "{\"pi\":2}" }, server.Received(7000));
+        }
+    }
+
+    [Fact]
+    public void NoAuctionsShowTheTipAndAFailedListSaysSo()
+    {
+        using (var server = Hall("\"7000\":[{\"code\":0}]"))
+        {
+            Player.Open("SYNEVAN.AcutionDriverWidget");
+            WaitTip("加载数据时发生错误,请检查网络后重试!");
+            server.SetReplies("{\"login\":11000,\"replies\":{" + Login + ",\"7000\":[{\"code\":1,\"results\":[]}]}}");
+            Player.Click("UIRoot/AcutionDriverWidget/reflush");
+            Game.Until(() => !Player.Find(AuctionGrid).activeSelf, "the list hidden");
+            Assert.True(Player.Find("UIRoot/AcutionDriverWidget/no_acution_tips").activeSelf);
+        }
+    }
+
+    [Fact]
+    public void AnAuctionWithNoTimeLeftLeavesTheList()
+    {
+        using (var server = Hall(Auctions.Replace(",\"hour\":5", "")))
+        {
+            Transform[] items = OpenAuctions(1);
+            Player.Wait(0.5f);
+            Assert.Equal(Ferrari, Text(Assert.Single(Items(AuctionGrid)), "labName"));
+        }
+    }
+
+    [Fact]
+    public void AuctionSortPutsMyOwnAuctionsFirst()
+    {
+        using (var server = Hall(Auctions))
+        {
+            Player.Open("SYNEVAN.AcutionDriverWidget");
+            Game.Until(() => Items(AuctionGrid).Length == 2, "the auctions");
+            BetterList<Transform> list = Player.Find(AuctionGrid).GetComponent<UIGrid>().GetChildList();
+            Assert.True(list[0].GetComponent<AcutionItem>().isUserSell());
+            Assert.Equal(Jeep, Text(list[0], "labName"));
+        }
+    }
+
+    [Fact]
+    public void BiddingRefusesATooLowPriceThenSendsTheBidAndShowsTheNewPrice()
+    {
+        using (var server = Hall(Auctions + ",\"7003\":[{\"code\":1,\"state\":1,\"did\":601,\"price\":135000}]"))
+        {
+            Transform[] items = OpenAuctions();
+            Click(items[0].Find("btnAcution"));
+            Assert.True(Player.Find(Bid).activeSelf);
+            Assert.Equal("130000", Player.Find(Bid + "/inputMyPrice").GetComponent<UIInput>().value);
+            Assert.Equal("当前价格：12万金币,竟拍1万金币/次", Game.Label(Bid + "/labCurrPrice").text);
+            Player.Type(Bid + "/inputMyPrice", "120000");
+            Player.Click(Bid + "/btnAcution");
+            WaitTip("竟拍价不能小于当前价格!");
+            Player.Wait(2.5f);
+            Player.Type(Bid + "/inputMyPrice", "125000");
+            Player.Click(Bid + "/btnAcution");
+            WaitTip("竟拍的加价幅度不能小于1万金币!");
+            Assert.Empty(server.Received(7003));
+            Player.Wait(2.5f);
+            Player.Type(Bid + "/inputMyPrice", "135000");
+            Player.Click(Bid + "/btnAcution");
+            WaitTip("竟拍成功,当前的竟拍价是135000");
+            Assert.False(Player.Find(Bid).activeSelf);
+            Assert.Equal("135K", Text(items[0], "labCurrPrice"));
+            string sent = Assert.Single(server.Received(7003));
+            foreach (string part in new[] { "\"state\":1", "\"did\":601", "\"auctionId\":71", "\"price\":135000" }) Assert.Contains(part, sent);
+        }
+    }
+
+    [Fact]
+    public void BuyingAtTheFixedPriceTakesTheAuctionOffTheList()
+    {
+        using (var server = Hall(Auctions + ",\"7003\":[{\"code\":1,\"state\":2,\"did\":601,\"price\":500000}]"))
+        {
+            Transform[] items = OpenAuctions();
+            Click(items[0].Find("btnAcution"));
+            Player.Wait(0.1f);
+            Player.Click(Bid + "/btnBuy");
+            WaitTip("购买成功,可在\"背包\"中查看");
+            Assert.Equal(Jeep, Text(Assert.Single(Items(AuctionGrid)), "labName"));
+            Assert.Contains("\"state\":2", Assert.Single(server.Received(7003)));
+        }
+    }
+
+    [Fact]
+    public void TakingBackMyAuctionAsksFirstAndARefusalSaysWhy()
+    {
+        using (var server = Hall(Auctions + ",\"7003\":[{\"code\":-502,\"state\":0}]"))
+        {
+            Transform[] items = OpenAuctions();
+            Click(items[1].Find("btnPutOff"));
+            Confirm("您确定要赎回此拍卖中的座驾？");
+            WaitTip("该座驾己经被拍卖出去,无法赎回!");
+            string sent = Assert.Single(server.Received(7003));
+            foreach (string part in new[] { "\"state\":0", "\"did\":501", "\"auctionId\":72", "\"price\":0" }) Assert.Contains(part, sent);
+            Assert.Equal(2, Items(AuctionGrid).Length);
+        }
+    }
+
+    // ---- putting my driver up for auction ----
+
+    const string MyAuctionDrivers = "\"7004\":[{\"code\":1,\"results\":[{\"id\":501,\"drivingid\":3},{\"id\":502,\"drivingid\":1}]}]";
+    const string Mine = "UIRoot/AcutionDriverWidget/myAcutionDriverWidget";
+    const string Price = "UIRoot/SetAcutionPriceWidget";
+
+    static Transform[] OpenMyAuctionDrivers()
+    {
+        OpenAuctions();
+        Player.Click("UIRoot/AcutionDriverWidget/acution");
+        Game.Until(() => Items(Mine + "/Scroll View/Grid").Length == 2, "my drivers");
+        Player.Wait(0.1f);
+        return Items(Mine + "/Scroll View/Grid");
+    }
+
+    [Fact]
+    public void PuttingMyDriverUpChecksThePricesThenSendsThem()
+    {
+        using (var server = Hall(Auctions + "," + MyAuctionDrivers + ",\"7005\":[{\"code\":1}]"))
+        {
+            Transform[] mine = OpenMyAuctionDrivers();
+            Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(7004)));
+            Assert.True(mine[0].GetComponent<UIToggle>().value);
+            Click(mine[1]);
+            Player.Click(Mine + "/widget/ok");
+            Assert.True(Player.Find(Price).activeSelf && !Player.Find(Mine).activeSelf);
+            Assert.Equal(Bike, Game.Label(Price + "/labName").text);
+            Assert.Equal("起拍价10万金币", Game.Label(Price + "/labBasePriceDesc").text);
+            Player.Type(Price + "/inputFixPrice", "100000");
+            Player.Click(Price + "/btnOk");
+            WaitTip("一口价必须大于起拍价!");
+            Player.Wait(2.5f);
+            Player.Type(Price + "/inputFixPrice", "0");
+            Player.Type(Price + "/inputBasePrice", "0");
+            Player.Click(Price + "/btnOk");
+            WaitTip("起拍价或一口价至少要有一个大于0!");
+            Player.Type(Price + "/inputFixPrice", "300000");
+            Player.Click(Price + "/btnOk");
+            Game.Until(() => server.Received(7000).Length == 2, "the list again");
+            string sent = Assert.Single(server.Received(7005));
+            foreach (string part in new[] { "\"did\":502", "\"fixprice\":\"300000\"", "\"baseprice\":\"0\"" }) Assert.Contains(part, sent);
+        }
+    }
+
+    [Fact]
+    public void PuttingUpTheWornDriverTakesItOffFirst()
+    {
+        using (var server = Hall(Auctions + "," + MyAuctionDrivers + ",\"3012\":[{\"code\":1,\"id\":0,\"drivid\":0}]"))
+        {
+            OpenMyAuctionDrivers();
+            Player.Click(Mine + "/widget/ok");
+            Confirm("你的座驾\"" + Jeep + "\"正在装备状态,是否卸载并进行拍卖？");
+            Game.Until(() => Player.Find(Price).activeSelf, "the price");
+            Assert.Contains("\"drivid\":0", Assert.Single(server.Received(3012)));
+            Assert.Equal(Jeep, Game.Label(Price + "/labName").text);
+            Assert.Equal(0, UserInfo.getInstance().getCurrentDriver());
+            Player.Wait(0.1f);
+            Player.Click(Price + "/btnPrevStep");
+            Assert.True(Player.Find(Mine).activeSelf);
         }
     }
 }

@@ -2,12 +2,15 @@ using UnityEngine;
 using SYNEVAN;
 
 /// <summary>
-/// 大厅界面管理: 座驾说明、选礼物送给玩家
+/// 大厅界面管理: 座驾说明、名车车主、选礼物送给玩家
 /// </summary>
 public partial class WidgetMgr
 {
     // 座驾说明
     public DriverIntroductionWidget driverIntroductionWidget;
+
+    // 名车车主
+    public DriverOwnerWidget driverOwnerWidget;
 
     // 选礼物送给玩家
     public ChooseGiftToPlayerWidget chooseGiftToPlayerWidget;
@@ -18,6 +21,14 @@ public partial class WidgetMgr
     public void showDriverDescWidget(int nDriverID)
     {
         driverIntroductionWidget.showDriverDescWidget(nDriverID);
+    }
+
+    /// <summary>
+    /// 显示拥有这种名车的车主列表
+    /// </summary>
+    public void showFamousDriverOwnerWidget(int nDriverID)
+    {
+        driverOwnerWidget.showWidget(nDriverID);
     }
 
     /// <summary>
