@@ -306,7 +306,6 @@ public class DriverAuctionTests
     {
         using (var server = Hall(""))
         {
-            DriverBulletScreenMgr.getInstance().clearList();
             Add(3, "jeep");
             Assert.Null(Playing());
             Add(9, "first");
@@ -324,12 +323,10 @@ public class DriverAuctionTests
     {
         using (var server = Hall(""))
         {
-            DriverBulletScreenMgr.getInstance().clearList();
             Add(9, "playing");
             for (int i = 0; i <= 100; i++) Add(9, "waiting" + i);
             Game.Until(() => Playing() != "playing", "the next one", 60);
             Assert.Equal("waiting1", Playing());
-            DriverBulletScreenMgr.getInstance().clearList();
         }
     }
 
