@@ -98,7 +98,7 @@ namespace SYNEVAN
             // 刷新每日任务界面
             if (eventListener != null)
             {
-                eventListener.SendMessage("flushAchieveTaskList", null, SendMessageOptions.DontRequireReceiver);
+                eventListener.SendMessage("flushSystemTaskList", null, SendMessageOptions.DontRequireReceiver);
             }
         }
     }

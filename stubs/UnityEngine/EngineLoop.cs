@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop on a simulated clock (Awake, OnEnable, Start, Update,
+// Stand-in for the Unity engine: the player loop on a simulated clock (Awake, OnEnable, Start, FixedUpdate, Update,
 // LateUpdate, Invoke, InvokeRepeating, coroutines and their yields, deferred Destroy) and scene loading.
 using System;
 using System.Collections;
@@ -90,6 +90,7 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
         internal static bool endOfFrame;
+        static float fixedTime;
         static string pendingScene;
         static AsyncOperation pendingLoad;
 
@@ -216,6 +217,9 @@ namespace UnityEngine
                 b.started = true;
                 Messages.Call(b, "Start");
             }
+            for (; fixedTime + Time.fixedDeltaTime <= Time.time; fixedTime += Time.fixedDeltaTime)
+                foreach (Behaviour b in ActiveBehaviours())
+                    if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, "FixedUpdate");
             foreach (Behaviour b in ActiveBehaviours())
                 if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, "Update");
             foreach (Invocation i in invokes.ToArray())
@@ -251,7 +255,7 @@ namespace UnityEngine
             foreach (GameObject r in roots.ToArray()) r.DestroyNow();
             roots.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); timers.Clear();
             pendingScene = null; pendingLoad = null; BeforeUpdate = null; SceneBuilder = null;
-            Time.Reset();
+            Time.Reset(); fixedTime = 0;
         }
     }
 }

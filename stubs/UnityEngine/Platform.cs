@@ -191,6 +191,7 @@ namespace UnityEngine
         public string playing;
         public float speed = 1f;
         public void Play(string stateName) { playing = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { playing = stateName; }
     }
 
     /// <summary>The call into Java on the phone; the platform plugin's stand-in (stubs/Sdk) answers it.</summary>

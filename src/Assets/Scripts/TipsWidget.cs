@@ -4,7 +4,7 @@ using SYNEVAN;
 
 namespace SYNEVAN
 {
-    public class TipsWidget : MonoBehaviour
+    public partial class TipsWidget : MonoBehaviour
     {
         public const int TIPS_OPERATERFAILED = 0;       //   操作失败,请重试!
 

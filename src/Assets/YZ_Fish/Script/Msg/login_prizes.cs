@@ -131,6 +131,7 @@ namespace SYNEVAN
 		void OnEnable()
 		{
 			addDelegate();
+			LoginInfoMgr.getInstance().initLoginData();
 			initUIData();
 		}
 		

@@ -1,0 +1,732 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using SYNEVAN;
+using UnityEngine;
+using Xunit;
+
+public class TasksRewardsTests
+{
+    const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500000,\"score\":800,\"viplevel\":0}";
+
+    /// <summary>The server's replies: the login's with this user, then these (",\"CID\":[...]" each).</summary>
+    static string Replies(string user, string replies)
+    {
+        return "{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + user + "}]" + replies + "}}";
+    }
+
+    /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows.</summary>
+    static Server Hall(string replies, params string[] rows) { return HallAs(User, replies, rows); }
+    static Server HallAs(string user, string replies, params string[] rows) { return Start(user, replies, null, rows); }
+
+    /// <summary>A fresh player process as far as this area goes: its singletons and once-a-run flags as at start.</summary>
+    static void Fresh()
+    {
+        foreach (Type t in new[] { typeof(RedPacketMgr), typeof(LoginPrizeInfo), typeof(LoginInfoMgr) })
+            t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(PushListener).GetField("m_bStartPush", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        StartShow.bShowToday = true; // the day's first show (the sign-in screen) already seen, unless a test says otherwise
+        NoticeWidget.bHasShow = false;
+    }
+
+    /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows;
+    /// setup runs on the fresh player before it starts.</summary>
+    static Server Start(string user, string replies, Action setup, params string[] rows)
+    {
+        Fresh();
+        setup?.Invoke();
+        var server = new Server(Replies(user, replies));
+        Game.Start(server, "login");
+        YZAccessDB.initDBPath(Application.dataPath, Application.persistentDataPath);
+        foreach (string row in rows) YZAccessDB.QueryConfig(row);
+        Until(() => Application.loadedLevelName == "hall", "the hall");
+        return server;
+    }
+
+    /// <summary>Game.Until with room for a slow server on a busy machine.</summary>
+    static void Until(Func<bool> condition, string what, float seconds = 30f) { Game.Until(condition, what, seconds); }
+
+    /// <summary>Waits until the tip box has closed (it shows one tip at a time).</summary>
+    static void TipClosed() { Until(() => !Active("UIRoot/tips_widget/Panel"), "the tip closed"); }
+
+    static string Tip { get { return Game.Label("UIRoot/tips_widget/Panel/widget/text").text; } }
+    static bool Active(string path) { return Player.Find(path)?.activeInHierarchy == true; }
+    static string Text(string path) { return Game.Label(path)?.text; }
+    /// <summary>The data of the server's nth request with that cid (its log line may come a moment after the reply).</summary>
+    static string Request(Server server, int cid, int n = 1)
+    {
+        Until(() => server.Received(cid).Length >= n, "request " + cid);
+        return server.Received(cid)[n - 1];
+    }
+
+    /// <summary>The request's data holds these fields (KEY=VALUE,...), in any order.</summary>
+    static void Sent(string request, string fields)
+    {
+        var data = Newtonsoft.Json.Linq.JObject.Parse(request);
+        foreach (string f in fields.Split(','))
+            Assert.Equal(f.Substring(f.IndexOf('=') + 1), data[f.Substring(0, f.IndexOf('='))]?.ToString());
+    }
+    /// <summary>A tap once the screen has had a frame to start.</summary>
+    static void Tap(string path) { Player.Wait(0.1f); Player.Click(path); }
+
+    // ---- tasks ----
+
+    const string Driver = "insert into driver(id,name) values(1,'Bolt')";
+    const string Daily = "UIRoot/DailyTaskList/grid/itemPrefabs(Clone)/";
+
+    static string TaskList(string items) { return ",\"5003\":[{\"code\":1,\"results\":[" + items + "]}]"; }
+
+    [Fact]
+    public void TheDailyTasksListTheirPrizeAndTakingItSendsTheTaskAndMarksItTaken()
+    {
+        using (var server = Hall(TaskList("{\"taskid\":1,\"tasktype\":1,\"recqual\":1,\"grade\":0,\"maxgrade\":1},{\"taskid\":2,\"tasktype\":2,\"recqual\":1}")
+            + ",\"5002\":[{\"code\":1,\"taskid\":1,\"user\":{\"gold\":505000}}]",
+            Driver, "insert into task values(1,'Play ten hands',5000,'Play 10 hands today',1,1)",
+            "insert into task values(2,'Bind a phone',8000,'Bind your phone',2,1)"))
+        {
+            Player.Open("SYNEVAN.DailyTaskList");
+            Until(() => Active(Daily + "btnGetPrize"), "the daily task");
+            Assert.Equal("Play ten hands", Text(Daily + "labName"));
+            Assert.Equal("奖：5000金币", Text(Daily + "labPrize"));
+            Assert.Single(Player.Find("UIRoot/DailyTaskList/grid").transform.Cast<Transform>());
+
+            Tap(Daily + "btnGetPrize");
+            Until(() => Active(Daily + "flagHadGet"), "the prize taken");
+            Sent(Request(server, 5002), "taskid=1,tasktype=1,grade=1");
+            Assert.False(Active(Daily + "btnGetPrize"));
+            Assert.Equal("奖励领取成功，您向富豪又迈近了一步！", Tip);
+            Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
+        }
+    }
+
+    [Fact]
+    public void ADailyTaskNotReadyShowsTakenWhenTakenTodayElseInProgress()
+    {
+        string today = DateTime.Today.ToString("yyyy-MM-dd");
+        using (var server = Hall(TaskList("{\"taskid\":1,\"tasktype\":1,\"recqual\":0,\"rectime\":\"" + today + "\"},{\"taskid\":2,\"tasktype\":1,\"recqual\":0,\"rectime\":\"2015-01-02\"}"),
+            Driver, "insert into task values(1,'Play ten hands',5000,'',1,1)", "insert into task values(2,'Win a hand',3000,'',1,1)"))
+        {
+            Player.Open("SYNEVAN.DailyTaskList");
+            Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 2, "the daily tasks");
+            Transform[] items = Player.Find("UIRoot/DailyTaskList/grid").transform.Cast<Transform>().ToArray();
+            Transform taken = items.Single(t => t.Find("labName").GetComponent<UILabel>().text == "Play ten hands");
+            Transform waiting = items.Single(t => t.Find("labName").GetComponent<UILabel>().text == "Win a hand");
+            Assert.True(taken.Find("flagHadGet").gameObject.activeSelf);
+            Assert.False(taken.Find("btnGetPrize").gameObject.activeSelf);
+            Assert.True(waiting.Find("flagProcessing").gameObject.activeSelf);
+            Assert.False(waiting.Find("flagHadGet").gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ARefusedDailyPrizeSaysWhyAndAnExpiredTaskLeavesTheList()
+    {
+        using (var server = Hall(TaskList("{\"taskid\":1,\"tasktype\":1,\"recqual\":1}") + ",\"5002\":[{\"code\":-400,\"taskid\":1}]",
+            Driver, "insert into task values(1,'Play ten hands',5000,'',1,1)"))
+        {
+            Player.Open("SYNEVAN.DailyTaskList");
+            Until(() => Active(Daily + "btnGetPrize"), "the daily task");
+            Tap(Daily + "btnGetPrize");
+            Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 0, "the expired task removed");
+            Assert.Equal("您还没有达到领取此奖励的条件，再去努力吧！", Tip);
+        }
+    }
+
+    [Fact]
+    public void TheSystemTasksShowOnlyTheTakeableOnesAndATakenOneLeaves()
+    {
+        const string List = "UIRoot/SystemTaskList/";
+        using (var server = Hall(TaskList("{\"taskid\":2,\"tasktype\":2,\"recqual\":1},{\"taskid\":3,\"tasktype\":2,\"recqual\":0}")
+            + ",\"5002\":[{\"code\":1,\"taskid\":2}]",
+            Driver, "insert into task values(2,'Bind a phone',8000,'Bind your phone',2,1)", "insert into task values(3,'Set a name',1000,'',2,1)"))
+        {
+            Player.Open("SYNEVAN.SystemTaskList");
+            Until(() => Active(List + "grid/itemPrefabs(Clone)"), "the system task");
+            Assert.Equal("Bind a phone", Text(List + "grid/itemPrefabs(Clone)/labName"));
+            Assert.Equal("Bolt", Text(List + "grid/itemPrefabs(Clone)/labDriver"));
+            Assert.Single(Player.Find(List + "grid").transform.Cast<Transform>());
+            Assert.False(Active(List + "noTaskTips"));
+
+            Tap(List + "grid/itemPrefabs(Clone)/btnGet");
+            Until(() => Player.Find(List + "grid").transform.childCount == 0, "the taken task gone");
+            Sent(Request(server, 5002), "taskid=2,tasktype=2,grade=1");
+        }
+    }
+
+    [Fact]
+    public void WithoutATakeableSystemTaskTheListSaysSo()
+    {
+        using (var server = Hall(TaskList("{\"taskid\":3,\"tasktype\":2,\"recqual\":0}")))
+        {
+            Player.Open("SYNEVAN.SystemTaskList");
+            Until(() => Active("UIRoot/SystemTaskList/noTaskTips"), "the no-task tip");
+            Assert.False(Active("UIRoot/SystemTaskList/grid"));
+        }
+    }
+
+    [Fact]
+    public void AnAchievementShowsItsNextGradeAndTakingItMovesToTheGradeAfterUntilTheLimit()
+    {
+        const string Item = "UIRoot/AchieveTaskList/grid/itemPrefabs(Clone)/";
+        using (var server = Hall(TaskList("{\"taskid\":8,\"tasktype\":3,\"recqual\":1,\"grade\":0,\"maxgrade\":2},{\"taskid\":9,\"tasktype\":3,\"grade\":3}")
+            + ",\"5002\":[{\"code\":1,\"taskid\":8}]",
+            Driver, "insert into task(task_id,task_name) values(8,'Rich man')", "insert into task(task_id,task_name) values(9,'Winner')",
+            "insert into achieve_task values(8,1,'10000',2000,1,1)", "insert into achieve_task values(8,2,'100000',9000,1,1)",
+            "insert into [desc] values(1,'Own {0} gold')", "insert into grade_limit values(8,2)", "insert into grade_limit values(9,3)"))
+        {
+            Player.Open("SYNEVAN.AchieveTaskList");
+            Until(() => Active(Item + "btnGetPrize"), "the achievement");
+            Assert.Single(Player.Find("UIRoot/AchieveTaskList/grid").transform.Cast<Transform>());
+            Assert.Equal("Own 1万 gold,玩牌3局", Text(Item + "labDesc"));
+            Assert.Equal("奖：2000金币", Text(Item + "labPrize"));
+
+            Tap(Item + "btnGetPrize");
+            Until(() => Text(Item + "labPrize") == "奖：9000金币", "the next grade");
+            Sent(Request(server, 5002), "taskid=8,tasktype=3,grade=1");
+            Assert.Equal("Own 10万 gold,玩牌10局", Text(Item + "labDesc"));
+
+            server.SetReplies(Replies(User, ",\"5002\":[{\"code\":-402,\"taskid\":8}]"));
+
+            Tap(Item + "btnGetPrize");
+            Until(() => Player.Find("UIRoot/AchieveTaskList/grid").transform.childCount == 0, "the achievement done");
+            Sent(Request(server, 5002, 2), "taskid=8,tasktype=3,grade=2");
+        }
+    }
+
+    [Fact]
+    public void ATaskDonePushLightsTheTaskButtonAndOpeningItsListClearsIt()
+    {
+        using (var server = Hall(",\"1100\":[{\"code\":1},{\"cid\":102,\"data\":{\"code\":1,\"tasktype\":3}}]" + TaskList("")))
+        {
+            Func<bool> lit = () => Player.Find("UIRoot/_UIContainer/bottom/btnTask").GetComponent<TweenRotation>().enabled;
+            Until(lit, "the task tip");
+            Player.Open("SYNEVAN.AchieveTaskList");
+            Assert.False(lit());
+        }
+    }
+
+    // ---- VIP ----
+
+    const string Vip = "UIRoot/vip_reward_widget/";
+    const string VipUser = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500000,\"viplevel\":2,\"vipmoney\":300}";
+
+    /// <summary>The sign-in data push after the hall opens: VIP prize taken today or not.</summary>
+    static string SignInData(int flag, int vipflag, int days = 0)
+    {
+        return ",\"1100\":[{\"code\":1},{\"cid\":5201,\"data\":{\"code\":1,\"days\":" + days + ",\"flag\":" + flag + ",\"vipflag\":" + vipflag + "}}]";
+    }
+
+    static bool Lit(string button) { return Player.Find("UIRoot/_UIContainer/bottom/" + button).GetComponent<TweenRotation>().enabled; }
+
+    [Fact]
+    public void TheVipScreenShowsTodaysRewardAndTakingItSendsTheRequestAndClearsTheTip()
+    {
+        using (var server = HallAs(VipUser, SignInData(1, 0) + ",\"5203\":[{\"code\":1,\"result\":{\"gold\":30000,\"score\":500},\"finish\":true}],"
+            + "\"5001\":[{\"code\":1,\"result\":{\"gold\":30000,\"score\":500},\"user\":{\"gold\":530000}}]",
+            "insert into vip values(3,50000,600,500,80)"))
+        {
+            Until(() => Lit("btnVip"), "the VIP tip");
+            Player.Open("VipRewardWidgetScript");
+            Until(() => Player.Find(Vip + "btnGetReward").GetComponent<UIButton>().isEnabled, "the reward info");
+            Assert.True(Active(Vip + "vipUser"));
+            Assert.False(Active(Vip + "noneVipUser"));
+            Assert.Equal("日领[ffff00]3万[-]金币", Text(Vip + "labRewardGoldNum"));
+            Assert.Equal("再充值300元即可享受以下特权", Text(Vip + "labNextVip"));
+            Assert.Equal("VIP3", Text(Vip + "labVipNext"));
+            Assert.Equal("1.每天赠送金币5万\n2.每天赠送积分600分\n3.钱包上限增加至500万\n4.好友上限增加至80人", Text(Vip + "labNextVipContent"));
+            Sent(Request(server, 5203), "uid=1001");
+
+            // the reward button's Inspector onClick
+            Player.Find("UIRoot/vip_reward_widget").GetComponent<VipRewardWidgetScript>().Click_get_vip_reward();
+            Until(() => !Player.Find(Vip + "btnGetReward").GetComponent<UIButton>().isEnabled, "the reward taken");
+            Sent(Request(server, 5001), "uid=1001");
+            Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+30000][积分+500][-]", Tip);
+            Assert.Equal(530000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.False(Lit("btnVip"));
+        }
+    }
+
+    [Fact]
+    public void AVipRewardTakenTodayIsRefusedAndANonVipSeesTheOffer()
+    {
+        using (var server = Hall(SignInData(1, 0) + ",\"5203\":[{\"code\":1,\"result\":{\"gold\":0}}],\"5001\":[{\"code\":-200}]"))
+        {
+            Until(() => server.Received(1100).Length == 1, "the push start");
+            Player.Open("VipRewardWidgetScript");
+            Until(() => server.Received(5203).Length == 1, "the reward info");
+            Assert.True(Active(Vip + "noneVipUser"));
+            Assert.False(Active(Vip + "vipUser"));
+            Assert.Equal("VIP1", Text(Vip + "labVipNext"));
+
+            Player.Find("UIRoot/vip_reward_widget").GetComponent<VipRewardWidgetScript>().Click_get_vip_reward();
+            Until(() => Tip == "您今天已经领取过奖励了哦，明天再来看看吧！", "the refusal");
+            Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetVip);
+        }
+    }
+
+    // ---- points lottery ----
+
+    const string Lottery = "UIRoot/PointsLotteryScrollView/";
+
+    /// <summary>The lottery's ten prizes, 1 to 10.</summary>
+    static string[] Prizes()
+    {
+        return Enumerable.Range(1, 10).Select(i => string.Format(
+            "insert into points_lottery values({0},'Prize {0}','{0}0 gold','bg{0}','icon{0}','','Title {0}')", i)).ToArray();
+    }
+
+    static void Draw() { Player.Find("UIRoot/PointsLotteryScrollView").GetComponent<PointsLotteryScrollView>().startPointsLottery(); }
+
+    [Fact]
+    public void DrawingTheLotterySendsTheRequestSpinsAndShowsThePrizeTheServerChose()
+    {
+        using (var server = Hall(",\"5020\":[{\"code\":1,\"id\":3,\"user\":{\"score\":300}}]", Prizes()))
+        {
+            Player.Open("SYNEVAN.PointsLotteryScrollView");
+            Draw(); // the start button's Inspector onClick
+            Assert.False(Player.Find(Lottery + "btnStart").GetComponent<UIButton>().isEnabled);
+            Sent(Request(server, 5020), "uid=1001");
+            Until(() => Active(Lottery + "pointsLotteryWidget"), "the prize", 120f);
+            Assert.Equal("[b]Title 3[-]", Text(Lottery + "pointsLotteryWidget/labShowTitle"));
+            Assert.Equal("[b]Prize 3 : [-]", Text(Lottery + "pointsLotteryWidget/labSubjectDesc"));
+            Assert.Equal("icon3", Player.Find(Lottery + "pointsLotteryWidget/spriteIcon").GetComponent<UISprite>().spriteName);
+            Assert.True(Player.Find(Lottery + "btnStart").GetComponent<UIButton>().isEnabled);
+            Assert.Equal(300, UserInfo.getInstance().getPoints());
+        }
+    }
+
+    [Fact]
+    public void TheLotteryIsRefusedBelow500PointsHereAndWhenTheServerSaysSo()
+    {
+        string poor = "{\"uid\":1001,\"nickname\":\"Alice\",\"score\":300}";
+        using (var server = HallAs(poor, ",\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"user\":{\"score\":600}}}],\"5020\":[{\"code\":-97}]", Prizes()))
+        {
+            Player.Open("SYNEVAN.PointsLotteryScrollView");
+            Draw();
+            Assert.True(Active(Lottery + "noEnoughPointWidget"));
+            Until(() => UserInfo.getInstance().getPoints() == 600, "the points pushed");
+            Assert.Empty(server.Received(5020));
+
+            Draw();
+            Until(() => Tip == "您的积分不足,攒够500积分就可以抽一次奖哟!", "the refusal");
+            Until(() => Player.Find(Lottery + "btnStart").GetComponent<UIButton>().isEnabled, "the spin stopped", 120f);
+            Assert.False(Active(Lottery + "pointsLotteryWidget"));
+        }
+    }
+
+    [Fact]
+    public void TheWinnersListShowsTheLatestFirstWithTheUidMaskedAndAddsNewWinners()
+    {
+        const string Grid = "UIRoot/PointsLotteryList/grid";
+        using (var server = Hall(",\"5030\":[{\"code\":1,\"results\":[{\"uid\":123456,\"uname\":\"Bob\",\"name\":\"Prize 2\"},"
+            + "{\"uid\":223344,\"uname\":\"Carol\",\"name\":\"Prize 5\"}]},{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":556677,\"uname\":\"Dan\",\"name\":\"Prize 1\"}}}]"))
+        {
+            Player.Open("SYNEVAN.PointsLotteryList");
+            Until(() => Player.Find(Grid).transform.childCount == 3, "the winners");
+            Player.Wait(0.1f);
+            Transform[] rows = Player.Find(Grid).transform.Cast<Transform>().OrderBy(t => t.localPosition.x - t.localPosition.y).ToArray();
+            Assert.Equal(new[] { "Dan", "Bob", "Carol" }, rows.Select(t => t.Find("labUserName").GetComponent<UILabel>().text));
+            Assert.Equal("123**6", rows[1].Find("labUID").GetComponent<UILabel>().text);
+            Assert.Equal("Prize 2", rows[1].Find("labPrizeName").GetComponent<UILabel>().text);
+        }
+    }
+
+    // ---- invites ----
+
+    const string Invite = "UIRoot/InviteMissionScript/";
+
+    /// <summary>The invite screen as the scene holds it: its five reward items (Inspector array), then opened.</summary>
+    static InviteMissionScript OpenInvite()
+    {
+        GameObject go = Player.Find("UIRoot").transform.Find("InviteMissionScript").gameObject;
+        go.SetActive(false);
+        var screen = go.AddComponent<InviteMissionScript>();
+        screen.numItem = new[] { 1, 5, 10, 20, 30 }.Select(n => go.transform.Find("Container" + n).gameObject).ToArray();
+        Player.Open("InviteMissionScript");
+        return screen;
+    }
+
+    [Fact]
+    public void TheInviteScreenShowsWhatIsEarnedAndTakingARewardSendsItAndMarksItTaken()
+    {
+        using (var server = Hall(",\"5014\":[{\"code\":1,\"info\":{\"taked\":\"3\",\"rebate\":2,\"rebates\":0,\"num\":6},\"reward\":[1]}],"
+            + "\"5011\":[{\"code\":1,\"num\":\"5\",\"gold\":2000,\"user\":{\"gold\":502000}}],\"5012\":[{\"code\":-512}]"))
+        {
+            InviteMissionScript screen = OpenInvite();
+            Until(() => Text(Invite + "takedLbl") == "3", "the invite info");
+            Assert.Equal("http://game.example/share/1001.html", Text(Invite + "shareLbl"));
+            Assert.Equal("x2", Text(Invite + "rebateLbl"));
+            Assert.True(Player.Find(Invite + "rebateBtn").GetComponent<UIButton>().isEnabled);
+            Assert.False(Player.Find(Invite + "rebatesBtn").GetComponent<UIButton>().isEnabled);
+            Assert.True(Active(Invite + "Container1/rewarded"));
+            Assert.True(Player.Find(Invite + "Container5/reward").GetComponent<UIButton>().isEnabled);
+            Assert.False(Player.Find(Invite + "Container10/reward").GetComponent<UIButton>().isEnabled);
+            Assert.True(Active(Invite + "Container10/reward/noLabel"));
+
+            screen.Click_get_num_reward(Player.Find(Invite + "Container5")); // the reward button's Inspector onClick
+            Until(() => Active(Invite + "Container5/rewarded"), "the reward taken");
+            Sent(Request(server, 5011), "num=5");
+            Assert.Equal("恭喜您领取了2000金币奖励", Tip);
+            Assert.Equal(502000, UserInfo.getInstance().getGoldCoinsCarry());
+
+            TipClosed();
+            screen.Click_get_rebate_reward();
+            Until(() => Tip == "您还没有奖励可以领取", "the refusal");
+            Assert.True(Player.Find(Invite + "rebateBtn").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    [Fact]
+    public void TheInvitedUsersListPagesByTen()
+    {
+        const string List = "UIRoot/InviteUserListScript/";
+        using (var server = Hall(",\"5010\":[{\"code\":1,\"num\":12,\"results\":[{\"name\":\"Bob\",\"gold\":900,\"state\":1},"
+            + "{\"name\":\"Carol\",\"gold\":50,\"state\":0,\"lasttime\":\"2015-06-01\"}]}]"))
+        {
+            Player.Open("InviteUserListScript");
+            Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 2, "the first page");
+            Sent(Request(server, 5010), "pi=1");
+            Assert.Equal("[ffff01]12[-]/100", Text(List + "numLabel"));
+            Transform[] rows = Player.Find(List + "ctx/Scroll View/Grid").transform.Cast<Transform>().ToArray();
+            Assert.Equal("金币：900", rows[0].Find("gold").GetComponent<UILabel>().text);
+            Assert.Equal(new[] { "在线", "2015-06-01" }, rows.Select(r => r.Find("state").GetComponent<UILabel>().text));
+            Assert.True(Player.Find(List + "next_page").GetComponent<UIButton>().isEnabled);
+            Assert.False(Player.Find(List + "prev_page").GetComponent<UIButton>().isEnabled);
+
+            server.SetReplies(Replies(User, ",\"5010\":[{\"code\":1,\"num\":12,\"results\":[{\"name\":\"Dan\",\"gold\":7,\"state\":1}]}]"));
+            Player.Find("UIRoot/InviteUserListScript").GetComponent<InviteUserListScript>().click_next_page(); // next button's Inspector onClick
+            Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 1, "the second page");
+            Sent(Request(server, 5010, 2), "pi=2");
+            Assert.False(Player.Find(List + "next_page").GetComponent<UIButton>().isEnabled);
+            Assert.True(Player.Find(List + "prev_page").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    // ---- red packets ----
+
+    const string Packet = "UIRoot/redPacketWidget/";
+    const string Params = ",\"1504\":[{\"code\":1,\"minSendGold\":100000,\"maxSendGold\":10000000,\"minSendNum\":1,\"maxSendNum\":50}]";
+
+    static string Toast { get { return Text("UIRoot/toastWidget/labContent"); } }
+    static string Input(string path) { return Player.Find(path).GetComponent<UIInput>().value; }
+    static bool Enabled(string path) { return Player.Find(path).GetComponent<UIButton>().isEnabled; }
+
+    /// <summary>The hall with RedPacketMgr's switch on (nothing in the game sets it: the test stands for what would).</summary>
+    static Server PacketHall(string user, string replies) { return Start(user, replies, () => RedPacketMgr.getInstance().m_nSwitch = 1); }
+
+    /// <summary>The hall's red-packet button, shown as RedPacketMgr's switch is on, opens the send screen.</summary>
+    static void OpenRedPacket()
+    {
+        Until(() => Active("UIRoot/right/btnRedPacket"), "the red-packet button");
+        Tap("UIRoot/right/btnRedPacket");
+        Until(() => Input(Packet + "BottomPanel/TotalPanel/inputNum") == "10", "the send screen with its limits");
+    }
+
+    [Fact]
+    public void TheHallsRedPacketButtonOpensTheSendScreenWhichSendsThePacketChosen()
+    {
+        using (var server = PacketHall(User, Params + ",\"1501\":[{\"code\":1,\"user\":{\"uid\":1001,\"gold\":300000,\"crystal\":0,\"score\":800}}]"))
+        {
+            OpenRedPacket();
+            Request(server, 1504);
+            Assert.Equal("1", Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
+            Assert.False(Enabled(Packet + "BottomPanel/RedPacketPanel/btnMinus"));
+            Assert.False(Enabled(Packet + "BottomPanel/TotalPanel/btnMinus"));
+
+            Tap(Packet + "BottomPanel/RedPacketPanel/btnAdd");
+            Tap(Packet + "BottomPanel/TotalPanel/btnAdd");
+            Assert.Equal("2", Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
+            Assert.Equal("20", Input(Packet + "BottomPanel/TotalPanel/inputNum"));
+            Tap(Packet + "BottomPanel/btnSendRedPacket");
+            Until(() => Toast == "红包发送成功", "the packet sent");
+            Sent(Request(server, 1501), "uid=1001,totalgold=200000,num=2");
+            Assert.Equal(300000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.Equal("10", Input(Packet + "BottomPanel/TotalPanel/inputNum"));
+            Assert.False(Active("UIRoot/loadingWidget"));
+        }
+    }
+
+    [Fact]
+    public void AUserWithLessGoldThanThePacketsMinimumCannotSendOne()
+    {
+        using (var server = PacketHall("{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":50000}", Params))
+        {
+            OpenRedPacket();
+            Assert.Equal("您的金币小于10万，不能发红包", Toast);
+            Assert.False(Enabled(Packet + "BottomPanel/btnSendRedPacket"));
+            Assert.False(Enabled(Packet + "BottomPanel/TotalPanel/btnAdd"));
+        }
+    }
+
+    [Fact]
+    public void AQueuedPacketIsAnsweredWithOneOfTheGamesQuipsAndOtherRefusalsWithTheirError()
+    {
+        using (var server = PacketHall(User, Params + ",\"1501\":[{\"code\":-1506}]"))
+        {
+            OpenRedPacket();
+            Tap(Packet + "BottomPanel/btnSendRedPacket");
+            Until(() => !string.IsNullOrEmpty(Toast), "the quip");
+            Assert.StartsWith("您的红包", "您的红包未发送出去，换个姿势再来一次！|大家都在踊跃发红包中，您已进入排队行列。|红包都发不出去了，只因你长得太帅~|菊花突然一紧，红包又被你收回来了~|您的红包被退回，是个男人就发个更大点的！"
+                .Split('|').Contains(Toast) ? "您的红包" : Toast);
+            server.SetReplies(Replies(User, ",\"1501\":[{\"code\":-3}]"));
+            Tap(Packet + "BottomPanel/btnSendRedPacket");
+            Until(() => Toast == InfoMgr.getInstance().getErrorInfo(-3), "the error");
+        }
+    }
+
+    [Fact]
+    public void TheGainersListShowsWhoTookTheUsersPacketsAndHowMuch()
+    {
+        const string Gainers = "UIRoot/redPacketGainerWidget/list/";
+        using (var server = PacketHall(User, Params + ",\"1503\":[{\"code\":1,\"list\":[{\"uid\":2002,\"nickname\":\"Bob\",\"gold\":5000,\"sex\":1},"
+            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":100}]}]"))
+        {
+            OpenRedPacket();
+            Tap(Packet + "TopPanel/btnShowGainer");
+            Until(() => Player.Find(Gainers + "Scroll View/Table").transform.childCount == 2, "the gainers");
+            Sent(Request(server, 1503), "uid=1001");
+            Transform[] rows = Player.Find(Gainers + "Scroll View/Table").transform.Cast<Transform>().ToArray();
+            Assert.Equal("[531205]抢到您的红包[ffff00]5000[-]金币，成为人气王。[-]", rows[0].Find("labContent").GetComponent<UILabel>().text);
+            Assert.Contains("Bob", rows[0].Find("labName").GetComponent<UILabel>().text);
+            Assert.True(rows[0].Find("btnSendMsg").GetComponent<UIButton>().isEnabled);
+            Assert.False(rows[1].Find("btnSendMsg").GetComponent<UIButton>().isEnabled);
+            Assert.False(Active(Gainers + "NoDataTip"));
+
+            server.SetReplies(Replies(User, Params + ",\"1503\":[{\"code\":1,\"list\":[]}]"));
+            Tap("UIRoot/redPacketGainerWidget/widget/close");
+            Tap(Packet + "TopPanel/btnShowGainer");
+            Until(() => Active(Gainers + "NoDataTip"), "no gainers");
+            Assert.Equal(0, Player.Find(Gainers + "Scroll View/Table").transform.childCount);
+        }
+    }
+
+    // ---- login prizes (the day-by-day login prize screen) ----
+
+    const string Days = "UIRoot/login_prizes/";
+
+    static login_prizes OpenLoginPrizes()
+    {
+        Player.Open("SYNEVAN.login_prizes");
+        return Player.Find("UIRoot/login_prizes").GetComponent<login_prizes>();
+    }
+
+    /// <summary>The day card's state: 0 closed, 1 today's to take, 2 taken.</summary>
+    static int Day(int i)
+    {
+        string day = Days + "day" + i + "/";
+        return Active(day + "has_get_prize") ? 2 : Active(day + "enable") ? 1 : 0;
+    }
+
+    [Fact]
+    public void TheLoginPrizeOfTheDayIsTakenFromTheServerAndRememberedForTheDay()
+    {
+        using (var server = Hall(",\"5000\":[{\"code\":1,\"result\":{\"gold\":4000,\"score\":400,\"days\":1},\"user\":{\"gold\":504000}}]"))
+        {
+            login_prizes screen = OpenLoginPrizes();
+            Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
+            Assert.Equal("[6c0d00]+金币[-][fff100]4000[-]", Text(Days + "day0/gold_coins"));
+            Assert.True(Active(Days + "get_prize"));
+            Assert.True(Active(Days + "become_vip"));
+            Assert.False(Active(Days + "get_vip_prize"));
+
+            screen.getTodayPrize(); // the button's Inspector onClick
+            Until(() => Active(Days + "come_tomorrow"), "the prize taken");
+            Sent(Request(server, 5000), "uid=1001");
+            Assert.False(Active(Days + "get_prize"));
+            Assert.Equal(2, Day(0));
+            Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+4000][积分+400][-]", Tip);
+            Assert.Equal(504000, UserInfo.getInstance().getGoldCoinsCarry());
+
+            screen.close();
+            OpenLoginPrizes();
+            Assert.True(Active(Days + "come_tomorrow"));
+        }
+    }
+
+    [Fact]
+    public void TheLoginDaysGoOnFromYesterdayAndStartAgainAfterAMissedDay()
+    {
+        long yesterday = DateTime.Today.AddDays(-1).ToFileTime(), before = DateTime.Today.AddDays(-2).ToFileTime();
+        using (var server = Hall("", string.Format("insert into loginPrize values(1001,{0},2,1,0,{0})", yesterday)))
+        {
+            login_prizes screen = OpenLoginPrizes();
+            Assert.Equal(new[] { 2, 2, 1, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
+            screen.close();
+
+            YZAccessDB.QueryConfig("update loginPrize set last=" + before);
+            OpenLoginPrizes();
+            Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
+            Assert.True(Active(Days + "get_prize"));
+        }
+    }
+
+    [Fact]
+    public void AVipsLoginPrizeRefusedAsTakenTurnsItsButtonOffAndOtherRefusalsSayTheTakingFailed()
+    {
+        using (var server = HallAs(VipUser, ",\"5001\":[{\"code\":-200}],\"5000\":[{\"code\":-2}]"))
+        {
+            login_prizes screen = OpenLoginPrizes();
+            Assert.Equal("+金币3万", Text(Days + "vip_prize/gold_coins"));
+            Assert.True(Player.Find(Days + "get_vip_prize").GetComponent<UIButton>().isEnabled);
+            Assert.False(Active(Days + "become_vip"));
+
+            screen.getVipPrize();
+            Until(() => !Player.Find(Days + "get_vip_prize").GetComponent<UIButton>().isEnabled, "the VIP prize refused");
+            Sent(Request(server, 5001), "uid=1001");
+            Assert.Equal("你今天己经领取过奖励了，请明天再来!", Tip);
+
+            TipClosed();
+            screen.getTodayPrize();
+            Until(() => Tip == "操作失败,请重试!", "the failure");
+            Assert.True(Active(Days + "get_prize"));
+        }
+    }
+
+    // ---- sign-in ----
+
+    const string SignIn = "UIRoot/signInPrizeWidget/";
+
+    /// <summary>The sign-in prizes of days 1 to 7: gold 1000 x day, day 7 a driver.</summary>
+    static string[] SignInPrizes()
+    {
+        return Enumerable.Range(1, 6).Select(d => string.Format("insert into prize values({0},1,{0}000)", d))
+            .Concat(new[] { "insert into prize values(7,3,1)", Driver }).ToArray();
+    }
+
+    [Fact]
+    public void TheDaysFirstHallShowsTheSignInScreenWhichTakesTheDaysPrizeByItself()
+    {
+        using (var server = Start(User, SignInData(0, 1, 2) + ",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3},\"user\":{\"gold\":503000}}]",
+            () => StartShow.bShowToday = false, SignInPrizes()))
+        {
+            Assert.True(Active("UIRoot/signInPrizeWidget"));
+            Assert.False(Active(SignIn + "widget/close"));
+            Assert.Equal("第2天", Text(SignIn + "normal_prize/day2/labDay"));
+            Assert.Equal("2000", Text(SignIn + "normal_prize/day2/labGold"));
+            Assert.Contains("Bolt", Text(SignIn + "specify_prize/day1/labGold"));
+            Until(() => Lit("btnSignIn"), "the sign-in tip");
+
+            Until(() => Text(SignIn + "labSignIn") == "连续签到3天", "the day's prize");
+            Sent(Request(server, 5202), "uid=1001");
+            Assert.Equal("领取奖励成功，获得金币+3000", Tip);
+            Assert.True(Active(SignIn + "normal_prize/day3/imgFlag"));
+            Assert.True(Active(SignIn + "widget/close"));
+            Assert.False(Lit("btnSignIn"));
+            Assert.Equal(503000, UserInfo.getInstance().getGoldCoinsCarry());
+
+            Tap(SignIn + "widget/close");
+            Assert.False(Active("UIRoot/signInPrizeWidget"));
+        }
+    }
+
+    [Fact]
+    public void ASignInTheServerRefusesSaysWhyAndTheVipButtonOpensTheVipRewards()
+    {
+        using (var server = Hall(SignInData(0, 1, 2) + ",\"5202\":[{\"code\":-220}],\"5203\":[{\"code\":1,\"result\":{}}]", SignInPrizes()))
+        {
+            Until(() => LoginPrizeInfo.getInstance().m_nTimes == 2, "the sign-in data");
+            Player.Open("SYNEVAN.SignInWidget"); // the hall's sign-in button, after the day's first show
+            Assert.True(Active(SignIn + "widget/close"));
+            Assert.Equal("连续签到2天", Text(SignIn + "labSignIn"));
+            Tap(SignIn + "normal_prize/day3");
+            Until(() => Tip == "3天内玩牌局数低于20局，无法领取登录奖励", "the refusal");
+            Sent(Request(server, 5202), "uid=1001");
+            Assert.False(Active(SignIn + "normal_prize/day3/imgFlag"));
+
+            Tap(SignIn + "normal_prize/day4");
+            Player.Wait(1);
+            Assert.Single(server.Received(5202));
+
+            Tap(SignIn + "btnVipPrize");
+            Assert.True(Active("UIRoot/vip_reward_widget"));
+            Request(server, 5203);
+        }
+    }
+
+    // ---- activities and prizes ----
+
+    [Fact]
+    public void TheNoticesActivityItemShowsTheRechargeActivity()
+    {
+        using (var server = Hall(""))
+        {
+            Player.Open("SYNEVAN.NoticeWidget");
+            Until(() => Player.Find("UIRoot/NoticeWidget/activityGrid").transform.childCount == 1, "the activity");
+            GameObject item = Player.Find("UIRoot/NoticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
+            Assert.Equal("充值有礼，海量黄钻疯狂送", item.transform.Find("labDesc").GetComponent<UILabel>().text);
+            Assert.Equal("[b]立即充值[-]", item.transform.Find("labExcute").GetComponent<UILabel>().text);
+
+        }
+    }
+
+    [Fact]
+    public void TheAdvanceScreenLeavesTheRoomAndEntersTheMiddleRoomOnceTheServerLetsThePlayerOut()
+    {
+        using (var server = Hall(",\"10001\":[{\"code\":1,\"uuid\":1001}]"))
+        {
+            Player.Open("AdvanceWidget");
+            Tap("UIRoot/AdvanceWidget/btnStartGame");
+            Sent(Request(server, 10000), "roomtype=4");
+            Assert.Single(server.Received(10001));
+            Assert.False(Active("UIRoot/AdvanceWidget"));
+
+            Player.Open("AdvanceWidget");
+            Tap("UIRoot/AdvanceWidget/mash");
+            Assert.False(Active("UIRoot/AdvanceWidget"));
+        }
+    }
+
+    [Fact]
+    public void ThePrizeReminderTakesThePlayerToTheTasksNowOrLater()
+    {
+        using (var server = Hall(""))
+        {
+            Player.Open("SYNEVAN.ReceiverPrizeWidget");
+            Player.Find("UIRoot/ReceiverPrizeWidget").GetComponent<ReceiverPrizeWidget>().getLater(); // "later" button's Inspector onClick
+            Assert.False(Active("UIRoot/ReceiverPrizeWidget"));
+        }
+    }
+
+    // ---- opening a red packet ----
+
+    static RedPacketGetWidget ShowRedPacket(int seconds)
+    {
+        GameObject go = Player.Find("UIRoot").transform.Find("RedPacketGetWidget").gameObject;
+        go.SetActive(false);
+        RedPacketGetWidget widget = go.GetComponent<RedPacketGetWidget>() ?? go.AddComponent<RedPacketGetWidget>();
+        var info = new RedPacketInfo { m_nReadPacketID = 77, m_nSecond = seconds };
+        info.m_oUserVo.m_strName = "Bob";
+        widget.showWidget(info);
+        return widget;
+    }
+
+    [Fact]
+    public void ARedPacketShowsItsSenderAndTimeAndATapAsksTheServerForIt()
+    {
+        const string Get = "UIRoot/RedPacketGetWidget/btnRedPacket/";
+        using (var server = Hall(""))
+        {
+            ShowRedPacket(90);
+            Assert.Contains("Bob", Text(Get + "labName"));
+            Assert.Equal("1:30", Text(Get + "imgTime/labTime"));
+            Player.Wait(1.1f);
+            Assert.Equal("1:29", Text(Get + "imgTime/labTime"));
+
+            Tap("UIRoot/RedPacketGetWidget/btnRedPacket");
+            Sent(Request(server, 1502), "hbid=77");
+            Until(() => !Active("UIRoot/RedPacketGetWidget"), "the packet closed");
+        }
+    }
+
+    [Fact]
+    public void ARedPacketNotTakenInTimeGoesAway()
+    {
+        using (var server = Hall(""))
+        {
+            ShowRedPacket(2);
+            Until(() => !Active("UIRoot/RedPacketGetWidget"), "the packet gone");
+            Player.Wait(0.5f);
+            Assert.Empty(server.Received(1502));
+        }
+    }
+}
