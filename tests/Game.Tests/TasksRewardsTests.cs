@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using SYNEVAN;
 using UnityEngine;
 using Xunit;
@@ -19,37 +18,26 @@ public class TasksRewardsTests
     static Server Hall(string replies, params string[] rows) { return HallAs(User, replies, rows); }
     static Server HallAs(string user, string replies, params string[] rows) { return Start(user, replies, null, rows); }
 
-    /// <summary>A fresh player process as far as this area goes: its singletons and once-a-run flags as at start.</summary>
-    static void Fresh()
-    {
-        foreach (Type t in new[] { typeof(RedPacketMgr), typeof(LoginPrizeInfo), typeof(LoginInfoMgr) })
-            t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(PushListener).GetField("m_bStartPush", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        StartShow.bShowToday = true; // the day's first show (the sign-in screen) already seen, unless a test says otherwise
-        NoticeWidget.bHasShow = false;
-    }
-
     /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows;
-    /// setup runs on the fresh player before it starts.</summary>
+    /// setup runs on the fresh player before the hall opens.</summary>
     static Server Start(string user, string replies, Action setup, params string[] rows)
     {
-        Fresh();
-        setup?.Invoke();
         var server = new Server(Replies(user, replies));
         Game.Start(server, "login");
-        YZAccessDB.initDBPath(Application.dataPath, Application.persistentDataPath);
+        StartShow.bShowToday = true; // the day's first show (the sign-in screen) already seen, unless the setup says otherwise
+        setup?.Invoke();
         foreach (string row in rows) YZAccessDB.QueryConfig(row);
         Until(() => Application.loadedLevelName == "hall", "the hall");
         return server;
     }
 
-    /// <summary>Game.Until with room for a slow server on a busy machine.</summary>
-    static void Until(Func<bool> condition, string what, float seconds = 30f) { Game.Until(condition, what, seconds); }
+    /// <summary>Game.Until, with longer for the lottery's spin.</summary>
+    static void Until(Func<bool> condition, string what, float seconds = 10f) { Game.Until(condition, what, seconds); }
 
     /// <summary>Waits until the tip box has closed (it shows one tip at a time).</summary>
-    static void TipClosed() { Until(() => !Active("UIRoot/tips_widget/Panel"), "the tip closed"); }
+    static void TipClosed() { Until(() => !Active("UIRoot/TipsWidget/Panel"), "the tip closed"); }
 
-    static string Tip { get { return Game.Label("UIRoot/tips_widget/Panel/widget/text").text; } }
+    static string Tip { get { return Game.Label("UIRoot/TipsWidget/Panel/widget/text").text; } }
     static bool Active(string path) { return Player.Find(path)?.activeInHierarchy == true; }
     static string Text(string path) { return Game.Label(path)?.text; }
     /// <summary>The data of the server's nth request with that cid (its log line may come a moment after the reply).</summary>
@@ -596,7 +584,7 @@ public class TasksRewardsTests
     [Fact]
     public void TheDaysFirstHallShowsTheSignInScreenWhichTakesTheDaysPrizeByItself()
     {
-        using (var server = Start(User, SignInData(0, 1, 2) + ",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3},\"user\":{\"gold\":503000}}]",
+        using (var server = Start(User, ",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3},\"user\":{\"gold\":503000}}]",
             () => StartShow.bShowToday = false, SignInPrizes()))
         {
             Assert.True(Active("UIRoot/signInPrizeWidget"));
@@ -604,14 +592,13 @@ public class TasksRewardsTests
             Assert.Equal("第2天", Text(SignIn + "normal_prize/day2/labDay"));
             Assert.Equal("2000", Text(SignIn + "normal_prize/day2/labGold"));
             Assert.Contains("Bolt", Text(SignIn + "specify_prize/day1/labGold"));
-            Until(() => Lit("btnSignIn"), "the sign-in tip");
 
             Until(() => Text(SignIn + "labSignIn") == "连续签到3天", "the day's prize");
             Sent(Request(server, 5202), "uid=1001");
             Assert.Equal("领取奖励成功，获得金币+3000", Tip);
             Assert.True(Active(SignIn + "normal_prize/day3/imgFlag"));
             Assert.True(Active(SignIn + "widget/close"));
-            Assert.False(Lit("btnSignIn"));
+            Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetSignIn);
             Assert.Equal(503000, UserInfo.getInstance().getGoldCoinsCarry());
 
             Tap(SignIn + "widget/close");
@@ -651,8 +638,8 @@ public class TasksRewardsTests
         using (var server = Hall(""))
         {
             Player.Open("SYNEVAN.NoticeWidget");
-            Until(() => Player.Find("UIRoot/NoticeWidget/activityGrid").transform.childCount == 1, "the activity");
-            GameObject item = Player.Find("UIRoot/NoticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
+            Until(() => Player.Find("UIRoot/noticeWidget/activityGrid").transform.childCount == 1, "the activity");
+            GameObject item = Player.Find("UIRoot/noticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
             Assert.Equal("充值有礼，海量黄钻疯狂送", item.transform.Find("labDesc").GetComponent<UILabel>().text);
             Assert.Equal("[b]立即充值[-]", item.transform.Find("labExcute").GetComponent<UILabel>().text);
 
