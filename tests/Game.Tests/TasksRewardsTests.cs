@@ -303,11 +303,12 @@ public class TasksRewardsTests
     }
 
     [Fact]
-    public void TheWinnersListShowsTheLatestFirstWithTheUidMaskedAndAddsNewWinners()
+    public void TheWinnersListShowsTheLatestFirstWithTheUidMaskedAndAddsNewWinnersTheOwnPrizeAfterTheSpin()
     {
         const string Grid = "UIRoot/PointsLotteryList/grid";
         using (var server = Hall(",\"5030\":[{\"code\":1,\"results\":[{\"uid\":123456,\"uname\":\"Bob\",\"name\":\"Prize 2\"},"
-            + "{\"uid\":223344,\"uname\":\"Carol\",\"name\":\"Prize 5\"}]},{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":556677,\"uname\":\"Dan\",\"name\":\"Prize 1\"}}}]"))
+            + "{\"uid\":223344,\"uname\":\"Carol\",\"name\":\"Prize 5\"}]},{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":556677,\"uname\":\"Dan\",\"name\":\"Prize 1\"}}},"
+            + "{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":1001,\"uname\":\"Alice\",\"name\":\"Prize 9\"}}}]"))
         {
             Player.Open("SYNEVAN.PointsLotteryList");
             Until(() => Player.Find(Grid).transform.childCount == 3, "the winners");
@@ -316,6 +317,11 @@ public class TasksRewardsTests
             Assert.Equal(new[] { "Dan", "Bob", "Carol" }, rows.Select(t => t.Find("labUserName").GetComponent<UILabel>().text));
             Assert.Equal("123**6", rows[1].Find("labUID").GetComponent<UILabel>().text);
             Assert.Equal("Prize 2", rows[1].Find("labPrizeName").GetComponent<UILabel>().text);
+
+            // the player's own prize shows once the spin has stopped (14 s after the result)
+            Player.Wait(10);
+            Assert.Equal(3, Player.Find(Grid).transform.childCount);
+            Until(() => Player.Find(Grid).transform.childCount == 4, "the player's own prize");
         }
     }
 
@@ -387,6 +393,47 @@ public class TasksRewardsTests
             Sent(Request(server, 5010, 2), "pi=2");
             Assert.False(Player.Find(List + "next_page").GetComponent<UIButton>().isEnabled);
             Assert.True(Player.Find(List + "prev_page").GetComponent<UIButton>().isEnabled);
+        }
+    }
+
+    const string Bind = "UIRoot/InviteBindUserScript/";
+
+    static void BindCode() { Player.Find("UIRoot/InviteBindUserScript").GetComponent<InviteBindUserScript>().Click_bind_invite(); } // bind button's Inspector onClick
+
+    [Fact]
+    public void BindingAnInviteCodeSendsItShowsTheRewardAndTheCodeBound()
+    {
+        using (var server = Hall(",\"5016\":[{\"code\":1,\"state\":1}],\"5015\":[{\"code\":1,\"reward\":[{\"type\":1,\"val\":5000}],\"user\":{\"gold\":505000}}]"))
+        {
+            Player.Open("InviteBindUserScript");
+            Until(() => Active(Bind + "inputView"), "the code input");
+            Assert.True(Active(Bind + "bindView"));
+            Player.Type(Bind + "codeIpt", "A1B2");
+            BindCode();
+            Until(() => Text(Bind + "bindedLbl") == "A1B2", "the code bound");
+            Sent(Request(server, 5015), "code=A1B2");
+            Assert.False(Active(Bind + "inputView"));
+            Assert.Equal("5000金币", Text(Bind + "rewardMgr/ctx/Scroll View/Grid/item(Clone)/name"));
+            Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
+        }
+    }
+
+    [Fact]
+    public void AnEmptyCodeIsRefusedHereAndAWrongOneByTheServer()
+    {
+        using (var server = Hall(",\"5016\":[{\"code\":1,\"state\":1}],\"5015\":[{\"code\":-511}]"))
+        {
+            Player.Open("InviteBindUserScript");
+            Until(() => Active(Bind + "inputView"), "the code input");
+            BindCode();
+            Assert.Equal("亲，邀请码还没写呢！", Tip);
+            Assert.Empty(server.Received(5015));
+
+            TipClosed();
+            Player.Type(Bind + "codeIpt", "ZZZ");
+            BindCode();
+            Until(() => Tip == "啊呀！邀请码错了，重新输入吧！", "the refusal");
+            Assert.True(Active(Bind + "inputView"));
         }
     }
 

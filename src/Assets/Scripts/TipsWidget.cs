@@ -4,7 +4,7 @@ using SYNEVAN;
 
 namespace SYNEVAN
 {
-    public partial class TipsWidget : MonoBehaviour
+    public class TipsWidget : MonoBehaviour
     {
         public const int TIPS_OPERATERFAILED = 0;       //   操作失败,请重试!
 
@@ -112,6 +112,8 @@ namespace SYNEVAN
         public void addFriendSuccess() { showTip("添加成功"); }
         public void alreadyFriends() { showTip("此ID已在您的好友列表中。"); }
         public void userNotExist() { showTip("对不起，您查找的用户不存在。"); }
+        public void getPrizeSuccees(long lGold, long lPoints) { showTip(string.Format("领取奖励成功\r\n您获得[fff100][金币+{0}][积分+{1}][-]", lGold, lPoints)); }
+        public void prizeHasGet() { showTip("你今天己经领取过奖励了，请明天再来!"); }
 
         void closeMessage()
         {
