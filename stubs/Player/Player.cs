@@ -34,9 +34,10 @@ public static class Player
     static void BuildScene(string scene)
     {
         var roots = new List<GameObject>();
+        EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
-            string[] parts = words[1].Split('/');
+            string[] parts = words[1].Replace("%20", " ").Split('/');
             GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
             if (root == null)
             {
@@ -49,6 +50,7 @@ public static class Player
             foreach (string word in words.Skip(2))
             {
                 if (word == "inactive") { go.SetActive(false); continue; }
+                if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
                 if (word.StartsWith("onClick=") && last is MonoBehaviour target)
                 {
@@ -60,6 +62,7 @@ public static class Player
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
             }
         }
+        EngineLoop.EndSceneObjects();
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
     }

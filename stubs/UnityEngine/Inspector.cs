@@ -32,6 +32,25 @@ namespace UnityEngine
             return t.children.FirstOrDefault(c => c.name == name);
         }
 
+        /// <summary>The scripts added while a scene's objects are made: their fields are filled once every object of the
+        /// scene is there (as the scene file holds them all at once), so that they find the scene's objects.</summary>
+        static List<MonoBehaviour> waiting;
+
+        internal static void FillOrWait(MonoBehaviour mb)
+        {
+            if (waiting != null) waiting.Add(mb);
+            else Fill(mb);
+        }
+
+        internal static void BeginScene() { waiting = new List<MonoBehaviour>(); }
+
+        internal static void EndScene()
+        {
+            List<MonoBehaviour> list = waiting;
+            waiting = null;
+            if (list != null) foreach (MonoBehaviour mb in list) Fill(mb);
+        }
+
         /// <summary>Each null reference field that the Inspector would fill gets an object of the scene.</summary>
         internal static void Fill(MonoBehaviour mb)
         {
@@ -39,9 +58,29 @@ namespace UnityEngine
             foreach (FieldInfo f in Serialized(mb.GetType()))
             {
                 object value = f.GetValue(mb);
+                if (value is Array sized) { FillEntries(mb, f.Name, sized); continue; }
                 if (value != null && !(value is Object o && o == null)) continue;
                 object filled = Make(mb, f.Name, f.FieldType);
                 if (filled != null) f.SetValue(mb, filled);
+            }
+        }
+
+        /// <summary>An array the script makes at its size (new GameObject[5]): each empty entry is an object that the scene
+        /// lists under the script's child named after the field, made when the scene has none (as a single field's is).</summary>
+        static void FillEntries(MonoBehaviour mb, string name, Array array)
+        {
+            Type element = array.GetType().GetElementType();
+            if (!(element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)) || element.IsAbstract) return;
+            Transform holder = null;
+            for (int i = 0; i < array.Length; i++)
+            {
+                object entry = array.GetValue(i);
+                if (entry != null && !(entry is Object o && o == null)) continue;
+                holder = holder ?? Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, true).transform;
+                Transform child = i < holder.childCount ? holder.GetChild(i)
+                    : GameObject.Made(name + i, holder, element != typeof(GameObject) && IsStandIn(element)).transform;
+                array.SetValue(element == typeof(GameObject) ? (object)child.gameObject
+                    : child.gameObject.GetComponent(element) ?? child.gameObject.AddComponent(element), i);
             }
         }
 
@@ -49,7 +88,11 @@ namespace UnityEngine
         {
             if (type == typeof(string)) return "";
             if (type == typeof(GameObject))
-                return (Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, false).transform).gameObject;
+            {
+                GameObject held = (Child(mb.transform, name) ?? GameObject.Made(name, mb.transform, false).transform).gameObject;
+                held.prefab = true;
+                return held;
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;

@@ -413,7 +413,7 @@ public class TasksRewardsTests
             Until(() => Text(Bind + "bindedLbl") == "A1B2", "the code bound");
             Sent(Request(server, 5015), "code=A1B2");
             Assert.False(Active(Bind + "inputView"));
-            Assert.Equal("5000金币", Text(Bind + "rewardMgr/ctx/Scroll View/Grid/item(Clone)/name"));
+            Assert.Equal("5000金币", Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
             Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
         }
     }
@@ -510,7 +510,7 @@ public class TasksRewardsTests
     }
 
     [Fact]
-    public void TheGainersListShowsWhoTookTheUsersPacketsAndHowMuch()
+    public void TheGainersListShowsWhoTookTheUsersPacketsAndHowMuchAndLeadsToThemOrAChat()
     {
         const string Gainers = "UIRoot/redPacketGainerWidget/list/";
         using (var server = PacketHall(User, Params + ",\"1503\":[{\"code\":1,\"list\":[{\"uid\":2002,\"nickname\":\"Bob\",\"gold\":5000,\"sex\":1},"
@@ -526,6 +526,11 @@ public class TasksRewardsTests
             Assert.True(rows[0].Find("btnSendMsg").GetComponent<UIButton>().isEnabled);
             Assert.False(rows[1].Find("btnSendMsg").GetComponent<UIButton>().isEnabled);
             Assert.False(Active(Gainers + "NoDataTip"));
+            Tap(Gainers + "Scroll View/Table/item(Clone)/icon"); // Bob's, the first
+            Assert.True(Active("UIRoot/playerInfoWidget"));
+            Sent(Request(server, 3014), "userid=2002");
+            Tap(Gainers + "Scroll View/Table/item(Clone)/btnSendMsg");
+            Assert.True(Active("UIRoot/chatWidget"));
 
             server.SetReplies(Replies(User, Params + ",\"1503\":[{\"code\":1,\"list\":[]}]"));
             Tap("UIRoot/redPacketGainerWidget/widget/close");
