@@ -685,7 +685,7 @@ public class TasksRewardsTests
     // ---- activities and prizes ----
 
     [Fact]
-    public void TheNoticesActivityItemShowsTheRechargeActivity()
+    public void TheNoticesActivityItemShowsTheRechargeActivityAndOpensRecharge()
     {
         using (var server = Hall(""))
         {
@@ -694,7 +694,9 @@ public class TasksRewardsTests
             GameObject item = Player.Find("UIRoot/noticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
             Assert.Equal("充值有礼，海量黄钻疯狂送", item.transform.Find("labDesc").GetComponent<UILabel>().text);
             Assert.Equal("[b]立即充值[-]", item.transform.Find("labExcute").GetComponent<UILabel>().text);
-
+            item.GetComponent<ActivityInfoMgr>().buttonClicked(); // the item's Inspector onClick
+            Assert.True(Active("UIRoot/recharge/recharge_widget"));
+            Assert.False(Active("UIRoot/noticeWidget"));
         }
     }
 
