@@ -34,6 +34,7 @@ public static class Player
     static void BuildScene(string scene)
     {
         var roots = new List<GameObject>();
+        var clicks = new List<(GameObject, MonoBehaviour, string)>();
         EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
@@ -52,17 +53,23 @@ public static class Player
                 if (word == "inactive") { go.SetActive(false); continue; }
                 if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
-                if (word.StartsWith("onClick=") && last is MonoBehaviour target)
-                {
-                    go.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, word.Substring(8)));
-                    continue;
-                }
+                if (word.StartsWith("onClick=")) { clicks.Add((go, last as MonoBehaviour, word.Substring(8))); continue; }
                 if (eq > 0 && last != null) { SetField(last, word.Substring(0, eq), word.Substring(eq + 1)); continue; }
                 try { last = go.AddComponent(GameType(word)); }
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
             }
         }
         EngineLoop.EndSceneObjects();
+        foreach (var (button, script, method) in clicks)
+        {
+            // the script before it on the line, else the nearest one above that has the method (the screen holding the button)
+            MonoBehaviour target = script;
+            for (Transform t = button.transform; target == null && t != null; t = t.parent)
+                target = t.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance
+                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null);
+            if (target == null) UnityEngine.Debug.LogError("no script above " + button.name + " has " + method);
+            else button.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+        }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
     }
@@ -72,6 +79,20 @@ public static class Player
     {
         var field = script.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
         if (field == null) { UnityEngine.Debug.LogError("no field " + name + " on " + script.GetType().Name); return; }
+        System.Type element = field.FieldType.GetElementType();
+        if (field.FieldType.IsArray && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
+        {
+            // an array of the object's children, by their paths
+            string[] paths = value.Split(',');
+            Array array = Array.CreateInstance(element, paths.Length);
+            for (int i = 0; i < paths.Length; i++)
+            {
+                GameObject child = script.transform.Find(paths[i]).gameObject;
+                array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
+            }
+            field.SetValue(script, array);
+            return;
+        }
         field.SetValue(script, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value)
             : Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
     }

@@ -329,15 +329,9 @@ public class TasksRewardsTests
 
     const string Invite = "UIRoot/InviteMissionScript/";
 
-    /// <summary>The invite screen as the scene holds it: its five reward items (Inspector array), then opened.</summary>
     static InviteMissionScript OpenInvite()
     {
-        GameObject go = Player.Find("UIRoot").transform.Find("InviteMissionScript").gameObject;
-        go.SetActive(false);
-        var screen = go.AddComponent<InviteMissionScript>();
-        screen.numItem = new[] { 1, 5, 10, 20, 30 }.Select(n => go.transform.Find("Container" + n).gameObject).ToArray();
-        Player.Open("InviteMissionScript");
-        return screen;
+        return Player.Open("InviteMissionScript").GetComponent<InviteMissionScript>();
     }
 
     [Fact]
