@@ -13,7 +13,8 @@
 //                                          a login reply whose data has "code" other than 1 is a refusal
 //    "http": {"/version": <json>, "/res/a.unity3d": "text"}}
 // Prints to stdout, one line each: "listening on 127.0.0.1:PORT", "recv CID DATA",
-// "sent CID DATA", "http METHOD TARGET", "error TEXT". Runs until killed or "quit" on stdin.
+// "sent CID DATA", "http METHOD TARGET", "error TEXT". Runs until killed or "quit" on stdin; "ping" on stdin
+// prints "pong" after every line printed before it.
 using System;
 using System.Buffers.Binary;
 using System.IO;
@@ -51,7 +52,10 @@ static class Program
         {
             string line;
             while ((line = Console.In.ReadLine()) != null)
+            {
                 if (line.Trim() == "quit") Environment.Exit(0);
+                if (line.Trim() == "ping") Print("pong");
+            }
         }) { IsBackground = true }.Start();
 
         while (true)

@@ -38,7 +38,20 @@ public sealed class Server : IDisposable
 
     public string Address { get { return "127.0.0.1:" + Port; } }
     public void SetReplies(string replies) { File.WriteAllText(RepliesPath, replies); }
-    public string[] Lines { get { lock (lines) return lines.ToArray(); } }
+    /// <summary>What the server printed up to now (it answers a ping after every line before it, so none is still on the way).</summary>
+    public string[] Lines
+    {
+        get
+        {
+            int pongs = Count("pong");
+            process.StandardInput.WriteLine("ping");
+            process.StandardInput.Flush();
+            var wait = Stopwatch.StartNew();
+            while (Count("pong") == pongs && wait.Elapsed.TotalSeconds < 10) Thread.Sleep(1);
+            lock (lines) return lines.Where(l => l != "pong").ToArray();
+        }
+    }
+    int Count(string line) { lock (lines) return lines.Count(l => l == line); }
     /// <summary>The data of each request the server received with that cid.</summary>
     public string[] Received(int cid) { return Lines.Where(l => l.StartsWith("recv " + cid + " ")).Select(l => l.Substring(6 + cid.ToString().Length)).ToArray(); }
 
