@@ -144,7 +144,6 @@ namespace SYNEVAN
 			}
 			WebClientEx client = new WebClientEx ();
 			try {
-				Directory.CreateDirectory(Path.GetDirectoryName(task.m_strResPath));
 				client.DownloadFile(task.m_strUrl, task.m_strResPath);
 				UserTexture.addTexture (task.m_strResKey, task.m_strResPath);
 			} catch (Exception e) {

@@ -166,7 +166,6 @@ namespace SYNEVAN
 			UserInfo userInfo = UserInfo.getInstance();
 
 			if(nameWidget != null) {
-				nameWidget.eventListener = gameObject;
 				nameWidget.updateWidgetState(false);
 			}
 			if(comboxSext != null)

@@ -17,7 +17,7 @@ public static class Player
     static System.Type GameType(string name)
     {
         System.Type t = System.Type.GetType(name + ", Assembly-CSharp") ?? System.Type.GetType(name + ", UnityEngine")
-            ?? typeof(YZSocket.SocketClient).Assembly.GetTypes().FirstOrDefault(x => x.Name == name);
+            ?? System.Type.GetType(name + ", NGUI") ?? typeof(YZSocket.SocketClient).Assembly.GetTypes().FirstOrDefault(x => x.Name == name);
         if (t == null) throw new InvalidOperationException("no script " + name);
         return t;
     }
@@ -35,6 +35,7 @@ public static class Player
     {
         var roots = new List<GameObject>();
         var clicks = new List<(GameObject, MonoBehaviour, string)>();
+        var fields = new List<(Component, string, string)>();
         EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
         {
@@ -54,28 +55,34 @@ public static class Player
                 if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
                 if (word.StartsWith("onClick=")) { clicks.Add((go, last as MonoBehaviour, word.Substring(8))); continue; }
-                if (eq > 0 && last != null) { SetField(last, word.Substring(0, eq), word.Substring(eq + 1)); continue; }
+                if (eq > 0 && last != null) { fields.Add((last, word.Substring(0, eq), word.Substring(eq + 1))); continue; }
                 try { last = go.AddComponent(GameType(word)); }
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
             }
         }
+        foreach (var (script, name, value) in fields) SetField(script, name, value, roots); // once every object is made
         EngineLoop.EndSceneObjects();
         foreach (var (button, script, method) in clicks)
         {
-            // the script before it on the line, else the nearest one above that has the method (the screen holding the button)
+            // the script before it on the line, else the nearest one above that has the method (the screen holding the button);
+            // a method that takes a GameObject gets the button, as NGUI's On Click passes it
+            const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic;
             MonoBehaviour target = script;
             for (Transform t = button.transform; target == null && t != null; t = t.parent)
-                target = t.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance
-                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null);
-            if (target == null) UnityEngine.Debug.LogError("no script above " + button.name + " has " + method);
-            else button.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+                target = t.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(method, any, null, System.Type.EmptyTypes, null) != null
+                    || m.GetType().GetMethod(method, any, null, new[] { typeof(GameObject) }, null) != null);
+            if (target == null) { UnityEngine.Debug.LogError("no script above " + button.name + " has " + method); continue; }
+            var call = new EventDelegate(target, method);
+            if (call.parameters.Length == 1) call.parameters[0] = new EventDelegate.Parameter(button, null);
+            button.GetComponent<UIButton>().onClick.Add(call);
         }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
     }
 
-    /// <summary>An Inspector value of the script just added (FIELD=VALUE in scenes.txt).</summary>
-    static void SetField(Component script, string name, string value)
+    /// <summary>An Inspector value of a script (FIELD=VALUE in scenes.txt).</summary>
+    static void SetField(Component script, string name, string value, List<GameObject> roots)
     {
         var field = script.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
         if (field == null) { UnityEngine.Debug.LogError("no field " + name + " on " + script.GetType().Name); return; }
@@ -91,6 +98,16 @@ public static class Player
                 array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
             }
             field.SetValue(script, array);
+            return;
+        }
+        if (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
+        {
+            // an object of the scene, by its path from the root
+            string[] parts = value.Replace("%20", " ").Split('/');
+            GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
+            if (root == null) { UnityEngine.Debug.LogError("no object " + value + " for " + name); return; }
+            GameObject target = root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+            field.SetValue(script, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             return;
         }
         field.SetValue(script, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value)

@@ -325,7 +325,8 @@ public class HallCommonTests
     {
         using (var server = Hall())
         {
-            Player.Open("TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(1, 2, 3, 2);
+            // a count-down of its own (the hall's is in the auction list's item template)
+            Player.Find("UIRoot").transform.Find("TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(1, 2, 3, 2);
             Player.Wait(0.1f);
             Assert.Equal("[512605]1天2小时3分1秒[-]", Game.Label("UIRoot/TimeCountDown").text);
             Player.Find("UIRoot/TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(0, 0, 0, 2);
@@ -364,7 +365,7 @@ public class HallCommonTests
     // ---- helpers
 
     [Fact]
-    public void TheAddFriendDialogRefusesNoIdAndSendsTheChosenGift()
+    public void TheAddFriendDialogAsksForAnIdAndSendsTheChosenGift()
     {
         using (var server = Hall())
         {
@@ -378,10 +379,11 @@ public class HallCommonTests
             Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
             Player.Click("UIRoot/RadioButtonMgr/car");
             Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
-            Game.Until(() => server.Received(2002).Length == 2, "the requests");
-            Assert.Contains("\"giftid\":5", server.Received(2002)[0]);
-            Assert.Contains("\"giftid\":2", server.Received(2002)[1]);
-            Assert.Contains("\"fuid\":2046", server.Received(2002)[0]);
+            Game.Until(() => server.Received(2002).Length == 3, "the requests");
+            Assert.Contains("\"fuid\":0", server.Received(2002)[0]);
+            Assert.Contains("\"giftid\":5", server.Received(2002)[1]);
+            Assert.Contains("\"giftid\":2", server.Received(2002)[2]);
+            Assert.Contains("\"fuid\":2046", server.Received(2002)[1]);
         }
     }
 

@@ -197,7 +197,6 @@ public class UserSocialTests
         {
             server.SetReplies(Replies(FriendPage1.Replace("\"Room A\",", "\"Room A\",\"img\":\"http://" + server.Address + "/face/bob.png\",")).TrimEnd('}')
                 + "},\"http\":{\"/face/bob.png\":\"png\"}}");
-            System.IO.Directory.CreateDirectory(YZSocket.Constant.getFaceDir());
             Player.Open("SYNEVAN.FriendList");
             Game.Until(() => Items(Friends + "Scroll View/Grid", "labName").Length == 2, "the friends");
             Assert.Equal(new[] { "[ff0000]Bob[-]", "[ffffff]Cat[-]" }, Items(Friends + "Scroll View/Grid", "labName"));

@@ -153,8 +153,7 @@ namespace SYNEVAN
 
 		private void updateDragWidgetSize ( int nCount ) {
 			UIGrid grid1 = grid.GetComponent<UIGrid>();
-			int nPerLine = grid1.maxPerLine > 0 ? grid1.maxPerLine : nCount; // maxPerLine为0时全部在一行
-			int nLineCnt = nCount/nPerLine + (nCount%nPerLine > 0 ? 1 : 0);
+			int nLineCnt = nCount/grid1.maxPerLine + (nCount%grid1.maxPerLine > 0 ? 1 : 0);
 			int height = (int)(nLineCnt*grid1.cellHeight);
 			dragWidget.SetDimensions(dragWidget.width,height);
 		}

@@ -23,6 +23,7 @@ namespace SYNEVAN
             if (_instance == null)
             {
                 _instance = new MessageInfo();
+                _instance.initMessageList();
             }
             return _instance;
         }

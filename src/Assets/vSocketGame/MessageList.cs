@@ -28,7 +28,6 @@ namespace SYNEVAN
             if (msgInfo == null)
             {
                 msgInfo = MessageInfo.getInstance();
-                msgInfo.initMessageList();
             }
         }
 

@@ -18,11 +18,6 @@ public class playToolScript : MonoBehaviour
 
     void Awake()
     {
-        string[] plays = { "Click_doBetsAll", "Click_doFollowBets", "Click_doAddBets", "Click_doLookCard", "Click_doCompare", "Click_doGiveup" };
-        for (int i = 0; i < playBtn.Length; i++) playBtn[i].onClick.Add(new EventDelegate(game, plays[i]));
-        string[] holds = { "Click_doReady", "Click_doChangeRoom" };
-        for (int i = 0; i < holdBtn.Length; i++) holdBtn[i].onClick.Add(new EventDelegate(game, holds[i]));
-        foreach (UISprite sp in betsBtn) UIEventListener.Get(sp.gameObject).onClick = ClickBetsCallBack;
     }
     void Start()
     {

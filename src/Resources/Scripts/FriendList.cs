@@ -129,8 +129,6 @@ namespace SYNEVAN
             // 添加评价客服的点击事件
             EventDelegate onClickEvaluate = new EventDelegate(this, "noEvaluate");
             btnEvaluate.onClick.Add(onClickEvaluate);
-            btnPrevPage.onClick.Add(new EventDelegate(this, "prevPage"));
-            btnNextPage.onClick.Add(new EventDelegate(this, "nextPage"));
         }
 
         private void OnDisable()

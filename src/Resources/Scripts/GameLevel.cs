@@ -4,7 +4,7 @@ namespace SYNEVAN
 {
     public class GameLevel : MonoBehaviour
     {
-        public GameObject[] arrLevel = new GameObject[6];
+        public GameObject[] arrLevel;
         public int gameLevel = 1;
 
         private void OnEnable()

@@ -202,7 +202,6 @@ namespace SYNEVAN
 				
 				GameObject itemObject = NGUITools
 					.AddChild(grid, itemPrefabs);
-				itemObject.SetActive(false); // 与场景中的预设一样先隐藏, setItemInfo时显示
 				
 				itemObject
 					.GetComponent<DriverShopItem>()

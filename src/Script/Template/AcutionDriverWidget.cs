@@ -672,8 +672,6 @@ namespace SYNEVAN
         {
             if(myAcutionDriverWidget != null)
             {
-                myAcutionDriverWidget.setAcutionPriceWidget.eventListener = gameObject; // 设置价格后由本界面发出拍卖
-                myAcutionDriverWidget.setAcutionPriceWidget.myAcutionDriverWidget = myAcutionDriverWidget.gameObject;
                 myAcutionDriverWidget.gameObject.SetActive(true);
             }
         }

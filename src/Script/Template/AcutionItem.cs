@@ -127,7 +127,6 @@ namespace SYNEVAN
                 TimeCountDown pTimer = labRemainTime.GetComponent<TimeCountDown>();
                 if(pTimer != null)
                 {
-                    pTimer.eventListener = gameObject; // 到期时通知本项
                     pTimer.beginCountDown(m_oItemInfo.m_nDays, m_oItemInfo.m_nHours, m_oItemInfo.m_nMinutes, m_oItemInfo.m_nSeconds);
                 }
             }

@@ -36,15 +36,11 @@ namespace SYNEVAN
             if(tfMusic != null)
             {
                 tfMusic.GetComponent<OnOffButton>().setStartState(bgOpened);
-                tfMusic.GetComponent<OnOffButton>().target = gameObject;
-                tfMusic.GetComponent<OnOffButton>().functionName = "musicSettingChange";
             }
 
             if(tfEffect !=null)
             {
                 tfEffect.GetComponent<OnOffButton>().setStartState(effOpened);
-                tfEffect.GetComponent<OnOffButton>().target = gameObject;
-                tfEffect.GetComponent<OnOffButton>().functionName = "effectMusicChange";
             }
         }
 

@@ -40,7 +40,7 @@ namespace SYNEVAN
         public GameObject noDriver;
         public UISprite driver_bg;
         public UISprite driver;
-        public UISprite[] spriteCards = new UISprite[3];
+        public UISprite[] spriteCards;
 
         private String[] strSexIcon = { "sex_girl", "sex_boy" };
         private String[] strSexDesc = { "女生", "男生" };

@@ -80,7 +80,6 @@ namespace SYNEVAN
         private void initControl()
         {
             shopWidget = Extends.findScript<SwitchWidget>(transform.root, "shop_widget");
-            Extends.findComponent<UIButton>(transform, "btnSend").onClick.Add(new EventDelegate(this, "sendBroadcast"));
         }
         #region
         private void OnEnable()

@@ -55,7 +55,7 @@ namespace SYNEVAN
 
             if (listener != null)
             {
-                listener.SendMessageUpwards("executeRecharge", info, SendMessageOptions.DontRequireReceiver);
+                listener.SendMessage("executeRecharge", info, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -60,7 +60,6 @@ namespace SYNEVAN
 		// Use this for initialization
 		void Start ()
 		{
-			Extends.findComponent<UIButton>(transform, "btnSubmit").onClick.Add(new EventDelegate(this, "submit"));
 
 		}
 

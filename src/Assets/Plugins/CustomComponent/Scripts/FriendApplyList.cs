@@ -80,8 +80,6 @@ namespace SYNEVAN
 			noApplyTips = transform.findGameObject ("no_apply_tips");
 			btnPrevPage = transform.findComponent<UIButton>("prev_page");
 			btnNextPage = transform.findComponent<UIButton>("next_page");
-			btnPrevPage.onClick.Add(new EventDelegate(this, "prevPage"));
-			btnNextPage.onClick.Add(new EventDelegate(this, "nextPage"));
 		}
 		
 		void OnDisable(){

@@ -164,7 +164,6 @@ namespace SYNEVAN
                         if(null == grid || null == itemPrefabs)
                             continue;
                         GameObject newItem = NGUITools.AddChild(grid, itemPrefabs);
-                        newItem.SetActive(false); // 与场景中的预设一样先隐藏, setItemInfo时显示
                         ChooseGiftItem itemScrip = newItem.GetComponent<ChooseGiftItem>();
                         if (null != itemScrip)
                         {

@@ -41,7 +41,9 @@ namespace YZSocket
         /// </summary>
         public static string getFaceDir()
         {
-            return Application.persistentDataPath + "/face/";
+            string dir = Application.persistentDataPath + "/face/";
+            System.IO.Directory.CreateDirectory(dir);
+            return dir;
         }
 
         /// <summary>

@@ -11,10 +11,6 @@ public class RadioButtonMgr : YZSocket.AbstractNetCallback
 	void Start ()
 	{
 		initNetWork();
-		Extends.findComponent<UIButton>(transform, "flower").onClick.Add(new EventDelegate(this, "selectFlower"));
-		Extends.findComponent<UIButton>(transform, "car").onClick.Add(new EventDelegate(this, "selectCar"));
-		Extends.findComponent<UIButton>(transform, "ship").onClick.Add(new EventDelegate(this, "selectShip"));
-		Extends.findComponent<UIButton>(transform, "btnConfirm").onClick.Add(new EventDelegate(this, "confirmAddFriend"));
 	}
 	
 	// Update is called once per frame
@@ -76,7 +72,6 @@ public class RadioButtonMgr : YZSocket.AbstractNetCallback
 			if (string.IsNullOrEmpty(friendId))
 			{
 				inputUserID = 1;
-				return;
 			}
 			else
 			{

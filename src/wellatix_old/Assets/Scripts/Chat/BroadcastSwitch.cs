@@ -24,8 +24,6 @@ public class BroadcastSwitch : MonoBehaviour {
 		system_panel = Extends.findGameObject(transform,"widget/systemlist");
 		world_panel = Extends.findGameObject(transform,"widget/worldlist");
 		bottom_panel = Extends.findGameObject(transform,"widget/top");
-		switch_system.onClick.Add(new EventDelegate(this, "ClickSystemPanel"));
-		switch_world.onClick.Add(new EventDelegate(this, "ClickWorldPanel"));
 	}
 
 	void OnEnable()

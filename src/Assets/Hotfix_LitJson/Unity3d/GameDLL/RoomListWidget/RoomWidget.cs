@@ -30,7 +30,6 @@ public class RoomWidgetScript : MonoBehaviour
         labRegal = transform.findComponent<UILabel>("bg/higLevel/btn_6/playUserlbl");
         labImperial = transform.findComponent<UILabel>("bg/higLevel/btn_7/playUserlbl");
         labUltimate = transform.findComponent<UILabel>("bg/higLevel/btn_8/playUserlbl");
-        foreach (SYNEVAN.RoomInfoLoadinger room in GetComponentsInChildren<SYNEVAN.RoomInfoLoadinger>(true)) UIEventListener.Get(room.gameObject).onClick = clickJoinRoom;
     }
 
 	void OnEnable () 

@@ -101,10 +101,6 @@ public class TipsScript : MonoBehaviour {
         labContent = Extends.findComponent<UILabel>(transform, "confirmWithLabel/labContent");
         labBtnLeft = Extends.findComponent<UILabel>(transform, "confirmWithLabel/btnLeft/Label");
         labBtnRight = Extends.findComponent<UILabel>(transform, "confirmWithLabel/btnRight/Label");
-        Extends.findComponent<UIButton>(transform, "alert/widget/ok").onClick.Add(new EventDelegate(this, "Click_ok_Callback"));
-        Extends.findComponent<UIButton>(transform, "confirm/yes").onClick.Add(new EventDelegate(this, "Click_yes_Callback"));
-        Extends.findComponent<UIButton>(transform, "confirm/cancle").onClick.Add(new EventDelegate(this, "closeTips"));
-        uiButton.onClick.Add(new EventDelegate(this, "Click_Button_Callback"));
     }
 
     void InitStatus()

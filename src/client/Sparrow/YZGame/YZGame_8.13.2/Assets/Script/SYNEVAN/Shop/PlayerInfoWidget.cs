@@ -55,7 +55,7 @@ namespace SYNEVAN
         public UILabel labGiftNum;
         public UILabel labGameRank;
 
-        public UISprite[] spritePoker = new UISprite[3];
+        public UISprite[] spritePoker;
 
         public GameLevel gameLevel;
         public SkillLevel skillLevel;
@@ -66,7 +66,7 @@ namespace SYNEVAN
         public UIButton btnSendGift;           //送礼物  
         public UIButton btnSendMessage;        //私信
 
-        public UILabel[] giftsNum = new UILabel[8];
+        public UILabel[] giftsNum;
 
         public PlayerDriver playerDriver;
 
@@ -110,11 +110,6 @@ namespace SYNEVAN
 
             labWinTimeRank = Extends.findComponent<UILabel>(this.transform, "content/top/winTimes/treasure_rank_num");
             labWinTimes = Extends.findComponent<UILabel>(this.transform, "content/info/labWinTimesV");
-            btnAddFriend.onClick.Add(new EventDelegate(this, "addFriend"));
-            btnDeleteFriend.onClick.Add(new EventDelegate(this, "deleteFriend"));
-            btnDeleteEnemy.onClick.Add(new EventDelegate(this, "deleteEnemy"));
-            btnSendGift.onClick.Add(new EventDelegate(this, "giveUserGift"));
-            btnSendMessage.onClick.Add(new EventDelegate(this, "Click_chat_CallBack"));
 
             m_bInitControl = true;
 
