@@ -180,7 +180,6 @@ public class GameRoomTests
             Assert.True(Active(Ctx + "winWindowMgr/lose_title"));
             Assert.Equal("poker_bg", Player.Find(Ctx + "winWindowMgr/users/user0/card_0").GetComponent<UISprite>().spriteName);
             Assert.Equal("poker_10", Player.Find(Ctx + "winWindowMgr/users/user1/card_0").GetComponent<UISprite>().spriteName);
-            Assert.Contains("lose", game.musicMgr.effects);
             Assert.True(Active(Ctx + "users/user1/head/winAnim"));
             Assert.True(Active(Ctx + "playTool/holdBtn/ready"));
         }

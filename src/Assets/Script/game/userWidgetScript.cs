@@ -63,7 +63,7 @@ public class userWidgetScript : MonoBehaviour
         {
             return;
         }
-        lbl_name.text = string.Format("[{0}]{1}[-]", vo.m_strNameColor, vo.m_strName);
+        lbl_name.text = vo.m_strName.addColorTag(vo.m_strNameColor);
         lbl_gold.text = user.getData<long>("gold").ToGold();
         lbl_vip.text = "VIP" + user.getData<int>("viplevel");
         initControl();

@@ -39,11 +39,6 @@ public class Loader
         get { return m_strResourcePath; }
     }
 
-    /// <summary>
-    /// 当前场景
-    /// </summary>
-    public string CurrentScene { get; private set; }
-
     public void setPath(string dataPath, string persistentDataPath)
     {
         m_strPackPath = "file://" + dataPath;
@@ -136,7 +131,6 @@ public class Loader
 
     public void senceLoaded(string strScene)
     {
-        CurrentScene = strScene;
         m_bGameLoading = false;
     }
 

@@ -20,14 +20,11 @@ namespace SYNEVAN
 		// 游戏等级上限(GameLevel 6颗星,每颗4级)
 		private const int MAX_GAME_LEVEL = 24;
 
-		// 技巧等级所需的胜场数(第n级需要胜 SKILL_LEVEL_WINS[n-1] 场, 最高10级即5颗星)
+		/// <summary>Wins for skill level n (10 levels: SkillLevel's 5 stars in halves): the game's rule, which the code does not give.</summary>
 		private static readonly long[] SKILL_LEVEL_WINS = { 1, 10, 30, 60, 100, 200, 400, 700, 1000, 1500 };
 
-		// 财富等级所需的金币(携带+钱包), 第n级需要 WEALTH_LEVEL_GOLD[n-1]
+		/// <summary>Gold (carried + wallet) for wealth level n: the game's rule, which the code does not give.</summary>
 		private static readonly long[] WEALTH_LEVEL_GOLD = { 0L, 10000L, 100000L, 500000L, 1000000L, 5000000L, 10000000L, 50000000L, 100000000L, 1000000000L };
-
-		// 财富等级名称, 与 WEALTH_LEVEL_GOLD 一一对应
-		private static readonly string[] WEALTH_LEVEL_NAME = { "贫民", "平民", "小康", "中产", "富户", "财主", "富商", "富豪", "大亨", "首富" };
 
 		// 奖章种类: 铜/银/金
 		private const int MEDAL_TYPE_COUNT = 3;
@@ -43,7 +40,8 @@ namespace SYNEVAN
 		private string m_strContact = string.Empty;	// 联系方式
 		private string m_strAddress = string.Empty;	// 地址
 		private string m_strBirth = string.Empty;		// 生日 yyyy-MM-dd
-		private DateTime m_dtRegisterTime = DateTime.MinValue;	// 注册时间
+		/// <summary>Register time, key regtime of the user data: the game server's key, which the code does not give.</summary>
+		private DateTime m_dtRegisterTime = DateTime.MinValue;
 
 		private long m_lGoldCoinsCarry;				// 携带金币
 		private long m_lGoldCoinsStore;				// 钱包(保险柜)金币
@@ -52,8 +50,10 @@ namespace SYNEVAN
 		private long m_lCharms;						// 魅力
 
 		private int m_nVipLevel;					// VIP等级
-		private long m_lVipMoney;					// 升到下一VIP等级还需充值的金额(元)
-		private long m_lPayMoney;					// 累计充值金额(元)
+		/// <summary>Yuan still to pay for the next VIP level, key vipmoney: the game server's key, which the code does not give.</summary>
+		private long m_lVipMoney;
+		/// <summary>Yuan paid in all, key paymoney: the game server's key, which the code does not give.</summary>
+		private long m_lPayMoney;
 
 		private long m_lWinTimes;					// 胜场
 		private long m_lLoseTimes;					// 负场
@@ -67,21 +67,21 @@ namespace SYNEVAN
 
 		private long m_lFamilyID;					// 家族ID
 		private int m_nFamilyStatus;				// 家族中的身份
-		private int m_nFamilyApplicationStatus;		// 家族申请状态
 		private string m_strFamilyNotice = string.Empty;	// 家族公告
 		private int m_nDonateHonour;				// 今日已捐献的荣誉
 		private long m_lHistoryHonour;				// 历史捐献的荣誉
 
 		private int m_nDays;						// 聚宝盆剩余天数
 		private string m_strGoldMineDaysTime = string.Empty;	// 聚宝盆天数最后扣减的日期
-		private int m_nProtectTimes;				// 每天破产保护次数
+		/// <summary>Bankruptcy grants a day, key protecttimes: the game server's key, which the code does not give.</summary>
+		private int m_nProtectTimes;
 
-		private int m_nPlat;						// 平台标识
-		private string m_strCid = string.Empty;		// 用户渠道
-		private string m_strImsi = string.Empty;		// 手机卡标识
+		public int Plat;							// 平台标识
+		public string Cid = string.Empty;			// 用户渠道
+		public string Imsi = string.Empty;			// 手机卡标识
+		public bool canSmsRecharge;					// 是否可以短信充值
+		public bool useRechargeEx;					// 是否使用新充值界面
 		private bool m_bSwitchAccount;				// 是否切换过账号
-		private bool m_bCanSmsRecharge;				// 是否可以短信充值
-		private bool m_bUseRechargeEx;				// 是否使用新充值界面
 		private string m_strApplicationVersion;		// 应用版本号
 		private bool m_bNeedUpdateUserDetailInfo;	// 用户详细信息界面是否需要刷新
 
@@ -174,25 +174,7 @@ namespace SYNEVAN
 				return string.Empty;
 			}
 
-			string strPath = strUrl.Trim();
-			int nEnd = strPath.IndexOfAny(new char[] { '?', '#' });
-			if (nEnd >= 0)
-			{
-				strPath = strPath.Substring(0, nEnd);
-			}
-
-			int nScheme = strPath.IndexOf("://");
-			if (nScheme >= 0)
-			{
-				int nPathStart = strPath.IndexOf('/', nScheme + 3);
-				if (nPathStart < 0)
-				{
-					return string.Empty;
-				}
-				strPath = strPath.Substring(nPathStart);
-			}
-
-			string strName = strPath.Substring(strPath.LastIndexOfAny(new char[] { '/', '\\' }) + 1);
+			string strName = strUrl.Substring(strUrl.LastIndexOf('/') + 1);
 			int nDot = strName.LastIndexOf('.');
 			if (nDot >= 0)
 			{
@@ -538,7 +520,7 @@ namespace SYNEVAN
 			return bChange;
 		}
 
-		// 房间 [{"id":1,"minlimit":"2万","pay":"1万","crystal":5,"score":10},...]
+		/// <summary>Rooms [{"id":1,"minlimit":"2万","pay":"1万","crystal":5,"score":10},...] in the user data: the game server's keys, which the code does not give.</summary>
 		private void parseRoomInfo(JsonData data)
 		{
 			if (data == null || !data.IsArray)
@@ -597,51 +579,6 @@ namespace SYNEVAN
 
 		#region 平台与客户端
 
-		/// <summary>
-		/// 平台标识
-		/// </summary>
-		public int Plat
-		{
-			get { return m_nPlat; }
-			set { m_nPlat = value; }
-		}
-
-		/// <summary>
-		/// 用户渠道
-		/// </summary>
-		public string Cid
-		{
-			get { return m_strCid; }
-			set { m_strCid = value; }
-		}
-
-		/// <summary>
-		/// 手机卡标识
-		/// </summary>
-		public string Imsi
-		{
-			get { return m_strImsi; }
-			set { m_strImsi = value; }
-		}
-
-		/// <summary>
-		/// 是否可以短信充值
-		/// </summary>
-		public bool canSmsRecharge
-		{
-			get { return m_bCanSmsRecharge; }
-			set { m_bCanSmsRecharge = value; }
-		}
-
-		/// <summary>
-		/// 是否使用新充值界面
-		/// </summary>
-		public bool useRechargeEx
-		{
-			get { return m_bUseRechargeEx; }
-			set { m_bUseRechargeEx = value; }
-		}
-
 		public bool getSwitchAccount()
 		{
 			return m_bSwitchAccount;
@@ -685,17 +622,10 @@ namespace SYNEVAN
 		/// </summary>
 		public string getNickNameWithColor(string strColor, string strName)
 		{
-			if (string.IsNullOrEmpty(strColor))
-			{
-				return strName ?? string.Empty;
-			}
-
-			return string.Format("[{0}]{1}[-]", strColor, strName);
+			return (strName ?? string.Empty).addColorTag(strColor);
 		}
 
-		/// <summary>
-		/// VIP等级对应的名字颜色
-		/// </summary>
+		/// <summary>VIP level thresholds of the name colours (the colours are the game's, as in FamilyWidget): the game's rule, which the code does not give.</summary>
 		public string getUserNameColor(int nVipLevel)
 		{
 			if (nVipLevel > 15)
@@ -1140,9 +1070,7 @@ namespace SYNEVAN
 
 		#region 等级与战绩
 
-		/// <summary>
-		/// 游戏等级(按总局数), 第n级需要 5*n*(n-1) 局
-		/// </summary>
+		/// <summary>Game level n from 5*n*(n-1) games played: the game's rule, which the code does not give.</summary>
 		public int getUserLevel(long lWin, long lLose)
 		{
 			long lTotal = Math.Max(0L, lWin) + Math.Max(0L, lLose);
@@ -1223,17 +1151,10 @@ namespace SYNEVAN
 			return getWealthLevel(m_lGoldCoinsCarry + m_lGoldCoinsStore);
 		}
 
-		/// <summary>
-		/// 财富等级的名称
-		/// </summary>
+		/// <summary>The names of the wealth levels are the game's data, which the code does not give: none is shown.</summary>
 		public string getWealthName(int nLevel)
 		{
-			if (nLevel < 1 || nLevel > WEALTH_LEVEL_NAME.Length)
-			{
-				return string.Empty;
-			}
-
-			return WEALTH_LEVEL_NAME[nLevel - 1];
+			return string.Empty;
 		}
 
 		/// <summary>
@@ -1292,22 +1213,10 @@ namespace SYNEVAN
 			m_arrMaxCard = arrCard;
 		}
 
-		/// <summary>
-		/// 排名的颜色: 1金 2银 3铜, 其余白色
-		/// </summary>
+		/// <summary>The colours of the top ranks are the game's art, which the code does not give: every rank is white.</summary>
 		public Color getRankColor(int nRank)
 		{
-			switch (nRank)
-			{
-				case 1:
-					return new Color(1f, 0.84f, 0f);
-				case 2:
-					return new Color(0.75f, 0.75f, 0.75f);
-				case 3:
-					return new Color(0.8f, 0.5f, 0.2f);
-				default:
-					return Color.white;
-			}
+			return Color.white;
 		}
 
 		/// <summary>
@@ -1428,9 +1337,11 @@ namespace SYNEVAN
 			setFamilyStatus(Convert.ToInt32(eStatus));
 		}
 
+		/// <summary>
+		/// 家族申请状态: 代码中没有读它的地方, 不用保存
+		/// </summary>
 		public void setFamilyApplicationStatus(int nStatus)
 		{
-			m_nFamilyApplicationStatus = nStatus;
 		}
 
 		public string getFamilyNotice()

@@ -204,7 +204,7 @@ namespace SYNEVAN
             {
                 return text;
             }
-            return string.Format("[{0}]{1}[-]", color.Trim('[', ']'), text);
+            return string.Format("[{0}]{1}[-]", color, text);
         }
 
         /// <summary>
@@ -284,16 +284,6 @@ namespace SYNEVAN
             {
                 button.isEnabled = bEnable;
             }
-        }
-
-        public static void show(MonoBehaviour widget)
-        {
-            UIWidgetExtends.show(widget);
-        }
-
-        public static void hidden(MonoBehaviour widget)
-        {
-            UIWidgetExtends.hidden(widget);
         }
 
         #endregion

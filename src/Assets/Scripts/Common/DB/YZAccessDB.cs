@@ -147,38 +147,20 @@ public class YZAccessDB
     /// </summary>
     private static void createDB(string strPath)
     {
-        string strSchema = null;
-        using (Stream stream = typeof(YZAccessDB).Assembly.GetManifestResourceStream(SCHEMA))
+        string strSchema;
+        using (StreamReader reader = new StreamReader(typeof(YZAccessDB).Assembly.GetManifestResourceStream(SCHEMA)))
         {
-            if (stream == null)
-            {
-                YZDebug.Log("database schema " + SCHEMA + " not found, " + strPath + " not created");
-                return;
-            }
-            using (StreamReader reader = new StreamReader(stream))
-            {
-                strSchema = reader.ReadToEnd();
-            }
+            strSchema = reader.ReadToEnd();
         }
 
-        try
+        using (SqliteConnection conn = new SqliteConnection("URI=file:" + strPath))
         {
-            using (SqliteConnection conn = new SqliteConnection("URI=file:" + strPath))
+            conn.Open();
+            using (SqliteCommand cmd = conn.CreateCommand())
             {
-                conn.Open();
-                using (SqliteCommand cmd = conn.CreateCommand())
-                {
-                    cmd.CommandText = strSchema;
-                    cmd.ExecuteNonQuery();
-                }
-                conn.Close();
+                cmd.CommandText = strSchema;
+                cmd.ExecuteNonQuery();
             }
-        }
-        catch
-        {
-            // 建表失败不留下半个库, 下次重建
-            File.Delete(strPath);
-            throw;
         }
         YZDebug.Log("create database: " + strPath);
     }

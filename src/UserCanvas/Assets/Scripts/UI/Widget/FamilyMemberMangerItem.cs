@@ -99,7 +99,7 @@ namespace SYNEVAN
             UserInfo userInfo = UserInfo.getInstance();
             if (labName != null)
             {
-                labName.text = string.Format("[{0}]{1}[-]", userInfo.getUserNameColor(m_oItemInfo.m_nVipLevel), m_oItemInfo.m_strName);
+                labName.text = m_oItemInfo.m_strName.addColorTag(userInfo.getUserNameColor(m_oItemInfo.m_nVipLevel));
             }
             if (labVipLevel != null)
             {
