@@ -3,7 +3,7 @@
 // REPLIES.json, which is the tester's input. Run:
 //   dotnet run --project stubs/GameServer -- PORT REPLIES.json
 // Listens on 127.0.0.1:PORT (0 = any free port). A connection whose first byte is an
-// ASCII letter is HTTP; any other is the game socket: frames of a 4-byte big-endian
+// upper-case ASCII letter is HTTP; any other is the game socket: frames of a 4-byte big-endian
 // length, then UTF-8 JSON {"cid":N,"data":{...}}, both ways.
 // REPLIES.json (re-read on every request):
 //   {"replies": {"8102": [entry, ...]},   entry = {"cid":N,"data":...} (sent as is)
@@ -18,7 +18,6 @@
 using System;
 using System.Buffers.Binary;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -29,7 +28,6 @@ using System.Threading;
 
 static class Program
 {
-    const int MaxFrame = 16 * 1024 * 1024;
     static readonly JsonSerializerOptions Compact = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     static readonly object OutLock = new();
     static string repliesPath;
@@ -134,10 +132,8 @@ static class Program
                 head = new byte[4];
                 if (!ReadExactly(stream, head, out bool eof)) { if (!eof) Print("error connection closed inside a frame length"); return; }
             }
-            int length = BinaryPrimitives.ReadInt32BigEndian(head);
+            var body = new byte[BinaryPrimitives.ReadInt32BigEndian(head)];
             head = null;
-            if (length <= 0 || length > MaxFrame) { Print($"error bad frame length {length}; closing client"); return; }
-            var body = new byte[length];
             if (!ReadExactly(stream, body, out _)) { Print("error connection closed inside a frame"); return; }
 
             int cid;
@@ -198,44 +194,27 @@ static class Program
 
     static void ServeHttp(NetworkStream stream, byte[] head)
     {
-        // Read the request head (up to the blank line); the body of a GET is ignored.
+        // Read the request head (up to the blank line); a body is ignored.
         var request = new StringBuilder(Encoding.ASCII.GetString(head));
         var one = new byte[1];
-        while (!request.ToString().Replace("\r", "").Contains("\n\n"))
-        {
-            if (request.Length > 16 * 1024) { Print("error HTTP request head too long; closing client"); return; }
-            if (stream.Read(one, 0, 1) == 0) break;
-            request.Append((char)one[0]);
-        }
-        string requestLine = request.ToString().Split('\n')[0].TrimEnd('\r');
-        string[] parts = requestLine.Split(' ');
-        if (parts.Length < 2) { Print($"error bad HTTP request line \"{requestLine}\"; closing client"); return; }
-        string method = parts[0], target = parts[1];
-        Print($"http {method} {target}");
+        while (!request.ToString().Replace("\r", "").Contains("\n\n") && stream.Read(one, 0, 1) > 0) request.Append((char)one[0]);
+        string[] parts = request.ToString().Split('\n')[0].TrimEnd('\r').Split(' ');
+        string target = parts[1];
+        Print($"http {parts[0]} {target}");
 
-        int status = 404;
+        string path = target.Split('?')[0];
+        JsonObject http = LoadReplies()?["http"] as JsonObject;
+        JsonNode value = null;
+        bool found = http != null && (http.TryGetPropertyValue(path, out value) || http.TryGetPropertyValue(Uri.UnescapeDataString(path), out value));
         string type = "text/plain; charset=utf-8";
         byte[] body = Encoding.UTF8.GetBytes("not found\n");
-        if (method != "GET")
+        if (found)
         {
-            status = 405;
-            body = Encoding.UTF8.GetBytes("only GET\n");
+            if (value is JsonValue s && s.TryGetValue(out string text)) body = Encoding.UTF8.GetBytes(text);
+            else { body = Encoding.UTF8.GetBytes(Json(value)); type = "application/json; charset=utf-8"; }
         }
-        else
-        {
-            string path = target.Split('?')[0];
-            JsonObject http = LoadReplies()?["http"] as JsonObject;
-            JsonNode value = null;
-            bool found = http != null && (http.TryGetPropertyValue(path, out value) || http.TryGetPropertyValue(Uri.UnescapeDataString(path), out value));
-            if (found)
-            {
-                status = 200;
-                if (value is JsonValue s && s.TryGetValue(out string text)) body = Encoding.UTF8.GetBytes(text);
-                else { body = Encoding.UTF8.GetBytes(Json(value)); type = "application/json; charset=utf-8"; }
-            }
-        }
-        string reason = status == 200 ? "OK" : status == 404 ? "Not Found" : "Method Not Allowed";
-        string header = $"HTTP/1.1 {status} {reason}\r\nContent-Type: {type}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";
+        string status = found ? "200 OK" : "404 Not Found";
+        string header = $"HTTP/1.1 {status}\r\nContent-Type: {type}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";
         byte[] headerBytes = Encoding.ASCII.GetBytes(header);
         stream.Write(headerBytes, 0, headerBytes.Length);
         stream.Write(body, 0, body.Length);

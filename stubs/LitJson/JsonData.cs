@@ -11,7 +11,7 @@ namespace LitJson
     public enum JsonType { None, Object, Array, String, Int, Long, Double, Boolean }
 
     /// <summary>One JSON value: an object (keys kept in order), an array, or a string, number or boolean.</summary>
-    public class JsonData : IList, IDictionary, IEquatable<JsonData>, IConvertible
+    public class JsonData : IDictionary, IConvertible
     {
         JsonType type;
         object value; // string, int, long, double or bool for the scalar types
@@ -28,15 +28,10 @@ namespace LitJson
 
         public bool IsArray => type == JsonType.Array;
         public bool IsObject => type == JsonType.Object;
-        public bool IsString => type == JsonType.String;
-        public bool IsInt => type == JsonType.Int;
-        public bool IsLong => type == JsonType.Long;
-        public bool IsDouble => type == JsonType.Double;
-        public bool IsBoolean => type == JsonType.Boolean;
 
         public JsonType GetJsonType() => type;
 
-        public void SetJsonType(JsonType t)
+        internal void SetJsonType(JsonType t)
         {
             if (t == type) return;
             type = t; list = null; keys = null; map = null;
@@ -56,9 +51,6 @@ namespace LitJson
         /// <summary>Number of elements of an array or entries of an object; 0 for anything else.</summary>
         public int Count => type == JsonType.Array ? list.Count : type == JsonType.Object ? keys.Count : 0;
 
-        public ICollection<string> Keys { get { AsObject(); return keys.AsReadOnly(); } }
-
-
         /// <summary>Object member; a missing key reads as null, and a set adds or replaces (a fresh value becomes an object).</summary>
         public JsonData this[string key]
         {
@@ -74,22 +66,17 @@ namespace LitJson
                 if (type == JsonType.Object) return map[keys[index]];
                 AsArray(); return list[index];
             }
-            set
-            {
-                if (type == JsonType.Object) { map[keys[index]] = value; return; }
-                AsArray(); list[index] = value;
-            }
         }
 
         /// <summary>Appends to an array (a fresh value becomes an array); returns the new element's index.</summary>
         public int Add(object item)
         {
             AsArray();
-            list.Add(item as JsonData ?? Wrap(item));
+            list.Add(Wrap(item));
             return list.Count - 1;
         }
 
-        public void Clear()
+        void IDictionary.Clear()
         {
             if (type == JsonType.Array) list.Clear();
             else if (type == JsonType.Object) { keys.Clear(); map.Clear(); }
@@ -107,22 +94,17 @@ namespace LitJson
             if (type != JsonType.Object) throw new InvalidOperationException("JsonData instance is a " + type + ", not an object");
         }
 
+        /// <summary>The JsonData of a value the game hands on: a JsonData, string, int or long.</summary>
         internal static JsonData Wrap(object o)
         {
             switch (o)
             {
                 case null: return null;
                 case JsonData j: return j;
-                case bool b: return new JsonData(b);
                 case int i: return new JsonData(i);
                 case long l: return new JsonData(l);
                 case string s: return new JsonData(s);
-                case double d: return new JsonData(d);
-                case float f: return new JsonData((double)f);
-                case decimal m: return new JsonData((double)m);
-                case short or sbyte or byte or ushort: return new JsonData(Convert.ToInt32(o));
-                case uint or ulong: return new JsonData(Convert.ToInt64(o));
-                default: return JsonMapper.ToObject(JsonMapper.ToJson(o));
+                default: throw new ArgumentException("Unable to wrap a " + o.GetType().Name + " with JsonData");
             }
         }
 
@@ -209,48 +191,11 @@ namespace LitJson
             sb.Append('"');
         }
 
-        // ---- equality ----
-
-        public bool Equals(JsonData other)
-        {
-            if (other == null || other.type != type) return false;
-            switch (type)
-            {
-                case JsonType.None: return true;
-                case JsonType.Array: return list.SequenceEqual(other.list);
-                case JsonType.Object:
-                    return keys.Count == other.keys.Count
-                        && keys.All(k => other.map.TryGetValue(k, out var v) && Equals(map[k], v));
-                default: return value.Equals(other.value);
-            }
-        }
-
-        public override bool Equals(object obj) => Equals(obj as JsonData);
-
-        public override int GetHashCode()
-        {
-            switch (type)
-            {
-                case JsonType.Array: return list.Count;
-                case JsonType.Object: return keys.Count;
-                case JsonType.None: return 0;
-                default: return value.GetHashCode();
-            }
-        }
-
         // ---- conversions ----
 
-        public static implicit operator JsonData(bool v) => new JsonData(v);
         public static implicit operator JsonData(int v) => new JsonData(v);
         public static implicit operator JsonData(long v) => new JsonData(v);
-        public static implicit operator JsonData(double v) => new JsonData(v);
         public static implicit operator JsonData(string v) => new JsonData(v);
-
-        public static explicit operator bool(JsonData d) => Convert.ToBoolean(d.Scalar(), CultureInfo.InvariantCulture);
-        public static explicit operator int(JsonData d) => Convert.ToInt32(d.Scalar(), CultureInfo.InvariantCulture);
-        public static explicit operator long(JsonData d) => Convert.ToInt64(d.Scalar(), CultureInfo.InvariantCulture);
-        public static explicit operator double(JsonData d) => Convert.ToDouble(d.Scalar(), CultureInfo.InvariantCulture);
-        public static explicit operator string(JsonData d) => d?.ToString();
 
         object Scalar()
         {
@@ -295,7 +240,8 @@ namespace LitJson
             return Convert.ChangeType(Scalar(), t, p ?? CultureInfo.InvariantCulture);
         }
 
-        // ---- collection interfaces: foreach gives an array's elements, or an object's KeyValuePair<string, JsonData> ----
+        // ---- IDictionary, as LitJson's JsonData is one: its enumerator is the first commit's OrderedDictionaryEnumerator.
+        // foreach gives an array's elements, or an object's KeyValuePair<string, JsonData> ----
 
         IEnumerator IEnumerable.GetEnumerator()
         {
@@ -313,15 +259,6 @@ namespace LitJson
         void IDictionary.Remove(object key) { AsObject(); if (map.Remove((string)key)) keys.Remove((string)key); }
         bool IDictionary.IsFixedSize => false;
         bool IDictionary.IsReadOnly => false;
-
-        object IList.this[int index] { get => this[index]; set => this[index] = Wrap(value); }
-        bool IList.Contains(object v) { AsArray(); return list.Contains(Wrap(v)); }
-        int IList.IndexOf(object v) { AsArray(); return list.IndexOf(Wrap(v)); }
-        void IList.Insert(int index, object v) { AsArray(); list.Insert(index, Wrap(v)); }
-        void IList.Remove(object v) { AsArray(); list.Remove(Wrap(v)); }
-        void IList.RemoveAt(int index) { AsArray(); list.RemoveAt(index); }
-        bool IList.IsFixedSize => false;
-        bool IList.IsReadOnly => false;
 
         void ICollection.CopyTo(Array array, int index)
         {

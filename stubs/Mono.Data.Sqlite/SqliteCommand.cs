@@ -12,7 +12,6 @@ namespace Mono.Data.Sqlite
 
         public string CommandText
         {
-            get => inner.CommandText;
             set => inner.CommandText = value;
         }
 

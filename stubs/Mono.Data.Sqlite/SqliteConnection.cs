@@ -1,6 +1,5 @@
 // Replacement for Mono.Data.Sqlite's SqliteConnection: hands on to Microsoft.Data.Sqlite, taking Mono's "URI=file:path" or "Data Source=path" connection strings.
 using System;
-using System.Data;
 using Ms = Microsoft.Data.Sqlite;
 
 namespace Mono.Data.Sqlite
@@ -13,8 +12,6 @@ namespace Mono.Data.Sqlite
         {
             inner = new Ms.SqliteConnection(ToMicrosoft(connectionString));
         }
-
-        public ConnectionState State => inner.State;
 
         public void Open() => inner.Open();
 

@@ -9,7 +9,7 @@ namespace Mono.Data.Sqlite
     /// Rows of a query. The getters convert what the column holds rather than throw: digits stored as TEXT read
     /// as numbers, numbers read as text, and NULL reads as 0 or an empty string.
     /// </summary>
-    public class SqliteDataReader : IDisposable
+    public class SqliteDataReader
     {
         readonly Ms.SqliteDataReader inner;
 
@@ -19,8 +19,6 @@ namespace Mono.Data.Sqlite
 
         public void Close() => inner.Close();
 
-        public void Dispose() => inner.Dispose();
-
         public string GetString(int i)
         {
             object v = Value(i);
@@ -28,8 +26,6 @@ namespace Mono.Data.Sqlite
             {
                 case null: return string.Empty;
                 case string s: return s;
-                case double d: return d.ToString("R", CultureInfo.InvariantCulture);
-                case byte[] b: return System.Text.Encoding.UTF8.GetString(b);
                 default: return Convert.ToString(v, CultureInfo.InvariantCulture);
             }
         }
@@ -51,26 +47,18 @@ namespace Mono.Data.Sqlite
                     if (s.Length == 0) return 0;
                     if (long.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out long n)) return n;
                     if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double f)) return (long)f;
-                    if (bool.TryParse(s, out bool b)) return b ? 1 : 0;
                     throw new InvalidCastException("column " + i + " holds '" + s + "', not a number");
                 default: throw new InvalidCastException("column " + i + " holds a " + v.GetType().Name + ", not a number");
             }
         }
 
-        /// <summary>Text is parsed as a date; a whole number is Unix seconds and a fraction a Julian day, as SQLite's date functions take them.</summary>
+        /// <summary>A date kept as text (the game writes "yyyy-MM-dd HH:mm:ss"); NULL reads as DateTime.MinValue.</summary>
         public DateTime GetDateTime(int i)
         {
             object v = Value(i);
-            if (v is string t && long.TryParse(t.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out long secs)) v = secs;
-            else if (v is string u && double.TryParse(u.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double days)) v = days;
-            switch (v)
-            {
-                case null: return DateTime.MinValue;
-                case long l: return DateTimeOffset.FromUnixTimeSeconds(l).LocalDateTime;
-                case double d: return DateTime.FromOADate(d - 2415018.5);
-                case string s: return DateTime.Parse(s, CultureInfo.InvariantCulture);
-                default: throw new InvalidCastException("column " + i + " holds a " + v.GetType().Name + ", not a date");
-            }
+            if (v == null) return DateTime.MinValue;
+            if (v is string s) return DateTime.Parse(s, CultureInfo.InvariantCulture);
+            throw new InvalidCastException("column " + i + " holds a " + v.GetType().Name + ", not a date");
         }
 
         object Value(int i) => inner.IsDBNull(i) ? null : inner.GetValue(i);

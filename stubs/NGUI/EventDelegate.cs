@@ -1,6 +1,7 @@
 // Replacement for NGUI: EventDelegate, the callback lists that buttons and tweens run (a plain delegate, or a script and a method name).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
@@ -39,8 +40,6 @@ public class EventDelegate
         }
     }
 
-    const BindingFlags AnyMethod = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
     readonly MonoBehaviour mTarget;
     readonly string mMethodName;
     readonly Parameter[] mParameters;
@@ -68,10 +67,7 @@ public class EventDelegate
     MethodInfo FindMethod()
     {
         if (ReferenceEquals(mTarget, null) || string.IsNullOrEmpty(mMethodName)) return null;
-        for (Type t = mTarget.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (MethodInfo m in t.GetMethods(AnyMethod))
-                if (m.Name == mMethodName && !m.IsGenericMethod) return m;
-        return null;
+        return Messages.Find(mTarget.GetType(), mMethodName).FirstOrDefault();
     }
 
     bool IsValid
@@ -144,11 +140,5 @@ public class EventDelegate
     {
         if (mCallback != null) return mCallback.GetHashCode();
         return (ReferenceEquals(mTarget, null) ? 0 : mTarget.GetHashCode()) ^ (mMethodName ?? "").GetHashCode();
-    }
-
-    public override string ToString()
-    {
-        if (mCallback != null) return mCallback.Method.Name;
-        return (ReferenceEquals(mTarget, null) ? "null" : mTarget.GetType().Name) + "/" + mMethodName;
     }
 }

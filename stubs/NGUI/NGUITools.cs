@@ -3,30 +3,22 @@ using UnityEngine;
 
 public static class NGUITools
 {
-    /// <summary>A copy of the prefab under the parent, at its origin, unscaled, on the parent's layer.</summary>
+    /// <summary>A copy of the prefab under the parent, at its origin, unscaled.</summary>
     public static GameObject AddChild(this GameObject parent, GameObject prefab)
     {
         GameObject go = Object.Instantiate(prefab);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-            go.layer = parent.layer;
-        }
+        if (parent != null) go.transform.SetParent(parent.transform, false);
         go.transform.localPosition = Vector3.zero;
         go.transform.localRotation = Quaternion.identity;
         go.transform.localScale = Vector3.one;
         return go;
     }
 
-    /// <summary>An empty child of the parent, at its origin, on its layer.</summary>
+    /// <summary>An empty child of the parent, at its origin.</summary>
     static GameObject AddEmptyChild(GameObject parent)
     {
         var go = new GameObject("GameObject");
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-            go.layer = parent.layer;
-        }
+        if (parent != null) go.transform.SetParent(parent.transform, false);
         return go;
     }
 

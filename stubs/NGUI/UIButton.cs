@@ -13,7 +13,6 @@ public class UIButton : MonoBehaviour
     public Color pressed = Color.white;
 
     [SerializeField] bool mIsEnabled = true;
-    [SerializeField] string mNormalSprite;
 
     /// <summary>Whether taps reach onClick. False is NGUI's disabled button: its collider is off, so no tap reaches
     /// the object's listener or toggle either.</summary>
@@ -26,27 +25,11 @@ public class UIButton : MonoBehaviour
     /// <summary>The sprite the button shows at rest: setting it shows it on the button's own sprite.</summary>
     public string normalSprite
     {
-        get
-        {
-            if (mNormalSprite == null)
-            {
-                UISprite sprite = OwnSprite();
-                return sprite != null ? sprite.spriteName : "";
-            }
-            return mNormalSprite;
-        }
         set
         {
-            mNormalSprite = value ?? "";
-            UISprite sprite = OwnSprite();
-            if (sprite != null) sprite.spriteName = mNormalSprite;
+            UISprite[] sprites = gameObject.GetComponents<UISprite>();
+            if (sprites.Length > 0) sprites[0].spriteName = value ?? "";
         }
-    }
-
-    UISprite OwnSprite()
-    {
-        UISprite[] sprites = gameObject.GetComponents<UISprite>();
-        return sprites.Length > 0 ? sprites[0] : null;
     }
 
     /// <summary>Whether a disabled button on the object keeps taps from it.</summary>
@@ -64,34 +47,15 @@ public class UIButton : MonoBehaviour
     }
 }
 
-/// <summary>An on/off switch; toggles of one group (group &gt; 0) are radio buttons: turning one on turns the others off.</summary>
+/// <summary>An on/off switch: a tap turns it over.</summary>
 public class UIToggle : MonoBehaviour
 {
-    /// <summary>Toggles sharing a group number above 0 keep at most one on.</summary>
-    public int group;
-    /// <summary>Whether a tap may turn off the toggle of a group that is on.</summary>
-    public bool optionCanBeNone;
-
-    [SerializeField] bool mValue;
-
-    public bool value
-    {
-        get { return mValue; }
-        set
-        {
-            mValue = value;
-            if (value && group > 0)
-                foreach (GameObject go in EngineLoop.AllObjects())
-                    foreach (UIToggle other in go.GetComponents<UIToggle>())
-                        if (other != this && other.group == group) other.mValue = false;
-        }
-    }
+    public bool value;
 
     void OnClick()
     {
         if (!enabled || UIButton.Blocks(gameObject)) return;
-        if (mValue && group > 0 && !optionCanBeNone) return;
-        value = !mValue;
+        value = !value;
     }
 }
 

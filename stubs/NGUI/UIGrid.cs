@@ -2,21 +2,17 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Places its children in cells of cellWidth x cellHeight, maxPerLine to a line (0: one line).</summary>
+/// <summary>Places its active children in cells of cellWidth x cellHeight, left to right, maxPerLine to a line (0: one line).</summary>
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-    public enum Sorting { None, Alphabetic, Custom }
+    public enum Sorting { None, Custom }
 
-    public Arrangement arrangement = Arrangement.Horizontal;
-    /// <summary>Custom: by onCustomSort; Alphabetic: by name; None: as the children lie, or by onCustomSort when one is set
-    /// (no scene data says Custom for the grids whose scripts only set onCustomSort).</summary>
-    public Sorting sorting = Sorting.None;
+    /// <summary>Not read: the children are sorted by onCustomSort whenever one is set (no scene data says Custom for the
+    /// grids whose scripts only set onCustomSort).</summary>
+    public Sorting sorting;
     public int maxPerLine;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
-    /// <summary>Whether inactive children are left out of the layout.</summary>
-    public bool hideInactive = true;
     /// <summary>Set to lay the children out on the next frame.</summary>
     public bool repositionNow;
 
@@ -39,9 +35,8 @@ public class UIGrid : MonoBehaviour
 
     List<Transform> Ordered()
     {
-        List<Transform> list = Layout.Children(transform, hideInactive);
-        if (sorting == Sorting.Alphabetic) Layout.Sort(list, (a, b) => string.CompareOrdinal(a.name, b.name));
-        else if (onCustomSort != null) Layout.Sort(list, onCustomSort);
+        List<Transform> list = Layout.Children(transform);
+        if (onCustomSort != null) Layout.Sort(list, onCustomSort);
         return list;
     }
 
@@ -54,9 +49,7 @@ public class UIGrid : MonoBehaviour
             int line = maxPerLine > 0 ? i / maxPerLine : 0;
             Transform t = list[i];
             float z = t.localPosition.z;
-            t.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(along * cellWidth, -line * cellHeight, z)
-                : new Vector3(line * cellWidth, -along * cellHeight, z);
+            t.localPosition = new Vector3(along * cellWidth, -line * cellHeight, z);
         }
     }
 
@@ -72,13 +65,9 @@ public class UIGrid : MonoBehaviour
     void LateUpdate() { Update(); }
 }
 
-/// <summary>Places its children in rows of `columns` (0: one row), each as large as the widgets it holds, `padding` apart.</summary>
+/// <summary>Places its active children top to bottom, each as high as the widgets it holds (a table of one column).</summary>
 public class UITable : MonoBehaviour
 {
-    /// <summary>Children to a row; 1 (a list top to bottom) stands for the scene data that is missing.</summary>
-    public int columns = 1;
-    public Vector2 padding = Vector2.zero;
-    public bool hideInactive = true;
     public bool repositionNow;
 
     /// <summary>The children's order, when set.</summary>
@@ -86,27 +75,15 @@ public class UITable : MonoBehaviour
 
     public void Reposition()
     {
-        List<Transform> list = Layout.Children(transform, hideInactive);
+        List<Transform> list = Layout.Children(transform);
         if (onCustomSort != null) Layout.Sort(list, onCustomSort);
 
-        int perRow = columns > 0 ? columns : Mathf.Max(1, list.Count);
-        var rects = new Layout.Extent[list.Count];
-        for (int i = 0; i < list.Count; i++) rects[i] = Layout.Measure(list[i]);
-
         float top = 0f;
-        for (int row = 0; row * perRow < list.Count; row++)
+        foreach (Transform t in list)
         {
-            float rowHeight = 0f, left = 0f;
-            for (int col = 0; col < perRow && row * perRow + col < list.Count; col++)
-            {
-                int i = row * perRow + col;
-                Layout.Extent e = rects[i];
-                Transform t = list[i];
-                t.localPosition = new Vector3(left - e.minX, top - e.maxY, t.localPosition.z);
-                left += e.maxX - e.minX + padding.x;
-                rowHeight = Mathf.Max(rowHeight, e.maxY - e.minY);
-            }
-            top -= rowHeight + padding.y;
+            Layout.Extent e = Layout.Measure(t);
+            t.localPosition = new Vector3(-e.minX, top - e.maxY, t.localPosition.z);
+            top -= e.maxY - e.minY;
         }
     }
 
@@ -127,23 +104,22 @@ static class Layout
 {
     internal struct Extent
     {
-        public float minX, minY, maxX, maxY;
+        public float minX, minY, maxY;
     }
 
-    internal static List<Transform> Children(Transform parent, bool activeOnly)
+    internal static List<Transform> Children(Transform parent)
     {
         var list = new List<Transform>();
         for (int i = 0; i < parent.childCount; i++)
         {
             Transform t = parent.GetChild(i);
-            if (t == null) continue;
-            if (activeOnly && !t.gameObject.activeSelf) continue;
-            list.Add(t);
+            if (t != null && t.gameObject.activeSelf) list.Add(t);
         }
         return list;
     }
 
-    /// <summary>A stable sort that copes with a compare function that is not consistent.</summary>
+    /// <summary>A stable sort, moving an item only past one that compares above it (as NGUI's BetterList.Sort swaps): the
+    /// game's compare functions that never answer 0 (MemberListSort, MessageSort ...) keep equal items in place.</summary>
     internal static void Sort(List<Transform> list, BetterList<Transform>.CompareFunc compare)
     {
         for (int i = 1; i < list.Count; i++)
@@ -159,7 +135,7 @@ static class Layout
         }
     }
 
-    /// <summary>The rectangle that the child's active widgets cover, in the child's own space.</summary>
+    /// <summary>The left, bottom and top edges of what the child's active widgets cover, in the child's own space.</summary>
     internal static Extent Measure(Transform child)
     {
         var e = new Extent();
@@ -168,15 +144,15 @@ static class Layout
         {
             Vector3 at = Vector3.zero;
             for (Transform t = w.transform; t != null && t != child; t = t.parent) at += t.localPosition;
-            float x0 = at.x - w.width * 0.5f, x1 = at.x + w.width * 0.5f;
+            float x0 = at.x - w.width * 0.5f;
             float y0 = at.y - w.height * 0.5f, y1 = at.y + w.height * 0.5f;
             if (!any)
             {
-                e.minX = x0; e.maxX = x1; e.minY = y0; e.maxY = y1;
+                e.minX = x0; e.minY = y0; e.maxY = y1;
                 any = true;
                 continue;
             }
-            e.minX = Mathf.Min(e.minX, x0); e.maxX = Mathf.Max(e.maxX, x1);
+            e.minX = Mathf.Min(e.minX, x0);
             e.minY = Mathf.Min(e.minY, y0); e.maxY = Mathf.Max(e.maxY, y1);
         }
         return e;

@@ -45,10 +45,9 @@ public class UIInput : MonoBehaviour
         return text;
     }
 
-    /// <summary>Whether the field has the input focus (UICamera.selectedObject).</summary>
+    /// <summary>Gives the field the input focus (UICamera.selectedObject), or takes it away.</summary>
     public bool isSelected
     {
-        get { return gameObject != null && UICamera.selectedObject == gameObject; }
         set
         {
             if (value) UICamera.selectedObject = gameObject;

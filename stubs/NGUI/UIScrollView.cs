@@ -1,4 +1,4 @@
-// Replacement for NGUI: the scrolled area and its bars (UIPanel, UIScrollView, UISlider, UIScrollBar); there is no dragging, so they hold their values.
+// Replacement for NGUI: the scrolled area and its bars (UIPanel, UIScrollView, UISlider, UIScrollBar); there is no dragging, so a bar keeps the value it is given.
 using UnityEngine;
 
 /// <summary>A clipped area of the screen, anchored like a widget.</summary>
@@ -41,19 +41,17 @@ public class UIScrollView : MonoBehaviour
                 Vector3 at = Vector3.zero;
                 for (Transform t = w.transform; t != null && t != transform; t = t.parent) at += t.localPosition;
                 Vector3 lo = at - new Vector3(w.width * 0.5f, w.height * 0.5f, 0f);
-                Vector3 hi = at + new Vector3(w.width * 0.5f, w.height * 0.5f, 0f);
-                if (!any) { e.min = lo; e.max = hi; any = true; continue; }
+                if (!any) { e.min = lo; any = true; continue; }
                 e.min = new Vector3(Mathf.Min(e.min.x, lo.x), Mathf.Min(e.min.y, lo.y), Mathf.Min(e.min.z, lo.z));
-                e.max = new Vector3(Mathf.Max(e.max.x, hi.x), Mathf.Max(e.max.y, hi.y), Mathf.Max(e.max.z, hi.z));
             }
             return e;
         }
     }
 
-    /// <summary>A box by its corners (the engine stand-in has no Bounds; NGUI gives one).</summary>
+    /// <summary>A box by its lowest corner, the one the game reads (the engine stand-in has no Bounds; NGUI gives one).</summary>
     public struct Extent
     {
-        public Vector3 min, max;
+        public Vector3 min;
     }
 
     /// <summary>Fits the scroll bars to the content; the bars keep their values here.</summary>
@@ -76,14 +74,8 @@ public class UISlider : MonoBehaviour
     }
 }
 
-/// <summary>A scroll bar: a slider whose thumb covers `barSize` (0..1) of it.</summary>
+/// <summary>A scroll bar: a slider whose thumb covers `barSize` (0..1) of it; nothing is drawn, so the size is not kept.</summary>
 public class UIScrollBar : UISlider
 {
-    [SerializeField] float mSize = 1f;
-
-    public float barSize
-    {
-        get { return mSize; }
-        set { mSize = Mathf.Clamp01(value); }
-    }
+    public float barSize { set { } }
 }

@@ -11,7 +11,6 @@ public class UIRect : MonoBehaviour
         public float relative;
         public int absolute;
 
-        public AnchorPoint() { }
         public AnchorPoint(float relative) { this.relative = relative; }
 
         public void Set(float relative, float absolute)
@@ -89,7 +88,6 @@ public class UIWidget : UIRect
 
     public float alpha
     {
-        get { return mColor.a; }
         set { mColor.a = value; }
     }
 
@@ -137,17 +135,12 @@ public class UIWidget : UIRect
     }
 }
 
+/// <summary>A widget that draws a picture; nothing is drawn, so how it would be drawn (type) is not kept.</summary>
 public class UIBasicSprite : UIWidget
 {
-    public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
+    public enum Type { Sliced }
 
-    [SerializeField] protected Type mType = Type.Simple;
-
-    public Type type
-    {
-        get { return mType; }
-        set { mType = value; }
-    }
+    public Type type { set { } }
 }
 
 /// <summary>A font for labels (no glyphs: nothing is drawn).</summary>
@@ -157,19 +150,16 @@ public class UIFont : MonoBehaviour
 
 public static class NGUIText
 {
-    public enum Alignment { Automatic, Left, Center, Right, Justified }
+    public enum Alignment { Left }
 }
 
+/// <summary>A text; nothing is drawn, so how it would be drawn (font size, overflow, alignment, gradient) is not kept.</summary>
 public class UILabel : UIWidget
 {
-    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+    public enum Overflow { ResizeFreely, ResizeHeight }
 
     [SerializeField] string mText = "";
-    [SerializeField] int mFontSize = 16;
     [SerializeField] UIFont mFont;
-    [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
-    [SerializeField] NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
-    [SerializeField] Color mGradientBottom = new Color(0.7f, 0.7f, 0.7f);
 
     /// <summary>The text shown; never null.</summary>
     public string text
@@ -178,11 +168,7 @@ public class UILabel : UIWidget
         set { mText = value ?? ""; }
     }
 
-    public int fontSize
-    {
-        get { return mFontSize; }
-        set { mFontSize = Mathf.Clamp(value, 0, 256); }
-    }
+    public int fontSize { set { } }
 
     public UIFont bitmapFont
     {
@@ -190,23 +176,11 @@ public class UILabel : UIWidget
         set { mFont = value; }
     }
 
-    public Overflow overflowMethod
-    {
-        get { return mOverflow; }
-        set { mOverflow = value; }
-    }
+    public Overflow overflowMethod { set { } }
 
-    public NGUIText.Alignment alignment
-    {
-        get { return mAlignment; }
-        set { mAlignment = value; }
-    }
+    public NGUIText.Alignment alignment { set { } }
 
-    public Color gradientBottom
-    {
-        get { return mGradientBottom; }
-        set { mGradientBottom = value; }
-    }
+    public Color gradientBottom { set { } }
 
     /// <summary>Fits the text into the label; with no font metrics every text fits as it is.</summary>
     public bool Wrap(string text, out string final, int height)
@@ -218,14 +192,10 @@ public class UILabel : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-    [SerializeField] UIAtlas mAtlas;
     [SerializeField] string mSpriteName = "";
 
-    public UIAtlas atlas
-    {
-        get { return mAtlas; }
-        set { mAtlas = value; }
-    }
+    /// <summary>Not kept: no art is drawn.</summary>
+    public UIAtlas atlas { set { } }
 
     public string spriteName
     {

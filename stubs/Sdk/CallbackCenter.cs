@@ -10,7 +10,7 @@ namespace PayCallback
 {
     public static class CallbackCenter
     {
-        public const string ClassName = "co.welrivex.game.unity.plugin.CallbackCenter";
+        const string ClassName = "co.welrivex.game.unity.plugin.CallbackCenter";
         const string Plat = "1", Channel = "test";
 
         /// <summary>For tests only: the next payments answer paid.</summary>
@@ -19,7 +19,7 @@ namespace PayCallback
         public static readonly List<string> Calls = new List<string>();
 
         [ModuleInitializer]
-        internal static void Register() { AndroidJavaObject.Plugin = Call; }
+        internal static void Register() { AndroidJavaClass.Plugin = Call; }
 
         static void Answer(string objectName, string method, string param)
         {

@@ -7,31 +7,19 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForEndOfFrame { }
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Func<bool> waitUntil;
         internal bool atEndOfFrame, done;
-
-        internal bool Holds(IEnumerator e) { return stack.Contains(e); }
 
         /// <summary>Runs the routine up to its next yield that must wait.</summary>
         internal void Step()
@@ -58,7 +46,6 @@ namespace UnityEngine
                     case Coroutine c: waitUntil = () => c.done; return;
                     case WWW www: waitUntil = () => www.isDone; return;
                     case AsyncOperation op: waitUntil = () => op.isDone; return;
-                    case CustomYieldInstruction cy: waitUntil = () => !cy.keepWaiting; return;
                     case IEnumerator nested: stack.Push(nested); continue;
                     default: waitUntil = () => Time.frameCount > frame; return;
                 }
@@ -67,11 +54,9 @@ namespace UnityEngine
         void Finish() { done = true; EngineLoop.coroutines.Remove(this); }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
+        internal bool isDone;
     }
 
     internal sealed class Invocation
@@ -127,7 +112,7 @@ namespace UnityEngine
             invokes.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -135,7 +120,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, methodName = methodName };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             c.Step();
@@ -184,7 +169,7 @@ namespace UnityEngine
         static List<Behaviour> ActiveBehaviours()
         {
             var list = new List<Behaviour>();
-            foreach (GameObject r in roots.ToArray()) if (!r.isAsset) Behaviours(r, list, true);
+            foreach (GameObject r in roots.ToArray()) Behaviours(r, list, true);
             return list;
         }
 
@@ -200,14 +185,13 @@ namespace UnityEngine
         /// <summary>Unloads the scene's objects (all but DontDestroyOnLoad) and builds the named scene.</summary>
         public static void LoadScene(string name)
         {
-            foreach (GameObject r in roots.ToArray()) if (!r.keepOnLoad && !r.isAsset) r.DestroyNow();
+            foreach (GameObject r in roots.ToArray()) if (!r.keepOnLoad) r.DestroyNow();
             Application.loadedLevelName = name;
             SceneBuilder?.Invoke(name);
         }
 
         /// <summary>One frame.</summary>
-        public static void Tick() { Tick(FrameSeconds); }
-        public static void Tick(float dt)
+        public static void Tick()
         {
             if (pendingScene != null)
             {
@@ -217,7 +201,7 @@ namespace UnityEngine
                 LoadScene(name);
                 op.isDone = true;
             }
-            Time.Advance(dt);
+            Time.Advance(FrameSeconds);
             BeforeUpdate?.Invoke();
             foreach (Behaviour b in ActiveBehaviours())
             {
@@ -235,7 +219,7 @@ namespace UnityEngine
                 if (Time.time < i.due || !invokes.Contains(i)) continue;
                 if (i.owner.destroyed) { invokes.Remove(i); continue; }
                 if (i.repeat > 0f) i.due += i.repeat; else invokes.Remove(i);
-                try { Messages.Invoke(i.owner, i.method, new object[0]); }
+                try { Messages.Invoke(i.owner, i.method); }
                 catch (Exception e) { Debug.LogException(e is System.Reflection.TargetInvocationException t ? t.InnerException : e); }
             }
             foreach (var t in timers.ToArray())
@@ -248,13 +232,6 @@ namespace UnityEngine
             endOfFrame = false;
             foreach (Object o in destroyQueue.ToArray()) o.DestroyNow();
             destroyQueue.Clear();
-        }
-
-        /// <summary>Runs frames for the given seconds of game time.</summary>
-        public static void Run(float seconds)
-        {
-            int frames = Math.Max(1, (int)Math.Round(seconds / FrameSeconds));
-            for (int i = 0; i < frames; i++) Tick();
         }
 
         /// <summary>Forgets every object, timer and scene: a fresh player.</summary>

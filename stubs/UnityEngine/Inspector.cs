@@ -18,12 +18,13 @@ namespace UnityEngine
             return asm == "UnityEngine" || asm == "NGUI";
         }
 
+        /// <summary>The fields the scene data holds: public or [SerializeField], not readonly, [NonSerialized] or a delegate.</summary>
         static IEnumerable<FieldInfo> Serialized(Type type)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsInitOnly && !f.IsNotSerialized
-                        && !f.IsDefined(typeof(HideInInspector), true) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                         yield return f;
         }
 
@@ -138,27 +139,25 @@ namespace UnityEngine
         /// <summary>Instantiate: serialized values copied; references into the copied hierarchy point at the copy.</summary>
         internal static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
-            for (Type t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(Fields))
+            foreach (FieldInfo f in Serialized(src.GetType()))
+            {
+                object v = f.GetValue(src);
+                Type ft = f.FieldType;
+                if (v == null || ft.IsValueType || ft == typeof(string)) f.SetValue(dst, v);
+                else if (v is Object o) f.SetValue(dst, map.TryGetValue(o, out Object m) ? m : o);
+                else if (v is Array arr)
                 {
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized) continue;
-                    object v = f.GetValue(src);
-                    Type ft = f.FieldType;
-                    if (v == null || ft.IsValueType || ft == typeof(string)) f.SetValue(dst, v);
-                    else if (v is Object o) f.SetValue(dst, map.TryGetValue(o, out Object m) ? m : o);
-                    else if (v is Array arr)
-                    {
-                        Array copy = Array.CreateInstance(ft.GetElementType(), arr.Length);
-                        for (int i = 0; i < arr.Length; i++) copy.SetValue(Mapped(arr.GetValue(i), map), i);
-                        f.SetValue(dst, copy);
-                    }
-                    else if (v is IList list && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        var copy = (IList)Activator.CreateInstance(ft);
-                        foreach (object item in list) copy.Add(Mapped(item, map));
-                        f.SetValue(dst, copy);
-                    }
+                    Array copy = Array.CreateInstance(ft.GetElementType(), arr.Length);
+                    for (int i = 0; i < arr.Length; i++) copy.SetValue(Mapped(arr.GetValue(i), map), i);
+                    f.SetValue(dst, copy);
                 }
+                else if (v is IList list && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    var copy = (IList)Activator.CreateInstance(ft);
+                    foreach (object item in list) copy.Add(Mapped(item, map));
+                    f.SetValue(dst, copy);
+                }
+            }
         }
 
         static object Mapped(object v, Dictionary<Object, Object> map)

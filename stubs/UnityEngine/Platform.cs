@@ -13,26 +13,16 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
-
     public static class Application
     {
         /// <summary>Where the game's packed files lie (the player's setting).</summary>
         public static string dataPath = Path.Combine(Path.GetTempPath(), "game-player", "Data");
         /// <summary>Where the game writes (the player's setting).</summary>
         public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-player", "persistent");
-        public static string streamingAssetsPath { get { return dataPath; } }
         public static string loadedLevelName { get; internal set; } = "";
-        public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static int targetFrameRate = 30;
-        public static bool runInBackground;
         public static string version = "1.0";
-        public static bool isQuitting { get; private set; }
 
-        public static void LoadLevel(string name) { EngineLoop.RequestScene(name); }
         public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.RequestScene(name); }
-        public static void Quit() { isQuitting = true; }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     /// <summary>Keys kept in a file under the player's data path.</summary>
@@ -61,10 +51,6 @@ namespace UnityEngine
         static void Set(string key, string value)
         {
             Values[key] = value;
-            Save();
-        }
-        public static void Save()
-        {
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
@@ -74,53 +60,25 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue)
         {
             return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
         }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
-    public class Texture : Object
-    {
-        public int width = 1, height = 1;
-    }
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-    }
-    public class TextAsset : Object
-    {
-        public string text = "";
-        public byte[] bytes = new byte[0];
-    }
+    /// <summary>A picture (no pixels: nothing is drawn).</summary>
+    public class Texture : Object { }
 
-    /// <summary>No art ships: every asset loads as a blank placeholder.</summary>
+    /// <summary>No art ships: every asset loads as a blank placeholder named after its path.</summary>
     public static class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path, Type type)
+        public static T Load<T>(string path) where T : Object
         {
             if (path == null) return null;
-            string name = path.Split('/').Last();
-            if (type == typeof(GameObject) || type == typeof(Object))
-            {
-                GameObject go = GameObject.Made(name, null, true);
-                go.isAsset = true;
-                EngineLoop.roots.Remove(go);
-                return go;
-            }
-            if (type == typeof(Texture)) type = typeof(Texture2D);
-            var asset = (Object)Activator.CreateInstance(type, true);
-            asset.name = name;
+            var asset = (T)Activator.CreateInstance(typeof(T), true);
+            asset.name = path.Split('/').Last();
             return asset;
         }
         public static void UnloadUnusedAssets() { }
@@ -134,7 +92,7 @@ namespace UnityEngine
         byte[] data = new byte[0];
         string err;
 
-        public string url { get; private set; }
+        readonly string url;
         public WWW(string url)
         {
             this.url = url;
@@ -177,53 +135,43 @@ namespace UnityEngine
                 return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
             }
         }
-        public Texture2D texture { get { return new Texture2D(); } }
+        public Texture texture { get { return new Texture(); } }
         public void Dispose() { }
     }
 
     public class Camera : Behaviour
     {
         public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
-        public static Camera main { get { return allCameras.FirstOrDefault(); } }
     }
 
+    /// <summary>Nothing is animated: Play has nothing to run.</summary>
     public class Animator : Behaviour
     {
-        public string playing;
-        public float speed = 1f;
-        public void Play(string stateName) { playing = stateName; }
-        public void Play(string stateName, int layer, float normalizedTime) { playing = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { }
     }
 
-    /// <summary>The call into Java on the phone; the platform plugin's stand-in (stubs/Sdk) answers it.</summary>
-    public class AndroidJavaObject : IDisposable
+    /// <summary>The call into a Java class on the phone; the platform plugin's stand-in (stubs/Sdk) answers it.</summary>
+    public class AndroidJavaClass : IDisposable
     {
         /// <summary>The plugin: class name, method, arguments -> result.</summary>
         public static Func<string, string, object[], object> Plugin;
 
-        static AndroidJavaObject()
+        static AndroidJavaClass()
         {
             try { RuntimeHelpers.RunModuleConstructor(Assembly.Load("Sdk").ManifestModule.ModuleHandle); }
             catch (Exception) { }
         }
 
-        protected readonly string className;
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        readonly string className;
+        public AndroidJavaClass(string className) { this.className = className; }
 
-        protected object Send(string method, object[] args)
+        object Send(string method, object[] args)
         {
             if (Plugin == null) throw new InvalidOperationException("no platform plugin for " + className);
             return Plugin(className, method, args ?? new object[0]);
         }
-        public void Call(string method, params object[] args) { Send(method, args); }
-        public T Call<T>(string method, params object[] args) { return (T)Send(method, args); }
-        public void Dispose() { }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
         public void CallStatic(string method, params object[] args) { Send(method, args); }
         public T CallStatic<T>(string method, params object[] args) { return (T)Send(method, args); }
+        public void Dispose() { }
     }
 }

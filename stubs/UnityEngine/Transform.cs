@@ -15,8 +15,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
+        public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             bool was = gameObject.activeInHierarchy;
@@ -39,19 +38,8 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            List<Transform> list = parentTransform.children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 
-        public void DetachChildren() { foreach (Transform child in children.ToArray()) child.SetParent(null); }
+        public void DetachChildren() { foreach (Transform child in children.ToArray()) child.SetParent(null, true); }
 
         /// <summary>The child at a path; a path that the scene lacks is made (a blank child, active).</summary>
         public Transform Find(string path)
@@ -78,11 +66,7 @@ namespace UnityEngine
                 localPosition = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
             }
         }
-        public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
-        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+        Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
-        public void Translate(Vector3 delta) { localPosition += delta; }
-        public void Rotate(Vector3 euler) { localEulerAngles += euler; }
     }
 }

@@ -38,11 +38,11 @@ public class DriverAuctionTests
     /// <summary>The tip on show, empty when none.</summary>
     static string Tip()
     {
-        Transform w = Object.FindObjectOfType<TipsWidget>().transform;
+        Transform w = Object.FindObjectsOfType<TipsWidget>()[0].transform;
         return Shown(w, "Panel") ? Text(w, "Panel/widget/text") : "";
     }
 
-    static Transform ConfirmPanel() { return Object.FindObjectOfType<ConfirmWidget>().transform.Find("panel"); }
+    static Transform ConfirmPanel() { return Object.FindObjectsOfType<ConfirmWidget>()[0].transform.Find("panel"); }
 
     /// <summary>Waits for the confirm box with that text and taps OK (or Cancel).</summary>
     static void Confirm(string contains, bool ok = true)
@@ -212,7 +212,7 @@ public class DriverAuctionTests
             Assert.Equal("限时7天", Text(items[2], "remain/num"));
             Assert.True(items[2].Find("buy").GetComponent<UIButton>().isEnabled);
             Click(items[0].Find("give"));
-            Assert.True(Object.FindObjectOfType<GiveWidgetScript>().gameObject.activeInHierarchy);
+            Assert.True(Object.FindObjectsOfType<GiveWidgetScript>()[0].gameObject.activeInHierarchy);
         }
     }
 
@@ -263,7 +263,7 @@ public class DriverAuctionTests
             Player.Open("SYNEVAN.DriverShopWidget");
             Game.Until(() => Items(ShopGrid).Length == 3, "the shop's drivers");
             Click(Items(ShopGrid)[0]);
-            DriverIntroductionWidget intro = Object.FindObjectOfType<DriverIntroductionWidget>();
+            DriverIntroductionWidget intro = Object.FindObjectsOfType<DriverIntroductionWidget>()[0];
             Assert.True(intro.gameObject.activeInHierarchy);
             Assert.Equal(Jeep, intro.labName.text);
             Assert.Equal("座驾等级: 3 \n玩牌税率-0.5%\n出售金币税率+2.0%\n出售礼物价格+1.0%", intro.labDesc.text);
@@ -285,7 +285,7 @@ public class DriverAuctionTests
             Transform[] items = Items("UIRoot/DriverDescList/Scroll View/Grid");
             Assert.Equal(new[] { Bike, Jeep, Ferrari }, items.Select(t => Text(t, "driverName")));
             Click(items[2]);
-            DriverIntroductionWidget intro = Object.FindObjectOfType<DriverIntroductionWidget>();
+            DriverIntroductionWidget intro = Object.FindObjectsOfType<DriverIntroductionWidget>()[0];
             Assert.True(intro.gameObject.activeInHierarchy && !intro.auctionStateBg.activeSelf);
             Assert.Equal("driver9", intro.spriteDriver.spriteName);
             Assert.Equal("座驾等级: 5 \n上线广播\n玩牌税率-1.0%\n出售金币税率-3.0%\n出售礼物价格-2.0%", intro.labDesc.text);
@@ -381,7 +381,6 @@ public class DriverAuctionTests
             Assert.Equal(2, stars.getClickWhichStar());
             Assert.Equal(new[] { "level_skill_light", "level_skill_light", "level_skill_dark", "level_skill_dark", "level_skill_dark" },
                 star.Select(go => go.GetComponent<UISprite>().spriteName));
-            Assert.Equal("level_skill_dark", stars.star3.GetComponent<UIButton>().normalSprite);
         }
     }
 

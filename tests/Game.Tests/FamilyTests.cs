@@ -383,7 +383,7 @@ public class FamilyTests
             Sent(server, 8102, "'pi':2");
             Game.Until(() => Texts(Rank + "Scroll View/Grid", "labRank").Contains("21"), "the second page");
 
-            fourth.GetComponent<SYNEVAN.FamilyRankItem>().btnShowFamilyInfo.SendMessage("OnClick");
+            fourth.GetComponent<SYNEVAN.FamilyRankItem>().btnShowFamilyInfo.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
             Sent(server, 8008, "'fid':4", "'uid':1001");
             Game.Until(() => Game.Label(Intro + "familynameConst/familyname")?.text == "[008000]F4[-]", "the introduction");
             Assert.Equal("7", Game.Label(Intro + "honorConst/honor").text);
@@ -482,7 +482,7 @@ public class FamilyTests
             Sent(server, 8008, "'fid':'12'", "'uid':1001");
             Game.Until(() => Game.Label(Intro + "Scroll View/drag_widget/FamilyIDConst/FamilyID")?.text == "12", "the family found");
             Assert.False(Active(Family + "family_intro_widget/family"));
-            RecruitItem().btnApply.SendMessage("OnClick");
+            RecruitItem().btnApply.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
             Sent(server, 8008, "'fid':12");
 
             Player.Click(Intro + "bottom/btnJoin");
@@ -560,11 +560,11 @@ public class FamilyTests
                 + "insert into family_about_level values(1,'L1','five members');insert into family_about_level values(2,'L2','ten members');");
             Player.Open("SYNEVAN.FamilyWidget");
             Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
-            Player.Find(Home + "medal/medal1").SendMessage("OnPress", true);
+            Player.Find(Home + "medal/medal1").SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
             Assert.Equal("World Cup", Game.Label(Tips + "title").text);
             Assert.Equal("Champion 2 times", Game.Label(Tips + "sub_title").text);
             Assert.Equal("medal_1", Player.Find(Tips + "medal").GetComponent<UISprite>().spriteName);
-            Player.Find(Home + "medal/medal1").SendMessage("OnPress", false);
+            Player.Find(Home + "medal/medal1").SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
             Assert.False(Active(Family + "medal_tips/panel"));
 
             Player.Open("FamilyAboutWidget");

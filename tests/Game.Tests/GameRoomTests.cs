@@ -285,7 +285,7 @@ public class GameRoomTests
             Assert.True(Enabled(w + "btns/poker2"));
 
             GameObject more = Player.Find(w + "btns/poker2");
-            more.SendMessage("OnPress", true);
+            more.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
             Player.Wait(0.5f);
             Assert.True(Active(w + "buy_more_bet_widget"));
             Assert.False(Enabled(w + "buy_more_bet_widget/ok"));

@@ -368,20 +368,20 @@ public class UserSocialTests
         {
             Player.Open("SYNEVAN.AddFriendWidget");
             GameObject widget = Player.Find(Add);
-            Assert.Equal("请输入要添加的用户ID", TipOf(() => widget.SendMessage("addFriend")));
+            Assert.Equal("请输入要添加的用户ID", TipOf(() => widget.SendMessage("addFriend", SendMessageOptions.RequireReceiver)));
             Player.Type(Add + "/inputFriendID", "1001");
-            Assert.Equal("不能添加自己为好友", TipOf(() => widget.SendMessage("addFriend")));
+            Assert.Equal("不能添加自己为好友", TipOf(() => widget.SendMessage("addFriend", SendMessageOptions.RequireReceiver)));
             Assert.Empty(server.Received(2002));
 
             Player.Type(Add + "/inputFriendID", "2002");
-            widget.SendMessage("selectCar");
-            Assert.Equal("该玩家是您的仇人，请先解除仇人关系。", TipOf(() => widget.SendMessage("addFriend")));
+            widget.SendMessage("selectCar", SendMessageOptions.RequireReceiver);
+            Assert.Equal("该玩家是您的仇人，请先解除仇人关系。", TipOf(() => widget.SendMessage("addFriend", SendMessageOptions.RequireReceiver)));
             string sent = Assert.Single(server.Received(2002));
             Assert.Contains("\"fuid\":\"2002\"", sent);
             Assert.Contains("\"giftid\":5", sent);
 
             server.SetReplies(Replies(",\"2002\":[{\"code\":1,\"user\":{\"gold\":400}}]"));
-            Assert.Equal("添加成功", TipOf(() => widget.SendMessage("addFriend")));
+            Assert.Equal("添加成功", TipOf(() => widget.SendMessage("addFriend", SendMessageOptions.RequireReceiver)));
             Assert.Equal("", Player.Find(Add + "/inputFriendID").GetComponent<UIInput>().value);
             Assert.Equal("400", Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
         }
@@ -421,7 +421,7 @@ public class UserSocialTests
             Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(5008)));
             Assert.Equal(SYNEVAN.UserInfo.getInstance().getApplicationVersion(),
                 Player.Open("SYNEVAN.UserVersionMgr").GetComponent<UILabel>().text);
-            Player.Open("TopGradeWidget").SendMessage("yes");
+            Player.Open("TopGradeWidget").SendMessage("yes", SendMessageOptions.RequireReceiver);
             Assert.False(Shown("UIRoot/TopGradeWidget"));
         }
     }
@@ -436,14 +436,14 @@ public class UserSocialTests
             Assert.Equal("hello", Player.Find(Modify + "/inputComment").GetComponent<UIInput>().value);
             Assert.Equal("qq 1", Player.Find(Modify + "/inputContact").GetComponent<UIInput>().value);
             Player.Type(Modify + "/inputComment", "bad word");
-            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo")));
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo", SendMessageOptions.RequireReceiver)));
             Assert.True(Shown(Modify));
             Assert.Equal("hello", SYNEVAN.UserInfo.getInstance().getComment());
 
             server.SetReplies(Replies(",\"3101\":[{\"code\":1,\"age\":37}]", Me));
             Player.Type(Modify + "/inputComment", "good day");
             Player.Type(Modify + "/inputAddr", "City");
-            Assert.Equal("修改成功", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo")));
+            Assert.Equal("修改成功", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo", SendMessageOptions.RequireReceiver)));
             Assert.False(Shown(Modify));
             string sent = server.Received(3101)[1];
             Assert.Contains("\"comment\":\"good day\"", sent);
@@ -509,7 +509,7 @@ public class UserSocialTests
             Assert.False(Get(order[2], "spriteRank").gameObject.activeSelf);
             Assert.Equal("4", Get(order[2], "labelRank").GetComponent<UILabel>().text);
 
-            order[1].SendMessage("OnClick");
+            order[1].SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
             Game.Until(() => Text(Info + "labUID") == "uid:[ffff00]2002[-]", "Bob's info");
         }
     }
@@ -531,10 +531,10 @@ public class UserSocialTests
             Assert.Equal("礼物数量:3", Text(User + "gift_list/num_bg/numV"));
             Assert.Equal("1", Text(User + "gift_list/Scroll View/gifts/gift3/num"));
 
-            widget.SendMessage("deleteFriend");
+            widget.SendMessage("deleteFriend", SendMessageOptions.RequireReceiver);
             Game.Until(() => Shown(User + "deleteConfirmWidget"), "the question");
             Assert.Contains("您确定要删除好友", Text(User + "deleteConfirmWidget/content"));
-            Assert.Equal("删除好友失败", TipOf(() => Player.Find(User + "deleteConfirmWidget").SendMessage("ok")));
+            Assert.Equal("删除好友失败", TipOf(() => Player.Find(User + "deleteConfirmWidget").SendMessage("ok", SendMessageOptions.RequireReceiver)));
             Assert.Contains("\"fuid\":0", Assert.Single(server.Received(2003)));
             Assert.False(Shown(User + "deleteConfirmWidget"));
         }
@@ -574,14 +574,14 @@ public class UserSocialTests
             Assert.Equal("hello", Text(Modify + "comment"));
             Assert.Equal("男生", Text(Modify + "sex/sexName"));
             Game.Label(Modify + "comment").text = "bad word";
-            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => widget.SendMessage("submitUseInfo")));
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => widget.SendMessage("submitUseInfo", SendMessageOptions.RequireReceiver)));
             Assert.True(widget.activeSelf);
 
             server.SetReplies(Replies(",\"3001\":[{\"code\":1}]", Me));
             Player.Find(Modify + "sex").GetComponent<SYNEVAN.SexSwitch>().SwitchSex();
             Assert.Equal("sex_girl", Player.Find(Modify + "sex/sexIcon").GetComponent<UISprite>().spriteName);
             Game.Label(Modify + "comment").text = "good day";
-            Assert.Equal("修改成功", TipOf(() => widget.SendMessage("submitUseInfo")));
+            Assert.Equal("修改成功", TipOf(() => widget.SendMessage("submitUseInfo", SendMessageOptions.RequireReceiver)));
             string sent = server.Received(3001)[1];
             Assert.Contains("\"sex\":0", sent);
             Assert.Contains("\"comment\":\"good day\"", sent);
@@ -618,13 +618,13 @@ public class UserSocialTests
         {
             Player.Open("MyMessageWidgetScript");
             Player.Open("MyMessageReciver");
-            Player.Find(Box).SendMessage("showMessageView");
+            Player.Find(Box).SendMessage("showMessageView", SendMessageOptions.RequireReceiver);
             Assert.Equal(new[] { "A gift", "Welcome" }, Items(List));
             Transform gift = Player.Find(List).transform.GetChild(0);
             Assert.True(Get(gift, "getBtn").gameObject.activeSelf);
             Assert.False(Get(gift, "delBtn").gameObject.activeSelf);
 
-            gift.SendMessage("Click_Get_Reward");
+            gift.SendMessage("Click_Get_Reward", null, SendMessageOptions.RequireReceiver);
             Game.Until(() => Items(List).Length == 2 && Items(List).Contains("News"), "the news pushed");
             Player.Wait(0.1f);
             // the list places the pushed mail at the top
@@ -639,7 +639,7 @@ public class UserSocialTests
             Statics.Reset();
             Player.Start("login");
             ToHall();
-            Player.Open("MyMessageWidgetScript").SendMessage("showMessageView");
+            Player.Open("MyMessageWidgetScript").SendMessage("showMessageView", SendMessageOptions.RequireReceiver);
             Assert.Equal(new[] { "Welcome", "News" }, Items(List));
         }
     }
@@ -657,7 +657,7 @@ public class UserSocialTests
             BetterList<Transform> order = grid.GetComponent<UIGrid>().GetChildList();
             Assert.Equal(new[] { "A gift", "Welcome" }, Enumerable.Range(0, order.size).Select(i => Get(order[i], "info").GetComponent<UILabel>().text));
 
-            order[0].SendMessage("deleteMessage");
+            order[0].SendMessage("deleteMessage", null, SendMessageOptions.RequireReceiver);
             Player.Wait(0.1f);
             Assert.Equal(new[] { "Welcome" }, Items(Grid, "info"));
             Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
@@ -687,7 +687,7 @@ public class UserSocialTests
             Assert.Equal(4, server.Received(5004).Length);
 
             server.SetReplies(Replies(",\"5004\":[" + rank(2, "20") + "]"));
-            Player.Find("UIRoot/charmList").SendMessage("OnValueChange", false);
+            Player.Find("UIRoot/charmList").SendMessage("OnValueChange", false, SendMessageOptions.RequireReceiver);
             Game.Until(() => Items("UIRoot/charmList/grid", "labelDesc").SequenceEqual(new[] { "上周魅力 : 20" }), "last week's charm");
             Assert.Contains("\"week\":-1", server.Received(5004)[4]);
         }
