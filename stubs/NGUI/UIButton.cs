@@ -47,15 +47,32 @@ public class UIButton : MonoBehaviour
     }
 }
 
-/// <summary>An on/off switch: a tap turns it over.</summary>
+/// <summary>An on/off switch; toggles of one group (group &gt; 0) are radio buttons: turning one on turns the others off.</summary>
 public class UIToggle : MonoBehaviour
 {
-    public bool value;
+    /// <summary>Toggles sharing a group number above 0 keep one on.</summary>
+    public int group;
+
+    [SerializeField] bool mValue;
+
+    public bool value
+    {
+        get { return mValue; }
+        set
+        {
+            mValue = value;
+            if (value && group > 0)
+                foreach (GameObject go in EngineLoop.AllObjects())
+                    foreach (UIToggle other in go.GetComponents<UIToggle>())
+                        if (other != this && other.group == group) other.mValue = false;
+        }
+    }
 
     void OnClick()
     {
         if (!enabled || UIButton.Blocks(gameObject)) return;
-        value = !value;
+        if (mValue && group > 0) return;
+        value = !mValue;
     }
 }
 
