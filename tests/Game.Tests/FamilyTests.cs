@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The family screens, through the hall as the player joins them; replies in single quotes (see J).</summary>
+/// <summary>The family screens, through the hall as the player joins them; replies in single quotes (see Game.J).</summary>
 public class FamilyTests
 {
     const string Leader = "{'uid':1001,'nickname':'Alice','gold':123456,'crystal':9000,'sex':1,'viplevel':3,'fid':77,'family':2}";
@@ -13,114 +13,98 @@ public class FamilyTests
     const string Family = "UIRoot/family_widget/";
     const string Home = Family + "family_mine_widget/home_widget/";
 
-    static string J(string s) { return s.Replace('\'', '"'); }
-
-    /// <summary>The server with the login of this user and the other replies, the player in the hall.</summary>
-    static Server Hall(string user, string replies = "")
-    {
-        var server = new Server(J("{'login':11000,'replies':{'11000':[{'code':1,'user':" + user + "}]" + (replies.Length > 0 ? "," : "") + replies + "}}"));
-        Game.Start(server, "login");
-        Game.Until(() => Application.loadedLevelName == "hall", "the hall");
-        return server;
-    }
-
-    static bool Active(string path) { return Player.Find(path)?.activeInHierarchy == true; }
-
-    /// <summary>The text of the label named so in each active child of the object (a list's items).</summary>
-    static string[] Texts(string list, string label)
-    {
-        return Player.Find(list).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
-            .Select(t => t.Cast<Transform>().FirstOrDefault(c => c.name == label)?.GetComponent<UILabel>()?.text).ToArray();
-    }
-
-    static void UntilSent(Server server, int cid, int count = 1)
-    {
-        Game.Until(() => server.Received(cid).Length >= count, "request " + cid);
-    }
-
-    /// <summary>Waits for a request of that cid that holds each of these "key":value pairs.</summary>
-    static void Sent(Server server, int cid, params string[] pairs)
-    {
-        Game.Until(() => server.Received(cid).Any(d => pairs.All(p => d.Contains(J(p)))),
-            "request " + cid + " with " + J(string.Join(",", pairs)) + " (got " + string.Join(" ", server.Received(cid)) + ")");
-    }
-
     [Fact]
     public void TheFamilyHomeShowsTheFamilyAndTheLeadersButtons()
     {
-        using (var server = Hall(Leader, Info))
+        using (var server = Game.Hall(Leader, Info))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
-            Assert.Equal("[008000]Tigers[-]", Game.Label(Home + "name/labName").text);
-            Assert.Equal("L3", Game.Label(Home + "level/labName").text);
-            Assert.Equal("880", Game.Label(Home + "prestige/labName").text);
-            Assert.Equal("TG", Game.Label(Home + "prefix/labName").text);
-            Assert.Equal("We win", Game.Label(Home + "manifesto/labName").text);
-            Assert.Contains("Bob", Game.Label(Home + "vice_shaikh1/labName").text);
-            Assert.False(Active(Home + "vice_shaikh2"));
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            Assert.Equal("[008000]Tigers[-]", Game.Text(Home + "name/labName"));
+            Assert.Equal("L3", Game.Text(Home + "level/labName"));
+            Assert.Equal("880", Game.Text(Home + "prestige/labName"));
+            Assert.Equal("TG", Game.Text(Home + "prefix/labName"));
+            Assert.Equal("We win", Game.Text(Home + "manifesto/labName"));
+            Assert.Contains("Bob", Game.Text(Home + "vice_shaikh1/labName"));
+            Assert.False(Game.Shown(Home + "vice_shaikh2"));
             Assert.Equal("medal_1", Player.Find(Home + "medal/medal1").GetComponent<UISprite>().spriteName);
             Assert.Equal("medal_2_disable", Player.Find(Home + "medal/medal2").GetComponent<UISprite>().spriteName);
-            Assert.True(Active(Home + "buttons/btnModifyName"));
-            Assert.False(Active(Home + "buttons/btnExitFamily"));
+            Assert.True(Game.Shown(Home + "buttons/btnModifyName"));
+            Assert.False(Game.Shown(Home + "buttons/btnExitFamily"));
             Assert.Contains("\"fid\":77", Assert.Single(server.Received(8008)));
-            UntilSent(server, 3004);
+            Game.Sent(server, 3004);
         }
     }
 
     [Fact]
     public void APushedHonourChangeReachesTheFamilyHome()
     {
-        using (var server = Hall(Leader, Info + ",'1100':[{'code':1},{'cid':111,'data':{'code':1,'option':8,'fid':77,'honor':2000,"
+        using (var server = Game.Hall(Leader, Info + ",'1100':[{'code':1},{'cid':111,'data':{'code':1,'option':8,'fid':77,'honor':2000,"
             + "'msg':'honour','sendtime':'2026-12-10 10:00:00','state':0,'id':1}}]"))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
-            Game.Until(() => Game.Label(Home + "honour/labName").text == "2000", "the pushed honour");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "2000", "the pushed honour");
+        }
+    }
+
+    [Fact]
+    public void APushThatRemovesThePlayerFromHisFamilyLeavesTheFamilyScreenOnTheNoFamilyPage()
+    {
+        using (var server = Game.Hall(Member, Info + ",'1100':[{'code':1},{'cid':111,'data':{'code':1,'option':1,'fid':77,'uid':1001,"
+            + "'msg':'Alice removed','sendtime':'2026-12-10 10:00:00','state':0,'id':1}}]"))
+        {
+            Player.Open("SYNEVAN.FamilyWidget");
+            Game.Until(() => Game.Shown(Home + "name"), "the family home");
+            Game.Until(() => SYNEVAN.UserInfo.getInstance().getFamilyID() == 0, "the push");
+            Player.Find("UIRoot/family_widget").SetActive(false);
+            Player.Open("SYNEVAN.FamilyWidget");
+            Assert.True(Game.Shown(Family + "family_mine_widget/none_widget"));
+            Assert.False(Game.Shown(Home + "name"));
         }
     }
 
     [Fact]
     public void AMemberMayOnlyQuitAndTheQuitIsConfirmedFirst()
     {
-        using (var server = Hall(Member, Info + ",'8003':[{'code':1}]"))
+        using (var server = Game.Hall(Member, Info + ",'8003':[{'code':1}]"))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
             foreach (string button in new[] { "btnModifyName", "btnUpgrade", "btnSetPrefix", "btnModifyManifesto" })
-                Assert.False(Active(Home + "buttons/" + button), button);
+                Assert.False(Game.Shown(Home + "buttons/" + button), button);
             Player.Open("SYNEVAN.FamilyNoticeWidget");
-            Assert.Equal("族长这家伙很懒,还没有设置家族公告哟!", Game.Label(Family + "family_mine_widget/chat_widget/notice_widget/bg/content/Label").text);
+            Assert.Equal("族长这家伙很懒,还没有设置家族公告哟!", Game.Text(Family + "family_mine_widget/chat_widget/notice_widget/bg/content/Label"));
             Player.Click(Family + "family_mine_widget/chat_widget/notice_widget/bg/content");
-            Assert.False(Active(Family + "modify_notice_widget/panel"));
+            Assert.False(Game.Shown(Family + "modify_notice_widget/panel"));
 
             Player.Click(Home + "buttons/btnExitFamily");
-            Assert.Contains("Tigers", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Assert.Contains("Tigers", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Assert.Empty(server.Received(8003));
             Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
-            Sent(server, 8003, "'fid':77", "'uid':1001");
-            Game.Until(() => Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text.Contains("您己退出"), "the farewell");
+            Game.SameJson("{'fid':77,'uid':1001}", Game.Sent(server, 8003));
+            Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content")?.Contains("您己退出") == true, "the farewell");
         }
     }
 
     [Fact]
     public void AfterAGameTheFamilyOpensOnceAndItsTitleSwitchesBetweenArenaAndMine()
     {
-        using (var server = new Server(J("{'login':11000,'replies':{'11000':[{'code':1,'user':" + Leader + "}]," + Info + "}}")))
+        using (var server = new Server(Game.Login(Leader, Info)))
         {
             Game.Prepare(server);
             PlayerPrefs.SetInt("start_show_family_1001", 1);
             Player.Start("login");
-            Game.Until(() => Active(Home + "name"), "the family at the hall's start");
+            Game.Until(() => Game.Shown(Home + "name"), "the family at the hall's start");
             Assert.Equal(0, PlayerPrefs.GetInt("start_show_family_1001", 1));
-            Assert.False(Active(Family + "family_arena_widget"));
+            Assert.False(Game.Shown(Family + "family_arena_widget"));
 
             Player.Click(Family + "widget/title/btnFamilyArena/mask");
-            Assert.True(Active(Family + "family_arena_widget"));
-            Assert.False(Active(Family + "family_mine_widget"));
+            Assert.True(Game.Shown(Family + "family_arena_widget"));
+            Assert.False(Game.Shown(Family + "family_mine_widget"));
             Player.Click(Family + "widget/title/btnMineFamily/mask");
-            Assert.True(Active(Home + "name"));
-            Assert.False(Active(Family + "family_arena_widget"));
+            Assert.True(Game.Shown(Home + "name"));
+            Assert.False(Game.Shown(Family + "family_arena_widget"));
         }
     }
 
@@ -128,23 +112,23 @@ public class FamilyTests
     public void TheLeaderRenamesTheFamilyAnEmptyOrTakenNameIsRefused()
     {
         const string Name = Family + "modify_name_widget/panel/name_widget/";
-        using (var server = Hall(Leader, Info + ",'8005':[{'code':-604}]"))
+        using (var server = Game.Hall(Leader, Info + ",'8005':[{'code':-604}]"))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
             Player.Click(Home + "buttons/btnModifyName");
             Player.Click(Name + "btnNameOK");
-            Assert.Equal("家族名称不能为空!", Game.Label(Name + "tips").text);
+            Assert.Equal("家族名称不能为空!", Game.Text(Name + "tips"));
             Assert.Empty(server.Received(8005));
 
             Player.Type(Name + "nameV", "Lions");
             Player.Click(Name + "btnNameOK");
-            Sent(server, 8005, "'fname':'Lions'", "'fid':77", "'uid':1001");
-            Game.Until(() => Game.Label(Name + "tips").text == "该家族名字己被占用!", "the refusal");
-            server.SetReplies(J("{'replies':{'8005':[{'code':1,'fname':'Lions'}]}}"));
+            Game.SameJson("{'fid':77,'fname':'Lions','uid':1001}", Game.Sent(server, 8005));
+            Game.Until(() => Game.Text(Name + "tips") == "该家族名字己被占用!", "the refusal");
+            server.SetReplies(Game.J("{'replies':{'8005':[{'code':1,'fname':'Lions'}]}}"));
             Player.Click(Name + "btnNameOK");
-            Game.Until(() => Game.Label(Home + "name/labName").text == "[008000]Lions[-]", "the new name");
-            Assert.False(Active(Family + "modify_name_widget/panel"));
+            Game.Until(() => Game.Text(Home + "name/labName") == "[008000]Lions[-]", "the new name");
+            Assert.False(Game.Shown(Family + "modify_name_widget/panel"));
         }
     }
 
@@ -153,25 +137,25 @@ public class FamilyTests
     {
         const string Prefix = Family + "modify_prefix_widget/panel/name_widget/";
         const string Manifesto = Family + "modify_manifesto_widget/panel/";
-        using (var server = Hall(Leader, Info + ",'8010':[{'code':1,'prefix':'LN'}],'8011':[{'code':-611}]"))
+        using (var server = Game.Hall(Leader, Info + ",'8010':[{'code':1,'prefix':'LN'}],'8011':[{'code':-611}]"))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
             Player.Click(Home + "buttons/btnSetPrefix");
             Player.Type(Prefix + "nameV", "LN");
             Player.Click(Prefix + "btnNameOK");
-            Sent(server, 8010, "'prefix':'LN'", "'fid':77");
-            Game.Until(() => Game.Label(Home + "prefix/labName").text == "LN", "the new prefix");
+            Game.SameJson("{'fid':77,'prefix':'LN','uid':1001}", Game.Sent(server, 8010));
+            Game.Until(() => Game.Text(Home + "prefix/labName") == "LN", "the new prefix");
 
             Player.Click(Home + "buttons/btnModifyManifesto");
-            Assert.Equal("We win", Player.Find(Manifesto + "manifesto").GetComponent<UIInput>().value);
+            Assert.Equal("We win", Game.Input(Manifesto + "manifesto"));
             Player.Type(Manifesto + "manifesto", "All in");
             Player.Click(Manifesto + "btnOk");
-            Sent(server, 8011, "'descript':'All in'", "'fid':77");
-            Game.Until(() => Game.Label(Manifesto + "tips").text == "家族宣言己超出50个字符!", "the refusal");
-            server.SetReplies(J("{'replies':{'8011':[{'code':1,'descript':'All in'}]}}"));
+            Game.SameJson("{'fid':77,'descript':'All in','uid':1001}", Game.Sent(server, 8011));
+            Game.Until(() => Game.Text(Manifesto + "tips") == "家族宣言己超出50个字符!", "the refusal");
+            server.SetReplies(Game.J("{'replies':{'8011':[{'code':1,'descript':'All in'}]}}"));
             Player.Click(Manifesto + "btnOk");
-            Game.Until(() => Game.Label(Home + "manifesto/labName").text == "All in", "the new manifesto");
+            Game.Until(() => Game.Text(Home + "manifesto/labName") == "All in", "the new manifesto");
         }
     }
 
@@ -179,16 +163,16 @@ public class FamilyTests
     public void TheLeaderWritesTheNotice()
     {
         const string Notice = Family + "family_mine_widget/chat_widget/notice_widget/bg/content";
-        using (var server = Hall(Leader, "'8021':[{'code':1}]"))
+        using (var server = Game.Hall(Leader, "'8021':[{'code':1}]"))
         {
             Player.Open("SYNEVAN.FamilyNoticeWidget");
-            Assert.Equal("您还未设置家族公告哦,点击此处可进行设置!", Game.Label(Notice + "/Label").text);
+            Assert.Equal("您还未设置家族公告哦,点击此处可进行设置!", Game.Text(Notice + "/Label"));
             Player.Click(Notice);
             Player.Type(Family + "modify_notice_widget/panel/notice", "Meet at 8");
             Player.Click(Family + "modify_notice_widget/panel/btnOk");
-            Sent(server, 8021, "'notice':'Meet at 8'", "'fid':77", "'uid':1001");
-            Game.Until(() => Game.Label(Notice + "/Label").text == "Meet at 8", "the notice");
-            Assert.False(Active(Family + "modify_notice_widget/panel"));
+            Game.SameJson("{'fid':77,'notice':'Meet at 8','uid':1001}", Game.Sent(server, 8021));
+            Game.Until(() => Game.Text(Notice + "/Label") == "Meet at 8", "the notice");
+            Assert.False(Game.Shown(Family + "modify_notice_widget/panel"));
         }
     }
 
@@ -196,22 +180,22 @@ public class FamilyTests
     public void DonatingIsLimitedToTheDailyHonourAndAddsToTheFamilysHonour()
     {
         const string Donate = Family + "donate_widget/panel/";
-        using (var server = Hall(Leader, Info + ",'8006':[{'code':1,'count':2}]"))
+        using (var server = Game.Hall(Leader, Info + ",'8006':[{'code':1,'count':2}]"))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
             Player.Click(Home + "buttons/btnDonate");
-            Assert.False(Player.Find(Donate + "ok").GetComponent<UIButton>().isEnabled);
+            Assert.False(Game.Enabled(Donate + "ok"));
             Player.Click(Donate + "btnAdd");
             Player.Click(Donate + "btnAdd");
             Player.Click(Donate + "btnAdd");
-            Assert.Equal("2", Player.Find(Donate + "num").GetComponent<UIInput>().value);
-            Assert.False(Player.Find(Donate + "btnAdd").GetComponent<UIButton>().isEnabled);
-            Assert.Contains("30万", Game.Label(Donate + "money/Label").text);
+            Assert.Equal("2", Game.Input(Donate + "num"));
+            Assert.False(Game.Enabled(Donate + "btnAdd"));
+            Assert.Contains("30万", Game.Text(Donate + "money/Label"));
             Player.Click(Donate + "ok");
-            Sent(server, 8006, "'num':2", "'fid':77", "'uid':1001");
-            Game.Until(() => Game.Label(Home + "honour/labName").text == "1502", "the honour");
-            Assert.False(Active(Donate.TrimEnd('/')));
+            Game.SameJson("{'fid':77,'num':2,'uid':1001}", Game.Sent(server, 8006));
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1502", "the honour");
+            Assert.False(Game.Shown(Donate.TrimEnd('/')));
         }
     }
 
@@ -219,16 +203,16 @@ public class FamilyTests
     public void TheUpgradeStaysShutUntilEveryConditionIsMet()
     {
         const string Upgrade = Family + "upgrade_widget/panel/";
-        using (var server = Hall(Leader, Info))
+        using (var server = Game.Hall(Leader, Info))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
             Player.Click(Home + "buttons/btnUpgrade");
-            Assert.Equal("L3", Game.Label(Upgrade + "curr_level").text);
-            Assert.Equal("L4", Game.Label(Upgrade + "next_level").text);
-            Assert.True(Active(Upgrade + "honour/mask"));
-            Assert.False(Active(Upgrade + "crystal/mask"));
-            Assert.False(Player.Find(Upgrade + "upgrade").GetComponent<UIButton>().isEnabled);
+            Assert.Equal("L3", Game.Text(Upgrade + "curr_level"));
+            Assert.Equal("L4", Game.Text(Upgrade + "next_level"));
+            Assert.True(Game.Shown(Upgrade + "honour/mask"));
+            Assert.False(Game.Shown(Upgrade + "crystal/mask"));
+            Assert.False(Game.Enabled(Upgrade + "upgrade"));
             Player.Click(Upgrade + "upgrade");
             Player.Wait(0.5f);
             Assert.Empty(server.Received(8007));
@@ -245,43 +229,43 @@ public class FamilyTests
     {
         const string List = Family + "family_mine_widget/member_widget/widgets/member_list/";
         const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
-        using (var server = Hall(Leader, Members + ",'8014':[{'code':1}],'8012':[{'code':-631}]"))
+        using (var server = Game.Hall(Leader, Members + ",'8014':[{'code':1}],'8012':[{'code':-631}]"))
         {
             Player.Open("SYNEVAN.FamilyMemberWidget");
-            Sent(server, 8004, "'fid':77");
+            Game.SameJson("{'fid':77}", Game.Sent(server, 8004));
             Game.Until(() => Game.Label(List + "Scroll View/Grid/1002/name") != null, "the members");
-            Assert.Equal("VIP 6", Game.Label(List + "Scroll View/Grid/1002/level").text);
-            Assert.Equal("2026-12-01 10:00:00", Game.Label(List + "Scroll View/Grid/1003/last_time").text);
-            Assert.True(Active(List + "shaikh/btnManager"));
-            Assert.True(Active(List + "shaikh/btnRedPacket"));
+            Assert.Equal("VIP 6", Game.Text(List + "Scroll View/Grid/1002/level"));
+            Assert.Equal("2026-12-01 10:00:00", Game.Text(List + "Scroll View/Grid/1003/last_time"));
+            Assert.True(Game.Shown(List + "shaikh/btnManager"));
+            Assert.True(Game.Shown(List + "shaikh/btnRedPacket"));
 
             Player.Click(List + "shaikh/btnManager");
             var items = Player.Find(Manager).GetComponent<UIGrid>().GetChildList();
             var order = Enumerable.Range(0, items.size).Select(i => items[i].name).ToArray();
             Assert.Equal(new[] { "1001", "1002", "1003" }, order);
-            Assert.True(Active(Manager + "/1001/btnDissolution"));
-            Assert.False(Active(Manager + "/1002/btnAppoint"));
-            Assert.True(Active(Manager + "/1002/btnRemoval"));
-            Assert.True(Active(Manager + "/1003/btnAppoint"));
+            Assert.True(Game.Shown(Manager + "/1001/btnDissolution"));
+            Assert.False(Game.Shown(Manager + "/1002/btnAppoint"));
+            Assert.True(Game.Shown(Manager + "/1002/btnRemoval"));
+            Assert.True(Game.Shown(Manager + "/1003/btnAppoint"));
 
             Player.Click(Manager + "/1003/btnExpulsion");
-            Sent(server, 8014, "'touid':'1003'", "'headuid':1001", "'fid':77");
+            Game.SameJson("{'fid':77,'touid':'1003','headuid':1001}", Game.Sent(server, 8014));
             Player.Click(Manager + "/1003/btnAppoint");
-            Sent(server, 8012, "'touid':'1003'");
+            Game.SameJson("{'fid':77,'touid':'1003','headuid':1001}", Game.Sent(server, 8012));
         }
     }
 
     [Fact]
     public void AMemberSeesTheListWithoutTheLeadersButtons()
     {
-        using (var server = Hall(Member, Members))
+        using (var server = Game.Hall(Member, Members))
         {
             Player.Open("SYNEVAN.FamilyMemberWidget");
             Game.Until(() => Game.Label(Family + "family_mine_widget/member_widget/widgets/member_list/Scroll View/Grid/1001/name") != null, "the members");
-            Assert.False(Active(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh"));
+            Assert.False(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh"));
             Player.Click(Family + "family_mine_widget/member_widget/widgets/member_list/Scroll View/Grid/1002");
-            Assert.True(Active("UIRoot/playerInfoWidget"));
-            Sent(server, 3014, "'userid':1002");
+            Assert.True(Game.Shown("UIRoot/playerInfoWidget"));
+            Game.SameJson("{'userid':1002}", Game.Sent(server, 3014));
         }
     }
 
@@ -289,17 +273,17 @@ public class FamilyTests
     public void ThePrestigeRankShowsTheFirstThreeAsIconsAndOffersAWayHomeWhenEmpty()
     {
         const string Grid = Family + "family_mine_widget/member_widget/widgets/member_prestige/Scroll View/Grid/";
-        using (var server = Hall(Member, "'8017':[{'code':1,'results':[{'uid':11,'nickname':'A','prestige':90},{'uid':12,'nickname':'B','prestige':80},"
+        using (var server = Game.Hall(Member, "'8017':[{'code':1,'results':[{'uid':11,'nickname':'A','prestige':90},{'uid':12,'nickname':'B','prestige':80},"
             + "{'uid':13,'nickname':'C','prestige':70},{'uid':14,'nickname':'D','prestige':60}]}]"))
         {
             Player.Open("SYNEVAN.MemberPrestige");
-            Sent(server, 8017, "'state':1", "'fid':77");
+            Game.SameJson("{'fid':77,'state':1}", Game.Sent(server, 8017));
             Game.Until(() => Game.Label(Grid + "14/prestige") != null, "the rank");
             Assert.Equal("rank1", Player.Find(Grid + "11/rank_icon/icon").GetComponent<UISprite>().spriteName);
-            Assert.False(Active(Grid + "11/rank_id"));
-            Assert.True(Active(Grid + "14/rank_id"));
-            Assert.Equal("4", Game.Label(Grid + "14/rank_id").text);
-            Assert.False(Active(Family + "family_mine_widget/member_widget/widgets/member_prestige/Scroll View/no_data_tips"));
+            Assert.False(Game.Shown(Grid + "11/rank_id"));
+            Assert.True(Game.Shown(Grid + "14/rank_id"));
+            Assert.Equal("4", Game.Text(Grid + "14/rank_id"));
+            Assert.False(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_prestige/Scroll View/no_data_tips"));
         }
     }
 
@@ -307,20 +291,20 @@ public class FamilyTests
     public void AnApplicationPushedToTheLeaderIsListedAndAccepted()
     {
         const string Grid = Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/Grid/";
-        using (var server = Hall(Leader, "'1100':[{'code':1},{'cid':113,'data':{'code':1,'results':[{'id':5,'uid':'2001','uname':'Dan','viplevel':2,"
+        using (var server = Game.Hall(Leader, "'1100':[{'code':1},{'cid':113,'data':{'code':1,'results':[{'id':5,'uid':'2001','uname':'Dan','viplevel':2,"
             + "'sendtime':'2026-12-10 10:00:00'}]}}],'8009':[{'code':1,'id':5}]"))
         {
             Player.Open("SYNEVAN.MemberApplyWidget");
-            Assert.True(Active(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips"));
-            Game.Until(() => Active(Grid + "5"), "the application");
-            Assert.Contains("Dan", Game.Label(Grid + "5/name").text);
-            Assert.Equal("VIP 2", Game.Label(Grid + "5/level").text);
+            Assert.True(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips"));
+            Game.Until(() => Game.Shown(Grid + "5"), "the application");
+            Assert.Contains("Dan", Game.Text(Grid + "5/name"));
+            Assert.Equal("VIP 2", Game.Text(Grid + "5/level"));
             Player.Click(Grid + "5/btnAccpet");
-            Sent(server, 8009, "'id':5", "'state':1", "'fid':77", "'uid':1001");
-            Game.Until(() => Active(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips"), "the empty list");
+            Game.SameJson("{'fid':77,'id':5,'state':1,'uid':1001}", Game.Sent(server, 8009));
+            Game.Until(() => Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips"), "the empty list");
             Player.Click(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips/btnGoto");
-            Assert.True(Active(Family + "family_arena_widget"));
-            Assert.False(Active(Family + "family_mine_widget"));
+            Assert.True(Game.Shown(Family + "family_arena_widget"));
+            Assert.False(Game.Shown(Family + "family_mine_widget"));
         }
     }
 
@@ -328,33 +312,33 @@ public class FamilyTests
     public void ChatAndBroadcastsArriveAsPushesAndAChatIsSent()
     {
         const string Chat = Family + "family_mine_widget/chat_widget/";
-        using (var server = Hall(Leader, "'1100':[{'code':1},"
+        using (var server = Game.Hall(Leader, "'1100':[{'code':1},"
             + "{'cid':112,'data':{'code':1,'results':[{'sendtime':'2026-12-10 10:00:05','uid':'1002','uname':'Bob','img':'','content':'hello','sex':1,'viplevel':6,'status':1}]}},"
             + "{'cid':111,'data':{'code':1,'option':10,'fid':77,'msg':'Cat joined','sendtime':'2026-12-10 09:00:00','state':0,'id':1}},"
             + "{'cid':5201,'data':{'code':1,'days':1,'flag':1,'vipflag':1,'time':'2026-12-10'}}],'8018':[{'code':-626}]"))
         {
             Player.Open("SYNEVAN.TipsWidget");
             Player.Open("SYNEVAN.FamilyChatWidget");
-            Game.Until(() => Texts(Chat + "Scroll View/Table", "content").Contains("Cat joined"), "the pushes");
-            Assert.Contains("hello", Texts(Chat + "Scroll View/Table", "content"));
-            Assert.Contains("[ff0000]Bob[-]", Texts(Chat + "Scroll View/Table", "name"));
+            Game.Until(() => Game.Texts(Chat + "Scroll View/Table", "content").Contains("Cat joined"), "the pushes");
+            Assert.Contains("hello", Game.Texts(Chat + "Scroll View/Table", "content"));
+            Assert.Contains("[ff0000]Bob[-]", Game.Texts(Chat + "Scroll View/Table", "name"));
 
             Player.Click(Chat + "bottom/btnSend");
-            Assert.Equal("[512605]发送的内容不能为空![-]", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Assert.Equal("[512605]发送的内容不能为空![-]", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Player.Type(Chat + "bottom/inputMsg", "hi all");
             Player.Click(Chat + "bottom/btnSend");
-            Sent(server, 8018, "'content':'hi all'", "'uid':1001");
-            Game.Until(() => Game.Label("UIRoot/TipsWidget/Panel/widget/text")?.text == "对不起,您被族长禁言了!", "the refusal");
+            Game.SameJson("{'uid':1001,'content':'hi all'}", Game.Sent(server, 8018));
+            Game.UntilTip("对不起,您被族长禁言了!");
             Assert.Single(server.Received(8018));
-            server.SetReplies(J("{'replies':{'8018':[{'code':1}]}}"));
+            server.SetReplies(Game.J("{'replies':{'8018':[{'code':1}]}}"));
             Player.Click(Chat + "bottom/btnSend");
-            Game.Until(() => Player.Find(Chat + "bottom/inputMsg").GetComponent<UIInput>().value == "", "the sent chat");
+            Game.Until(() => Game.Input(Chat + "bottom/inputMsg") == "", "the sent chat");
 
             Player.Click(Chat + "type_switch/btnBroadcast");
-            Assert.Contains("2026-12-10", Texts(Chat + "Scroll View/Table", "date"));
-            Assert.Contains("Cat joined", Texts(Chat + "Scroll View/Table", "content"));
-            Assert.DoesNotContain("hello", Texts(Chat + "Scroll View/Table", "content"));
-            Assert.True(Active(Chat + "type_switch/btnChat"));
+            Assert.Contains("2026-12-10", Game.Texts(Chat + "Scroll View/Table", "date"));
+            Assert.Contains("Cat joined", Game.Texts(Chat + "Scroll View/Table", "content"));
+            Assert.DoesNotContain("hello", Game.Texts(Chat + "Scroll View/Table", "content"));
+            Assert.True(Game.Shown(Chat + "type_switch/btnChat"));
         }
     }
 
@@ -365,29 +349,29 @@ public class FamilyTests
         const string Intro = Family + "family_intro_widget/family/Scroll View/drag_widget/";
         string Families(int from, int count) => string.Join(",", Enumerable.Range(from, count)
             .Select(i => "{'id':" + i + ",'fname':'F" + i + "','level':1,'size':20,'realsize':3,'headname':'H" + i + "','prestige':" + (100 - i) + "}"));
-        using (var server = Hall(Member, "'8102':[{'code':1,'tp':2,'results':[" + Families(1, 4) + "]}],"
+        using (var server = Game.Hall(Member, "'8102':[{'code':1,'tp':2,'results':[" + Families(1, 4) + "]}],"
             + "'8008':[{'code':1,'results':{'id':4,'fname':'F4','level':1,'prestige':96,'honor':7,'size':20,'realsize':1,'descript':''},"
             + "'users':[{'uid':2004,'nickname':'H4','color':'ff0000','family':2,'viplevel':5,'honor':3,'online':1}]}]"))
         {
             Player.Open("SYNEVAN.FamilyRankWidget");
-            Sent(server, 8102, "'state':1", "'pi':1", "'pagesize':20");
-            Game.Until(() => Texts(Rank + "Scroll View/Grid", "labFamilyName").Length == 4, "the rank");
-            Assert.Equal("[008000]F1[-]", Texts(Rank + "Scroll View/Grid", "labFamilyName")[0]);
+            Game.SameJson("{'pagesize':20,'state':1,'pi':1}", Game.Sent(server, 8102));
+            Game.Until(() => Game.Texts(Rank + "Scroll View/Grid", "labFamilyName").Length == 4, "the rank");
+            Assert.Equal("[008000]F1[-]", Game.Texts(Rank + "Scroll View/Grid", "labFamilyName")[0]);
             Transform first = Player.Find(Rank + "Scroll View/Grid").transform.GetChild(0), fourth = Player.Find(Rank + "Scroll View/Grid").transform.GetChild(3);
             Assert.Equal("rank1", first.GetComponent<SYNEVAN.FamilyRankItem>().sprRank.spriteName);
             Assert.False(first.GetComponent<SYNEVAN.FamilyRankItem>().labRank.gameObject.activeSelf);
             Assert.Equal("4", fourth.GetComponent<SYNEVAN.FamilyRankItem>().labRank.text);
 
-            server.SetReplies(J("{'replies':{'8102':[{'code':1,'tp':2,'results':[" + Families(21, 1) + "]}]}}"));
+            server.SetReplies(Game.J("{'replies':{'8102':[{'code':1,'tp':2,'results':[" + Families(21, 1) + "]}]}}"));
             Player.Find(Rank + "Scroll View").GetComponent<UIScrollView>().onDragFinished();
-            Sent(server, 8102, "'pi':2");
-            Game.Until(() => Texts(Rank + "Scroll View/Grid", "labRank").Contains("21"), "the second page");
+            Game.SameJson("{'pagesize':20,'state':1,'pi':2}", Game.Sent(server, 8102, 2));
+            Game.Until(() => Game.Texts(Rank + "Scroll View/Grid", "labRank").Contains("21"), "the second page");
 
             fourth.GetComponent<SYNEVAN.FamilyRankItem>().btnShowFamilyInfo.SendMessage("OnClick");
-            Sent(server, 8008, "'fid':4", "'uid':1001");
-            Game.Until(() => Game.Label(Intro + "familynameConst/familyname")?.text == "[008000]F4[-]", "the introduction");
-            Assert.Equal("7", Game.Label(Intro + "honorConst/honor").text);
-            Assert.Equal(new[] { "[ff0000]H4[-]" }, Texts(Intro + "MemberList/Grid", "labName"));
+            Game.SameJson("{'fid':4,'uid':1001}", Game.Sent(server, 8008, 2));
+            Game.Until(() => Game.Text(Intro + "familynameConst/familyname") == "[008000]F4[-]", "the introduction");
+            Assert.Equal("7", Game.Text(Intro + "honorConst/honor"));
+            Assert.Equal(new[] { "[ff0000]H4[-]" }, Game.Texts(Intro + "MemberList/Grid", "labName"));
         }
     }
 
@@ -395,18 +379,18 @@ public class FamilyTests
     public void TheLeaderDissolvesTheFamilyAndFindsTheNoFamilyPage()
     {
         const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
-        using (var server = Hall(Leader, Info + "," + Members + ",'8016':[{'code':1}]"))
+        using (var server = Game.Hall(Leader, Info + "," + Members + ",'8016':[{'code':1}]"))
         {
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Active(Home + "name"), "the home");
+            Game.Until(() => Game.Shown(Home + "name"), "the home");
             Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Active(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager"), "the members");
+            Game.Until(() => Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager"), "the members");
             Player.Click(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager");
             Player.Click(Manager + "/1001/btnDissolution");
-            Sent(server, 8016, "'fid':77", "'headuid':1001");
-            Game.Until(() => Active(Family + "family_mine_widget/none_widget"), "the no-family page");
-            Assert.False(Active(Home + "name"));
-            Assert.False(Active(Family + "family_mine_widget/member_widget"));
+            Game.SameJson("{'headuid':1001,'fid':77}", Game.Sent(server, 8016));
+            Game.Until(() => Game.Shown(Family + "family_mine_widget/none_widget"), "the no-family page");
+            Assert.False(Game.Shown(Home + "name"));
+            Assert.False(Game.Shown(Family + "family_mine_widget/member_widget"));
             Assert.Equal(0, SYNEVAN.UserInfo.getInstance().getFamilyID());
         }
     }
@@ -428,40 +412,40 @@ public class FamilyTests
     [Fact]
     public void WithoutAFamilyTheRecruitListOffersToCreateOneAndTheNewFamilyOpens()
     {
-        using (var server = Hall(Loner, Recruits + ",'8002':[{'code':1,'fid':88,'fname':'Lions'}]," + Info))
+        using (var server = Game.Hall(Loner, Recruits + ",'8002':[{'code':1,'fid':88,'fname':'Lions'}]," + Info))
         {
             Player.Open("SYNEVAN.FamilyRecruitWidget");
-            Assert.True(Active(Family + "family_mine_widget/none_widget"));
-            Assert.False(Active(Home + "name"));
-            Sent(server, 8019, "'state':0", "'pi':1", "'uid':1001");
+            Assert.True(Game.Shown(Family + "family_mine_widget/none_widget"));
+            Assert.False(Game.Shown(Home + "name"));
+            Game.SameJson("{'pi':1,'state':0,'pagesize':20,'uid':1001}", Game.Sent(server, 8019));
             Game.Until(() => RecruitItem() != null, "the recruits");
             Assert.Equal("[000000]族长：[-][ff0000]Eve[-]", RecruitItem().labPatriarchName.text);
             Assert.Equal("成员：5\\20", RecruitItem().labMemberNum.text);
             Assert.True(RecruitItem().btnApply.gameObject.activeSelf);
-            Assert.False(Active(Recruit + "bottom_bg/btnBid"));
-            Game.Until(() => Game.Label(Recruit + "bottom_bg/countDownTime").text.StartsWith("00:59:"), "the countdown");
+            Assert.False(Game.Shown(Recruit + "bottom_bg/btnBid"));
+            Game.Until(() => Game.Text(Recruit + "bottom_bg/countDownTime")?.StartsWith("00:59:") == true, "the countdown");
 
             Player.Click(Recruit + "content_bg/head_bg/btnCreate");
             Answer("Lions");
-            Sent(server, 8002, "'fname':'Lions'", "'headuid':1001");
-            Game.Until(() => Active(Home + "name"), "the new family's home");
-            Assert.True(Active(Home + "buttons/btnModifyName"));
-            Sent(server, 8008, "'fid':88");
-            Assert.False(Active(Family + "family_mine_widget/none_widget"));
-            Assert.Contains("Lions", Game.Label(Tips + "alert/widget/Label").text);
+            Game.SameJson("{'headuid':1001,'fname':'Lions'}", Game.Sent(server, 8002));
+            Game.Until(() => Game.Shown(Home + "name"), "the new family's home");
+            Assert.True(Game.Shown(Home + "buttons/btnModifyName"));
+            Game.SameJson("{'fid':88}", Game.Sent(server, 8008));
+            Assert.False(Game.Shown(Family + "family_mine_widget/none_widget"));
+            Assert.Contains("Lions", Game.Text(Tips + "alert/widget/Label"));
         }
     }
 
     [Fact]
     public void ALeaderMustDissolveHisFamilyBeforeCreatingAnother()
     {
-        using (var server = Hall(Leader, Recruits + ",'8016':[{'code':1}]"))
+        using (var server = Game.Hall(Leader, Recruits + ",'8016':[{'code':1}]"))
         {
             Player.Open("SYNEVAN.FamilyRecruitWidget");
             Player.Click(Recruit + "content_bg/head_bg/btnCreate");
-            Assert.Contains("请先解散家族", Game.Label(Tips + "confirm/Label").text);
+            Assert.Contains("请先解散家族", Game.Text(Tips + "confirm/Label"));
             Player.Click(Tips + "confirm/yes");
-            Sent(server, 8016, "'fid':77", "'headuid':1001");
+            Game.SameJson("{'headuid':1001,'fid':77}", Game.Sent(server, 8016));
             Game.Until(() => SYNEVAN.UserInfo.getInstance().getFamilyID() == 0, "the dissolution");
             Assert.Empty(server.Received(8002));
         }
@@ -471,7 +455,7 @@ public class FamilyTests
     public void AFamilyIsFoundByItsNumberAndJoinedOnceTheVipLevelAllows()
     {
         const string Intro = Family + "family_intro_widget/noFamily/";
-        using (var server = Hall(Loner, Recruits + ",'8008':[{'code':1,'applyfid':0,'results':{'id':12,'fname':'Wolves','level':2,'prestige':5,'honor':9,"
+        using (var server = Game.Hall(Loner, Recruits + ",'8008':[{'code':1,'applyfid':0,'results':{'id':12,'fname':'Wolves','level':2,'prestige':5,'honor':9,"
             + "'size':20,'realsize':5,'descript':'join us'},'users':[{'uid':2001,'nickname':'Eve','color':'ff0000','family':2,'viplevel':7,'online':1}]}],"
             + "'8001':[{'code':-603}]"))
         {
@@ -479,19 +463,19 @@ public class FamilyTests
             Game.Until(() => RecruitItem() != null, "the recruits");
             Player.Click(Recruit + "bottom_bg/btnResearch");
             Answer("12");
-            Sent(server, 8008, "'fid':'12'", "'uid':1001");
-            Game.Until(() => Game.Label(Intro + "Scroll View/drag_widget/FamilyIDConst/FamilyID")?.text == "12", "the family found");
-            Assert.False(Active(Family + "family_intro_widget/family"));
+            Game.SameJson("{'fid':'12','uid':1001}", Game.Sent(server, 8008));
+            Game.Until(() => Game.Text(Intro + "Scroll View/drag_widget/FamilyIDConst/FamilyID") == "12", "the family found");
+            Assert.False(Game.Shown(Family + "family_intro_widget/family"));
             RecruitItem().btnApply.SendMessage("OnClick");
-            Sent(server, 8008, "'fid':12");
+            Game.SameJson("{'fid':12,'uid':1001}", Game.Sent(server, 8008, 2));
 
             Player.Click(Intro + "bottom/btnJoin");
-            Sent(server, 8001, "'fid':12", "'uid':1001");
-            Game.Until(() => Game.Label(Tips + "alert/widget/Label")?.text.Contains("VIP1") == true, "the refusal");
-            server.SetReplies(J("{'replies':{'8001':[{'code':1}]}}"));
+            Game.SameJson("{'fid':12,'uid':1001}", Game.Sent(server, 8001));
+            Game.Until(() => Game.Text(Tips + "alert/widget/Label")?.Contains("VIP1") == true, "the refusal");
+            server.SetReplies(Game.J("{'replies':{'8001':[{'code':1}]}}"));
             Player.Click(Intro + "bottom/btnJoin");
-            Game.Until(() => Game.Label(Intro + "bottom/btnJoin/text")?.text == "[b]等待审核[-]", "the application");
-            Assert.False(Player.Find(Intro + "bottom/btnJoin").GetComponent<UIButton>().isEnabled);
+            Game.Until(() => Game.Text(Intro + "bottom/btnJoin/text") == "[b]等待审核[-]", "the application");
+            Assert.False(Game.Enabled(Intro + "bottom/btnJoin"));
             Assert.True(RecruitItem().btnWaitAgree.gameObject.activeSelf);
             Assert.False(RecruitItem().btnApply.gameObject.activeSelf);
         }
@@ -501,24 +485,24 @@ public class FamilyTests
     public void AMemberBidsForTheRecruitRankAndThenSeesTheBidRank()
     {
         const string Bid = Family + "family_bid_widget/";
-        using (var server = Hall(Member, Recruits + ",'8020':[{'code':-99}]"))
+        using (var server = Game.Hall(Member, Recruits + ",'8020':[{'code':-99}]"))
         {
             Player.Open("SYNEVAN.FamilyRecruitWidget");
             Game.Until(() => RecruitItem() != null, "the recruits");
             Player.Click(Recruit + "bottom_bg/btnBid");
             Answer("5000");
-            Sent(server, 8020, "'gold':'5000'", "'fid':77", "'uid':1001");
-            Game.Until(() => Game.Label(Tips + "alert/widget/Label")?.text.Contains("金币不足") == true, "the refusal");
+            Game.SameJson("{'fid':77,'gold':'5000','uid':1001}", Game.Sent(server, 8020));
+            Game.Until(() => Game.Text(Tips + "alert/widget/Label")?.Contains("金币不足") == true, "the refusal");
 
-            server.SetReplies(J("{'replies':{'8020':[{'code':1,'user':{'gold':5}}]," + Recruits + "}}"));
+            server.SetReplies(Game.J("{'replies':{'8020':[{'code':1,'user':{'gold':5}}]," + Recruits + "}}"));
             Player.Click(Recruit + "bottom_bg/btnBid");
             Answer("5000");
-            Game.Until(() => Game.Label("UIRoot/ConfirmWidget/panel/widget/content")?.text.Contains("出价成功") == true, "the bid");
+            Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content")?.Contains("出价成功") == true, "the bid");
             Assert.Equal(5, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
             Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
-            Sent(server, 8019, "'state':1");
-            Game.Until(() => Texts(Bid + "Scroll View/Grid", "labFamilyName").Length == 1, "the bid rank");
-            Assert.Equal("1", Texts(Bid + "Scroll View/Grid", "labRank")[0]);
+            Game.SameJson("{'pi':1,'state':1,'pagesize':20}", Game.Sent(server, 8019, 2));
+            Game.Until(() => Game.Texts(Bid + "Scroll View/Grid", "labFamilyName").Length == 1, "the bid rank");
+            Assert.Equal("1", Game.Texts(Bid + "Scroll View/Grid", "labRank")[0]);
         }
     }
 
@@ -527,25 +511,25 @@ public class FamilyTests
     {
         const string List = Family + "family_mine_widget/member_widget/widgets/member_list/";
         const string Packet = Family + "red_packet_widget/panel/";
-        using (var server = Hall(Leader, Members + ",'8022':[{'code':1,'user':{'gold':118456}}]"))
+        using (var server = Game.Hall(Leader, Members + ",'8022':[{'code':1,'user':{'gold':118456}}]"))
         {
             Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Active(List + "shaikh/btnRedPacket"), "the members");
+            Game.Until(() => Game.Shown(List + "shaikh/btnRedPacket"), "the members");
             Player.Click(List + "shaikh/btnRedPacket");
-            Assert.Equal("金币余额:123,456", Game.Label(Packet + "labGold").text);
-            Assert.False(Player.Find(Packet + "btnOk").GetComponent<UIButton>().isEnabled);
+            Assert.Equal("金币余额:123,456", Game.Text(Packet + "labGold"));
+            Assert.False(Game.Enabled(Packet + "btnOk"));
             Player.Type(Packet + "inputNum", "999");
             Player.Click(Packet + "btnOk");
-            Assert.Contains("小于1000", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Assert.Contains("小于1000", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Player.Type(Packet + "inputNum", "200000");
             Player.Click(Packet + "btnOk");
-            Assert.Contains("金币不够", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Assert.Contains("金币不够", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Assert.Empty(server.Received(8022));
 
             Player.Type(Packet + "inputNum", "5000");
             Player.Click(Packet + "btnOk");
-            Sent(server, 8022, "'gold':5000", "'fid':77", "'uid':1001");
-            Game.Until(() => !Active(Packet.TrimEnd('/')), "the sent red packet");
+            Game.SameJson("{'fid':77,'gold':5000,'uid':1001}", Game.Sent(server, 8022));
+            Game.Until(() => !Game.Shown(Packet.TrimEnd('/')), "the sent red packet");
             Assert.Equal(118456, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
         }
     }
@@ -554,21 +538,21 @@ public class FamilyTests
     public void TheMedalsAndTheLevelsAreExplainedFromTheConfig()
     {
         const string Tips = Family + "medal_tips/panel/widget/";
-        using (var server = Hall(Leader, Info))
+        using (var server = Game.Hall(Leader, Info))
         {
             YZAccessDB.QueryConfig("insert into family_medal values(1,1,'World Cup','Champion {0} times','Won the cup');"
                 + "insert into family_about_level values(1,'L1','five members');insert into family_about_level values(2,'L2','ten members');");
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "1500", "the family info");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
             Player.Find(Home + "medal/medal1").SendMessage("OnPress", true);
-            Assert.Equal("World Cup", Game.Label(Tips + "title").text);
-            Assert.Equal("Champion 2 times", Game.Label(Tips + "sub_title").text);
+            Assert.Equal("World Cup", Game.Text(Tips + "title"));
+            Assert.Equal("Champion 2 times", Game.Text(Tips + "sub_title"));
             Assert.Equal("medal_1", Player.Find(Tips + "medal").GetComponent<UISprite>().spriteName);
             Player.Find(Home + "medal/medal1").SendMessage("OnPress", false);
-            Assert.False(Active(Family + "medal_tips/panel"));
+            Assert.False(Game.Shown(Family + "medal_tips/panel"));
 
             Player.Open("FamilyAboutWidget");
-            Assert.Equal(new[] { "five members", "ten members" }, Texts("UIRoot/FamilyAboutWidget/Scroll View/drag_widget/desc6", "Label_content"));
+            Assert.Equal(new[] { "five members", "ten members" }, Game.Texts("UIRoot/FamilyAboutWidget/Scroll View/drag_widget/desc6", "Label_content"));
         }
     }
 
@@ -576,21 +560,21 @@ public class FamilyTests
     public void WithHonourCrystalAndPlanesTheLeaderUpgradesTheFamily()
     {
         const string Upgrade = Family + "upgrade_widget/panel/";
-        using (var server = Hall(Leader, Info.Replace("'honor':1500", "'honor':15000") + ",'3004':[{'code':1,'gifts':[{'id':8,'num':6}]}],"
+        using (var server = Game.Hall(Leader, Info.Replace("'honor':1500", "'honor':15000") + ",'3004':[{'code':1,'gifts':[{'id':8,'num':6}]}],"
             + "'8007':[{'code':1,'honor':0,'plane':0,'user':{'crystal':4000}}]"))
         {
             YZAccessDB.QueryConfig("insert into user_gift values(1001,8,0)");
             Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Label(Home + "honour/labName")?.text == "15000", "the family info");
-            UntilSent(server, 3004);
+            Game.Until(() => Game.Text(Home + "honour/labName") == "15000", "the family info");
+            Game.Sent(server, 3004);
             Game.Until(() => SYNEVAN.AssetsInfo.getInstance().getGiftNum(8) == 6, "the planes");
             Player.Click(Home + "buttons/btnUpgrade");
-            Assert.False(Active(Upgrade + "plane/mask"));
+            Assert.False(Game.Shown(Upgrade + "plane/mask"));
             Player.Click(Upgrade + "upgrade");
-            Sent(server, 8007, "'fid':77", "'uid':1001");
-            Game.Until(() => Game.Label(Home + "level/labName").text == "L4", "the new level");
-            Assert.Equal("0", Game.Label(Home + "honour/labName").text);
-            Assert.Equal("L4", Game.Label(Upgrade + "curr_level").text);
+            Game.SameJson("{'fid':77,'uid':1001}", Game.Sent(server, 8007));
+            Game.Until(() => Game.Text(Home + "level/labName") == "L4", "the new level");
+            Assert.Equal("0", Game.Text(Home + "honour/labName"));
+            Assert.Equal("L4", Game.Text(Upgrade + "curr_level"));
             Assert.Equal(0, SYNEVAN.AssetsInfo.getInstance().getGiftNum(8));
         }
     }
@@ -600,19 +584,19 @@ public class FamilyTests
     {
         const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
         const string Transfer = Family + "transfer_widget/panel/";
-        using (var server = Hall(Leader, Members + ",'8015':[{'code':1}]"))
+        using (var server = Game.Hall(Leader, Members + ",'8015':[{'code':1}]"))
         {
             Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Active(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager"), "the members");
+            Game.Until(() => Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager"), "the members");
             Player.Click(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager");
             Player.Click(Manager + "/1001/btnTransfer");
-            Assert.False(Player.Find(Transfer + "btnOK").GetComponent<UIButton>().isEnabled);
+            Assert.False(Game.Enabled(Transfer + "btnOK"));
             Player.Click(Transfer + "vice_shaikh/button");
-            Assert.Equal(new[] { "[ff0000]Bob[-]" }, Texts(Transfer + "vice_shaikh/popup_list/Scroll View/Grid", "content"));
+            Assert.Equal(new[] { "[ff0000]Bob[-]" }, Game.Texts(Transfer + "vice_shaikh/popup_list/Scroll View/Grid", "content"));
             Player.Click(Transfer + "vice_shaikh/popup_list/Scroll View/Grid/0");
             Player.Click(Transfer + "btnOK");
-            Sent(server, 8015, "'touid':'1002'", "'headuid':1001", "'fid':77");
-            Assert.False(Active(Transfer.TrimEnd('/')));
+            Game.SameJson("{'fid':77,'touid':'1002','headuid':1001}", Game.Sent(server, 8015));
+            Assert.False(Game.Shown(Transfer.TrimEnd('/')));
         }
     }
 
@@ -621,23 +605,23 @@ public class FamilyTests
     {
         const string Chat = Family + "family_mine_widget/chat_widget/";
         const string Forbid = Family + "forbidden_time_widget/panel/";
-        using (var server = Hall(Leader, "'1100':[{'code':1},{'cid':112,'data':{'code':1,'results':[{'sendtime':'2026-12-10 10:00:05','uid':'1002',"
+        using (var server = Game.Hall(Leader, "'1100':[{'code':1},{'cid':112,'data':{'code':1,'results':[{'sendtime':'2026-12-10 10:00:05','uid':'1002',"
             + "'uname':'Bob','img':'','content':'hello','sex':1,'viplevel':6,'status':1}]}}],'8018':[{'code':1,'state':0,'isclose':0}]"))
         {
             Player.Open("SYNEVAN.TipsWidget");
             Player.Open("SYNEVAN.FamilyChatWidget");
-            Game.Until(() => Texts(Chat + "Scroll View/Table", "content").Contains("hello"), "the chat");
+            Game.Until(() => Game.Texts(Chat + "Scroll View/Table", "content").Contains("hello"), "the chat");
             Player.Click(Chat + "Scroll View/Table/chat_item(Clone)/icon");
-            Sent(server, 8018, "'state':0", "'touid':'1002'", "'fid':77");
-            Game.Until(() => Active(Family + "menu_widget/panel"), "the menu");
-            Assert.Equal(new[] { "个人介绍", "踢出家族", "禁言" }, Texts(Family + "menu_widget/panel/Scroll View/Grid", "Label"));
-            server.SetReplies(J("{'replies':{'8018':[{'code':1,'state':1}]}}"));
+            Game.SameJson("{'fid':77,'touid':'1002','state':0}", Game.Sent(server, 8018));
+            Game.Until(() => Game.Shown(Family + "menu_widget/panel"), "the menu");
+            Assert.Equal(new[] { "个人介绍", "踢出家族", "禁言" }, Game.Texts(Family + "menu_widget/panel/Scroll View/Grid", "Label"));
+            server.SetReplies(Game.J("{'replies':{'8018':[{'code':1,'state':1}]}}"));
             Player.Click(Family + "menu_widget/panel/Scroll View/Grid/menu2");
             Player.Click(Forbid + "vice_shaikh/button");
             Player.Click(Forbid + "vice_shaikh/popup_list/Scroll View/Grid/1");
             Player.Click(Forbid + "btnOK");
-            Sent(server, 8018, "'state':1", "'minute':'30'", "'touid':'1002'", "'headuid':1001");
-            Game.Until(() => Game.Label("UIRoot/TipsWidget/Panel/widget/text")?.text == "[ff0000]Bob[-] 己被禁言", "the forbidding");
+            Game.SameJson("{'minute':'30','fid':77,'touid':'1002','state':1,'headuid':1001}", Game.Sent(server, 8018, 2));
+            Game.UntilTip("[ff0000]Bob[-] 己被禁言");
         }
     }
 }

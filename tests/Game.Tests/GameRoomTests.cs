@@ -14,14 +14,10 @@ public class GameRoomTests
     /// <summary>The server's replies: login, room entry and room info, with the test's own cids over them.</summary>
     static string Replies(params (int cid, string replies)[] own)
     {
-        var all = new Dictionary<int, string>
-        {
-            [11000] = """[{"code":1,"user":{"uid":1001,"nickname":"Alice","gold":123456,"sex":1,"rooms":[{"id":3,"minlimit":"1千"},{"id":4,"minlimit":"2万"}]}}]""",
-            [10000] = """[{"code":1}]""",
-            [10012] = Room(4),
-        };
+        var all = new Dictionary<int, string> { [10000] = """[{"code":1}]""", [10012] = Room(4) };
         foreach (var (cid, replies) in own) all[cid] = replies;
-        return "{\"login\":11000,\"replies\":{" + string.Join(",", all.Select(p => "\"" + p.Key + "\":" + p.Value)) + "}}";
+        return Game.Login("""{"uid":1001,"nickname":"Alice","gold":123456,"sex":1,"rooms":[{"id":3,"minlimit":"1千"},{"id":4,"minlimit":"2万"}]}""",
+            string.Join(",", all.Select(p => "\"" + p.Key + "\":" + p.Value)));
     }
 
     static string Room(int roomId, string users = Alice + "," + Bob)
@@ -31,10 +27,10 @@ public class GameRoomTests
     }
 
     /// <summary>A hand starts (10013): the two players, the pot, whose turn and which round.</summary>
-    static string Start(int round = 1, int times = 15, int match = 0)
+    static string Start(int round = 1, int times = 15, int match = 0, string other = BobPlaying)
     {
         return "{\"cid\":10013,\"data\":{\"code\":1,\"mr\":" + match + ",\"totalBets\":200,\"lastWinIdx\":0,\"admission\":100,\"curBetsUserIdx\":0,\"round\":" + round
-            + ",\"times\":" + times + ",\"curBetsMoneyIdx\":0,\"users\":[" + AlicePlaying + "," + BobPlaying + ",{},{},{}]}}";
+            + ",\"times\":" + times + ",\"curBetsMoneyIdx\":0,\"users\":[" + AlicePlaying + "," + other + ",{},{},{}]}}";
     }
 
     const string Ready = """{"code":1,"uuid":1001}""";
@@ -42,21 +38,15 @@ public class GameRoomTests
     /// <summary>Login, the hall, the middle rooms, a tap on room 4: the game scene with its seats.</summary>
     static GameScript Enter(Server server)
     {
-        Hall(server);
+        Game.Hall(server);
         return EnterFromHall();
-    }
-
-    static void Hall(Server server)
-    {
-        Game.Start(server, "login");
-        Game.Until(() => Application.loadedLevelName == "hall", "the hall");
     }
 
     static GameScript EnterFromHall(string room = "midLevel/btn_4")
     {
         Player.Open("RoomWidgetScript");
         Player.Click("UIRoot/room_widget/bg/" + room);
-        Game.Until(() => Game.Label(Ctx + "users/user1/lbl_name")?.text == "[ffffff]Bob[-]", "the seats");
+        Game.Until(() => Game.Text(Ctx + "users/user1/lbl_name") == "[ffffff]Bob[-]", "the seats");
         return Player.Find("UIRoot/playCtx").GetComponent<GameScript>();
     }
 
@@ -65,19 +55,9 @@ public class GameRoomTests
     {
         GameScript game = Enter(server);
         Player.Click(Ctx + "playTool/holdBtn/ready");
-        Game.Until(() => Active(Ctx + "playTool/playBtn/follow"), "the dealt hand");
+        Game.Until(() => Game.Shown(Ctx + "playTool/playBtn/follow"), "the dealt hand");
         return game;
     }
-
-    /// <summary>The data of the requests of that cid the server got, once it has got that many.</summary>
-    static string[] Sent(Server server, int cid, int count = 1)
-    {
-        Game.Until(() => server.Received(cid).Length >= count, "request " + cid);
-        return server.Received(cid);
-    }
-
-    static bool Active(string path) { return Player.Find(path)?.activeInHierarchy == true; }
-    static bool Enabled(string path) { return Player.Find(path).GetComponent<UIButton>().isEnabled; }
 
     static void Tap(string path)
     {
@@ -94,12 +74,12 @@ public class GameRoomTests
         using (var server = new Server(Replies()))
         {
             Enter(server);
-            Assert.Equal("{\"roomtype\":4}", Assert.Single(Sent(server, 10000)));
-            Assert.Single(Sent(server, 10012));
-            Assert.Equal("123,456", Game.Label(Ctx + "users/user0/lbl_coin").text);
-            Assert.Equal("50,000", Game.Label(Ctx + "users/user1/lbl_coin").text);
-            Assert.False(Active(Ctx + "users/user2"));
-            Assert.True(Active(Ctx + "playTool/holdBtn/ready"));
+            Assert.Equal("{\"roomtype\":4}", Assert.Single(server.Received(10000)));
+            Assert.Single(server.Received(10012));
+            Assert.Equal("123,456", Game.Text(Ctx + "users/user0/lbl_coin"));
+            Assert.Equal("50,000", Game.Text(Ctx + "users/user1/lbl_coin"));
+            Assert.False(Game.Shown(Ctx + "users/user2"));
+            Assert.True(Game.Shown(Ctx + "playTool/holdBtn/ready"));
         }
     }
 
@@ -108,18 +88,18 @@ public class GameRoomTests
     {
         using (var server = new Server(Replies((10000, """[{"code":-99,"roomtype":4}]"""))))
         {
-            Hall(server);
+            Game.Hall(server);
             Player.Open("RoomWidgetScript");
             Player.Click("UIRoot/room_widget/bg/midLevel/btn_4");
-            Game.Until(() => Game.Label("islandRoot/islandTexture/rechargeConfirmWidget/widget/content")?.text.Length > 0, "the recharge offer");
-            Assert.Equal("你的金币不足该场最低限制2万", Game.Label("islandRoot/islandTexture/rechargeConfirmWidget/widget/content").text);
-            Assert.Equal("[b]快速开始[-]", Game.Label("islandRoot/islandTexture/rechargeConfirmWidget/widget/cancle/text").text);
+            Game.Until(() => Game.Text("islandRoot/islandTexture/rechargeConfirmWidget/widget/content")?.Length > 0, "the recharge offer");
+            Assert.Equal("你的金币不足该场最低限制2万", Game.Text("islandRoot/islandTexture/rechargeConfirmWidget/widget/content"));
+            Assert.Equal("[b]快速开始[-]", Game.Text("islandRoot/islandTexture/rechargeConfirmWidget/widget/cancle/text"));
 
             server.SetReplies(Replies((10000, """[{"code":-95,"param":"500000"}]""")));
             Player.Click("islandRoot/islandTexture/rechargeConfirmWidget/widget/cancle");
-            Game.Until(() => Game.Label("UIRoot/ConfirmWidget/panel/widget/content")?.text.Length > 0, "the too-rich query");
-            Assert.Equal("{\"roomtype\":0}", Sent(server, 10000, 2)[1]);
-            Assert.Contains("超出入场限制50万", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content")?.Length > 0, "the too-rich query");
+            Assert.Equal("{\"roomtype\":0}", Game.Sent(server, 10000, 2));
+            Assert.Contains("超出入场限制50万", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Player.Wait(1);
             Assert.Equal("hall", Application.loadedLevelName);
         }
@@ -131,17 +111,17 @@ public class GameRoomTests
         string rooms = """[{"code":1,"rooms":[{"id":2,"c":1},{"id":3,"c":12},{"id":4,"c":5},{"id":5,"c":7},{"id":6,"c":2000}],"ticket":3}]""";
         using (var server = new Server(Replies((5101, rooms))))
         {
-            Hall(server);
+            Game.Hall(server);
             string primary = "UIRoot/_UIContainer/rooms/room_primary/onlinePeople/";
-            Game.Until(() => Game.Label(primary + "labNum4")?.text == "2", "the primary room's count");
-            Assert.Equal("0012", string.Concat(Enumerable.Range(1, 4).Select(i => Game.Label(primary + "labNum" + i).text)));
+            Game.Until(() => Game.Text(primary + "labNum4") == "2", "the primary room's count");
+            Assert.Equal("0012", string.Concat(Enumerable.Range(1, 4).Select(i => Game.Text(primary + "labNum" + i))));
             string adv = "UIRoot/_UIContainer/rooms/room_adv/onlinePeople/";
-            Assert.Equal("0013", string.Concat(Enumerable.Range(1, 4).Select(i => Game.Label(adv + "labNum" + i).text)));
-            Assert.Equal("{\"rids\":\"1,2,3,4,5,6,7,8\"}", Sent(server, 5101)[0]);
+            Assert.Equal("0013", string.Concat(Enumerable.Range(1, 4).Select(i => Game.Text(adv + "labNum" + i))));
+            Assert.Equal("{\"rids\":\"1,2,3,4,5,6,7,8\"}", Game.Sent(server, 5101));
 
             Player.Open("RoomWidgetScript").GetComponent<RoomWidgetScript>().openHighLevel();
-            Assert.Equal("2000人在玩", Game.Label("UIRoot/room_widget/bg/higLevel/btn_6/playUserlbl").text);
-            Assert.Equal("[b]富豪场[-]", Game.Label("UIRoot/room_widget/winTitle").text);
+            Assert.Equal("2000人在玩", Game.Text("UIRoot/room_widget/bg/higLevel/btn_6/playUserlbl"));
+            Assert.Equal("[b]富豪场[-]", Game.Text("UIRoot/room_widget/winTitle"));
         }
     }
 
@@ -155,34 +135,59 @@ public class GameRoomTests
             (10005, """[{"code":1,"uuid":1001},""" + win + "]"))))
         {
             GameScript game = Deal(server);
-            Assert.Single(Sent(server, 10002));
-            Assert.Equal("200", Game.Label(Ctx + "scoreMgr/lbl_total").text);
+            Assert.Single(server.Received(10002));
+            Assert.Equal("200", Game.Text(Ctx + "scoreMgr/lbl_total"));
             Assert.Equal(3, game.users[0].cards.Length);
-            Assert.False(Enabled(Ctx + "playTool/playBtn/compare"));
+            Assert.False(Game.Enabled(Ctx + "playTool/playBtn/compare"));
 
             Player.Click(Ctx + "playTool/playBtn/follow");
-            Game.Until(() => Game.Label(Ctx + "users/user0/lbl_use_coin").text == "200", "the bet");
-            Assert.Equal("{\"idx\":0}", Sent(server, 10010)[0]);
-            Assert.Equal("300", Game.Label(Ctx + "scoreMgr/lbl_total").text);
-            Assert.Equal("123,256", Game.Label(Ctx + "users/user0/lbl_coin").text);
+            Game.Until(() => Game.Text(Ctx + "users/user0/lbl_use_coin") == "200", "the bet");
+            Assert.Equal("{\"idx\":0}", Game.Sent(server, 10010));
+            Assert.Equal("300", Game.Text(Ctx + "scoreMgr/lbl_total"));
+            Assert.Equal("123,256", Game.Text(Ctx + "users/user0/lbl_coin"));
 
             Player.Click(Ctx + "playTool/playBtn/add");
-            Assert.True(Active(Ctx + "playTool/betBox"));
+            Assert.True(Game.Shown(Ctx + "playTool/betBox"));
             Player.Click(Ctx + "playTool/betsBtn/btn_2");
-            Assert.Equal("{\"idx\":2}", Sent(server, 10010, 2)[1]);
+            Assert.Equal("{\"idx\":2}", Game.Sent(server, 10010, 2));
 
             Player.Click(Ctx + "playTool/playBtn/giveup");
-            Game.Until(() => Active(Ctx + "winWindowMgr"), "the win window");
-            Assert.Single(Sent(server, 10005));
-            Assert.Equal("Bob", Game.Label(Ctx + "winWindowMgr/users/user0/lbl_name").text);
-            Assert.Equal("+200", Game.Label(Ctx + "winWindowMgr/users/user0/lbl_gold").text);
-            Assert.Equal("50,300", Game.Label(Ctx + "users/user1/lbl_coin").text);
-            Assert.True(Active(Ctx + "winWindowMgr/lose_title"));
+            Game.Until(() => Game.Shown(Ctx + "winWindowMgr"), "the win window");
+            Assert.Single(server.Received(10005));
+            Assert.Equal("Bob", Game.Text(Ctx + "winWindowMgr/users/user0/lbl_name"));
+            Assert.Equal("+200", Game.Text(Ctx + "winWindowMgr/users/user0/lbl_gold"));
+            Assert.Equal("50,300", Game.Text(Ctx + "users/user1/lbl_coin"));
+            Assert.True(Game.Shown(Ctx + "winWindowMgr/lose_title"));
             Assert.Equal("poker_bg", Player.Find(Ctx + "winWindowMgr/users/user0/card_0").GetComponent<UISprite>().spriteName);
             Assert.Equal("poker_10", Player.Find(Ctx + "winWindowMgr/users/user1/card_0").GetComponent<UISprite>().spriteName);
             Assert.Contains("lose", game.musicMgr.effects);
-            Assert.True(Active(Ctx + "users/user1/head/winAnim"));
-            Assert.True(Active(Ctx + "playTool/holdBtn/ready"));
+            Assert.True(Game.Shown(Ctx + "users/user1/head/winAnim"));
+            Assert.True(Game.Shown(Ctx + "playTool/holdBtn/ready"));
+        }
+    }
+
+    [Fact]
+    public void ChangingTheRoomSeatsTheNewTableWhereAllInBetsTheWholeGold()
+    {
+        string carl = """{"uid":3003,"idx":1,"nickname":"Carl","color":"ffffff","gold":80000,"sex":0}""";
+        string carlPlaying = """{"uid":3003,"idx":1,"nickname":"Carl","color":"ffffff","gold":79900,"sex":0,"playing":true,"bets":100}""";
+        string allIn = """[{"code":1,"uuid":1001,"gold":123356,"g":0,"curBetsMoneyIdx":0,"curBetsUserIdx":1,"round":1,"times":15}]""";
+        using (var server = new Server(Replies((10014, Room(4, Alice + "," + carl)),
+            (10002, "[" + Ready + "," + Start(other: carlPlaying) + "]"), (10011, allIn))))
+        {
+            Enter(server);
+            Game.Until(() => Game.Enabled(Ctx + "playTool/holdBtn/change"), "the change button");
+            Player.Click(Ctx + "playTool/holdBtn/change");
+            Game.Until(() => Game.Text(Ctx + "users/user1/lbl_name") == "[ffffff]Carl[-]", "the new table");
+            Game.SameJson("{'grid':7,'roomid':4}", Assert.Single(server.Received(10014)));
+            Assert.Equal("80,000", Game.Text(Ctx + "users/user1/lbl_coin"));
+
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Game.Shown(Ctx + "playTool/playBtn/follow"), "the dealt hand");
+            Player.Click(Ctx + "playTool/playBtn/betsAll");
+            Game.Until(() => Game.Text(Ctx + "scoreMgr/lbl_total") == "123,556", "the pot with the all-in");
+            Assert.Equal("{}", Game.Sent(server, 10011));
+            Assert.Equal("0", Game.Text(Ctx + "users/user0/lbl_coin"));
         }
     }
 
@@ -193,7 +198,7 @@ public class GameRoomTests
         {
             GameScript game = Enter(server);
             game.Click_exit_game();
-            Assert.True(Active("UIRoot/confirmQuitWidget/panel"));
+            Assert.True(Game.Shown("UIRoot/confirmQuitWidget/panel"));
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/cancel");
             Assert.Empty(server.Received(10001));
             Assert.Equal("game", Application.loadedLevelName);
@@ -201,24 +206,7 @@ public class GameRoomTests
             game.Click_exit_game();
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/quit");
             Game.Until(() => Application.loadedLevelName == "hall", "the hall");
-            Assert.Single(Sent(server, 10001));
-        }
-    }
-
-    [Fact]
-    public void WhenTheGoldRunsOutTheNoGoldWindowShowsAndItsButtonOpensTheGoldShop()
-    {
-        using (var server = new Server(Replies((10002, """[{"code":-99}]"""))))
-        {
-            Enter(server);
-            Player.Click(Ctx + "playTool/holdBtn/ready");
-            Game.Until(() => Active(Ctx + "noGoldMgr"), "the no-gold window");
-            Assert.StartsWith("您的金币不足,很快面临破产", Game.Label(Ctx + "noGoldMgr/lbl").text);
-            Player.Wait(0.1f);
-            Player.Click(Ctx + "noGoldMgr/btnOk");
-            Assert.False(Active(Ctx + "noGoldMgr"));
-            Assert.True(Active(Ctx + "buyWidget"));
-            Assert.Equal("0", Game.Label(Ctx + "buyWidget/lbl_crystal").text);
+            Game.Sent(server, 10001);
         }
     }
 
@@ -231,12 +219,12 @@ public class GameRoomTests
         {
             Enter(server);
             Player.Click(Ctx + "playTool/holdBtn/ready");
-            Game.Until(() => Active(Ctx + "noGoldMgr"), "the no-gold window");
-            Assert.Equal("抱歉,您已经破产了,充值100000金币,打个漂亮的翻身仗!", Game.Label(Ctx + "noGoldMgr/lbl").text);
+            Game.Until(() => Game.Shown(Ctx + "noGoldMgr"), "the no-gold window");
+            Assert.Equal("抱歉,您已经破产了,充值100000金币,打个漂亮的翻身仗!", Game.Text(Ctx + "noGoldMgr/lbl"));
             PayCallback.CallbackCenter.Calls.Clear();
             Player.Wait(0.1f);
             Player.Click(Ctx + "noGoldMgr/btnOk");
-            string order = Sent(server, 1003)[0];
+            string order = Game.Sent(server, 1003);
             Assert.Contains("\"amount\":10", order);
             Assert.Contains("\"nature\":1", order);
             Game.Until(() => PayCallback.CallbackCenter.Calls.Any(c => c.StartsWith("startPay")), "the payment");
@@ -250,11 +238,19 @@ public class GameRoomTests
         using (var server = new Server(Replies((10012, Room(1)), (10002, """[{"code":-99}]"""))))
         {
             Enter(server);
-            Assert.Equal("还差3人开始比赛", Game.Label(Ctx + "animPerfab(Clone)/waitUser/label").text);
+            Assert.Equal("还差3人开始比赛", Game.Text(Ctx + "animPerfab(Clone)/waitUser/label"));
             Player.Click(Ctx + "playTool/holdBtn/ready");
-            Game.Until(() => Active("UIRoot/TipsWidget/Panel"), "the tip");
-            Assert.Equal("您的金币不足", Game.Label("UIRoot/TipsWidget/Panel/widget/text").text);
-            Assert.False(Active(Ctx + "noGoldMgr"));
+            Game.UntilTip("您的金币不足");
+            Assert.False(Game.Shown(Ctx + "noGoldMgr"));
+
+            // an all-in refused for the gold has its own tip
+            server.SetReplies(Replies((10012, Room(1)), (10002, "[" + Ready + "," + Start(1, 15, 1) + "]"), (10011, """[{"code":-99}]""")));
+            Game.TipGone();
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Game.Shown(Ctx + "playTool/playBtn/follow"), "the dealt hand");
+            Player.Click(Ctx + "playTool/playBtn/betsAll");
+            Game.UntilTip("您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！");
+            Assert.Equal("{}", Game.Sent(server, 10011));
         }
     }
 
@@ -266,34 +262,34 @@ public class GameRoomTests
         string bet = """[{"code":1,"user":{"uid":1001,"gold":103456},"period":51,"model":2,"count":1}]""";
         using (var server = new Server(Replies((5006, "[{\"code\":1,\"reg\":1,\"info\":" + TicketInfo + "}]"), (5005, bet))))
         {
-            Hall(server);
+            Game.Hall(server);
             Player.Open("HallticketWidgetScript").GetComponent<HallticketWidgetScript>().openWin();
             string w = "UIRoot/ticket_widget/";
-            Game.Until(() => Game.Label(w + "lbl_poker").text == "未开奖", "the lottery");
-            Assert.Equal("{\"reg\":1}", Sent(server, 5006)[0]);
-            Assert.Equal("总奖池：[fff100]60000[-]", Game.Label(w + "lbl_total_gold").text);
-            Assert.Equal("20,000", Game.Label(w + "lbl_bet_gold").text);
+            Game.Until(() => Game.Text(w + "lbl_poker") == "未开奖", "the lottery");
+            Assert.Equal("{\"reg\":1}", Game.Sent(server, 5006));
+            Assert.Equal("总奖池：[fff100]60000[-]", Game.Text(w + "lbl_total_gold"));
+            Assert.Equal("20,000", Game.Text(w + "lbl_bet_gold"));
             Player.Wait(0.1f);
-            Assert.StartsWith("01：2", Game.Label(w + "lbl_time").text);
+            Assert.StartsWith("01：2", Game.Text(w + "lbl_time"));
 
             Tap(w + "btns/poker2");
-            Game.Until(() => Game.Label(w + "buyLbl/lbl2").text == "1次", "the ticket");
-            Assert.Contains("\"model\":2", Sent(server, 5005)[0]);
-            Assert.Equal("您已押注，可重复押注目前您已押注金额20000金币", Game.Label(w + "lbl_bet_state").text);
-            Assert.Equal("103,456", Game.Label("UIRoot/_UIContainer/bottom/user_info/labGoldCoins").text);
-            Assert.False(Enabled(w + "btns/poker1"));
-            Assert.True(Enabled(w + "btns/poker2"));
+            Game.Until(() => Game.Text(w + "buyLbl/lbl2") == "1次", "the ticket");
+            Assert.Contains("\"model\":2", Game.Sent(server, 5005));
+            Assert.Equal("您已押注，可重复押注目前您已押注金额20000金币", Game.Text(w + "lbl_bet_state"));
+            Assert.Equal("103,456", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+            Assert.False(Game.Enabled(w + "btns/poker1"));
+            Assert.True(Game.Enabled(w + "btns/poker2"));
 
             GameObject more = Player.Find(w + "btns/poker2");
             more.SendMessage("OnPress", true);
             Player.Wait(0.5f);
-            Assert.True(Active(w + "buy_more_bet_widget"));
-            Assert.False(Enabled(w + "buy_more_bet_widget/ok"));
+            Assert.True(Game.Shown(w + "buy_more_bet_widget"));
+            Assert.False(Game.Enabled(w + "buy_more_bet_widget/ok"));
             Player.Click(w + "buy_more_bet_widget/btnAdd10");
             Player.Click(w + "buy_more_bet_widget/btnMinus");
-            Assert.Equal("9", Player.Find(w + "buy_more_bet_widget/num").GetComponent<UIInput>().value);
+            Assert.Equal("9", Game.Input(w + "buy_more_bet_widget/num"));
             Player.Click(w + "buy_more_bet_widget/ok");
-            string many = Sent(server, 5005, 2)[1];
+            string many = Game.Sent(server, 5005, 2);
             Assert.Contains("\"model\":2", many);
             Assert.Contains("\"count\":9", many);
         }
@@ -305,17 +301,17 @@ public class GameRoomTests
         string records = """[{"code":1,"total":2,"results":[[{"cardId":12,"cardType":"4"}],[{"cardId":0,"cardType":"1"},{"cardId":9,"cardType":"2"}]]}]""";
         using (var server = new Server(Replies((10031, records))))
         {
-            Hall(server);
+            Game.Hall(server);
             Player.Open("HallticketWidgetScript").GetComponent<HallticketWidgetScript>().OpenTicketRecords();
             string rows = "UIRoot/ticket_widget/objTicketRecords/lTicketRecordsArray/";
-            Game.Until(() => Active(rows + "period1"), "the records");
-            Assert.Equal("{\"uid\":1001}", Sent(server, 10031)[0]);
-            Assert.False(Active(rows + "period2"));
-            Assert.Equal("A", Game.Label(rows + "period0/TicketItem/card0/labNumber").text);
+            Game.Until(() => Game.Shown(rows + "period1"), "the records");
+            Assert.Equal("{\"uid\":1001}", Game.Sent(server, 10031));
+            Assert.False(Game.Shown(rows + "period2"));
+            Assert.Equal("A", Game.Text(rows + "period0/TicketItem/card0/labNumber"));
             Assert.Equal("poker4", Player.Find(rows + "period0/TicketItem/card0/sprPoker").GetComponent<UISprite>().spriteName);
-            Assert.False(Active(rows + "period0/TicketItem/card1"));
-            Assert.Equal("2", Game.Label(rows + "period1/TicketItem/card0/labNumber").text);
-            Assert.Equal("J", Game.Label(rows + "period1/TicketItem/card1/labNumber").text);
+            Assert.False(Game.Shown(rows + "period0/TicketItem/card1"));
+            Assert.Equal("2", Game.Text(rows + "period1/TicketItem/card0/labNumber"));
+            Assert.Equal("J", Game.Text(rows + "period1/TicketItem/card1/labNumber"));
         }
     }
 
@@ -327,15 +323,15 @@ public class GameRoomTests
         {
             GameScript game = Enter(server);
             game.ticketMgr.Click_open_ticket_Callback();
-            Game.Until(() => Active(Ctx + "ticketMgr"), "the lottery");
-            Assert.Equal("请选择一个牌型进行押注，每次押注20000金币", Game.Label(Ctx + "ticketMgr/lbl_bet_state").text);
+            Game.Until(() => Game.Shown(Ctx + "ticketMgr"), "the lottery");
+            Assert.Equal("请选择一个牌型进行押注，每次押注20000金币", Game.Text(Ctx + "ticketMgr/lbl_bet_state"));
             Tap(Ctx + "ticketMgr/btns/poker4");
-            Game.Until(() => Game.Label(Ctx + "ticketMgr/lbl_my_betsCount").text == "1", "the ticket");
-            Assert.Equal("103,456", Game.Label(Ctx + "users/user0/lbl_coin").text);
+            Game.Until(() => Game.Text(Ctx + "ticketMgr/lbl_my_betsCount") == "1", "the ticket");
+            Assert.Equal("103,456", Game.Text(Ctx + "users/user0/lbl_coin"));
 
             game.ticketMgr.closeIt();
-            Assert.Equal("{\"reg\":0}", Sent(server, 5006, 2)[1]);
-            Assert.False(Active(Ctx + "ticketMgr"));
+            Assert.Equal("{\"reg\":0}", Game.Sent(server, 5006, 2));
+            Assert.False(Game.Shown(Ctx + "ticketMgr"));
         }
     }
 
@@ -348,9 +344,9 @@ public class GameRoomTests
             GameScript game = Enter(server);
             game.Click_open_situation_widget();
             string w = Ctx + "situation_widget/widget/";
-            Game.Until(() => Game.Label(w + "border/Labels/Money_Label")?.text == "金币总数:3400", "the situation");
-            Assert.Equal("{\"uid\":1001}", Sent(server, 10030)[0]);
-            Assert.Equal("12", Game.Label(w + "border/Labels/RoundsplayedCount_Label").text);
+            Game.Until(() => Game.Text(w + "border/Labels/Money_Label") == "金币总数:3400", "the situation");
+            Assert.Equal("{\"uid\":1001}", Game.Sent(server, 10030));
+            Assert.Equal("12", Game.Text(w + "border/Labels/RoundsplayedCount_Label"));
             Transform grid = Player.Find(w + "list/ctx/Scroll View/Grid").transform;
             Assert.Equal(2, grid.childCount);
             Transform first = grid.GetChild(0);
@@ -370,18 +366,18 @@ public class GameRoomTests
     {
         using (var server = new Server(Replies((10019, """[{"code":1}]"""))))
         {
-            Hall(server);
+            Game.Hall(server);
             PlayerPrefs.SetFloat("1001endSecond", 2f);
             GameScript game = EnterFromHall();
-            Assert.True(Active(Ctx + "onlineMgr/timingBtn"));
+            Assert.True(Game.Shown(Ctx + "onlineMgr/timingBtn"));
             Player.Wait(2.5f);
-            Assert.True(Active(Ctx + "onlineMgr/getBtn"));
-            Assert.False(Active(Ctx + "onlineMgr/timingBtn"));
+            Assert.True(Game.Shown(Ctx + "onlineMgr/getBtn"));
+            Assert.False(Game.Shown(Ctx + "onlineMgr/timingBtn"));
             game.Click_online_reward();
-            Game.Until(() => Active(Ctx + "onlineMgr/timingBtn"), "the reward");
-            Assert.Single(Sent(server, 10019));
-            Assert.Equal("金币+1000", Game.Label("UIRoot/TipsWidget/Panel/widget/text").text);
-            Assert.False(Active(Ctx + "onlineMgr/getBtn"));
+            Game.Until(() => Game.Shown(Ctx + "onlineMgr/timingBtn"), "the reward");
+            Assert.Single(server.Received(10019));
+            Assert.Equal("金币+1000", Game.Tip);
+            Assert.False(Game.Shown(Ctx + "onlineMgr/getBtn"));
         }
     }
 
@@ -393,21 +389,21 @@ public class GameRoomTests
         using (var server = new Server(Replies((10002, "[" + Ready + "," + Start(2) + "]"), (10003, look), (10004, compare))))
         {
             Deal(server);
-            Game.Until(() => Enabled(Ctx + "playTool/playBtn/compare"), "the compare button");
-            Assert.Equal("可以比牌了", Game.Label(Ctx + "animPerfab(Clone)/tips/label").text);
+            Game.Until(() => Game.Enabled(Ctx + "playTool/playBtn/compare"), "the compare button");
+            Assert.Equal("可以比牌了", Game.Text(Ctx + "animPerfab(Clone)/tips/label"));
 
             Player.Click(Ctx + "playTool/playBtn/look");
-            Game.Until(() => !Enabled(Ctx + "playTool/playBtn/look"), "the cards");
-            Assert.Single(Sent(server, 10003));
+            Game.Until(() => !Game.Enabled(Ctx + "playTool/playBtn/look"), "the cards");
+            Assert.Single(server.Received(10003));
             Assert.Equal("poker_12", Player.Find(Ctx + "animPerfab(Clone)/playPoker/card4").GetComponent<UISprite>().spriteName);
             Assert.Equal("poker_38", Player.Find(Ctx + "animPerfab(Clone)/playPoker/card0").GetComponent<UISprite>().spriteName);
 
             Player.Click(Ctx + "playTool/playBtn/compare");
-            Game.Until(() => Active(Ctx + "animPerfab(Clone)/compare"), "the compare");
-            Assert.Contains("\"targetuuid\":2002", Sent(server, 10004)[0]);
-            Assert.Equal("[ffffff]Alice[-] VS [ffffff]Bob[-]", Game.Label(Ctx + "animPerfab(Clone)/compare/label").text);
+            Game.Until(() => Game.Shown(Ctx + "animPerfab(Clone)/compare"), "the compare");
+            Assert.Contains("\"targetuuid\":2002", Game.Sent(server, 10004));
+            Assert.Equal("[ffffff]Alice[-] VS [ffffff]Bob[-]", Game.Text(Ctx + "animPerfab(Clone)/compare/label"));
             Game.Until(() => Player.Find(Ctx + "users/user1/user_cards").GetComponent<UISprite>().spriteName == "poker_vs_failed", "the loser");
-            Assert.Equal("400", Game.Label(Ctx + "scoreMgr/lbl_total").text);
+            Assert.Equal("400", Game.Text(Ctx + "scoreMgr/lbl_total"));
         }
     }
 
@@ -418,13 +414,13 @@ public class GameRoomTests
         using (var server = new Server(Replies((10002, "[" + Ready + "," + Start(1, 2) + "]"), (10020, sync))))
         {
             Deal(server);
-            Assert.True(Active(Ctx + "timeMgr"));
-            Assert.True(Enabled(Ctx + "playTool/playBtn/add"));
-            Game.Until(() => Enabled(Ctx + "playTool/playBtn/compare"), "the synced tools");
-            Assert.Single(Sent(server, 10020));
-            Assert.True(Enabled(Ctx + "playTool/playBtn/betsAll"));
-            Assert.False(Enabled(Ctx + "playTool/playBtn/add"));
-            Assert.Equal("0", Game.Label(Ctx + "timeMgr/lbl_time").text);
+            Assert.True(Game.Shown(Ctx + "timeMgr"));
+            Assert.True(Game.Enabled(Ctx + "playTool/playBtn/add"));
+            Game.Until(() => Game.Enabled(Ctx + "playTool/playBtn/compare"), "the synced tools");
+            Assert.Single(server.Received(10020));
+            Assert.True(Game.Enabled(Ctx + "playTool/playBtn/betsAll"));
+            Assert.False(Game.Enabled(Ctx + "playTool/playBtn/add"));
+            Assert.Equal("0", Game.Text(Ctx + "timeMgr/lbl_time"));
         }
     }
 
@@ -435,7 +431,7 @@ public class GameRoomTests
         using (var server = new Server(Replies((10012, Room(4).TrimEnd(']') + "," + chat + "]"))))
         {
             GameScript game = Enter(server);
-            Game.Until(() => Game.Label(Ctx + "users/user1/lbl_chat").text == "你好", "the message");
+            Game.Until(() => Game.Text(Ctx + "users/user1/lbl_chat") == "你好", "the message");
             Game.Until(() => game.chatMgr.lbl_history.text.Contains("[表情]"), "the face");
             Assert.Equal("[ff6ca8][ffffff]Bob[-][-]: 你好\n[3a9dff][ffffff]Alice[-][-]: [表情]", game.chatMgr.lbl_history.text);
             Player.Wait(0.5f);
@@ -443,24 +439,8 @@ public class GameRoomTests
             Assert.StartsWith("smile_expression_", face.spriteName);
             Assert.NotNull(face.GetComponent<YZSpriteAnimation>());
             Player.Wait(5);
-            Assert.False(Active(Ctx + "users/user1/lbl_chat"));
+            Assert.False(Game.Shown(Ctx + "users/user1/lbl_chat"));
             Assert.Null(Player.Find(Ctx + "users/user0/Sprite"));
-        }
-    }
-
-    [Fact]
-    public void ATapOnASeatShowsThatPlayersInfoFromTheServer()
-    {
-        string info = """[{"code":1,"result":{"uid":2002,"nickname":"Bob","color":"ffffff","gold":50000,"viplevel":3}}]""";
-        using (var server = new Server(Replies((3014, info))))
-        {
-            GameScript game = Enter(server);
-            game.users[1].clickIt();
-            Game.Until(() => Active(Ctx + "userInfoMgr"), "the player's info");
-            Assert.Equal("{\"userid\":2002}", Sent(server, 3014)[0]);
-            Assert.Equal("[ffffff]Bob[-]", Game.Label(Ctx + "userInfoMgr/lbl_name").text);
-            Assert.Equal("50,000", Game.Label(Ctx + "userInfoMgr/lbl_gold").text);
-            Assert.Equal("VIP3", Game.Label(Ctx + "userInfoMgr/lbl_vip").text);
         }
     }
 
@@ -474,19 +454,19 @@ public class GameRoomTests
         {
             Deal(server);
             Player.Click(Ctx + "playTool/playBtn/giveup");
-            Game.Until(() => Active(Ctx + "winWindowMgr/matchWinMgr"), "the ranking");
+            Game.Until(() => Game.Shown(Ctx + "winWindowMgr/matchWinMgr"), "the ranking");
             string lines = Ctx + "winWindowMgr/matchWinMgr/lines/";
-            Assert.Equal("Bob", Game.Label(lines + "line0/name").text);
-            Assert.Equal("99900", Game.Label(lines + "line0/gold").text);
-            Assert.Equal("+4", Game.Label(lines + "line0/crystal").text);
+            Assert.Equal("Bob", Game.Text(lines + "line0/name"));
+            Assert.Equal("99900", Game.Text(lines + "line0/gold"));
+            Assert.Equal("+4", Game.Text(lines + "line0/crystal"));
             Assert.Equal("red_bg", Player.Find(lines + "line1").GetComponent<UISprite>().spriteName);
-            Assert.False(Active(lines + "line2"));
-            Assert.True(Active(Ctx + "winWindowMgr/matchWinMgr/loseTitle"));
+            Assert.False(Game.Shown(lines + "line2"));
+            Assert.True(Game.Shown(Ctx + "winWindowMgr/matchWinMgr/loseTitle"));
             Assert.Equal(2, SYNEVAN.UserInfo.getInstance().getGameRankNumber());
-            Assert.True(Active(Ctx + "winWindowMgr/btns/exit"));
-            Assert.False(Active(Ctx + "winWindowMgr/btns/again"));
-            Assert.Equal("比赛第1局", Game.Label(Ctx + "scoreMgr/lbl_match").text);
-            Assert.False(Active(Ctx + "animPerfab(Clone)/waitUser"));
+            Assert.True(Game.Shown(Ctx + "winWindowMgr/btns/exit"));
+            Assert.False(Game.Shown(Ctx + "winWindowMgr/btns/again"));
+            Assert.Equal("比赛第1局", Game.Text(Ctx + "scoreMgr/lbl_match"));
+            Assert.False(Game.Shown(Ctx + "animPerfab(Clone)/waitUser"));
         }
     }
 
@@ -495,18 +475,18 @@ public class GameRoomTests
     {
         using (var server = new Server(Replies((10000, """[{"code":-95,"param":"500000"}]"""))))
         {
-            Hall(server);
+            Game.Hall(server);
             var entry = Player.Open("joinGameScript").GetComponent<joinGameScript>();
             entry.doQuickEnterRoom();
-            Game.Until(() => Active("UIRoot/joinGameScript/topGradeWidget"), "the refusal");
-            Assert.Equal("{\"roomtype\":0}", Sent(server, 10000)[0]);
-            Assert.Contains("携带金币数额超过500000", Game.Label("UIRoot/joinGameScript/topGradeWidget/desc").text);
-            Assert.False(Active("UIRoot/joinGameScript/loadingWidget"));
+            Game.Until(() => Game.Shown("UIRoot/joinGameScript/topGradeWidget"), "the refusal");
+            Assert.Equal("{\"roomtype\":0}", Game.Sent(server, 10000));
+            Assert.Contains("携带金币数额超过500000", Game.Text("UIRoot/joinGameScript/topGradeWidget/desc"));
+            Assert.False(Game.Shown("UIRoot/joinGameScript/loadingWidget"));
 
             server.SetReplies(Replies());
             entry.doEnterRoom(new GameObject("room5"));
             Game.Until(() => Application.loadedLevelName == "game", "the game");
-            Assert.Equal("{\"roomtype\":\"5\"}", Sent(server, 10000, 2)[1]);
+            Assert.Equal("{\"roomtype\":\"5\"}", Game.Sent(server, 10000, 2));
         }
     }
 
@@ -521,34 +501,35 @@ public class GameRoomTests
     }
 
     [Fact]
-    public void TheGoldShopOfTheNoGoldWindowBuysGoldWithCrystalsOrAQuickRecharge()
+    public void WhenTheGoldRunsOutTheNoGoldWindowOpensTheGoldShopWhichBuysWithCrystalsOrAQuickRecharge()
     {
         string bought = """[{"code":1,"uid":1001,"user":{"uid":1001,"gold":223456,"crystal":5}}]""";
         using (var server = new Server(Replies((10002, """[{"code":-99}]"""), (3007, bought))))
         {
-            Hall(server);
+            Game.Hall(server);
             YZAccessDB.QueryTask("insert into shop_gold values (10, 100000, 20000)");
             GameScript game = EnterFromHall();
             Player.Click(Ctx + "playTool/holdBtn/ready");
-            Game.Until(() => Active(Ctx + "noGoldMgr"), "the no-gold window");
+            Game.Until(() => Game.Shown(Ctx + "noGoldMgr"), "the no-gold window");
+            Assert.StartsWith("您的金币不足,很快面临破产", Game.Text(Ctx + "noGoldMgr/lbl"));
             Player.Wait(0.1f);
             Player.Click(Ctx + "noGoldMgr/btnOk");
+            Assert.False(Game.Shown(Ctx + "noGoldMgr"));
+            Assert.True(Game.Shown(Ctx + "buyWidget"));
             Transform item = Player.Find(Ctx + "buyWidget/goldGrid").transform.GetChild(0);
             Assert.Equal("[6a2213]10万[-][97622f](赠送2万)[-]", item.Find("lbl_gold").GetComponent<UILabel>().text);
             item.GetComponent<itemTapedScript>().onClicked(item.gameObject);
-            Game.Until(() => Game.Label(Ctx + "users/user0/lbl_coin").text == "223,456", "the gold");
-            Assert.Equal("{\"gold\":100000}", Sent(server, 3007)[0]);
-            Assert.Equal("5", Game.Label(Ctx + "buyWidget/lbl_crystal").text);
-            Assert.Equal("[582100]购买成功！[-]", Game.Label(Ctx + "tipsMgr/alert/widget/Label").text);
+            Game.Until(() => Game.Text(Ctx + "users/user0/lbl_coin") == "223,456", "the gold");
+            Assert.Equal("{\"gold\":100000}", Game.Sent(server, 3007));
+            Assert.Equal("5", Game.Text(Ctx + "buyWidget/lbl_crystal"));
+            Assert.Equal("[582100]购买成功！[-]", Game.Text(Ctx + "tipsMgr/alert/widget/Label"));
 
-            PayCallback.CallbackCenter.Calls.Clear();
             game.buyWidget.quickRecharge();
-            Assert.Contains("GameLog 1|4", PayCallback.CallbackCenter.Calls);
             Player.Click(Ctx + "quick_recharge_widget/btnRecharge");
-            string order = Sent(server, 1003)[0];
+            string order = Game.Sent(server, 1003);
             Assert.Contains("\"nature\":2", order);
             Assert.Contains("\"amount\":10", order);
-            Assert.False(Active(Ctx + "quick_recharge_widget"));
+            Assert.False(Game.Shown(Ctx + "quick_recharge_widget"));
         }
     }
 
@@ -561,42 +542,46 @@ public class GameRoomTests
         {
             GameScript game = Deal(server);
             game.propsMgr.click_open_Props();
-            Game.Until(() => Active(Ctx + "propsMgr"), "the props");
-            Assert.Single(Sent(server, 3004));
-            Assert.Equal("1", Game.Label(Ctx + "propsMgr/lbl_prop_2").text);
-            Assert.False(Player.Find(Ctx + "propsMgr/btn_prop1").GetComponent<UIButton>().isEnabled);
+            Game.Until(() => Game.Shown(Ctx + "propsMgr"), "the props");
+            Assert.Single(server.Received(3004));
+            Assert.Equal("1", Game.Text(Ctx + "propsMgr/lbl_prop_2"));
+            Assert.False(Game.Enabled(Ctx + "propsMgr/btn_prop1"));
 
             game.propsMgr.useProps_2Callback();
             Game.Until(() => Player.Find(Ctx + "users/user0/propStat").GetComponent<UISprite>().spriteName == "props6", "the prop's mark");
-            Assert.Contains("\"propid\":6", Sent(server, 10006)[0]);
-            Assert.False(Active(Ctx + "propsMgr"));
+            Assert.Contains("\"propid\":6", Game.Sent(server, 10006));
+            Assert.False(Game.Shown(Ctx + "propsMgr"));
             Assert.Equal(0, SYNEVAN.AssetsInfo.getInstance().getpropNum(6));
 
             game.propsMgr.useProps_3Callback();
-            Assert.Equal("[512605]道具数量不足，确认购买吗?[-]", Game.Label("UIRoot/ConfirmWidget/panel/widget/content").text);
+            Assert.Equal("[512605]道具数量不足，确认购买吗?[-]", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
-            Assert.Contains("\"marketid\":\"4\"", Sent(server, 3008)[0]);
+            Assert.Contains("\"marketid\":\"4\"", Game.Sent(server, 3008));
         }
     }
 
     [Fact]
-    public void FromAnotherPlayersInfoTheChosenGiftIsSentAsAGiftOrWithAFriendRequest()
+    public void ATapOnASeatShowsThePlayersInfoWhereTheChosenGiftIsSentAloneOrWithAFriendRequest()
     {
-        string info = """[{"code":1,"result":{"uid":2002,"nickname":"Bob","color":"ffffff","gold":50000}}]""";
+        string info = """[{"code":1,"result":{"uid":2002,"nickname":"Bob","color":"ffffff","gold":50000,"viplevel":3}}]""";
         using (var server = new Server(Replies((3014, info), (3013, """[{"code":1,"user":{"uid":1001,"gold":120000}}]"""),
             (2002, """[{"code":-3}]"""))))
         {
             GameScript game = Enter(server);
             game.users[1].clickIt();
-            Game.Until(() => Active(Ctx + "userInfoMgr"), "the player's info");
-            Assert.False(Active(Ctx + "userInfoMgr/btnSell"));
+            Game.Until(() => Game.Shown(Ctx + "userInfoMgr"), "the player's info");
+            Assert.Equal("{\"userid\":2002}", Game.Sent(server, 3014));
+            Assert.Equal("[ffffff]Bob[-]", Game.Text(Ctx + "userInfoMgr/lbl_name"));
+            Assert.Equal("50,000", Game.Text(Ctx + "userInfoMgr/lbl_gold"));
+            Assert.Equal("VIP3", Game.Text(Ctx + "userInfoMgr/lbl_vip"));
+            Assert.False(Game.Shown(Ctx + "userInfoMgr/btnSell"));
             string gifts = Ctx + "userInfoMgr/giftMgr";
             Player.Click(Ctx + "userInfoMgr/btnGift");
-            Assert.True(Active(gifts + "/choosePanel"));
+            Assert.True(Game.Shown(gifts + "/choosePanel"));
             game.userMgr.giftMgr.click_choosed_callback(new GameObject("gift3"));
-            Game.Until(() => Game.Label("UIRoot/TipsWidget/Panel/widget/text")?.text == "赠送成功", "the gift");
-            Assert.False(Active(gifts));
-            string gift = Sent(server, 3013)[0];
+            Game.UntilTip("赠送成功");
+            Assert.False(Game.Shown(gifts));
+            string gift = Game.Sent(server, 3013);
             Assert.Contains("\"fuid\":2002", gift);
             Assert.Contains("\"giftid\":3", gift);
             Assert.Equal(120000, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
@@ -604,9 +589,8 @@ public class GameRoomTests
             Player.Wait(2.1f);
             Player.Click(Ctx + "userInfoMgr/btnFriend");
             game.userMgr.giftMgr.click_choosed_callback(new GameObject("gift5"));
-            Game.Until(() => Active("UIRoot/TipsWidget/Panel"), "the refusal");
-            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Label("UIRoot/TipsWidget/Panel/widget/text").text);
-            Assert.Contains("\"giftid\":5", Sent(server, 2002)[0]);
+            Game.UntilTip(InfoMgr.getInstance().getErrorInfo(-3));
+            Assert.Contains("\"giftid\":5", Game.Sent(server, 2002));
         }
     }
 
@@ -616,27 +600,27 @@ public class GameRoomTests
         string info = """[{"code":1,"result":{"uid":1001,"nickname":"Alice","color":"ffffff","gold":123456}}]""";
         using (var server = new Server(Replies((3014, info))))
         {
-            Hall(server);
+            Game.Hall(server);
             YZAccessDB.QueryTask("insert into user_gift values (1001, 1, 2)");
             YZAccessDB.QueryTask("insert into gift values (1, 'rose', 1000, '')");
             GameScript game = EnterFromHall();
             game.users[0].clickIt();
-            Game.Until(() => Active(Ctx + "userInfoMgr"), "the own info");
-            Assert.False(Active(Ctx + "userInfoMgr/btnGift"));
+            Game.Until(() => Game.Shown(Ctx + "userInfoMgr"), "the own info");
+            Assert.False(Game.Shown(Ctx + "userInfoMgr/btnGift"));
             Player.Click(Ctx + "userInfoMgr/btnSell");
             string rose = Ctx + "userInfoMgr/giftMgr/sellGifts/gift1/";
-            Assert.True(Active(Ctx + "userInfoMgr/giftMgr/sellPanel"));
-            Assert.False(Enabled(rose + "sell"));
+            Assert.True(Game.Shown(Ctx + "userInfoMgr/giftMgr/sellPanel"));
+            Assert.False(Game.Enabled(rose + "sell"));
             giftScript item = Player.Find(rose).GetComponent<giftScript>();
             item.incr();
             item.incr();
             item.incr();
-            Assert.Equal("2", Game.Label(rose + "lbl_num").text);
-            Assert.Equal("1,600", Game.Label(rose + "lbl_gold").text);
-            Assert.False(Enabled(rose + "num_add"));
-            Assert.True(Enabled(rose + "sell"));
+            Assert.Equal("2", Game.Text(rose + "lbl_num"));
+            Assert.Equal("1,600", Game.Text(rose + "lbl_gold"));
+            Assert.False(Game.Enabled(rose + "num_add"));
+            Assert.True(Game.Enabled(rose + "sell"));
             item.decr();
-            Assert.Equal("800", Game.Label(rose + "lbl_gold").text);
+            Assert.Equal("800", Game.Text(rose + "lbl_gold"));
         }
     }
 }

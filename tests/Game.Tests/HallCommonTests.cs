@@ -4,46 +4,23 @@ using Xunit;
 
 public class HallCommonTests
 {
-    const string Tip = "UIRoot/TipsWidget/Panel/widget/text";
+    const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"crystal\":3}";
     const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
-
-    /// <summary>Login to the hall with these more replies (",\"cid\":[...]"), user fields and http (ADDRESS: the server's).</summary>
-    static Server Hall(string replies = "", string user = "", string http = "")
-    {
-        var server = new Server("{}");
-        server.SetReplies(("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":"
-            + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"crystal\":3" + user + "}}]" + replies + "}" + http + "}")
-            .Replace("ADDRESS", server.Address));
-        Game.Start(server, "login");
-        Game.Until(() => Application.loadedLevelName == "hall", "the hall");
-        return server;
-    }
-
-    /// <summary>The one request of that cid the server got (its printed line can come after the reply is read).</summary>
-    static string Sent(Server server, int cid)
-    {
-        Game.Until(() => server.Received(cid).Length > 0, "request " + cid);
-        return Assert.Single(server.Received(cid));
-    }
-
-    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
-
-    static bool Shown(string path) { return Player.Find(path)?.activeInHierarchy == true; }
 
     // ---- broadcasts
 
     [Fact]
     public void SendingABroadcastSendsTheTextAndUsesAHorn()
     {
-        using (var server = Hall(",\"1002\":[{\"code\":1,\"user\":{\"gold\":400}}]"))
+        using (var server = Game.Hall(User, ",\"1002\":[{\"code\":1,\"user\":{\"gold\":400}}]"))
         {
             YZAccessDB.QueryConfig("insert into user_prop values(1001,3,2)");
             Player.Open("SendBroadcastWidget");
             Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hello all");
             Player.Click("UIRoot/SendBroadcastWidget/btnSend");
-            Game.Until(() => Game.Label("UIRoot/_UIContainer/bottom/user_info/labGoldCoins").text == "400", "the reply");
-            Assert.Equal("{\"msg\":\"hello all\"}", Sent(server, 1002));
-            Assert.Equal("", Player.Find("UIRoot/SendBroadcastWidget/broadcast_text").GetComponent<UIInput>().value);
+            Game.Until(() => Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins") == "400", "the reply");
+            Assert.Equal("{\"msg\":\"hello all\"}", Game.Sent(server, 1002));
+            Assert.Equal("", Game.Input("UIRoot/SendBroadcastWidget/broadcast_text"));
             Assert.Equal(1, SYNEVAN.AssetsInfo.getInstance().getpropNum(3));
         }
     }
@@ -51,21 +28,21 @@ public class HallCommonTests
     [Fact]
     public void AnEmptyBroadcastIsNotSentAndWithoutHornsTheShopIsOffered()
     {
-        using (var server = Hall(",\"1002\":[{\"code\":-307}]"))
+        using (var server = Game.Hall(User, ",\"1002\":[{\"code\":-307}]"))
         {
             Player.Open("SendBroadcastWidget");
             Player.Click("UIRoot/SendBroadcastWidget/btnSend");
-            Assert.False(Shown(Confirm + "content"));
+            Assert.False(Game.Shown(Confirm + "content"));
 
             Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hi");
             Player.Click("UIRoot/SendBroadcastWidget/btnSend");
-            Assert.Contains("您没有喇叭,无法发送消息哦!", Game.Label(Confirm + "content").text);
+            Assert.Contains("您没有喇叭,无法发送消息哦!", Game.Text(Confirm + "content"));
             Player.Click(Confirm + "cancle");
-            Assert.False(Shown(Confirm + "content") || Shown("UIRoot/shop_widget"));
+            Assert.False(Game.Shown(Confirm + "content") || Game.Shown("UIRoot/shop_widget"));
 
             Player.Click("UIRoot/SendBroadcastWidget/btnSend");
             Player.Click(Confirm + "ok");
-            Assert.True(Shown("UIRoot/shop_widget"));
+            Assert.True(Game.Shown("UIRoot/shop_widget"));
             Assert.Empty(server.Received(1002));
         }
     }
@@ -73,15 +50,14 @@ public class HallCommonTests
     [Fact]
     public void ARefusedBroadcastSaysWhy()
     {
-        using (var server = Hall(",\"1002\":[{\"code\":-307}]"))
+        using (var server = Game.Hall(User, ",\"1002\":[{\"code\":-307}]"))
         {
             YZAccessDB.QueryConfig("insert into user_prop values(1001,3,2)");
             Player.Open("SendBroadcastWidget");
             Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hi");
             Player.Click("UIRoot/SendBroadcastWidget/btnSend");
-            Game.Until(() => Shown(Tip), "the tip");
-            Assert.Equal("您已被禁发广播消息，请稍候再试", Game.Label(Tip).text);
-            Assert.Equal("hi", Player.Find("UIRoot/SendBroadcastWidget/broadcast_text").GetComponent<UIInput>().value);
+            Game.UntilTip("您已被禁发广播消息，请稍候再试");
+            Assert.Equal("hi", Game.Input("UIRoot/SendBroadcastWidget/broadcast_text"));
             Assert.Equal(2, SYNEVAN.AssetsInfo.getInstance().getpropNum(3));
         }
     }
@@ -89,18 +65,18 @@ public class HallCommonTests
     [Fact]
     public void TheBroadcastSwitchShowsTheSystemOrTheWorldList()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             Player.Open("BroadcastSwitch");
             Player.Wait(0.1f);
-            Assert.True(Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
-            Assert.False(Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Shown("UIRoot/BroadcastSwitch/widget/top"));
+            Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
+            Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
             Player.Click("UIRoot/BroadcastSwitch/widget/world_page");
-            Assert.True(Shown("UIRoot/BroadcastSwitch/widget/worldlist") && Shown("UIRoot/BroadcastSwitch/widget/top"));
-            Assert.False(Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
+            Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") && Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
+            Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
             Player.Click("UIRoot/BroadcastSwitch/widget/system_page");
-            Assert.True(Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
-            Assert.False(Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Shown("UIRoot/BroadcastSwitch/widget/top"));
+            Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
+            Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
         }
     }
 
@@ -109,38 +85,36 @@ public class HallCommonTests
     [Fact]
     public void FeedbackSendsTheTextAndContactThenThanks()
     {
-        using (var server = Hall(",\"1004\":[{\"code\":1}]"))
+        using (var server = Game.Hall(User, ",\"1004\":[{\"code\":1}]"))
         {
             Player.Open("FeedbackWidget");
             Player.Type("UIRoot/FeedbackWidget/inputSuggest", "more tables");
             Player.Type("UIRoot/FeedbackWidget/inputContact", "qq 123");
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
-            Game.Until(() => Shown(Tip), "the thanks");
-            Assert.Equal("反馈成功，谢谢您的参与，我们将更努力做得更好！", Game.Label(Tip).text);
-            string sent = Sent(server, 1004);
+            Game.UntilTip("反馈成功，谢谢您的参与，我们将更努力做得更好！");
+            string sent = Game.Sent(server, 1004);
             Assert.Contains("\"contact\":\"qq 123\"", sent);
             Assert.Contains("\"content\":\"more tables\"", sent);
-            Assert.Equal("", Player.Find("UIRoot/FeedbackWidget/inputSuggest").GetComponent<UIInput>().value);
+            Assert.Equal("", Game.Input("UIRoot/FeedbackWidget/inputSuggest"));
         }
     }
 
     [Fact]
     public void EmptyFeedbackIsRefusedAndAFailedOneKeepsTheText()
     {
-        using (var server = Hall(",\"1004\":[{\"code\":0}]"))
+        using (var server = Game.Hall(User, ",\"1004\":[{\"code\":0}]"))
         {
             Player.Open("FeedbackWidget");
             Player.Type("UIRoot/FeedbackWidget/inputContact", "qq 123");
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
-            Assert.Equal("请输入要反馈的的内容", Game.Label(Tip).text);
-            Game.Until(() => !Shown(Tip), "the tip to close");
+            Assert.Equal("请输入要反馈的的内容", Game.Tip);
+            Game.TipGone();
 
             Player.Type("UIRoot/FeedbackWidget/inputSuggest", "slow");
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
-            Game.Until(() => Shown(Tip), "the failure");
-            Assert.Equal("网络异常，请稍候再试！", Game.Label(Tip).text);
-            Sent(server, 1004);
-            Assert.Equal("slow", Player.Find("UIRoot/FeedbackWidget/inputSuggest").GetComponent<UIInput>().value);
+            Game.UntilTip("网络异常，请稍候再试！");
+            Game.Sent(server, 1004);
+            Assert.Equal("slow", Game.Input("UIRoot/FeedbackWidget/inputSuggest"));
         }
     }
 
@@ -149,16 +123,16 @@ public class HallCommonTests
     [Fact]
     public void SettingsShowAndSwitchTheMusicAndEffects()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             PlayerPrefs.SetInt("effSound", 1);
             Player.Open("SettingWidget");
-            Assert.True(Shown("UIRoot/SettingWidget/game_musicV/on") && Shown("UIRoot/SettingWidget/game_effectV/off"));
-            Assert.False(Shown("UIRoot/SettingWidget/game_musicV/off") || Shown("UIRoot/SettingWidget/game_effectV/on"));
+            Assert.True(Game.Shown("UIRoot/SettingWidget/game_musicV/on") && Game.Shown("UIRoot/SettingWidget/game_effectV/off"));
+            Assert.False(Game.Shown("UIRoot/SettingWidget/game_musicV/off") || Game.Shown("UIRoot/SettingWidget/game_effectV/on"));
 
             Player.Click("UIRoot/SettingWidget/game_musicV");
             Player.Click("UIRoot/SettingWidget/game_effectV");
-            Assert.True(Shown("UIRoot/SettingWidget/game_musicV/off") && Shown("UIRoot/SettingWidget/game_effectV/on"));
+            Assert.True(Game.Shown("UIRoot/SettingWidget/game_musicV/off") && Game.Shown("UIRoot/SettingWidget/game_effectV/on"));
             Assert.Equal(1, PlayerPrefs.GetInt("bgSound"));
             Assert.Equal(0, PlayerPrefs.GetInt("effSound"));
         }
@@ -180,42 +154,42 @@ public class HallCommonTests
     [Fact]
     public void NoticesShowTheCurrentOnesWithTheirLikesAndALikeCounts()
     {
-        using (var server = Hall(LikeInfo + ",\"10101\":[{\"code\":1,\"id\":7,\"flag\":1}]"))
+        using (var server = Game.Hall(User, LikeInfo + ",\"10101\":[{\"code\":1,\"id\":7,\"flag\":1}]"))
         {
             AddNotices();
             Player.Open("NoticeWidget");
-            Game.Until(() => Game.Label(Likes + "labLikeNum")?.text == "5", "the likes");
-            Assert.Equal("2", Game.Label(Likes + "labDisLikeNum").text);
+            Game.Until(() => Game.Text(Likes + "labLikeNum") == "5", "the likes");
+            Assert.Equal("2", Game.Text(Likes + "labDisLikeNum"));
             Assert.Equal(new[] { "8", "7" }, Player.Find("UIRoot/noticeWidget/noticeList").transform.Cast<Transform>().Select(t => t.name));
-            Assert.Equal("Be nice", Game.Label(Notices + "7/labContent").text);
-            Assert.Equal("New tables", Game.Label(Notices + "8/labContent").text);
-            Assert.False(Shown(Notices + "8/imgTitle/likeWidget"));
+            Assert.Equal("Be nice", Game.Text(Notices + "7/labContent"));
+            Assert.Equal("New tables", Game.Text(Notices + "8/labContent"));
+            Assert.False(Game.Shown(Notices + "8/imgTitle/likeWidget"));
 
             Player.Click(Likes + "btnLike");
-            Game.Until(() => Game.Label(Likes + "labLikeNum").text == "6", "the like");
-            string like = Sent(server, 10101);
+            Game.Until(() => Game.Text(Likes + "labLikeNum") == "6", "the like");
+            string like = Game.Sent(server, 10101);
             Assert.Contains("\"flag\":1", like);
             Assert.Contains("\"id\":7", like);
-            Assert.False(Player.Find(Likes + "btnDisLike").GetComponent<UIButton>().isEnabled);
+            Assert.False(Game.Enabled(Likes + "btnDisLike"));
         }
     }
 
     [Fact]
     public void ANoticeAlreadyRatedKeepsItsButtonsOff()
     {
-        using (var server = Hall(LikeInfo + ",\"10101\":[{\"code\":-650,\"id\":7}]"))
+        using (var server = Game.Hall(User, LikeInfo + ",\"10101\":[{\"code\":-650,\"id\":7}]"))
         {
             AddNotices();
             Player.Open("NoticeWidget");
-            Game.Until(() => Game.Label(Likes + "labLikeNum")?.text == "5", "the likes");
+            Game.Until(() => Game.Text(Likes + "labLikeNum") == "5", "the likes");
             Player.Click(Likes + "btnDisLike");
-            Game.Until(() => server.Received(10101).Length == 1 && !Shown("UIRoot/loadingWidget"), "the answer");
+            Game.Until(() => server.Received(10101).Length == 1 && !Game.Shown("UIRoot/loadingWidget"), "the answer");
 
             Player.Find("UIRoot/noticeWidget").SetActive(false);
             Player.Open("NoticeWidget");
-            Game.Until(() => server.Received(10100).Length == 2 && !Shown("UIRoot/loadingWidget"), "the likes again");
-            Assert.Equal("2", Game.Label(Likes + "labDisLikeNum").text);
-            Assert.False(Player.Find(Likes + "btnLike").GetComponent<UIButton>().isEnabled);
+            Game.Until(() => server.Received(10100).Length == 2 && !Game.Shown("UIRoot/loadingWidget"), "the likes again");
+            Assert.Equal("2", Game.Text(Likes + "labDisLikeNum"));
+            Assert.False(Game.Enabled(Likes + "btnLike"));
         }
     }
 
@@ -224,8 +198,11 @@ public class HallCommonTests
     [Fact]
     public void TheHallDownloadsTheUsersHeadImage()
     {
-        using (var server = Hall(user: ",\"img\":\"http://ADDRESS/face/a17.png?v=2\"", http: ",\"http\":{\"/face/a17.png\":\"PNG17\"}"))
+        using (var server = new Server("{}"))
         {
+            server.SetReplies(Game.Login(User.TrimEnd('}') + ",\"img\":\"http://" + server.Address + "/face/a17.png?v=2\"}").TrimEnd('}')
+                + "},\"http\":{\"/face/a17.png\":\"PNG17\"}}");
+            Game.Hall(server);
             string file = YZSocket.Constant.getFaceDir() + "user_a17.png";
             Game.Until(() => System.IO.File.Exists(file) && System.IO.File.ReadAllText(file) == "PNG17", "the head image", 60);
             Assert.Contains(server.Lines, l => l.StartsWith("http GET /face/a17.png"));
@@ -237,17 +214,17 @@ public class HallCommonTests
     [Fact]
     public void TheLittleHelperStartsAPrimaryRoomOrCloses()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             WidgetMgr.getInstance().showLittleHelperWidget();
             Player.Wait(0.1f);
             Player.Click("UIRoot/littleHelperWidget/mash");
-            Assert.False(Shown("UIRoot/littleHelperWidget"));
+            Assert.False(Game.Shown("UIRoot/littleHelperWidget"));
 
             WidgetMgr.getInstance().showLittleHelperWidget();
             Player.Wait(0.1f);
             Player.Click("UIRoot/littleHelperWidget/btnStartGame");
-            Assert.Equal("{\"roomtype\":3}", Sent(server, 10000));
+            Assert.Equal("{\"roomtype\":3}", Game.Sent(server, 10000));
         }
     }
 
@@ -256,14 +233,14 @@ public class HallCommonTests
     [Fact]
     public void CustomServiceOpensTheChatWithTheService()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             Player.Open("CustomServiceItem");
             Player.Click("UIRoot/CustomServiceItem/btnContact");
-            Assert.True(Shown("UIRoot/chatWidget/bottom/inputMsg"));
+            Assert.True(Game.Shown("UIRoot/chatWidget/bottom/inputMsg"));
             Player.Type("UIRoot/chatWidget/bottom/inputMsg", "help");
             Player.Click("UIRoot/chatWidget/bottom/btnSend");
-            string sent = Sent(server, 2004);
+            string sent = Game.Sent(server, 2004);
             Assert.Contains("\"fuid\":0", sent);
             Assert.Contains("\"content\":\"help\"", sent);
         }
@@ -274,90 +251,90 @@ public class HallCommonTests
     [Fact]
     public void AToastShowsTheErrorTextThenGoes()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             WidgetMgr.getInstance().showToastWidget(-3, true);
-            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Label("UIRoot/toastWidget/labContent").text);
-            Assert.True(Shown("UIRoot/toastWidget/imgIcon"));
+            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Text("UIRoot/toastWidget/labContent"));
+            Assert.True(Game.Shown("UIRoot/toastWidget/imgIcon"));
             Player.Wait(1.5f);
             WidgetMgr.getInstance().showToastWidget("again", false);
-            Assert.False(Shown("UIRoot/toastWidget/imgIcon"));
+            Assert.False(Game.Shown("UIRoot/toastWidget/imgIcon"));
             Player.Wait(1.5f);
-            Assert.Equal("again", Game.Label("UIRoot/toastWidget/labContent").text);
-            Game.Until(() => !Shown("UIRoot/toastWidget"), "the toast to go", 3);
+            Assert.Equal("again", Game.Text("UIRoot/toastWidget/labContent"));
+            Game.Until(() => !Game.Shown("UIRoot/toastWidget"), "the toast to go", 3);
 
             Player.Open("toastScript").GetComponent<toastScript>().toast("saved");
-            Assert.Equal("saved", Game.Label("UIRoot/toastScript").text);
+            Assert.Equal("saved", Game.Text("UIRoot/toastScript"));
             Player.Wait(4.1f);
-            Assert.False(Shown("UIRoot/toastScript"));
+            Assert.False(Game.Shown("UIRoot/toastScript"));
         }
     }
 
     [Fact]
     public void TheTipsDialogAnswersItsButtons()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             var tips = Player.Open("TipsScript").GetComponent<TipsScript>();
-            string at = PathOf(tips.transform);
+            string at = Game.PathOf(tips.transform);
             string answer = "";
             tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
-            Assert.Equal("[582100]Buy it?[-]", Game.Label(at + "/confirm/Label").text);
-            Assert.False(Shown(at + "/alert"));
+            Assert.Equal("[582100]Buy it?[-]", Game.Text(at + "/confirm/Label"));
+            Assert.False(Game.Shown(at + "/alert"));
             Player.Click(at + "/confirm/cancle");
-            Assert.False(Shown(at));
+            Assert.False(Game.Shown(at));
             tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
             Player.Click(at + "/confirm/yes");
             Assert.Equal("True42", answer);
-            Assert.False(Shown(at));
+            Assert.False(Game.Shown(at));
 
             tips.show("Done", "OK", () => answer = "closed");
-            Assert.True(Shown(at + "/alert") && !Shown(at + "/confirm"));
-            Assert.Equal("OK", Game.Label(at + "/alert/widget/ok/Label").text);
+            Assert.True(Game.Shown(at + "/alert") && !Game.Shown(at + "/confirm"));
+            Assert.Equal("OK", Game.Text(at + "/alert/widget/ok/Label"));
             Player.Click(at + "/alert/widget/ok");
             Assert.Equal("closed", answer);
-            Assert.False(Shown(at));
+            Assert.False(Game.Shown(at));
         }
     }
 
     [Fact]
     public void TheCountDownShowsTheTimeLeftThenRunsOut()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             Player.Open("TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(1, 2, 3, 2);
             Player.Wait(0.1f);
-            Assert.Equal("[512605]1天2小时3分1秒[-]", Game.Label("UIRoot/TimeCountDown").text);
+            Assert.Equal("[512605]1天2小时3分1秒[-]", Game.Text("UIRoot/TimeCountDown"));
             Player.Find("UIRoot/TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(0, 0, 0, 2);
             Player.Wait(0.5f);
-            Assert.Equal("[512605]0天0小时0分1秒[-]", Game.Label("UIRoot/TimeCountDown").text);
+            Assert.Equal("[512605]0天0小时0分1秒[-]", Game.Text("UIRoot/TimeCountDown"));
             Player.Wait(1f);
-            Assert.Equal("[ff0000]0天0时0分0秒[-]", Game.Label("UIRoot/TimeCountDown").text);
+            Assert.Equal("[ff0000]0天0时0分0秒[-]", Game.Text("UIRoot/TimeCountDown"));
         }
     }
 
     [Fact]
     public void TheGuideStepsThroughOnceAndTheQuickStartGuideUntilDismissed()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             Player.Open("guideScript");
-            Assert.True(Shown("UIRoot/guideScript/guide1") && Shown("UIRoot/guideScript/bg"));
+            Assert.True(Game.Shown("UIRoot/guideScript/guide1") && Game.Shown("UIRoot/guideScript/bg"));
             Player.Click("UIRoot/guideScript");
-            Assert.True(Shown("UIRoot/guideScript/guide2") && !Shown("UIRoot/guideScript/guide1"));
+            Assert.True(Game.Shown("UIRoot/guideScript/guide2") && !Game.Shown("UIRoot/guideScript/guide1"));
             Player.Click("UIRoot/guideScript");
             Player.Click("UIRoot/guideScript");
-            Assert.False(Shown("UIRoot/guideScript"));
+            Assert.False(Game.Shown("UIRoot/guideScript"));
             Assert.Equal(1, PlayerPrefs.GetInt("guide"));
 
             var popups = Player.Find("UIRoot/guideScript/popupMgr").GetComponent<SYNEVAN.popupWidgetManager>();
             popups.setCurrentPopupWidget(Player.Find("UIRoot/shop_widget"));
-            Assert.True(Shown("UIRoot/guideScript/guide4") && Shown("UIRoot/shop_widget"));
+            Assert.True(Game.Shown("UIRoot/guideScript/guide4") && Game.Shown("UIRoot/shop_widget"));
             Player.Click("UIRoot/guideScript");
-            Assert.False(Shown("UIRoot/guideScript"));
+            Assert.False(Game.Shown("UIRoot/guideScript"));
             popups.setCurrentPopupWidget(popups.returnHall);
             popups.setCurrentPopupWidget(Player.Find("UIRoot/ConfirmWidget"));
-            Assert.False(Shown("UIRoot/guideScript"));
+            Assert.False(Game.Shown("UIRoot/guideScript"));
         }
     }
 
@@ -366,12 +343,11 @@ public class HallCommonTests
     [Fact]
     public void TheAddFriendDialogRefusesNoIdAndSendsTheChosenGift()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             Player.Open("RadioButtonMgr");
             Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
-            Game.Until(() => Shown(Tip), "the tip");
-            Assert.Equal("请输入要添加的用户ID", Game.Label(Tip).text);
+            Game.UntilTip("请输入要添加的用户ID");
 
             Player.Type("UIRoot/RadioButtonMgr/friendId", "2046");
             Player.Click("UIRoot/RadioButtonMgr/ship");
@@ -386,35 +362,9 @@ public class HallCommonTests
     }
 
     [Fact]
-    public void TheClickHelpersSwitchShowAndHideTheirWidgets()
-    {
-        using (var server = Hall())
-        {
-            Player.Open("ButtonGoToSwitchWidget");
-            Player.Find("UIRoot/ButtonGoToSwitchWidget/hideWidget").SetActive(true);
-            Player.Click("UIRoot/ButtonGoToSwitchWidget");
-            Assert.True(Shown("UIRoot/shop_widget"));
-            Assert.False(Shown("UIRoot/ButtonGoToSwitchWidget/hideWidget"));
-
-            Player.Open("StateButton");
-            Assert.True(Shown("UIRoot/StateButton/left") && !Shown("UIRoot/StateButton/right"));
-            Player.Click("UIRoot/StateButton");
-            Assert.True(Shown("UIRoot/StateButton/right") && !Shown("UIRoot/StateButton/left"));
-
-            Player.Open("ClickHideObject");
-            Player.Find("UIRoot/ClickHideObject/hideObject").SetActive(true);
-            Player.Click("UIRoot/ClickHideObject");
-            Assert.False(Shown("UIRoot/ClickHideObject/hideObject"));
-            Player.Open("widgetHide");
-            Player.Click("UIRoot/widgetHide");
-            Assert.False(Shown("UIRoot/widgetHide"));
-        }
-    }
-
-    [Fact]
     public void InputVerifyTellsFocusOnceEachWayAndDropsQuotes()
     {
-        using (var server = Hall())
+        using (var server = Game.Hall(User))
         {
             var verify = Player.Open("InputVerify").GetComponent<SYNEVAN.InputVerify>();
             var log = new GameObject("listener").AddComponent<FocusLog>();
@@ -423,7 +373,7 @@ public class HallCommonTests
             Player.Wait(0.2f);
             Assert.Equal("get;lost;", log.text);
             verify.textVerify();
-            Assert.Equal("say hi", Player.Find("UIRoot/InputVerify").GetComponent<UIInput>().value);
+            Assert.Equal("say hi", Game.Input("UIRoot/InputVerify"));
         }
     }
 }

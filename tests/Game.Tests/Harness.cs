@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -91,10 +92,84 @@ public static class Game
         Assert.True(Player.WaitUntil(condition, seconds), "timed out waiting for " + what + "\n" + Player.Dump());
     }
 
+    /// <summary>A replies file: the login (cid 11000) answered with this user, then these replies ("'CID':[...]", a leading ',' or not);
+    /// JSON written with ' for " (see J).</summary>
+    public static string Login(string user, string replies = "")
+    {
+        replies = replies.TrimStart(',');
+        return J("{'login':11000,'replies':{'11000':[{'code':1,'user':" + user + "}]" + (replies.Length > 0 ? "," : "") + replies + "}}");
+    }
+
+    /// <summary>Logs in on the server and waits for the hall; before runs on the fresh player, before the hall opens.</summary>
+    public static Server Hall(Server server, Action before = null)
+    {
+        Start(server, "login");
+        before?.Invoke();
+        Until(() => Application.loadedLevelName == "hall", "the hall");
+        return server;
+    }
+
+    /// <summary>The hall, logged in as this user (JSON) on a server with these replies besides the login's.</summary>
+    public static Server Hall(string user, string replies = "", Action before = null) { return Hall(new Server(Login(user, replies)), before); }
+
+    /// <summary>The data of the n-th request of that cid that the server got, once it has got it.</summary>
+    public static string Sent(Server server, int cid, int n = 1)
+    {
+        Until(() => server.Received(cid).Length >= n, "request " + cid);
+        return server.Received(cid)[n - 1];
+    }
+
+    /// <summary>Asserts that the data is this JSON (written with ' for "), its keys in any order (a request's Hashtable keeps none).</summary>
+    public static void SameJson(string expected, string data)
+    {
+        Assert.True(JToken.DeepEquals(JToken.Parse(J(expected)), JToken.Parse(data)), "expected " + J(expected) + ", got " + data);
+    }
+
+    /// <summary>JSON written with ' for ".</summary>
+    public static string J(string s) { return s.Replace('\'', '"'); }
+
     /// <summary>The path that Player.Find takes to this object.</summary>
     public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
     public static UILabel Label(string path) { return Player.Find(path)?.GetComponent<UILabel>(); }
+    public static string Text(string path) { return Label(path)?.text; }
+    public static string Text(Transform t, string path) { return t.Find(path).GetComponent<UILabel>().text; }
+    public static bool Shown(string path) { return Player.Find(path)?.activeInHierarchy == true; }
+    public static bool Enabled(string path) { return Player.Find(path).GetComponent<UIButton>().isEnabled; }
+    public static string Input(string path) { return Player.Find(path).GetComponent<UIInput>().value; }
+
+    /// <summary>The active children of a list, in their order.</summary>
+    public static Transform[] Items(string list) { return Player.Find(list).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray(); }
+
+    /// <summary>The texts of the label at that path in each active child of a list (the child's own for ""), of those that have it.</summary>
+    public static string[] Texts(string list, string label = "")
+    {
+        return Items(list).Select(t => Child(t, label)?.GetComponent<UILabel>()).Where(l => l != null).Select(l => l.text).ToArray();
+    }
+
+    /// <summary>The child at the path of names, without making it (null when there is none).</summary>
+    public static Transform Child(Transform t, string path)
+    {
+        foreach (string part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+            if ((t = t?.Cast<Transform>().FirstOrDefault(c => c.name == part)) == null) return null;
+        return t;
+    }
+
+    /// <summary>Whether the hall's bottom button shows that something waits behind it (it turns).</summary>
+    public static bool Lit(string button) { return Player.Find("UIRoot/_UIContainer/bottom/" + button).GetComponent<TweenRotation>().enabled; }
+
+    /// <summary>The tip on show, "" when none.</summary>
+    public static string Tip { get { return Shown("UIRoot/TipsWidget/Panel") ? Text("UIRoot/TipsWidget/Panel/widget/text") : ""; } }
+    public static void UntilTip(string tip) { Until(() => Tip == tip, "the tip " + tip); }
+    /// <summary>Waits for the tip on show to go (the tip box shows one at a time).</summary>
+    public static void TipGone() { Until(() => Tip == "", "the tip to go"); }
+
+    /// <summary>A tap on this object (the items of a list share their names, so no path tells them apart).</summary>
+    public static void Click(Component c)
+    {
+        c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Player.Wait(0);
+    }
 }
 
 /// <summary>The game's static state as a fresh process has it: each test's player starts as the program does.</summary>

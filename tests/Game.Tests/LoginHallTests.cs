@@ -9,12 +9,10 @@ public class LoginHallTests
     [Fact]
     public void LoginWithTheAccountOpensTheHallWithTheUsersNameAndGold()
     {
-        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}]}}"))
+        using (var server = Game.Hall(User))
         {
-            Game.Start(server, "login", "1001");
-            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
-            Game.Until(() => Game.Label(GoldLabel)?.text == "123,456", "the gold");
-            Assert.Contains("Alice", Game.Label("UIRoot/_UIContainer/bottom/user_info/labUserName").text);
+            Game.Until(() => Game.Text(GoldLabel) == "123,456", "the gold");
+            Assert.Contains("Alice", Game.Text("UIRoot/_UIContainer/bottom/user_info/labUserName"));
             Assert.Contains("\"uid\":\"1001\"", Assert.Single(server.Received(11000)));
         }
     }
@@ -22,12 +20,10 @@ public class LoginHallTests
     [Fact]
     public void APushChangesTheGoldTheHallShows()
     {
-        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}],"
-            + "\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"code\":1,\"user\":{\"gold\":999}}}]}}"))
+        using (var server = Game.Hall(User, "'1100':[{'code':1},{'cid':100,'data':{'code':1,'user':{'gold':999}}}]"))
         {
-            Game.Start(server, "login");
-            Game.Until(() => Game.Label(GoldLabel)?.text == "123,456", "the gold of the login");
-            Game.Until(() => Game.Label(GoldLabel).text == "999", "the gold of the push");
+            Game.Until(() => Game.Text(GoldLabel) == "123,456", "the gold of the login");
+            Game.Until(() => Game.Text(GoldLabel) == "999", "the gold of the push");
             Assert.Single(server.Received(1100));
         }
     }
@@ -38,8 +34,8 @@ public class LoginHallTests
         using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":-3}]}}"))
         {
             Game.Start(server, "login");
-            Game.Until(() => Game.Label("UIRoot/labTips")?.text.Length > 0, "the refusal");
-            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Label("UIRoot/labTips").text);
+            Game.Until(() => Game.Text("UIRoot/labTips")?.Length > 0, "the refusal");
+            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Text("UIRoot/labTips"));
             Player.Wait(2);
             Assert.Equal("login", Application.loadedLevelName);
         }
@@ -48,10 +44,8 @@ public class LoginHallTests
     [Fact]
     public void SwitchingTheAccountGoesBackToTheLoginWhichSignsInAgain()
     {
-        using (var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}]}}"))
+        using (var server = Game.Hall(User))
         {
-            Game.Start(server, "login");
-            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
             Player.Click("UIRoot/_UIContainer/top/btnSwitchAccount");
             Game.Until(() => server.Received(11000).Length == 2, "the second sign-in");
             Game.Until(() => Application.loadedLevelName == "hall", "the hall again");

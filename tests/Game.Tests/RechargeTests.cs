@@ -14,14 +14,11 @@ public class RechargeTests
     /// <summary>The server stand-in with the login and these replies; the player in the hall.</summary>
     static Server InHall(string replies)
     {
-        var server = new Server("{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + User + "}]," + replies + "}}");
-        Game.Start(server, "login");
-        Game.Until(() => Application.loadedLevelName == "hall" && Game.Label(GoldLabel)?.text == "123,456", "the hall");
+        Server server = Game.Hall(User, replies);
+        Game.Until(() => Game.Text(GoldLabel) == "123,456", "the user's gold");
         PayCallback.CallbackCenter.Calls.Clear();
         return server;
     }
-
-    static bool Active(string path) { return Player.Find(path)?.activeInHierarchy == true; }
 
     [Fact]
     public void TheGameRechargeScreenListsTheGiftsAndAnUnpaidChoiceSaysSoAndCreditsNothing()
@@ -30,21 +27,21 @@ public class RechargeTests
         {
             Player.Open("GameRechargeWidget");
             const string W = "UIRoot/GameRechargeWidget/";
-            Game.Until(() => Game.Label(W + "Grid/recharge100/imgGiveTips/labGiveTips")?.text == "送100万金币", "the gifts");
+            Game.Until(() => Game.Text(W + "Grid/recharge100/imgGiveTips/labGiveTips") == "送100万金币", "the gifts");
             Assert.Contains("\"amount\":\"10,30,50,100,500,2000\"", Assert.Single(server.Received(5204)));
-            Assert.Equal("送5万金币", Game.Label(W + "Grid/recharge10/imgGiveTips/labGiveTips").text);
-            Assert.False(Active(W + "Grid/recharge30/imgGiveTips"));
-            Assert.False(Active("UIRoot/loadingWidget"));
-            Assert.Equal("[512605]再充值[ffff00]40[-]元即可升级至[-]", Game.Label(W + "tips").text);
+            Assert.Equal("送5万金币", Game.Text(W + "Grid/recharge10/imgGiveTips/labGiveTips"));
+            Assert.False(Game.Shown(W + "Grid/recharge30/imgGiveTips"));
+            Assert.False(Game.Shown("UIRoot/loadingWidget"));
+            Assert.Equal("[512605]再充值[ffff00]40[-]元即可升级至[-]", Game.Text(W + "tips"));
             Assert.Equal("level_vip3", Player.Find(W + "tips/vip_icon").GetComponent<UISprite>().spriteName);
 
             Player.Click(W + "Grid/recharge10");
-            Game.Until(() => Game.Label("UIRoot/toastWidget/labContent")?.text == "充值失败", "the refusal");
+            Game.Until(() => Game.Text("UIRoot/toastWidget/labContent") == "充值失败", "the refusal");
             Assert.Single(server.Received(1003));
             Assert.Equal("startPay Camera|1001|A1|10|2|", Assert.Single(PayCallback.CallbackCenter.Calls));
             Player.Wait(1);
-            Assert.Equal("123,456", Game.Label(GoldLabel).text);
-            Assert.False(Active("UIRoot/rechargeSucceedWidget"));
+            Assert.Equal("123,456", Game.Text(GoldLabel));
+            Assert.False(Game.Shown("UIRoot/rechargeSucceedWidget"));
         }
     }
 
@@ -55,14 +52,14 @@ public class RechargeTests
         using (var server = InHall("\"5204\":[" + GiftList + "," + Vip + "]"))
         {
             ShowRechargeWidget.showWidgetST();
-            Assert.True(Active(Hall));
-            Assert.Equal("[512605]再充值[ffff00]40[-]元即可升级至[-]", Game.Label(Hall + "labTips").text);
+            Assert.True(Game.Shown(Hall));
+            Assert.Equal("[512605]再充值[ffff00]40[-]元即可升级至[-]", Game.Text(Hall + "labTips"));
             Assert.Equal("level_vip3", Player.Find(Hall + "spriteNextVip").GetComponent<UISprite>().spriteName);
-            Assert.False(Active(Hall + "vipTips"));
+            Assert.False(Game.Shown(Hall + "vipTips"));
 
-            Game.Until(() => Active(Hall + "vipTips"), "the vip tips");
-            Assert.False(Active(Hall + "labTips"));
-            Assert.Equal("[512605]用户, 再充值[ffff00]500[-]元即可升级至[-]", Game.Label(Hall + "labPoints").text);
+            Game.Until(() => Game.Shown(Hall + "vipTips"), "the vip tips");
+            Assert.False(Game.Shown(Hall + "labTips"));
+            Assert.Equal("[512605]用户, 再充值[ffff00]500[-]元即可升级至[-]", Game.Text(Hall + "labPoints"));
             Assert.Equal("level_vip7", Player.Find(Hall + "spriteVip").GetComponent<UISprite>().spriteName);
             Assert.Equal("level_vip8", Player.Find(Hall + "spriteNext").GetComponent<UISprite>().spriteName);
         }
@@ -75,22 +72,22 @@ public class RechargeTests
         using (var server = InHall(Gifts + ",\"1003\":[" + Order + "," + Success + "]"))
         {
             Player.Open("SYNEVAN.QueryRechargeWidget");
-            Assert.Equal("您的黄钻不足，立即充值？", Game.Label("UIRoot/QueryRechargeWidget/desc").text);
+            Assert.Equal("您的黄钻不足，立即充值？", Game.Text("UIRoot/QueryRechargeWidget/desc"));
 
             PayCallback.CallbackCenter.AnswerPaid = true;
             try
             {
                 Player.Open("SYNEVAN.RechargeMgr");
-                Game.Until(() => Game.Label(Hall + "Grid/recharge10/imgGiveTips/labGiveTips")?.text == "送5万金币", "the gifts");
+                Game.Until(() => Game.Text(Hall + "Grid/recharge10/imgGiveTips/labGiveTips") == "送5万金币", "the gifts");
                 Player.Click(Hall + "Grid/recharge10");
-                Game.Until(() => Game.Label(GoldLabel).text == "223,456", "the credited gold");
+                Game.Until(() => Game.Text(GoldLabel) == "223,456", "the credited gold");
             }
             finally { PayCallback.CallbackCenter.AnswerPaid = false; }
-            Assert.Equal("17", Game.Label("UIRoot/_UIContainer/bottom/user_info/labCrystal").text);
+            Assert.Equal("17", Game.Text("UIRoot/_UIContainer/bottom/user_info/labCrystal"));
             Assert.Equal("startPay Camera|1001|A1|10|2|", Assert.Single(PayCallback.CallbackCenter.Calls));
-            Assert.True(Active("UIRoot/rechargeSucceedWidget"));
-            Assert.Equal("充值成功\r\n您获得[fff100][金币+22.34万][-]", Game.Label("UIRoot/rechargeSucceedWidget/desc").text);
-            Assert.False(Active("UIRoot/toastWidget"));
+            Assert.True(Game.Shown("UIRoot/rechargeSucceedWidget"));
+            Assert.Equal("充值成功\r\n您获得[fff100][金币+22.34万][-]", Game.Text("UIRoot/rechargeSucceedWidget/desc"));
+            Assert.False(Game.Shown("UIRoot/toastWidget"));
             Assert.Equal("level_vip4", Player.Find(Hall + "spriteNextVip").GetComponent<UISprite>().spriteName);
         }
     }
@@ -104,15 +101,15 @@ public class RechargeTests
             string W = Game.PathOf(confirm.transform) + "/widget/";
             bool? first = null, second = null;
             confirm.showWidget("你的金币不足该场最低限制1万", "快速开始", "补充金币", "*降低场次", "*首充返回双倍黄钻", ok => first = ok);
-            Assert.Equal("你的金币不足该场最低限制1万", Game.Label(W + "content").text);
-            Assert.Equal("[b]补充金币[-]", Game.Label(W + "ok/text").text);
-            Assert.Equal("*降低场次", Game.Label(W + "cancle_desc").text);
+            Assert.Equal("你的金币不足该场最低限制1万", Game.Text(W + "content"));
+            Assert.Equal("[b]补充金币[-]", Game.Text(W + "ok/text"));
+            Assert.Equal("*降低场次", Game.Text(W + "cancle_desc"));
             Player.Click(W + "ok");
             Assert.True(first);
             Assert.False(confirm.gameObject.activeSelf);
 
             confirm.showWidget("你的金币不足该场最低限制10万", ok => second = ok);
-            Assert.Equal("[b]取消[-]", Game.Label(W + "cancle/text").text);
+            Assert.Equal("[b]取消[-]", Game.Text(W + "cancle/text"));
             Player.Click(W + "cancle");
             Assert.False(second);
             Assert.True(first);
@@ -128,11 +125,11 @@ public class RechargeTests
             YZAccessDB.QueryTask("insert into quick_recharge values(6, 600000, '法拉利(1天)', '10万金币')");
             Player.Open("QuickRechargeWidget");
             const string W = "UIRoot/QuickRechargeWidget/";
-            Assert.Equal("[4f2c0c]充值[ff0000]6[-]元获得[ff0000]60万[-]金币,首次充值赠送以下奖励[-]", Game.Label(W + "labTitle").text);
-            Assert.Equal("[4f2c0c]法拉利(1天)[-]", Game.Label(W + "driver/labDriver").text);
-            Assert.Equal("[4f2c0c]10万金币[-]", Game.Label(W + "gold/labGold").text);
+            Assert.Equal("[4f2c0c]充值[ff0000]6[-]元获得[ff0000]60万[-]金币,首次充值赠送以下奖励[-]", Game.Text(W + "labTitle"));
+            Assert.Equal("[4f2c0c]法拉利(1天)[-]", Game.Text(W + "driver/labDriver"));
+            Assert.Equal("[4f2c0c]10万金币[-]", Game.Text(W + "gold/labGold"));
             Player.Click(W + "btnRecharge");
-            Assert.False(Active("UIRoot/QuickRechargeWidget"));
+            Assert.False(Game.Shown("UIRoot/QuickRechargeWidget"));
         }
     }
 
@@ -155,18 +152,18 @@ public class RechargeTests
             Assert.Equal("[ff0000]Eve[-]", eve.Find("labelName").GetComponent<UILabel>().text);
             Assert.Equal("4", eve.Find("labelRank").GetComponent<UILabel>().text);
             Assert.False(eve.Find("spriteRank").gameObject.activeSelf);
-            Assert.False(Active("UIRoot/RechargeRankWidget/labNoData"));
+            Assert.False(Game.Shown("UIRoot/RechargeRankWidget/labNoData"));
 
             // another rank's reply is not this list's; -208 is an empty rank
             rank.SetActive(false);
             server.SetReplies("{\"replies\":{\"5009\":[{\"code\":1,\"ranktype\":1,\"results\":[{\"uid\":9,\"rank\":1}]},{\"code\":-208}]}}");
             Player.Open("RechargeRankWidget");
-            Game.Until(() => Active("UIRoot/RechargeRankWidget/labNoData"), "no data");
+            Game.Until(() => Game.Shown("UIRoot/RechargeRankWidget/labNoData"), "no data");
             Assert.Equal(2, server.Received(5009).Length);
             Assert.Equal(0, grid.childCount);
 
             Player.Click("UIRoot/RechargeRankWidget/btnRecharge");
-            Assert.True(Active(Hall));
+            Assert.True(Game.Shown(Hall));
         }
     }
 }

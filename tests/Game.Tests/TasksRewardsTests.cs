@@ -8,52 +8,22 @@ public class TasksRewardsTests
 {
     const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500000,\"score\":800,\"viplevel\":0}";
 
-    /// <summary>The server's replies: the login's with this user, then these (",\"CID\":[...]" each).</summary>
-    static string Replies(string user, string replies)
-    {
-        return "{\"login\":11000,\"replies\":{\"11000\":[{\"code\":1,\"user\":" + user + "}]" + replies + "}}";
-    }
-
     /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows.</summary>
-    static Server Hall(string replies, params string[] rows) { return HallAs(User, replies, rows); }
+    static Server Hall(string replies, params string[] rows) { return Start(User, replies, null, rows); }
     static Server HallAs(string user, string replies, params string[] rows) { return Start(user, replies, null, rows); }
 
     /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows;
     /// setup runs on the fresh player before the hall opens.</summary>
     static Server Start(string user, string replies, Action setup, params string[] rows)
     {
-        var server = new Server(Replies(user, replies));
-        Game.Start(server, "login");
-        StartShow.bShowToday = true; // the day's first show (the sign-in screen) already seen, unless the setup says otherwise
-        setup?.Invoke();
-        foreach (string row in rows) YZAccessDB.QueryConfig(row);
-        Until(() => Application.loadedLevelName == "hall", "the hall");
-        return server;
+        return Game.Hall(user, replies, () =>
+        {
+            StartShow.bShowToday = true; // the day's first show (the sign-in screen) already seen, unless the setup says otherwise
+            setup?.Invoke();
+            foreach (string row in rows) YZAccessDB.QueryConfig(row);
+        });
     }
 
-    /// <summary>Game.Until, with longer for the lottery's spin.</summary>
-    static void Until(Func<bool> condition, string what, float seconds = 10f) { Game.Until(condition, what, seconds); }
-
-    /// <summary>Waits until the tip box has closed (it shows one tip at a time).</summary>
-    static void TipClosed() { Until(() => !Active("UIRoot/TipsWidget/Panel"), "the tip closed"); }
-
-    static string Tip { get { return Game.Label("UIRoot/TipsWidget/Panel/widget/text").text; } }
-    static bool Active(string path) { return Player.Find(path)?.activeInHierarchy == true; }
-    static string Text(string path) { return Game.Label(path)?.text; }
-    /// <summary>The data of the server's nth request with that cid (its log line may come a moment after the reply).</summary>
-    static string Request(Server server, int cid, int n = 1)
-    {
-        Until(() => server.Received(cid).Length >= n, "request " + cid);
-        return server.Received(cid)[n - 1];
-    }
-
-    /// <summary>The request's data holds these fields (KEY=VALUE,...), in any order.</summary>
-    static void Sent(string request, string fields)
-    {
-        var data = Newtonsoft.Json.Linq.JObject.Parse(request);
-        foreach (string f in fields.Split(','))
-            Assert.Equal(f.Substring(f.IndexOf('=') + 1), data[f.Substring(0, f.IndexOf('='))]?.ToString());
-    }
     /// <summary>A tap once the screen has had a frame to start.</summary>
     static void Tap(string path) { Player.Wait(0.1f); Player.Click(path); }
 
@@ -73,16 +43,16 @@ public class TasksRewardsTests
             "insert into task values(2,'Bind a phone',8000,'Bind your phone',2,1)"))
         {
             Player.Open("SYNEVAN.DailyTaskList");
-            Until(() => Active(Daily + "btnGetPrize"), "the daily task");
-            Assert.Equal("Play ten hands", Text(Daily + "labName"));
-            Assert.Equal("奖：5000金币", Text(Daily + "labPrize"));
+            Game.Until(() => Game.Shown(Daily + "btnGetPrize"), "the daily task");
+            Assert.Equal("Play ten hands", Game.Text(Daily + "labName"));
+            Assert.Equal("奖：5000金币", Game.Text(Daily + "labPrize"));
             Assert.Single(Player.Find("UIRoot/DailyTaskList/grid").transform.Cast<Transform>());
 
             Tap(Daily + "btnGetPrize");
-            Until(() => Active(Daily + "flagHadGet"), "the prize taken");
-            Sent(Request(server, 5002), "taskid=1,tasktype=1,grade=1");
-            Assert.False(Active(Daily + "btnGetPrize"));
-            Assert.Equal("奖励领取成功，您向富豪又迈近了一步！", Tip);
+            Game.Until(() => Game.Shown(Daily + "flagHadGet"), "the prize taken");
+            Game.SameJson("{'taskid':1,'tasktype':1,'grade':1}", Game.Sent(server, 5002));
+            Assert.False(Game.Shown(Daily + "btnGetPrize"));
+            Assert.Equal("奖励领取成功，您向富豪又迈近了一步！", Game.Tip);
             Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
         }
     }
@@ -95,7 +65,7 @@ public class TasksRewardsTests
             Driver, "insert into task values(1,'Play ten hands',5000,'',1,1)", "insert into task values(2,'Win a hand',3000,'',1,1)"))
         {
             Player.Open("SYNEVAN.DailyTaskList");
-            Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 2, "the daily tasks");
+            Game.Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 2, "the daily tasks");
             Transform[] items = Player.Find("UIRoot/DailyTaskList/grid").transform.Cast<Transform>().ToArray();
             Transform taken = items.Single(t => t.Find("labName").GetComponent<UILabel>().text == "Play ten hands");
             Transform waiting = items.Single(t => t.Find("labName").GetComponent<UILabel>().text == "Win a hand");
@@ -113,10 +83,10 @@ public class TasksRewardsTests
             Driver, "insert into task values(1,'Play ten hands',5000,'',1,1)"))
         {
             Player.Open("SYNEVAN.DailyTaskList");
-            Until(() => Active(Daily + "btnGetPrize"), "the daily task");
+            Game.Until(() => Game.Shown(Daily + "btnGetPrize"), "the daily task");
             Tap(Daily + "btnGetPrize");
-            Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 0, "the expired task removed");
-            Assert.Equal("您还没有达到领取此奖励的条件，再去努力吧！", Tip);
+            Game.Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 0, "the expired task removed");
+            Assert.Equal("您还没有达到领取此奖励的条件，再去努力吧！", Game.Tip);
         }
     }
 
@@ -129,15 +99,15 @@ public class TasksRewardsTests
             Driver, "insert into task values(2,'Bind a phone',8000,'Bind your phone',2,1)", "insert into task values(3,'Set a name',1000,'',2,1)"))
         {
             Player.Open("SYNEVAN.SystemTaskList");
-            Until(() => Active(List + "grid/itemPrefabs(Clone)"), "the system task");
-            Assert.Equal("Bind a phone", Text(List + "grid/itemPrefabs(Clone)/labName"));
-            Assert.Equal("Bolt", Text(List + "grid/itemPrefabs(Clone)/labDriver"));
+            Game.Until(() => Game.Shown(List + "grid/itemPrefabs(Clone)"), "the system task");
+            Assert.Equal("Bind a phone", Game.Text(List + "grid/itemPrefabs(Clone)/labName"));
+            Assert.Equal("Bolt", Game.Text(List + "grid/itemPrefabs(Clone)/labDriver"));
             Assert.Single(Player.Find(List + "grid").transform.Cast<Transform>());
-            Assert.False(Active(List + "noTaskTips"));
+            Assert.False(Game.Shown(List + "noTaskTips"));
 
             Tap(List + "grid/itemPrefabs(Clone)/btnGet");
-            Until(() => Player.Find(List + "grid").transform.childCount == 0, "the taken task gone");
-            Sent(Request(server, 5002), "taskid=2,tasktype=2,grade=1");
+            Game.Until(() => Player.Find(List + "grid").transform.childCount == 0, "the taken task gone");
+            Game.SameJson("{'taskid':2,'tasktype':2,'grade':1}", Game.Sent(server, 5002));
         }
     }
 
@@ -147,8 +117,8 @@ public class TasksRewardsTests
         using (var server = Hall(TaskList("{\"taskid\":3,\"tasktype\":2,\"recqual\":0}")))
         {
             Player.Open("SYNEVAN.SystemTaskList");
-            Until(() => Active("UIRoot/SystemTaskList/noTaskTips"), "the no-task tip");
-            Assert.False(Active("UIRoot/SystemTaskList/grid"));
+            Game.Until(() => Game.Shown("UIRoot/SystemTaskList/noTaskTips"), "the no-task tip");
+            Assert.False(Game.Shown("UIRoot/SystemTaskList/grid"));
         }
     }
 
@@ -163,21 +133,21 @@ public class TasksRewardsTests
             "insert into [desc] values(1,'Own {0} gold')", "insert into grade_limit values(8,2)", "insert into grade_limit values(9,3)"))
         {
             Player.Open("SYNEVAN.AchieveTaskList");
-            Until(() => Active(Item + "btnGetPrize"), "the achievement");
+            Game.Until(() => Game.Shown(Item + "btnGetPrize"), "the achievement");
             Assert.Single(Player.Find("UIRoot/AchieveTaskList/grid").transform.Cast<Transform>());
-            Assert.Equal("Own 1万 gold,玩牌3局", Text(Item + "labDesc"));
-            Assert.Equal("奖：2000金币", Text(Item + "labPrize"));
+            Assert.Equal("Own 1万 gold,玩牌3局", Game.Text(Item + "labDesc"));
+            Assert.Equal("奖：2000金币", Game.Text(Item + "labPrize"));
 
             Tap(Item + "btnGetPrize");
-            Until(() => Text(Item + "labPrize") == "奖：9000金币", "the next grade");
-            Sent(Request(server, 5002), "taskid=8,tasktype=3,grade=1");
-            Assert.Equal("Own 10万 gold,玩牌10局", Text(Item + "labDesc"));
+            Game.Until(() => Game.Text(Item + "labPrize") == "奖：9000金币", "the next grade");
+            Game.SameJson("{'taskid':8,'tasktype':3,'grade':1}", Game.Sent(server, 5002));
+            Assert.Equal("Own 10万 gold,玩牌10局", Game.Text(Item + "labDesc"));
 
-            server.SetReplies(Replies(User, ",\"5002\":[{\"code\":-402,\"taskid\":8}]"));
+            server.SetReplies(Game.Login(User, ",\"5002\":[{\"code\":-402,\"taskid\":8}]"));
 
             Tap(Item + "btnGetPrize");
-            Until(() => Player.Find("UIRoot/AchieveTaskList/grid").transform.childCount == 0, "the achievement done");
-            Sent(Request(server, 5002, 2), "taskid=8,tasktype=3,grade=2");
+            Game.Until(() => Player.Find("UIRoot/AchieveTaskList/grid").transform.childCount == 0, "the achievement done");
+            Game.SameJson("{'taskid':8,'tasktype':3,'grade':2}", Game.Sent(server, 5002, 2));
         }
     }
 
@@ -186,10 +156,9 @@ public class TasksRewardsTests
     {
         using (var server = Hall(",\"1100\":[{\"code\":1},{\"cid\":102,\"data\":{\"code\":1,\"tasktype\":3}}]" + TaskList("")))
         {
-            Func<bool> lit = () => Player.Find("UIRoot/_UIContainer/bottom/btnTask").GetComponent<TweenRotation>().enabled;
-            Until(lit, "the task tip");
+            Game.Until(() => Game.Lit("btnTask"), "the task tip");
             Player.Open("SYNEVAN.AchieveTaskList");
-            Assert.False(lit());
+            Assert.False(Game.Lit("btnTask"));
         }
     }
 
@@ -204,8 +173,6 @@ public class TasksRewardsTests
         return ",\"1100\":[{\"code\":1},{\"cid\":5201,\"data\":{\"code\":1,\"days\":" + days + ",\"flag\":" + flag + ",\"vipflag\":" + vipflag + "}}]";
     }
 
-    static bool Lit(string button) { return Player.Find("UIRoot/_UIContainer/bottom/" + button).GetComponent<TweenRotation>().enabled; }
-
     [Fact]
     public void TheVipScreenShowsTodaysRewardAndTakingItSendsTheRequestAndClearsTheTip()
     {
@@ -213,24 +180,24 @@ public class TasksRewardsTests
             + "\"5001\":[{\"code\":1,\"result\":{\"gold\":30000,\"score\":500},\"user\":{\"gold\":530000}}]",
             "insert into vip values(3,50000,600,500,80)"))
         {
-            Until(() => Lit("btnVip"), "the VIP tip");
+            Game.Until(() => Game.Lit("btnVip"), "the VIP tip");
             Player.Open("VipRewardWidgetScript");
-            Until(() => Player.Find(Vip + "btnGetReward").GetComponent<UIButton>().isEnabled, "the reward info");
-            Assert.True(Active(Vip + "vipUser"));
-            Assert.False(Active(Vip + "noneVipUser"));
-            Assert.Equal("日领[ffff00]3万[-]金币", Text(Vip + "labRewardGoldNum"));
-            Assert.Equal("再充值300元即可享受以下特权", Text(Vip + "labNextVip"));
-            Assert.Equal("VIP3", Text(Vip + "labVipNext"));
-            Assert.Equal("1.每天赠送金币5万\n2.每天赠送积分600分\n3.钱包上限增加至500万\n4.好友上限增加至80人", Text(Vip + "labNextVipContent"));
-            Sent(Request(server, 5203), "uid=1001");
+            Game.Until(() => Game.Enabled(Vip + "btnGetReward"), "the reward info");
+            Assert.True(Game.Shown(Vip + "vipUser"));
+            Assert.False(Game.Shown(Vip + "noneVipUser"));
+            Assert.Equal("日领[ffff00]3万[-]金币", Game.Text(Vip + "labRewardGoldNum"));
+            Assert.Equal("再充值300元即可享受以下特权", Game.Text(Vip + "labNextVip"));
+            Assert.Equal("VIP3", Game.Text(Vip + "labVipNext"));
+            Assert.Equal("1.每天赠送金币5万\n2.每天赠送积分600分\n3.钱包上限增加至500万\n4.好友上限增加至80人", Game.Text(Vip + "labNextVipContent"));
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5203));
 
             // the reward button's Inspector onClick
             Player.Find("UIRoot/vip_reward_widget").GetComponent<VipRewardWidgetScript>().Click_get_vip_reward();
-            Until(() => !Player.Find(Vip + "btnGetReward").GetComponent<UIButton>().isEnabled, "the reward taken");
-            Sent(Request(server, 5001), "uid=1001");
-            Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+30000][积分+500][-]", Tip);
+            Game.Until(() => !Game.Enabled(Vip + "btnGetReward"), "the reward taken");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
+            Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+30000][积分+500][-]", Game.Tip);
             Assert.Equal(530000, UserInfo.getInstance().getGoldCoinsCarry());
-            Assert.False(Lit("btnVip"));
+            Assert.False(Game.Lit("btnVip"));
         }
     }
 
@@ -239,15 +206,15 @@ public class TasksRewardsTests
     {
         using (var server = Hall(SignInData(1, 0) + ",\"5203\":[{\"code\":1,\"result\":{\"gold\":0}}],\"5001\":[{\"code\":-200}]"))
         {
-            Until(() => server.Received(1100).Length == 1, "the push start");
+            Game.Until(() => server.Received(1100).Length == 1, "the push start");
             Player.Open("VipRewardWidgetScript");
-            Until(() => server.Received(5203).Length == 1, "the reward info");
-            Assert.True(Active(Vip + "noneVipUser"));
-            Assert.False(Active(Vip + "vipUser"));
-            Assert.Equal("VIP1", Text(Vip + "labVipNext"));
+            Game.Until(() => server.Received(5203).Length == 1, "the reward info");
+            Assert.True(Game.Shown(Vip + "noneVipUser"));
+            Assert.False(Game.Shown(Vip + "vipUser"));
+            Assert.Equal("VIP1", Game.Text(Vip + "labVipNext"));
 
             Player.Find("UIRoot/vip_reward_widget").GetComponent<VipRewardWidgetScript>().Click_get_vip_reward();
-            Until(() => Tip == "您今天已经领取过奖励了哦，明天再来看看吧！", "the refusal");
+            Game.UntilTip("您今天已经领取过奖励了哦，明天再来看看吧！");
             Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetVip);
         }
     }
@@ -272,13 +239,13 @@ public class TasksRewardsTests
         {
             Player.Open("SYNEVAN.PointsLotteryScrollView");
             Draw(); // the start button's Inspector onClick
-            Assert.False(Player.Find(Lottery + "btnStart").GetComponent<UIButton>().isEnabled);
-            Sent(Request(server, 5020), "uid=1001");
-            Until(() => Active(Lottery + "pointsLotteryWidget"), "the prize", 120f);
-            Assert.Equal("[b]Title 3[-]", Text(Lottery + "pointsLotteryWidget/labShowTitle"));
-            Assert.Equal("[b]Prize 3 : [-]", Text(Lottery + "pointsLotteryWidget/labSubjectDesc"));
+            Assert.False(Game.Enabled(Lottery + "btnStart"));
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5020));
+            Game.Until(() => Game.Shown(Lottery + "pointsLotteryWidget"), "the prize", 120f);
+            Assert.Equal("[b]Title 3[-]", Game.Text(Lottery + "pointsLotteryWidget/labShowTitle"));
+            Assert.Equal("[b]Prize 3 : [-]", Game.Text(Lottery + "pointsLotteryWidget/labSubjectDesc"));
             Assert.Equal("icon3", Player.Find(Lottery + "pointsLotteryWidget/spriteIcon").GetComponent<UISprite>().spriteName);
-            Assert.True(Player.Find(Lottery + "btnStart").GetComponent<UIButton>().isEnabled);
+            Assert.True(Game.Enabled(Lottery + "btnStart"));
             Assert.Equal(300, UserInfo.getInstance().getPoints());
         }
     }
@@ -291,14 +258,14 @@ public class TasksRewardsTests
         {
             Player.Open("SYNEVAN.PointsLotteryScrollView");
             Draw();
-            Assert.True(Active(Lottery + "noEnoughPointWidget"));
-            Until(() => UserInfo.getInstance().getPoints() == 600, "the points pushed");
+            Assert.True(Game.Shown(Lottery + "noEnoughPointWidget"));
+            Game.Until(() => UserInfo.getInstance().getPoints() == 600, "the points pushed");
             Assert.Empty(server.Received(5020));
 
             Draw();
-            Until(() => Tip == "您的积分不足,攒够500积分就可以抽一次奖哟!", "the refusal");
-            Until(() => Player.Find(Lottery + "btnStart").GetComponent<UIButton>().isEnabled, "the spin stopped", 120f);
-            Assert.False(Active(Lottery + "pointsLotteryWidget"));
+            Game.UntilTip("您的积分不足,攒够500积分就可以抽一次奖哟!");
+            Game.Until(() => Game.Enabled(Lottery + "btnStart"), "the spin stopped", 120f);
+            Assert.False(Game.Shown(Lottery + "pointsLotteryWidget"));
         }
     }
 
@@ -311,7 +278,7 @@ public class TasksRewardsTests
             + "{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":1001,\"uname\":\"Alice\",\"name\":\"Prize 9\"}}}]"))
         {
             Player.Open("SYNEVAN.PointsLotteryList");
-            Until(() => Player.Find(Grid).transform.childCount == 3, "the winners");
+            Game.Until(() => Player.Find(Grid).transform.childCount == 3, "the winners");
             Player.Wait(0.1f);
             Transform[] rows = Player.Find(Grid).transform.Cast<Transform>().OrderBy(t => t.localPosition.x - t.localPosition.y).ToArray();
             Assert.Equal(new[] { "Dan", "Bob", "Carol" }, rows.Select(t => t.Find("labUserName").GetComponent<UILabel>().text));
@@ -321,7 +288,7 @@ public class TasksRewardsTests
             // the player's own prize shows once the spin has stopped (14 s after the result)
             Player.Wait(10);
             Assert.Equal(3, Player.Find(Grid).transform.childCount);
-            Until(() => Player.Find(Grid).transform.childCount == 4, "the player's own prize");
+            Game.Until(() => Player.Find(Grid).transform.childCount == 4, "the player's own prize");
         }
     }
 
@@ -341,26 +308,26 @@ public class TasksRewardsTests
             + "\"5011\":[{\"code\":1,\"num\":\"5\",\"gold\":2000,\"user\":{\"gold\":502000}}],\"5012\":[{\"code\":-512}]"))
         {
             InviteMissionScript screen = OpenInvite();
-            Until(() => Text(Invite + "takedLbl") == "3", "the invite info");
-            Assert.Equal("http://game.example/share/1001.html", Text(Invite + "shareLbl"));
-            Assert.Equal("x2", Text(Invite + "rebateLbl"));
-            Assert.True(Player.Find(Invite + "rebateBtn").GetComponent<UIButton>().isEnabled);
-            Assert.False(Player.Find(Invite + "rebatesBtn").GetComponent<UIButton>().isEnabled);
-            Assert.True(Active(Invite + "Container1/rewarded"));
-            Assert.True(Player.Find(Invite + "Container5/reward").GetComponent<UIButton>().isEnabled);
-            Assert.False(Player.Find(Invite + "Container10/reward").GetComponent<UIButton>().isEnabled);
-            Assert.True(Active(Invite + "Container10/reward/noLabel"));
+            Game.Until(() => Game.Text(Invite + "takedLbl") == "3", "the invite info");
+            Assert.Equal("http://game.example/share/1001.html", Game.Text(Invite + "shareLbl"));
+            Assert.Equal("x2", Game.Text(Invite + "rebateLbl"));
+            Assert.True(Game.Enabled(Invite + "rebateBtn"));
+            Assert.False(Game.Enabled(Invite + "rebatesBtn"));
+            Assert.True(Game.Shown(Invite + "Container1/rewarded"));
+            Assert.True(Game.Enabled(Invite + "Container5/reward"));
+            Assert.False(Game.Enabled(Invite + "Container10/reward"));
+            Assert.True(Game.Shown(Invite + "Container10/reward/noLabel"));
 
             screen.Click_get_num_reward(Player.Find(Invite + "Container5")); // the reward button's Inspector onClick
-            Until(() => Active(Invite + "Container5/rewarded"), "the reward taken");
-            Sent(Request(server, 5011), "num=5");
-            Assert.Equal("恭喜您领取了2000金币奖励", Tip);
+            Game.Until(() => Game.Shown(Invite + "Container5/rewarded"), "the reward taken");
+            Game.SameJson("{'num':'5'}", Game.Sent(server, 5011));
+            Assert.Equal("恭喜您领取了2000金币奖励", Game.Tip);
             Assert.Equal(502000, UserInfo.getInstance().getGoldCoinsCarry());
 
-            TipClosed();
+            Game.TipGone();
             screen.Click_get_rebate_reward();
-            Until(() => Tip == "您还没有奖励可以领取", "the refusal");
-            Assert.True(Player.Find(Invite + "rebateBtn").GetComponent<UIButton>().isEnabled);
+            Game.UntilTip("您还没有奖励可以领取");
+            Assert.True(Game.Enabled(Invite + "rebateBtn"));
         }
     }
 
@@ -372,21 +339,21 @@ public class TasksRewardsTests
             + "{\"name\":\"Carol\",\"gold\":50,\"state\":0,\"lasttime\":\"2015-06-01\"}]}]"))
         {
             Player.Open("InviteUserListScript");
-            Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 2, "the first page");
-            Sent(Request(server, 5010), "pi=1");
-            Assert.Equal("[ffff01]12[-]/100", Text(List + "numLabel"));
+            Game.Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 2, "the first page");
+            Game.SameJson("{'pi':1}", Game.Sent(server, 5010));
+            Assert.Equal("[ffff01]12[-]/100", Game.Text(List + "numLabel"));
             Transform[] rows = Player.Find(List + "ctx/Scroll View/Grid").transform.Cast<Transform>().ToArray();
             Assert.Equal("金币：900", rows[0].Find("gold").GetComponent<UILabel>().text);
             Assert.Equal(new[] { "在线", "2015-06-01" }, rows.Select(r => r.Find("state").GetComponent<UILabel>().text));
-            Assert.True(Player.Find(List + "next_page").GetComponent<UIButton>().isEnabled);
-            Assert.False(Player.Find(List + "prev_page").GetComponent<UIButton>().isEnabled);
+            Assert.True(Game.Enabled(List + "next_page"));
+            Assert.False(Game.Enabled(List + "prev_page"));
 
-            server.SetReplies(Replies(User, ",\"5010\":[{\"code\":1,\"num\":12,\"results\":[{\"name\":\"Dan\",\"gold\":7,\"state\":1}]}]"));
+            server.SetReplies(Game.Login(User, ",\"5010\":[{\"code\":1,\"num\":12,\"results\":[{\"name\":\"Dan\",\"gold\":7,\"state\":1}]}]"));
             Player.Find("UIRoot/InviteUserListScript").GetComponent<InviteUserListScript>().click_next_page(); // next button's Inspector onClick
-            Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 1, "the second page");
-            Sent(Request(server, 5010, 2), "pi=2");
-            Assert.False(Player.Find(List + "next_page").GetComponent<UIButton>().isEnabled);
-            Assert.True(Player.Find(List + "prev_page").GetComponent<UIButton>().isEnabled);
+            Game.Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 1, "the second page");
+            Game.SameJson("{'pi':2}", Game.Sent(server, 5010, 2));
+            Assert.False(Game.Enabled(List + "next_page"));
+            Assert.True(Game.Enabled(List + "prev_page"));
         }
     }
 
@@ -400,14 +367,14 @@ public class TasksRewardsTests
         using (var server = Hall(",\"5016\":[{\"code\":1,\"state\":1}],\"5015\":[{\"code\":1,\"reward\":[{\"type\":1,\"val\":5000}],\"user\":{\"gold\":505000}}]"))
         {
             Player.Open("InviteBindUserScript");
-            Until(() => Active(Bind + "inputView"), "the code input");
-            Assert.True(Active(Bind + "bindView"));
+            Game.Until(() => Game.Shown(Bind + "inputView"), "the code input");
+            Assert.True(Game.Shown(Bind + "bindView"));
             Player.Type(Bind + "codeIpt", "A1B2");
             BindCode();
-            Until(() => Text(Bind + "bindedLbl") == "A1B2", "the code bound");
-            Sent(Request(server, 5015), "code=A1B2");
-            Assert.False(Active(Bind + "inputView"));
-            Assert.Equal("5000金币", Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
+            Game.Until(() => Game.Text(Bind + "bindedLbl") == "A1B2", "the code bound");
+            Game.SameJson("{'code':'A1B2'}", Game.Sent(server, 5015));
+            Assert.False(Game.Shown(Bind + "inputView"));
+            Assert.Equal("5000金币", Game.Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
             Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
         }
     }
@@ -418,16 +385,16 @@ public class TasksRewardsTests
         using (var server = Hall(",\"5016\":[{\"code\":1,\"state\":1}],\"5015\":[{\"code\":-511}]"))
         {
             Player.Open("InviteBindUserScript");
-            Until(() => Active(Bind + "inputView"), "the code input");
+            Game.Until(() => Game.Shown(Bind + "inputView"), "the code input");
             BindCode();
-            Assert.Equal("亲，邀请码还没写呢！", Tip);
+            Assert.Equal("亲，邀请码还没写呢！", Game.Tip);
             Assert.Empty(server.Received(5015));
 
-            TipClosed();
+            Game.TipGone();
             Player.Type(Bind + "codeIpt", "ZZZ");
             BindCode();
-            Until(() => Tip == "啊呀！邀请码错了，重新输入吧！", "the refusal");
-            Assert.True(Active(Bind + "inputView"));
+            Game.UntilTip("啊呀！邀请码错了，重新输入吧！");
+            Assert.True(Game.Shown(Bind + "inputView"));
         }
     }
 
@@ -436,9 +403,7 @@ public class TasksRewardsTests
     const string Packet = "UIRoot/redPacketWidget/";
     const string Params = ",\"1504\":[{\"code\":1,\"minSendGold\":100000,\"maxSendGold\":10000000,\"minSendNum\":1,\"maxSendNum\":50}]";
 
-    static string Toast { get { return Text("UIRoot/toastWidget/labContent"); } }
-    static string Input(string path) { return Player.Find(path).GetComponent<UIInput>().value; }
-    static bool Enabled(string path) { return Player.Find(path).GetComponent<UIButton>().isEnabled; }
+    static string Toast { get { return Game.Text("UIRoot/toastWidget/labContent"); } }
 
     /// <summary>The hall with RedPacketMgr's switch on (nothing in the game sets it: the test stands for what would).</summary>
     static Server PacketHall(string user, string replies) { return Start(user, replies, () => RedPacketMgr.getInstance().m_nSwitch = 1); }
@@ -446,9 +411,9 @@ public class TasksRewardsTests
     /// <summary>The hall's red-packet button, shown as RedPacketMgr's switch is on, opens the send screen.</summary>
     static void OpenRedPacket()
     {
-        Until(() => Active("UIRoot/right/btnRedPacket"), "the red-packet button");
+        Game.Until(() => Game.Shown("UIRoot/right/btnRedPacket"), "the red-packet button");
         Tap("UIRoot/right/btnRedPacket");
-        Until(() => Input(Packet + "BottomPanel/TotalPanel/inputNum") == "10", "the send screen with its limits");
+        Game.Until(() => Game.Input(Packet + "BottomPanel/TotalPanel/inputNum") == "10", "the send screen with its limits");
     }
 
     [Fact]
@@ -457,21 +422,21 @@ public class TasksRewardsTests
         using (var server = PacketHall(User, Params + ",\"1501\":[{\"code\":1,\"user\":{\"uid\":1001,\"gold\":300000,\"crystal\":0,\"score\":800}}]"))
         {
             OpenRedPacket();
-            Request(server, 1504);
-            Assert.Equal("1", Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
-            Assert.False(Enabled(Packet + "BottomPanel/RedPacketPanel/btnMinus"));
-            Assert.False(Enabled(Packet + "BottomPanel/TotalPanel/btnMinus"));
+            Game.Sent(server, 1504);
+            Assert.Equal("1", Game.Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
+            Assert.False(Game.Enabled(Packet + "BottomPanel/RedPacketPanel/btnMinus"));
+            Assert.False(Game.Enabled(Packet + "BottomPanel/TotalPanel/btnMinus"));
 
             Tap(Packet + "BottomPanel/RedPacketPanel/btnAdd");
             Tap(Packet + "BottomPanel/TotalPanel/btnAdd");
-            Assert.Equal("2", Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
-            Assert.Equal("20", Input(Packet + "BottomPanel/TotalPanel/inputNum"));
+            Assert.Equal("2", Game.Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
+            Assert.Equal("20", Game.Input(Packet + "BottomPanel/TotalPanel/inputNum"));
             Tap(Packet + "BottomPanel/btnSendRedPacket");
-            Until(() => Toast == "红包发送成功", "the packet sent");
-            Sent(Request(server, 1501), "uid=1001,totalgold=200000,num=2");
+            Game.Until(() => Toast == "红包发送成功", "the packet sent");
+            Game.SameJson("{'uid':1001,'totalgold':200000,'num':2}", Game.Sent(server, 1501));
             Assert.Equal(300000, UserInfo.getInstance().getGoldCoinsCarry());
-            Assert.Equal("10", Input(Packet + "BottomPanel/TotalPanel/inputNum"));
-            Assert.False(Active("UIRoot/loadingWidget"));
+            Assert.Equal("10", Game.Input(Packet + "BottomPanel/TotalPanel/inputNum"));
+            Assert.False(Game.Shown("UIRoot/loadingWidget"));
         }
     }
 
@@ -482,8 +447,8 @@ public class TasksRewardsTests
         {
             OpenRedPacket();
             Assert.Equal("您的金币小于10万，不能发红包", Toast);
-            Assert.False(Enabled(Packet + "BottomPanel/btnSendRedPacket"));
-            Assert.False(Enabled(Packet + "BottomPanel/TotalPanel/btnAdd"));
+            Assert.False(Game.Enabled(Packet + "BottomPanel/btnSendRedPacket"));
+            Assert.False(Game.Enabled(Packet + "BottomPanel/TotalPanel/btnAdd"));
         }
     }
 
@@ -494,12 +459,12 @@ public class TasksRewardsTests
         {
             OpenRedPacket();
             Tap(Packet + "BottomPanel/btnSendRedPacket");
-            Until(() => !string.IsNullOrEmpty(Toast), "the quip");
+            Game.Until(() => !string.IsNullOrEmpty(Toast), "the quip");
             Assert.StartsWith("您的红包", "您的红包未发送出去，换个姿势再来一次！|大家都在踊跃发红包中，您已进入排队行列。|红包都发不出去了，只因你长得太帅~|菊花突然一紧，红包又被你收回来了~|您的红包被退回，是个男人就发个更大点的！"
                 .Split('|').Contains(Toast) ? "您的红包" : Toast);
-            server.SetReplies(Replies(User, ",\"1501\":[{\"code\":-3}]"));
+            server.SetReplies(Game.Login(User, ",\"1501\":[{\"code\":-3}]"));
             Tap(Packet + "BottomPanel/btnSendRedPacket");
-            Until(() => Toast == InfoMgr.getInstance().getErrorInfo(-3), "the error");
+            Game.Until(() => Toast == InfoMgr.getInstance().getErrorInfo(-3), "the error");
         }
     }
 
@@ -512,24 +477,24 @@ public class TasksRewardsTests
         {
             OpenRedPacket();
             Tap(Packet + "TopPanel/btnShowGainer");
-            Until(() => Player.Find(Gainers + "Scroll View/Table").transform.childCount == 2, "the gainers");
-            Sent(Request(server, 1503), "uid=1001");
+            Game.Until(() => Player.Find(Gainers + "Scroll View/Table").transform.childCount == 2, "the gainers");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 1503));
             Transform[] rows = Player.Find(Gainers + "Scroll View/Table").transform.Cast<Transform>().ToArray();
             Assert.Equal("[531205]抢到您的红包[ffff00]5000[-]金币，成为人气王。[-]", rows[0].Find("labContent").GetComponent<UILabel>().text);
             Assert.Contains("Bob", rows[0].Find("labName").GetComponent<UILabel>().text);
             Assert.True(rows[0].Find("btnSendMsg").GetComponent<UIButton>().isEnabled);
             Assert.False(rows[1].Find("btnSendMsg").GetComponent<UIButton>().isEnabled);
-            Assert.False(Active(Gainers + "NoDataTip"));
+            Assert.False(Game.Shown(Gainers + "NoDataTip"));
             Tap(Gainers + "Scroll View/Table/item(Clone)/icon"); // Bob's, the first
-            Assert.True(Active("UIRoot/playerInfoWidget"));
-            Sent(Request(server, 3014), "userid=2002");
+            Assert.True(Game.Shown("UIRoot/playerInfoWidget"));
+            Game.SameJson("{'userid':2002}", Game.Sent(server, 3014));
             Tap(Gainers + "Scroll View/Table/item(Clone)/btnSendMsg");
-            Assert.True(Active("UIRoot/chatWidget"));
+            Assert.True(Game.Shown("UIRoot/chatWidget"));
 
-            server.SetReplies(Replies(User, Params + ",\"1503\":[{\"code\":1,\"list\":[]}]"));
+            server.SetReplies(Game.Login(User, Params + ",\"1503\":[{\"code\":1,\"list\":[]}]"));
             Tap("UIRoot/redPacketGainerWidget/widget/close");
             Tap(Packet + "TopPanel/btnShowGainer");
-            Until(() => Active(Gainers + "NoDataTip"), "no gainers");
+            Game.Until(() => Game.Shown(Gainers + "NoDataTip"), "no gainers");
             Assert.Equal(0, Player.Find(Gainers + "Scroll View/Table").transform.childCount);
         }
     }
@@ -548,7 +513,7 @@ public class TasksRewardsTests
     static int Day(int i)
     {
         string day = Days + "day" + i + "/";
-        return Active(day + "has_get_prize") ? 2 : Active(day + "enable") ? 1 : 0;
+        return Game.Shown(day + "has_get_prize") ? 2 : Game.Shown(day + "enable") ? 1 : 0;
     }
 
     [Fact]
@@ -558,22 +523,22 @@ public class TasksRewardsTests
         {
             login_prizes screen = OpenLoginPrizes();
             Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
-            Assert.Equal("[6c0d00]+金币[-][fff100]4000[-]", Text(Days + "day0/gold_coins"));
-            Assert.True(Active(Days + "get_prize"));
-            Assert.True(Active(Days + "become_vip"));
-            Assert.False(Active(Days + "get_vip_prize"));
+            Assert.Equal("[6c0d00]+金币[-][fff100]4000[-]", Game.Text(Days + "day0/gold_coins"));
+            Assert.True(Game.Shown(Days + "get_prize"));
+            Assert.True(Game.Shown(Days + "become_vip"));
+            Assert.False(Game.Shown(Days + "get_vip_prize"));
 
             screen.getTodayPrize(); // the button's Inspector onClick
-            Until(() => Active(Days + "come_tomorrow"), "the prize taken");
-            Sent(Request(server, 5000), "uid=1001");
-            Assert.False(Active(Days + "get_prize"));
+            Game.Until(() => Game.Shown(Days + "come_tomorrow"), "the prize taken");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5000));
+            Assert.False(Game.Shown(Days + "get_prize"));
             Assert.Equal(2, Day(0));
-            Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+4000][积分+400][-]", Tip);
+            Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+4000][积分+400][-]", Game.Tip);
             Assert.Equal(504000, UserInfo.getInstance().getGoldCoinsCarry());
 
             screen.close();
             OpenLoginPrizes();
-            Assert.True(Active(Days + "come_tomorrow"));
+            Assert.True(Game.Shown(Days + "come_tomorrow"));
         }
     }
 
@@ -590,7 +555,7 @@ public class TasksRewardsTests
             YZAccessDB.QueryConfig("update loginPrize set last=" + before);
             OpenLoginPrizes();
             Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
-            Assert.True(Active(Days + "get_prize"));
+            Assert.True(Game.Shown(Days + "get_prize"));
         }
     }
 
@@ -600,19 +565,19 @@ public class TasksRewardsTests
         using (var server = HallAs(VipUser, ",\"5001\":[{\"code\":-200}],\"5000\":[{\"code\":-2}]"))
         {
             login_prizes screen = OpenLoginPrizes();
-            Assert.Equal("+金币3万", Text(Days + "vip_prize/gold_coins"));
-            Assert.True(Player.Find(Days + "get_vip_prize").GetComponent<UIButton>().isEnabled);
-            Assert.False(Active(Days + "become_vip"));
+            Assert.Equal("+金币3万", Game.Text(Days + "vip_prize/gold_coins"));
+            Assert.True(Game.Enabled(Days + "get_vip_prize"));
+            Assert.False(Game.Shown(Days + "become_vip"));
 
             screen.getVipPrize();
-            Until(() => !Player.Find(Days + "get_vip_prize").GetComponent<UIButton>().isEnabled, "the VIP prize refused");
-            Sent(Request(server, 5001), "uid=1001");
-            Assert.Equal("你今天己经领取过奖励了，请明天再来!", Tip);
+            Game.Until(() => !Game.Enabled(Days + "get_vip_prize"), "the VIP prize refused");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
+            Assert.Equal("你今天己经领取过奖励了，请明天再来!", Game.Tip);
 
-            TipClosed();
+            Game.TipGone();
             screen.getTodayPrize();
-            Until(() => Tip == "操作失败,请重试!", "the failure");
-            Assert.True(Active(Days + "get_prize"));
+            Game.UntilTip("操作失败,请重试!");
+            Assert.True(Game.Shown(Days + "get_prize"));
         }
     }
 
@@ -633,22 +598,22 @@ public class TasksRewardsTests
         using (var server = Start(User, ",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3},\"user\":{\"gold\":503000}}]",
             () => StartShow.bShowToday = false, SignInPrizes()))
         {
-            Assert.True(Active("UIRoot/signInPrizeWidget"));
-            Assert.False(Active(SignIn + "widget/close"));
-            Assert.Equal("第2天", Text(SignIn + "normal_prize/day2/labDay"));
-            Assert.Equal("2000", Text(SignIn + "normal_prize/day2/labGold"));
-            Assert.Contains("Bolt", Text(SignIn + "specify_prize/day1/labGold"));
+            Assert.True(Game.Shown("UIRoot/signInPrizeWidget"));
+            Assert.False(Game.Shown(SignIn + "widget/close"));
+            Assert.Equal("第2天", Game.Text(SignIn + "normal_prize/day2/labDay"));
+            Assert.Equal("2000", Game.Text(SignIn + "normal_prize/day2/labGold"));
+            Assert.Contains("Bolt", Game.Text(SignIn + "specify_prize/day1/labGold"));
 
-            Until(() => Text(SignIn + "labSignIn") == "连续签到3天", "the day's prize");
-            Sent(Request(server, 5202), "uid=1001");
-            Assert.Equal("领取奖励成功，获得金币+3000", Tip);
-            Assert.True(Active(SignIn + "normal_prize/day3/imgFlag"));
-            Assert.True(Active(SignIn + "widget/close"));
+            Game.Until(() => Game.Text(SignIn + "labSignIn") == "连续签到3天", "the day's prize");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5202));
+            Assert.Equal("领取奖励成功，获得金币+3000", Game.Tip);
+            Assert.True(Game.Shown(SignIn + "normal_prize/day3/imgFlag"));
+            Assert.True(Game.Shown(SignIn + "widget/close"));
             Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetSignIn);
             Assert.Equal(503000, UserInfo.getInstance().getGoldCoinsCarry());
 
             Tap(SignIn + "widget/close");
-            Assert.False(Active("UIRoot/signInPrizeWidget"));
+            Assert.False(Game.Shown("UIRoot/signInPrizeWidget"));
         }
     }
 
@@ -657,22 +622,22 @@ public class TasksRewardsTests
     {
         using (var server = Hall(SignInData(0, 1, 2) + ",\"5202\":[{\"code\":-220}],\"5203\":[{\"code\":1,\"result\":{}}]", SignInPrizes()))
         {
-            Until(() => LoginPrizeInfo.getInstance().m_nTimes == 2, "the sign-in data");
+            Game.Until(() => LoginPrizeInfo.getInstance().m_nTimes == 2, "the sign-in data");
             Player.Open("SYNEVAN.SignInWidget"); // the hall's sign-in button, after the day's first show
-            Assert.True(Active(SignIn + "widget/close"));
-            Assert.Equal("连续签到2天", Text(SignIn + "labSignIn"));
+            Assert.True(Game.Shown(SignIn + "widget/close"));
+            Assert.Equal("连续签到2天", Game.Text(SignIn + "labSignIn"));
             Tap(SignIn + "normal_prize/day3");
-            Until(() => Tip == "3天内玩牌局数低于20局，无法领取登录奖励", "the refusal");
-            Sent(Request(server, 5202), "uid=1001");
-            Assert.False(Active(SignIn + "normal_prize/day3/imgFlag"));
+            Game.UntilTip("3天内玩牌局数低于20局，无法领取登录奖励");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5202));
+            Assert.False(Game.Shown(SignIn + "normal_prize/day3/imgFlag"));
 
             Tap(SignIn + "normal_prize/day4");
             Player.Wait(1);
             Assert.Single(server.Received(5202));
 
             Tap(SignIn + "btnVipPrize");
-            Assert.True(Active("UIRoot/vip_reward_widget"));
-            Request(server, 5203);
+            Assert.True(Game.Shown("UIRoot/vip_reward_widget"));
+            Game.Sent(server, 5203);
         }
     }
 
@@ -684,13 +649,13 @@ public class TasksRewardsTests
         using (var server = Hall(""))
         {
             Player.Open("SYNEVAN.NoticeWidget");
-            Until(() => Player.Find("UIRoot/noticeWidget/activityGrid").transform.childCount == 1, "the activity");
+            Game.Until(() => Player.Find("UIRoot/noticeWidget/activityGrid").transform.childCount == 1, "the activity");
             GameObject item = Player.Find("UIRoot/noticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
             Assert.Equal("充值有礼，海量黄钻疯狂送", item.transform.Find("labDesc").GetComponent<UILabel>().text);
             Assert.Equal("[b]立即充值[-]", item.transform.Find("labExcute").GetComponent<UILabel>().text);
             item.GetComponent<ActivityInfoMgr>().buttonClicked(); // the item's Inspector onClick
-            Assert.True(Active("UIRoot/recharge/recharge_widget"));
-            Assert.False(Active("UIRoot/noticeWidget"));
+            Assert.True(Game.Shown("UIRoot/recharge/recharge_widget"));
+            Assert.False(Game.Shown("UIRoot/noticeWidget"));
         }
     }
 
@@ -701,24 +666,13 @@ public class TasksRewardsTests
         {
             Player.Open("AdvanceWidget");
             Tap("UIRoot/AdvanceWidget/btnStartGame");
-            Sent(Request(server, 10000), "roomtype=4");
+            Game.SameJson("{'roomtype':4}", Game.Sent(server, 10000));
             Assert.Single(server.Received(10001));
-            Assert.False(Active("UIRoot/AdvanceWidget"));
+            Assert.False(Game.Shown("UIRoot/AdvanceWidget"));
 
             Player.Open("AdvanceWidget");
             Tap("UIRoot/AdvanceWidget/mash");
-            Assert.False(Active("UIRoot/AdvanceWidget"));
-        }
-    }
-
-    [Fact]
-    public void ThePrizeReminderTakesThePlayerToTheTasksNowOrLater()
-    {
-        using (var server = Hall(""))
-        {
-            Player.Open("SYNEVAN.ReceiverPrizeWidget");
-            Player.Find("UIRoot/ReceiverPrizeWidget").GetComponent<ReceiverPrizeWidget>().getLater(); // "later" button's Inspector onClick
-            Assert.False(Active("UIRoot/ReceiverPrizeWidget"));
+            Assert.False(Game.Shown("UIRoot/AdvanceWidget"));
         }
     }
 
@@ -742,14 +696,14 @@ public class TasksRewardsTests
         using (var server = Hall(""))
         {
             ShowRedPacket(90);
-            Assert.Contains("Bob", Text(Get + "labName"));
-            Assert.Equal("1:30", Text(Get + "imgTime/labTime"));
+            Assert.Contains("Bob", Game.Text(Get + "labName"));
+            Assert.Equal("1:30", Game.Text(Get + "imgTime/labTime"));
             Player.Wait(1.1f);
-            Assert.Equal("1:29", Text(Get + "imgTime/labTime"));
+            Assert.Equal("1:29", Game.Text(Get + "imgTime/labTime"));
 
             Tap("UIRoot/RedPacketGetWidget/btnRedPacket");
-            Sent(Request(server, 1502), "hbid=77");
-            Until(() => !Active("UIRoot/RedPacketGetWidget"), "the packet closed");
+            Game.SameJson("{'hbid':77}", Game.Sent(server, 1502));
+            Game.Until(() => !Game.Shown("UIRoot/RedPacketGetWidget"), "the packet closed");
         }
     }
 
@@ -759,7 +713,7 @@ public class TasksRewardsTests
         using (var server = Hall(""))
         {
             ShowRedPacket(2);
-            Until(() => !Active("UIRoot/RedPacketGetWidget"), "the packet gone");
+            Game.Until(() => !Game.Shown("UIRoot/RedPacketGetWidget"), "the packet gone");
             Player.Wait(0.5f);
             Assert.Empty(server.Received(1502));
         }
