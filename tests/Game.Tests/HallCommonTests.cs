@@ -233,16 +233,15 @@ public class HallCommonTests
     [Fact]
     public void CustomServiceOpensTheChatWithTheService()
     {
-        using (var server = Game.Hall(User))
+        using (var server = Game.Hall(User, "'2001':[{'code':1,'tp':1,'results':[]}]"))
         {
-            Player.Open("CustomServiceItem");
-            Player.Click("UIRoot/CustomServiceItem/btnContact");
-            Assert.True(Game.Shown("UIRoot/chatWidget/bottom/inputMsg"));
+            Player.Open("SYNEVAN.FriendList");
+            Game.Until(() => Game.Shown("UIRoot/friendList/Scroll View/Grid/custom_service(Clone)"), "the custom service");
+            Player.Wait(0.1f);
+            Player.Click("UIRoot/friendList/Scroll View/Grid/custom_service(Clone)/btnContact");
             Player.Type("UIRoot/chatWidget/bottom/inputMsg", "help");
             Player.Click("UIRoot/chatWidget/bottom/btnSend");
-            string sent = Game.Sent(server, 2004);
-            Assert.Contains("\"fuid\":0", sent);
-            Assert.Contains("\"content\":\"help\"", sent);
+            Game.SameJson("{'uid':1001,'content':'help','fuid':0}", Game.Sent(server, 2004));
         }
     }
 

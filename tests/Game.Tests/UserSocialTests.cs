@@ -10,7 +10,7 @@ public class UserSocialTests
     const string Info = "UIRoot/playerInfoWidget/";
     const string Chat = "UIRoot/chatWidget/", ChatTable = Chat + "Scroll View/Table";
 
-    /// <summary>Bob as the 3014 reply carries him; more fields (",\"k\":v") after the defaults.</summary>
+    /// <summary>Bob as the 3014 reply carries him; more fields (",'k':v") after the defaults.</summary>
     static string Bob(string more = "")
     {
         return "{'code':1,'result':{'uid':2002,'nickname':'Bob','nicknameColor':'ff0000','sex':0,'gold':5000,'bankgold':0,'win':3,'lose':1,"
@@ -96,9 +96,7 @@ public class UserSocialTests
             Player.Click(Chat + "bottom/btnSend");
             Game.Until(() => Game.Texts(ChatTable).Length == 2, "both lines");
             Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
-            string sent = Assert.Single(server.Received(2004));
-            Assert.Contains("\"fuid\":2002", sent);
-            Assert.Contains("\"content\":\"hello Bob\"", sent);
+            Game.SameJson("{'uid':1001,'content':'hello Bob','fuid':2002}", Assert.Single(server.Received(2004)));
             Player.Click(ChatTable + "/" + Player.Find(ChatTable).transform.GetChild(1).name + "/Texture");
             Game.Until(() => server.Received(3014).Length == 2 && Game.Shown(Info), "Bob's info from his line");
 
@@ -206,7 +204,7 @@ public class UserSocialTests
             Assert.Equal("您没有输入任何内容", TipOf(() => Player.Click(Evaluate + "butSubmit")));
             Player.Type(Evaluate + "input", "great");
             Assert.Equal("您今天已经评价过了", TipOf(() => Player.Click(Evaluate + "butSubmit")));
-            Assert.Contains("\"content\":\"great\"", Assert.Single(server.Received(2015)));
+            Game.SameJson("{'starnum':0,'content':'great','uid':1001}", Assert.Single(server.Received(2015)));
         }
     }
 
@@ -257,14 +255,12 @@ public class UserSocialTests
 
             Player.Click(ApplyGrid + "/apply_item(Clone)/btnAgree");
             Game.Until(() => Game.Texts(ApplyGrid, "labName").Length == 1, "Fay accepted");
-            string agree = Assert.Single(server.Received(2009));
-            Assert.Contains("\"flag\":0", agree);
-            Assert.Contains("\"applyid\":77", agree);
+            Game.SameJson("{'applyid':77,'uid':1001,'flag':0,'fuid':2006}", Assert.Single(server.Received(2009)));
 
             server.SetReplies(Game.Login(User, ",'2009':[{'code':1,'flag':1,'applyid':78}]"));
             Player.Click(ApplyGrid + "/apply_item(Clone)/btnRefuse");
             Game.Until(() => Game.Shown(Applies + "no_apply_tips"), "none left");
-            Assert.Contains("\"flag\":1", server.Received(2009)[1]);
+            Game.SameJson("{'applyid':78,'uid':1001,'flag':1,'fuid':2007}", server.Received(2009)[1]);
         }
     }
 
@@ -299,9 +295,7 @@ public class UserSocialTests
             Player.Type(Add + "/inputFriendID", "2002");
             widget.SendMessage("selectCar");
             Assert.Equal("该玩家是您的仇人，请先解除仇人关系。", TipOf(() => widget.SendMessage("addFriend")));
-            string sent = Assert.Single(server.Received(2002));
-            Assert.Contains("\"fuid\":\"2002\"", sent);
-            Assert.Contains("\"giftid\":5", sent);
+            Game.SameJson("{'uid':1001,'fuid':'2002','giftid':5}", Assert.Single(server.Received(2002)));
 
             server.SetReplies(Game.Login(User, ",'2002':[{'code':1,'user':{'gold':400}}]"));
             Assert.Equal("添加成功", TipOf(() => widget.SendMessage("addFriend")));
@@ -374,7 +368,7 @@ public class UserSocialTests
             Assert.Equal("此昵称己经存在,请更换后再重试!", TipOf(() => Player.Click(Name + "btnOK")));
             server.SetReplies(Game.Login(User, ",'3102':[{'code':1}]"));
             Assert.Equal("你的昵称己修改!", TipOf(() => Player.Click(Name + "btnOK")));
-            Assert.Contains("\"nickname\":\"Alicia\"", server.Received(3102)[1]);
+            Game.SameJson("{'state':1,'uid':1001,'nickname':'Alicia'}", server.Received(3102)[1]);
             Assert.Equal("Alicia", Game.Text(Name + "labName"));
             Assert.Contains("Alicia", Game.Text("UIRoot/_UIContainer/bottom/user_info/labUserName"));
         }
@@ -489,9 +483,7 @@ public class UserSocialTests
             Player.Find(Modify + "sex").GetComponent<SYNEVAN.SexSwitch>().SwitchSex();
             Game.Label(Modify + "comment").text = "good day";
             Assert.Equal("修改成功", TipOf(() => widget.SendMessage("submitUseInfo")));
-            string sent = server.Received(3001)[1];
-            Assert.Contains("\"sex\":0", sent);
-            Assert.Contains("\"comment\":\"good day\"", sent);
+            Game.SameJson("{'sex':0,'contact':'qq 1','comment':'good day','addr':'Town','nickname':'Alice'}", server.Received(3001)[1]);
             Assert.False(widget.activeSelf);
             Assert.False(SYNEVAN.UserInfo.getInstance().isBoy());
         }
