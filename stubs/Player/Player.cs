@@ -62,19 +62,22 @@ public static class Player
         }
         foreach (var (script, name, value) in fields) SetField(script, name, value, roots); // once every object is made
         EngineLoop.EndSceneObjects();
-        foreach (var (button, script, method) in clicks)
+        foreach (var (button, script, binding) in clicks)
         {
-            // the script before it on the line, else the nearest one above that has the method (the screen holding the button);
-            // a method that takes a GameObject gets the button, as NGUI's On Click passes it
+            // [PATH.]METHOD[(ARG)]: the script before it on the line, else the nearest one above that has the method (the screen
+            // holding the button), or above the object at PATH; a method that takes a GameObject gets ARG's object, else the button
             const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
                 | System.Reflection.BindingFlags.NonPublic;
-            MonoBehaviour target = script;
-            for (Transform t = button.transform; target == null && t != null; t = t.parent)
+            int open = binding.IndexOf('('), dot = open < 0 ? binding.LastIndexOf('.') : binding.LastIndexOf('.', open);
+            string method = binding.Substring(dot + 1, (open < 0 ? binding.Length : open) - dot - 1);
+            GameObject argument = open < 0 ? button : SceneObject(binding.Substring(open + 1, binding.Length - open - 2), roots);
+            MonoBehaviour target = dot < 0 ? script : null;
+            for (Transform t = dot < 0 ? button.transform : SceneObject(binding.Substring(0, dot), roots)?.transform; target == null && t != null; t = t.parent)
                 target = t.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(method, any, null, System.Type.EmptyTypes, null) != null
                     || m.GetType().GetMethod(method, any, null, new[] { typeof(GameObject) }, null) != null);
             if (target == null) { UnityEngine.Debug.LogError("no script above " + button.name + " has " + method); continue; }
             var call = new EventDelegate(target, method);
-            if (call.parameters.Length == 1) call.parameters[0] = new EventDelegate.Parameter(button, null);
+            if (call.parameters.Length == 1) call.parameters[0] = new EventDelegate.Parameter(argument, null);
             button.GetComponent<UIButton>().onClick.Add(call);
         }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
@@ -89,12 +92,13 @@ public static class Player
         System.Type element = field.FieldType.GetElementType();
         if (field.FieldType.IsArray && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
         {
-            // an array of the object's children, by their paths
+            // an array of the object's children, by their paths (or of the scene's objects, by their paths from the root)
             string[] paths = value.Split(',');
             Array array = Array.CreateInstance(element, paths.Length);
             for (int i = 0; i < paths.Length; i++)
             {
-                GameObject child = script.transform.Find(paths[i]).gameObject;
+                GameObject child = roots.Any(r => r.name == paths[i].Split('/')[0]) ? SceneObject(paths[i], roots)
+                    : script.transform.Find(paths[i]).gameObject;
                 array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
             }
             field.SetValue(script, array);
@@ -103,15 +107,21 @@ public static class Player
         if (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
         {
             // an object of the scene, by its path from the root
-            string[] parts = value.Replace("%20", " ").Split('/');
-            GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
-            if (root == null) { UnityEngine.Debug.LogError("no object " + value + " for " + name); return; }
-            GameObject target = root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+            GameObject target = SceneObject(value, roots);
+            if (target == null) { UnityEngine.Debug.LogError("no object " + value + " for " + name); return; }
             field.SetValue(script, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             return;
         }
         field.SetValue(script, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value)
             : Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>The scene's object at a path from its root (as dump prints it); null when the scene has no such root.</summary>
+    static GameObject SceneObject(string path, List<GameObject> roots)
+    {
+        string[] parts = path.Replace("%20", " ").Split('/');
+        GameObject root = roots.FirstOrDefault(r => r.name == parts[0]);
+        return root == null ? null : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
     }
 
     /// <summary>Starts the player: settings, the frame hooks and the first scene.</summary>

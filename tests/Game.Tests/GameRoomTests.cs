@@ -195,14 +195,14 @@ public class GameRoomTests
     {
         using (var server = new Server(Replies()))
         {
-            GameScript game = Enter(server);
-            game.Click_exit_game();
+            Enter(server);
+            Player.Click(Ctx + "headTool/btnExit");
             Assert.True(Game.Shown("UIRoot/confirmQuitWidget/panel"));
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/cancel");
             Assert.Empty(server.Received(10001));
             Assert.Equal("game", Application.loadedLevelName);
 
-            game.Click_exit_game();
+            Player.Click(Ctx + "headTool/btnExit");
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/quit");
             Game.Until(() => Application.loadedLevelName == "hall", "the hall");
             Game.Sent(server, 10001);
@@ -321,7 +321,7 @@ public class GameRoomTests
         using (var server = new Server(Replies((5006, "[{\"code\":1,\"reg\":1,\"info\":" + TicketInfo + "}]"), (5005, bet))))
         {
             GameScript game = Enter(server);
-            game.ticketMgr.Click_open_ticket_Callback();
+            Player.Click(Ctx + "headTool/btnTicket");
             Game.Until(() => Game.Shown(Ctx + "ticketMgr"), "the lottery");
             Assert.Equal("请选择一个牌型进行押注，每次押注20000金币", Game.Text(Ctx + "ticketMgr/lbl_bet_state"));
             Tap(Ctx + "ticketMgr/btns/poker4");
@@ -340,8 +340,8 @@ public class GameRoomTests
         string list = """[{"code":1,"results":{"total":"12","gold":"3400","detail":[{"cards":"12,25,38","gold":500,"type":10,"islooked":1},{"cards":"0,14,28","gold":100,"type":9,"islooked":0}]}}]""";
         using (var server = new Server(Replies((10030, list))))
         {
-            GameScript game = Enter(server);
-            game.Click_open_situation_widget();
+            Enter(server);
+            Player.Click(Ctx + "headTool/btnSituation");
             string w = Ctx + "situation_widget/widget/";
             Game.Until(() => Game.Text(w + "border/Labels/Money_Label") == "金币总数:3400", "the situation");
             Assert.Equal("{\"uid\":1001}", Game.Sent(server, 10030));
@@ -367,12 +367,12 @@ public class GameRoomTests
         {
             Game.Hall(server);
             PlayerPrefs.SetFloat("1001endSecond", 2f);
-            GameScript game = EnterFromHall();
+            EnterFromHall();
             Assert.True(Game.Shown(Ctx + "onlineMgr/timingBtn"));
             Player.Wait(2.5f);
             Assert.True(Game.Shown(Ctx + "onlineMgr/getBtn"));
             Assert.False(Game.Shown(Ctx + "onlineMgr/timingBtn"));
-            game.Click_online_reward();
+            Player.Click(Ctx + "onlineMgr/getBtn");
             Game.Until(() => Game.Shown(Ctx + "onlineMgr/timingBtn"), "the reward");
             Assert.Single(server.Received(10019));
             Assert.Equal("金币+1000", Game.Tip);
@@ -537,10 +537,12 @@ public class GameRoomTests
     {
         string bag = """[{"code":1,"props":[{"id":6,"num":1},{"id":4,"num":0}]}]""";
         string used = """[{"code":1,"propid":6,"uuid":1001}]""";
-        using (var server = new Server(Replies((10012, Room(2)), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used))))
+        string propsRoom = Room(2).Replace("\"code\":1,", "\"code\":1,\"useProps\":true,");
+        using (var server = new Server(Replies((10012, propsRoom), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used))))
         {
             GameScript game = Deal(server);
-            game.propsMgr.click_open_Props();
+            Assert.True(Game.Shown(Ctx + "usePropBtn"));
+            Player.Click(Ctx + "usePropBtn");
             Game.Until(() => Game.Shown(Ctx + "propsMgr"), "the props");
             Assert.Single(server.Received(3004));
             Assert.Equal("1", Game.Text(Ctx + "propsMgr/lbl_prop_2"));

@@ -436,15 +436,15 @@ public class ShopTradeTests
         using (var server = Hall(",'5017':[{'code':-210}]", Props))
         {
             var codes = Open<GiftExchangeScript>();
-            codes.Click_do_reward();
+            Player.Click("UIRoot/GiftExchangeScript/btnExchange");
             Assert.Equal("亲，兑换码还没填写哦!", codes.errorLbl.text);
             Player.Type("UIRoot/GiftExchangeScript/input", "VIP888");
-            codes.Click_do_reward();
+            Player.Click("UIRoot/GiftExchangeScript/btnExchange");
             Request(server, 5017, "{'id':'VIP888'}");
             Game.Until(() => codes.errorLbl.text == "抱歉，您输入的兑换码错误！", "the refusal");
 
             Replies(server, ",'5017':[{'code':1,'user':{'gold':133456},'results':[{'type':1,'val':10000},{'type':6,'val':2,'resid':'1'}]}]");
-            codes.Click_do_reward();
+            Player.Click("UIRoot/GiftExchangeScript/btnExchange");
             UntilGold("133,456");
             Transform grid = codes.rewardMgr.transform.Find("ctx/Scroll View/Grid");
             Assert.Equal("1万金币", Game.Text(grid.GetChild(0), "name"));
@@ -554,7 +554,7 @@ public class ShopTradeTests
     {
         using (var server = Hall(",'3010':[{'code':-92}]", "insert into shop_medal values(1,10,0,0,0,6),(13,0,5,2,5,5)"))
         {
-            var shop = Open<MedalShopWidget>();
+            Open<MedalShopWidget>();
             const string Copper = "UIRoot/MedalShopWidget/topContent/copper/Label";
             Assert.Equal("20", Game.Text(Copper));
             Transform grid = Player.Find("UIRoot/MedalShopWidget/Scroll View/Grid").transform;
@@ -562,13 +562,13 @@ public class ShopTradeTests
 
             Player.Wait(0.1f);
             Game.Click(gold.btnExchange);
-            shop.tipsScript.Click_yes_Callback();
+            Player.Click("UIRoot/MedalShopWidget/tipsScript/confirm/yes");
             Request(server, 3010, "{'marketid':1}");
             Game.UntilTip("奖章不足");
 
             Replies(server, ",'3010':[{'code':1,'usermedal':[{'medaltype':1,'num':10}],'user':{'gold':133456}}]");
             Game.Click(gold.btnExchange);
-            shop.tipsScript.Click_yes_Callback();
+            Player.Click("UIRoot/MedalShopWidget/tipsScript/confirm/yes");
             Game.Until(() => Game.Text(Copper) == "10", "the medals paid");
             Assert.Equal("133,456", Game.Text(Gold));
         }
@@ -688,13 +688,13 @@ public class ShopTradeTests
             mine.openWidget();
             Assert.True(mine.getBtn.isEnabled);
 
-            mine.click_getReward();
+            Player.Click("UIRoot/GoldmineWidgetScript/getBtn");
             Request(server, 5100, "{}");
             UntilGold("124,456");
             Assert.Equal("恭喜您，领取了1000金币，明天再来吧！", Game.Tip);
             Assert.False(mine.getBtn.isEnabled);
 
-            mine.click_buy();
+            Player.Click("UIRoot/GoldmineWidgetScript/buyView/btnBuy");
             Request(server, 1003, "{'amount':30,'nature':2,'golded':2,'os':'android'}");
             Game.Until(() => mine.dayLbl.text == "30", "the days bought");
             Assert.Equal("20", Game.Text(Crystal));

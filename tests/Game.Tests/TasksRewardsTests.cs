@@ -191,8 +191,7 @@ public class TasksRewardsTests
             Assert.Equal("1.每天赠送金币5万\n2.每天赠送积分600分\n3.钱包上限增加至500万\n4.好友上限增加至80人", Game.Text(Vip + "labNextVipContent"));
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5203));
 
-            // the reward button's Inspector onClick
-            Player.Find("UIRoot/vip_reward_widget").GetComponent<VipRewardWidgetScript>().Click_get_vip_reward();
+            Player.Click(Vip + "btnGetReward");
             Game.Until(() => !Game.Enabled(Vip + "btnGetReward"), "the reward taken");
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
             Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+30000][积分+500][-]", Game.Tip);
@@ -213,7 +212,7 @@ public class TasksRewardsTests
             Assert.False(Game.Shown(Vip + "vipUser"));
             Assert.Equal("VIP1", Game.Text(Vip + "labVipNext"));
 
-            Player.Find("UIRoot/vip_reward_widget").GetComponent<VipRewardWidgetScript>().Click_get_vip_reward();
+            Player.Click(Vip + "btnGetReward");
             Game.UntilTip("您今天已经领取过奖励了哦，明天再来看看吧！");
             Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetVip);
         }
@@ -230,15 +229,13 @@ public class TasksRewardsTests
             "insert into points_lottery values({0},'Prize {0}','{0}0 gold','bg{0}','icon{0}','','Title {0}')", i)).ToArray();
     }
 
-    static void Draw() { Player.Find("UIRoot/PointsLotteryScrollView").GetComponent<PointsLotteryScrollView>().startPointsLottery(); }
-
     [Fact]
     public void DrawingTheLotterySendsTheRequestSpinsAndShowsThePrizeTheServerChose()
     {
         using (var server = Hall(",\"5020\":[{\"code\":1,\"id\":3,\"user\":{\"score\":300}}]", Prizes()))
         {
             Player.Open("SYNEVAN.PointsLotteryScrollView");
-            Draw(); // the start button's Inspector onClick
+            Player.Click(Lottery + "btnStart");
             Assert.False(Game.Enabled(Lottery + "btnStart"));
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5020));
             Game.Until(() => Game.Shown(Lottery + "pointsLotteryWidget"), "the prize", 120f);
@@ -257,12 +254,12 @@ public class TasksRewardsTests
         using (var server = HallAs(poor, ",\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"user\":{\"score\":600}}}],\"5020\":[{\"code\":-97}]", Prizes()))
         {
             Player.Open("SYNEVAN.PointsLotteryScrollView");
-            Draw();
+            Player.Click(Lottery + "btnStart");
             Assert.True(Game.Shown(Lottery + "noEnoughPointWidget"));
             Game.Until(() => UserInfo.getInstance().getPoints() == 600, "the points pushed");
             Assert.Empty(server.Received(5020));
 
-            Draw();
+            Player.Click(Lottery + "btnStart");
             Game.UntilTip("您的积分不足,攒够500积分就可以抽一次奖哟!");
             Game.Until(() => Game.Enabled(Lottery + "btnStart"), "the spin stopped", 120f);
             Assert.False(Game.Shown(Lottery + "pointsLotteryWidget"));
@@ -296,18 +293,13 @@ public class TasksRewardsTests
 
     const string Invite = "UIRoot/InviteMissionScript/";
 
-    static InviteMissionScript OpenInvite()
-    {
-        return Player.Open("InviteMissionScript").GetComponent<InviteMissionScript>();
-    }
-
     [Fact]
     public void TheInviteScreenShowsWhatIsEarnedAndTakingARewardSendsItAndMarksItTaken()
     {
         using (var server = Hall(",\"5014\":[{\"code\":1,\"info\":{\"taked\":\"3\",\"rebate\":2,\"rebates\":0,\"num\":6},\"reward\":[1]}],"
             + "\"5011\":[{\"code\":1,\"num\":\"5\",\"gold\":2000,\"user\":{\"gold\":502000}}],\"5012\":[{\"code\":-512}]"))
         {
-            InviteMissionScript screen = OpenInvite();
+            Player.Open("InviteMissionScript");
             Game.Until(() => Game.Text(Invite + "takedLbl") == "3", "the invite info");
             Assert.Equal("http://game.example/share/1001.html", Game.Text(Invite + "shareLbl"));
             Assert.Equal("x2", Game.Text(Invite + "rebateLbl"));
@@ -318,14 +310,14 @@ public class TasksRewardsTests
             Assert.False(Game.Enabled(Invite + "Container10/reward"));
             Assert.True(Game.Shown(Invite + "Container10/reward/noLabel"));
 
-            screen.Click_get_num_reward(Player.Find(Invite + "Container5")); // the reward button's Inspector onClick
+            Player.Click(Invite + "Container5/reward");
             Game.Until(() => Game.Shown(Invite + "Container5/rewarded"), "the reward taken");
             Game.SameJson("{'num':'5'}", Game.Sent(server, 5011));
             Assert.Equal("恭喜您领取了2000金币奖励", Game.Tip);
             Assert.Equal(502000, UserInfo.getInstance().getGoldCoinsCarry());
 
             Game.TipGone();
-            screen.Click_get_rebate_reward();
+            Player.Click(Invite + "rebateBtn");
             Game.UntilTip("您还没有奖励可以领取");
             Assert.True(Game.Enabled(Invite + "rebateBtn"));
         }
@@ -349,7 +341,7 @@ public class TasksRewardsTests
             Assert.False(Game.Enabled(List + "prev_page"));
 
             server.SetReplies(Game.Login(User, ",\"5010\":[{\"code\":1,\"num\":12,\"results\":[{\"name\":\"Dan\",\"gold\":7,\"state\":1}]}]"));
-            Player.Find("UIRoot/InviteUserListScript").GetComponent<InviteUserListScript>().click_next_page(); // next button's Inspector onClick
+            Player.Click(List + "next_page");
             Game.Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 1, "the second page");
             Game.SameJson("{'pi':2}", Game.Sent(server, 5010, 2));
             Assert.False(Game.Enabled(List + "next_page"));
@@ -359,7 +351,7 @@ public class TasksRewardsTests
 
     const string Bind = "UIRoot/InviteBindUserScript/";
 
-    static void BindCode() { Player.Find("UIRoot/InviteBindUserScript").GetComponent<InviteBindUserScript>().Click_bind_invite(); } // bind button's Inspector onClick
+    static void BindCode() { Player.Click(Bind + "btnBind"); }
 
     [Fact]
     public void BindingAnInviteCodeSendsItShowsTheRewardAndTheCodeBound()
@@ -503,11 +495,7 @@ public class TasksRewardsTests
 
     const string Days = "UIRoot/login_prizes/";
 
-    static login_prizes OpenLoginPrizes()
-    {
-        Player.Open("SYNEVAN.login_prizes");
-        return Player.Find("UIRoot/login_prizes").GetComponent<login_prizes>();
-    }
+    static void OpenLoginPrizes() { Player.Open("SYNEVAN.login_prizes"); }
 
     /// <summary>The day card's state: 0 closed, 1 today's to take, 2 taken.</summary>
     static int Day(int i)
@@ -521,14 +509,14 @@ public class TasksRewardsTests
     {
         using (var server = Hall(",\"5000\":[{\"code\":1,\"result\":{\"gold\":4000,\"score\":400,\"days\":1},\"user\":{\"gold\":504000}}]"))
         {
-            login_prizes screen = OpenLoginPrizes();
+            OpenLoginPrizes();
             Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
             Assert.Equal("[6c0d00]+金币[-][fff100]4000[-]", Game.Text(Days + "day0/gold_coins"));
             Assert.True(Game.Shown(Days + "get_prize"));
             Assert.True(Game.Shown(Days + "become_vip"));
             Assert.False(Game.Shown(Days + "get_vip_prize"));
 
-            screen.getTodayPrize(); // the button's Inspector onClick
+            Player.Click(Days + "get_prize");
             Game.Until(() => Game.Shown(Days + "come_tomorrow"), "the prize taken");
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5000));
             Assert.False(Game.Shown(Days + "get_prize"));
@@ -536,7 +524,7 @@ public class TasksRewardsTests
             Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+4000][积分+400][-]", Game.Tip);
             Assert.Equal(504000, UserInfo.getInstance().getGoldCoinsCarry());
 
-            screen.close();
+            Player.Click(Days + "btnClose");
             OpenLoginPrizes();
             Assert.True(Game.Shown(Days + "come_tomorrow"));
         }
@@ -548,9 +536,9 @@ public class TasksRewardsTests
         long yesterday = DateTime.Today.AddDays(-1).ToFileTime(), before = DateTime.Today.AddDays(-2).ToFileTime();
         using (var server = Hall("", string.Format("insert into loginPrize values(1001,{0},2,1,0,{0})", yesterday)))
         {
-            login_prizes screen = OpenLoginPrizes();
+            OpenLoginPrizes();
             Assert.Equal(new[] { 2, 2, 1, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
-            screen.close();
+            Player.Click(Days + "btnClose");
 
             YZAccessDB.QueryConfig("update loginPrize set last=" + before);
             OpenLoginPrizes();
@@ -564,18 +552,18 @@ public class TasksRewardsTests
     {
         using (var server = HallAs(VipUser, ",\"5001\":[{\"code\":-200}],\"5000\":[{\"code\":-2}]"))
         {
-            login_prizes screen = OpenLoginPrizes();
+            OpenLoginPrizes();
             Assert.Equal("+金币3万", Game.Text(Days + "vip_prize/gold_coins"));
             Assert.True(Game.Enabled(Days + "get_vip_prize"));
             Assert.False(Game.Shown(Days + "become_vip"));
 
-            screen.getVipPrize();
+            Player.Click(Days + "get_vip_prize");
             Game.Until(() => !Game.Enabled(Days + "get_vip_prize"), "the VIP prize refused");
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
             Assert.Equal("你今天己经领取过奖励了，请明天再来!", Game.Tip);
 
             Game.TipGone();
-            screen.getTodayPrize();
+            Player.Click(Days + "get_prize");
             Game.UntilTip("操作失败,请重试!");
             Assert.True(Game.Shown(Days + "get_prize"));
         }

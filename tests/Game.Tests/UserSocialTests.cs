@@ -285,19 +285,19 @@ public class UserSocialTests
         const string Add = "UIRoot/AddFriendWidget";
         using (var server = Game.Hall(User, ",'2002':[{'code':-1200}]"))
         {
-            GameObject widget = Player.Open("SYNEVAN.AddFriendWidget");
-            Assert.Equal("请输入要添加的用户ID", TipOf(() => widget.SendMessage("addFriend", null, SendMessageOptions.RequireReceiver)));
+            Player.Open("SYNEVAN.AddFriendWidget");
+            Assert.Equal("请输入要添加的用户ID", TipOf(() => Player.Click(Add + "/btnAdd")));
             Player.Type(Add + "/inputFriendID", "1001");
-            Assert.Equal("不能添加自己为好友", TipOf(() => widget.SendMessage("addFriend", SendMessageOptions.RequireReceiver)));
+            Assert.Equal("不能添加自己为好友", TipOf(() => Player.Click(Add + "/btnAdd")));
             Assert.Empty(server.Received(2002));
 
             Player.Type(Add + "/inputFriendID", "2002");
-            widget.SendMessage("selectCar", null, SendMessageOptions.RequireReceiver);
-            Assert.Equal("该玩家是您的仇人，请先解除仇人关系。", TipOf(() => widget.SendMessage("addFriend", null, SendMessageOptions.RequireReceiver)));
+            Player.Click(Add + "/car");
+            Assert.Equal("该玩家是您的仇人，请先解除仇人关系。", TipOf(() => Player.Click(Add + "/btnAdd")));
             Game.SameJson("{'uid':1001,'fuid':'2002','giftid':5}", Assert.Single(server.Received(2002)));
 
             server.SetReplies(Game.Login(User, ",'2002':[{'code':1,'user':{'gold':400}}]"));
-            Assert.Equal("添加成功", TipOf(() => widget.SendMessage("addFriend", null, SendMessageOptions.RequireReceiver)));
+            Assert.Equal("添加成功", TipOf(() => Player.Click(Add + "/btnAdd")));
             Assert.Equal("400", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
         }
     }
@@ -334,13 +334,13 @@ public class UserSocialTests
         {
             Player.Open("SYNEVAN.ModifyUserInfoWidget");
             Player.Type(Modify + "/inputComment", "bad word");
-            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo", null, SendMessageOptions.RequireReceiver)));
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Modify + "/btnSubmit")));
             Assert.Equal("hello", SYNEVAN.UserInfo.getInstance().getComment());
 
             server.SetReplies(Game.Login(Me, ",'3101':[{'code':1,'age':37}]"));
             Player.Type(Modify + "/inputComment", "good day");
             Player.Type(Modify + "/inputAddr", "City");
-            Assert.Equal("修改成功", TipOf(() => Player.Find(Modify).SendMessage("submitUseInfo", null, SendMessageOptions.RequireReceiver)));
+            Assert.Equal("修改成功", TipOf(() => Player.Click(Modify + "/btnSubmit")));
             Assert.False(Game.Shown(Modify));
             string sent = server.Received(3101)[1];
             Assert.Contains("\"comment\":\"good day\"", sent);
@@ -423,7 +423,7 @@ public class UserSocialTests
             }
 
             server.SetReplies(Game.Login(User, ",'5004':[" + rank(2, "20") + "]"));
-            Player.Find("UIRoot/charmList").SendMessage("OnValueChange", false, SendMessageOptions.RequireReceiver);
+            Player.Click("UIRoot/charmList/btnWeek");
             Game.Until(() => Game.Texts("UIRoot/charmList/grid", "labelDesc").SequenceEqual(new[] { "上周魅力 : 20" }), "last week's charm");
             Assert.Contains("\"week\":-1", server.Received(5004)[4]);
         }
@@ -437,14 +437,14 @@ public class UserSocialTests
         const string Screen = "UIRoot/UserInfoWidget/";
         using (var server = Game.Hall(User, ",'3014':[" + Bob() + "],'2003':[{'code':1,'fuid':0}]"))
         {
-            GameObject widget = Player.Open("SYNEVAN.UserInfoWidget");
+            Player.Open("SYNEVAN.UserInfoWidget");
             Game.Until(() => Game.Text(Screen + "info_bg/uidV") == "2002", "the player");
             Assert.Equal("[ff0000]Bob[-]", Game.Text(Screen + "info_bg/user_name"));
             Assert.Equal("75%(3胜/1负)", Game.Text(Screen + "info_bg/recordV"));
 
-            widget.SendMessage("deleteFriend", null, SendMessageOptions.RequireReceiver);
+            Player.Click(Screen + "delete_friend");
             Game.Until(() => Game.Shown(Screen + "deleteConfirmWidget"), "the question");
-            Assert.Equal("删除好友失败", TipOf(() => Player.Find(Screen + "deleteConfirmWidget").SendMessage("ok", null, SendMessageOptions.RequireReceiver)));
+            Assert.Equal("删除好友失败", TipOf(() => Player.Click(Screen + "deleteConfirmWidget/btnOk")));
             Assert.Contains("\"fuid\":0", Assert.Single(server.Received(2003)));
         }
     }
@@ -476,12 +476,12 @@ public class UserSocialTests
             GameObject widget = Player.Open("SYNEVAN.ModifyUserInfo");
             Assert.Equal("hello", Game.Text(Modify + "comment"));
             Game.Label(Modify + "comment").text = "bad word";
-            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => widget.SendMessage("submitUseInfo", null, SendMessageOptions.RequireReceiver)));
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Modify + "btnSubmit")));
 
             server.SetReplies(Game.Login(Me, ",'3001':[{'code':1}]"));
             Player.Find(Modify + "sex").GetComponent<SYNEVAN.SexSwitch>().SwitchSex();
             Game.Label(Modify + "comment").text = "good day";
-            Assert.Equal("修改成功", TipOf(() => widget.SendMessage("submitUseInfo", null, SendMessageOptions.RequireReceiver)));
+            Assert.Equal("修改成功", TipOf(() => Player.Click(Modify + "btnSubmit")));
             Game.SameJson("{'sex':0,'contact':'qq 1','comment':'good day','addr':'Town','nickname':'Alice'}", server.Received(3001)[1]);
             Assert.False(widget.activeSelf);
             Assert.False(SYNEVAN.UserInfo.getInstance().isBoy());
@@ -539,11 +539,8 @@ public class UserSocialTests
     {
         using (var server = MailHall(""))
         {
-            // the scene's list holds its grid, which sorts the messages
-            GameObject grid = Player.Find("UIRoot").transform.Find("MessageList/grid").gameObject;
-            grid.AddComponent<SYNEVAN.MessageSort>();
             Player.Open("SYNEVAN.MessageList");
-            BetterList<Transform> order = grid.GetComponent<UIGrid>().GetChildList();
+            BetterList<Transform> order = Player.Find("UIRoot/MessageList/grid").GetComponent<UIGrid>().GetChildList();
             Assert.Equal(new[] { "A gift", "Welcome" }, Enumerable.Range(0, order.size).Select(i => Game.Child(order[i], "info").GetComponent<UILabel>().text));
 
             order[0].SendMessage("deleteMessage", null, SendMessageOptions.RequireReceiver);
