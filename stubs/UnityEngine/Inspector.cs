@@ -160,9 +160,25 @@ namespace UnityEngine
             }
         }
 
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>An element of a serialized list: an object of the copied hierarchy is its copy; a plain object (a button's
+        /// On Click entry) is copied by value with its references mapped, as Unity serializes it; a delegate is not serialized.</summary>
         static object Mapped(object v, Dictionary<Object, Object> map)
         {
-            return v is Object o && map.TryGetValue(o, out Object m) ? m : v;
+            if (v == null || v is string || v.GetType().IsValueType) return v;
+            if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+            if (v is Delegate) return null;
+            if (v is Array arr)
+            {
+                Array copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(Mapped(arr.GetValue(i), map), i);
+                return copy;
+            }
+            object clone = memberwiseClone.Invoke(v, null);
+            for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields)) f.SetValue(clone, Mapped(f.GetValue(v), map));
+            return clone;
         }
     }
 }

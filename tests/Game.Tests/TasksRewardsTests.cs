@@ -641,7 +641,7 @@ public class TasksRewardsTests
             GameObject item = Player.Find("UIRoot/noticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
             Assert.Equal("充值有礼，海量黄钻疯狂送", item.transform.Find("labDesc").GetComponent<UILabel>().text);
             Assert.Equal("[b]立即充值[-]", item.transform.Find("labExcute").GetComponent<UILabel>().text);
-            item.GetComponent<ActivityInfoMgr>().buttonClicked(); // the item's Inspector onClick
+            Game.Click(item.transform.Find("btnExcute"));
             Assert.True(Game.Shown("UIRoot/recharge/recharge_widget"));
             Assert.False(Game.Shown("UIRoot/noticeWidget"));
         }

@@ -518,7 +518,7 @@ public class UserSocialTests
             Assert.Equal(new[] { "A gift", "Welcome" }, Game.Texts(List));
             Transform gift = Player.Find(List).transform.GetChild(0);
 
-            gift.SendMessage("Click_Get_Reward", null, SendMessageOptions.RequireReceiver);
+            Game.Click(gift.Find("getbutton"));
             Game.Until(() => Game.Texts(List).Length == 2 && Game.Texts(List).Contains("News"), "the news pushed");
             Player.Wait(0.1f);
             // the list places the pushed mail at the top
@@ -543,7 +543,7 @@ public class UserSocialTests
             BetterList<Transform> order = Player.Find("UIRoot/MessageList/grid").GetComponent<UIGrid>().GetChildList();
             Assert.Equal(new[] { "A gift", "Welcome" }, Enumerable.Range(0, order.size).Select(i => Game.Child(order[i], "info").GetComponent<UILabel>().text));
 
-            order[0].SendMessage("deleteMessage", null, SendMessageOptions.RequireReceiver);
+            Game.Click(order[0].Find("btnDelete"));
             Player.Wait(0.1f);
             Assert.Equal(new[] { "Welcome" }, Game.Texts("UIRoot/MessageList/grid", "info"));
             Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
