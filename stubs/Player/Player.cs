@@ -112,6 +112,7 @@ public static class Player
             field.SetValue(script, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             return;
         }
+        if (field.FieldType == typeof(string[])) { field.SetValue(script, value.Split(',')); return; }
         field.SetValue(script, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value)
             : Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
     }

@@ -99,6 +99,10 @@ namespace UnityEngine
                 if (type.IsAbstract) return null;
                 if (!IsStandIn(type))
                 {
+                    // the scene's object named after the field under the script, if it carries one; else the scene's one
+                    Transform named = Child(mb.transform, name);
+                    Component own = named == null ? null : named.gameObject.components.FirstOrDefault(c => type.IsInstanceOfType(c));
+                    if (own != null) return own;
                     Component existing = EngineLoop.AllObjects().SelectMany(g => g.components)
                         .Where(c => type.IsInstanceOfType(c) && c != mb).OrderBy(c => c.gameObject.madeByFill ? 1 : 0).FirstOrDefault();
                     if (existing != null) return existing;
