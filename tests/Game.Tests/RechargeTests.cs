@@ -37,7 +37,9 @@ public class RechargeTests
 
             Player.Click(W + "Grid/recharge10");
             Game.Until(() => Game.Text("UIRoot/toastWidget/labContent") == "充值失败", "the refusal");
-            Assert.Single(server.Received(1003));
+            string asked = Assert.Single(server.Received(1003));
+            Assert.Contains("\"amount\":10", asked);
+            Assert.Contains("\"nature\":2", asked);
             Assert.Equal("startPay Camera|1001|A1|10|2|", Assert.Single(PayCallback.CallbackCenter.Calls));
             Player.Wait(1);
             Assert.Equal("123,456", Game.Text(GoldLabel));
