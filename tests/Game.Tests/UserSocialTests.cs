@@ -351,6 +351,27 @@ public class UserSocialTests
     }
 
     [Fact]
+    public void TheBirthdayAndTheSexArePickedFromTheirListsAndSent()
+    {
+        const string Modify = "UIRoot/ModifyUserInfoWidget/";
+        using (var server = Game.Hall(Me, ",'3101':[{'code':1}]"))
+        {
+            Player.Open("SYNEVAN.ModifyUserInfoWidget");
+            foreach (var (combo, item) in new[] { ("comboxYear", "1991"), ("comboxMonth", "7"), ("comboxDays", "8"), ("comboxSext", "0") })
+            {
+                Player.Click(Modify + combo + "/btnCombox");
+                Player.Click(Modify + combo + "/popupList/grid/" + item);
+                Assert.False(Game.Shown(Modify + combo + "/popupList"));
+            }
+            Assert.Equal("1991年", Game.Text(Modify + "comboxYear/labShow"));
+            Player.Click(Modify + "btnSubmit");
+            string sent = Game.Sent(server, 3101);
+            Assert.Contains("\"birth\":\"1991-07-08\"", sent);
+            Assert.Contains("\"sex\":0", sent);
+        }
+    }
+
+    [Fact]
     public void AnEmptyNameIsRefusedAndANewNameIsShownAfterTheServerAgrees()
     {
         const string Name = "UIRoot/ModifyUserInfoWidget/nameWidget/";
