@@ -67,13 +67,22 @@ public class HallCommonTests
     {
         using (var server = Game.Hall(User))
         {
+            // nothing in the game fills the broadcast lists (README); the test holds three
+            SYNEVAN.BroadcastInfo info = SYNEVAN.BroadcastInfo.getInstance();
+            info.getTotalBroadcastItemList().Add(new SYNEVAN.BroadcastItem { m_strContent = "system" });
+            info.getWorldBroadcastItemList().Add(new SYNEVAN.BroadcastItem { m_strContent = "older" });
+            info.getWorldBroadcastItemList().Add(new SYNEVAN.BroadcastItem { m_strContent = "newer" });
             Player.Open("BroadcastSwitch");
             Player.Wait(0.1f);
+            Assert.Equal(new[] { "system" }, Game.Texts("UIRoot/BroadcastSwitch/widget/systemlist/grid"));
             Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
             Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
             Player.Click("UIRoot/BroadcastSwitch/widget/world_page");
             Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") && Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
             Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
+            Transform[] world = Game.Items("UIRoot/BroadcastSwitch/widget/worldlist/grid");
+            Assert.Equal(new[] { "older", "newer" }, world.Select(t => t.GetComponent<UILabel>().text));
+            Assert.True(world[1].localPosition.y > world[0].localPosition.y);   // the newest on top
             Player.Click("UIRoot/BroadcastSwitch/widget/system_page");
             Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
             Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
