@@ -14,6 +14,9 @@ public class UIInput : MonoBehaviour
     /// <summary>Which characters the field accepts.</summary>
     public Validation validation = Validation.None;
 
+    /// <summary>The label that shows the text (an Inspector value).</summary>
+    public UILabel label;
+
     [SerializeField] string mValue = "";
 
     /// <summary>Run when the text changes.</summary>
@@ -28,6 +31,7 @@ public class UIInput : MonoBehaviour
             string text = Validate(value ?? "");
             if (text == mValue) return;
             mValue = text;
+            if (label != null) label.text = text;
             EventDelegate.Execute(onChange);
         }
     }

@@ -154,15 +154,19 @@ public static class Player
         return condition();
     }
 
-    /// <summary>The object at a path of names joined by '/' (active objects first); null when there is none.</summary>
+    /// <summary>The object at a path of names joined by '/' (active objects first; NAME#N: the Nth of that name, as dump lists
+    /// them; %20 is a space in a name); null when there is none.</summary>
     public static GameObject Find(string path)
     {
-        string[] parts = path.Trim('/').Split('/');
+        string[] parts = path.Replace("%20", " ").Trim('/').Split('/');
         IEnumerable<Transform> level = EngineLoop.Roots.Select(r => r.transform);
         Transform found = null;
-        foreach (string part in parts)
+        foreach (string step in parts)
         {
-            found = level.Where(t => t.name == part).OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
+            int hash = step.LastIndexOf('#'), nth = 1;
+            string part = hash > 0 && int.TryParse(step.Substring(hash + 1), out nth) ? step.Substring(0, hash) : step;
+            if (part == step) nth = 1;
+            found = level.Where(t => t.name == part).OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).Skip(nth - 1).FirstOrDefault();
             if (found == null) return null;
             level = found.Cast<Transform>();
         }
@@ -196,11 +200,30 @@ public static class Player
         return go;
     }
 
-    /// <summary>A tap: the object's OnClick on each of its scripts (UIEventListener, UIButton, the game's own).</summary>
-    public static void Click(string path)
+    /// <summary>A tap, as NGUI sends it to each of the object's scripts (UIEventListener, UIButton, the game's own):
+    /// OnPress(true), a frame later OnPress(false), then OnClick.</summary>
+    public static void Click(string path) { Press(Need(path), 0f); }
+    public static void Click(GameObject go) { Press(go, 0f); }
+
+    /// <summary>A press held that long (a frame at least), then released as a tap is.</summary>
+    public static void Press(string path, float seconds) { Press(Need(path), seconds); }
+
+    static void Press(GameObject go, float seconds)
     {
-        Need(path).SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Wait(seconds);
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         EngineLoop.Tick();
+    }
+
+    /// <summary>The end of the program, as Unity quits: OnApplicationQuit to the active scripts, then the process ends.</summary>
+    static int Quit()
+    {
+        foreach (GameObject go in EngineLoop.AllObjects()) go.SendMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
+        Console.Out.Flush();
+        Environment.Exit(0);
+        return 0;
     }
 
     /// <summary>Text into the input: it is selected, takes the text, then loses the focus.</summary>
@@ -272,15 +295,19 @@ public static class Player
                         int cut = rest.IndexOf(' ');
                         Type(cut < 0 ? rest : rest.Substring(0, cut), cut < 0 ? "" : rest.Substring(cut + 1));
                         break;
+                    case "press":
+                        int held = rest.LastIndexOf(' ');
+                        Press(rest.Substring(0, held), float.Parse(rest.Substring(held + 1), System.Globalization.CultureInfo.InvariantCulture));
+                        break;
                     case "wait": Wait(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "dump": Console.Write(Dump(rest)); break;
-                    case "quit": return 0;
+                    case "quit": return Quit();
                     default: Console.WriteLine("unknown command: " + command); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
             Console.Out.Flush();
         }
-        return 0;
+        return Quit();
     }
 }

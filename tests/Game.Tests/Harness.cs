@@ -164,12 +164,8 @@ public static class Game
     /// <summary>Waits for the tip on show to go (the tip box shows one at a time).</summary>
     public static void TipGone() { Until(() => Tip == "", "the tip to go"); }
 
-    /// <summary>A tap on this object (the items of a list share their names, so no path tells them apart).</summary>
-    public static void Click(Component c)
-    {
-        c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-        Player.Wait(0);
-    }
+    /// <summary>A tap on this object, as the player taps.</summary>
+    public static void Click(Component c) { Player.Click(c.gameObject); }
 }
 
 /// <summary>The game's static state as a fresh process has it: each test's player starts as the program does.</summary>

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -37,6 +38,27 @@ public class StartTests
             Game.Until(() => Application.loadedLevelName == "login", "the login scene");
             Assert.NotNull(Player.Find("Global"));
             Assert.Null(Player.Find("LoadScript"));
+        }
+    }
+
+    [Fact]
+    public void QuitEndsTheProgramWhileItsDownloadThreadsWait()
+    {
+        using (var server = new Server("{}"))
+        {
+            server.SetReplies(Game.J("{'http':{'/version':[{'resname':'hallres.unity3d','md5':'" + Md5("hall") + "','downurl':'http://"
+                + server.Address + "/res/hallres.unity3d','resrate':'1'}],'/res/hallres.unity3d':'hall'},'login':11000,"
+                + "'replies':{'11000':[{'code':1,'user':{'uid':1001,'nickname':'Alice','img':'http://" + server.Address + "/img/1.png'}}]}}"));
+            string data = Path.Combine(Path.GetTempPath(), "game-quit-" + System.Guid.NewGuid().ToString("N"));
+            var player = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(System.AppContext.BaseDirectory, "Player.dll")}\" "
+                + $"--server {server.Address} --account 1001 --data \"{data}\"") { RedirectStandardInput = true, RedirectStandardOutput = true });
+            player.StandardInput.WriteLine("wait 8");
+            player.StandardInput.WriteLine("quit");
+            player.StandardInput.Flush();
+            bool ended = player.WaitForExit(60000);
+            if (!ended) player.Kill(true);
+            Assert.True(ended, "the player still runs after quit");
+            Assert.Contains(server.Lines, l => l.StartsWith("http GET /img/1.png"));
         }
     }
 }
