@@ -544,7 +544,7 @@ public class GameRoomTests
             Assert.True(Game.Shown(Ctx + "usePropBtn"));
             Player.Click(Ctx + "usePropBtn");
             Game.Until(() => Game.Shown(Ctx + "propsMgr"), "the props");
-            Assert.Single(server.Received(3004));
+            Assert.Equal("{}", server.Received(3004).Last());
             Assert.Equal("1", Game.Text(Ctx + "propsMgr/lbl_prop_2"));
             Assert.False(Game.Enabled(Ctx + "propsMgr/btn_prop1"));
 
