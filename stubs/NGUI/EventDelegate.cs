@@ -10,11 +10,12 @@ public class EventDelegate
 {
     public delegate void Callback();
 
-    /// <summary>An argument for the method: the named field or property of the object, else the object itself.</summary>
+    /// <summary>An argument for the method: the named field or property of the object, else the object itself (or a value).</summary>
     public class Parameter
     {
         readonly UnityEngine.Object obj;
         readonly string field;
+        readonly object val;
 
         internal Parameter() { }
         public Parameter(UnityEngine.Object obj, string field)
@@ -22,13 +23,14 @@ public class EventDelegate
             this.obj = obj;
             this.field = field;
         }
+        public Parameter(object val) { this.val = val; }
 
         public object value
         {
             get
             {
                 string member = this.field;
-                if (obj == null) return null;
+                if (obj == null) return val;
                 if (string.IsNullOrEmpty(member)) return obj;
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
                 PropertyInfo p = obj.GetType().GetProperty(member, flags);

@@ -70,14 +70,16 @@ public static class Player
                 | System.Reflection.BindingFlags.NonPublic;
             int open = binding.IndexOf('('), dot = open < 0 ? binding.LastIndexOf('.') : binding.LastIndexOf('.', open);
             string method = binding.Substring(dot + 1, (open < 0 ? binding.Length : open) - dot - 1);
-            GameObject argument = open < 0 ? button : SceneObject(binding.Substring(open + 1, binding.Length - open - 2), roots);
+            string arg = open < 0 ? null : binding.Substring(open + 1, binding.Length - open - 2);
+            bool number = int.TryParse(arg, out int value); // METHOD(N): a method that takes an int gets N
+            GameObject argument = open < 0 ? button : number ? null : SceneObject(arg, roots);
             MonoBehaviour target = dot < 0 ? script : null;
             for (Transform t = dot < 0 ? button.transform : SceneObject(binding.Substring(0, dot), roots)?.transform; target == null && t != null; t = t.parent)
                 target = t.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().GetMethod(method, any, null, System.Type.EmptyTypes, null) != null
-                    || m.GetType().GetMethod(method, any, null, new[] { typeof(GameObject) }, null) != null);
+                    || m.GetType().GetMethod(method, any, null, new[] { number ? typeof(int) : typeof(GameObject) }, null) != null);
             if (target == null) { UnityEngine.Debug.LogError("no script above " + button.name + " has " + method); continue; }
             var call = new EventDelegate(target, method);
-            if (call.parameters.Length == 1) call.parameters[0] = new EventDelegate.Parameter(argument, null);
+            if (call.parameters.Length == 1) call.parameters[0] = number ? new EventDelegate.Parameter(value) : new EventDelegate.Parameter(argument, null);
             button.GetComponent<UIButton>().onClick.Add(call);
         }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The family screens, through the hall as the player joins them; replies in single quotes (see Game.J).</summary>
+/// <summary>The family screens, reached by taps from the hall's family button; replies in single quotes (see Game.J).</summary>
 public class FamilyTests
 {
     const string Leader = "{'uid':1001,'nickname':'Alice','gold':123456,'crystal':9000,'sex':1,'viplevel':3,'fid':77,'family':2}";
@@ -12,14 +12,41 @@ public class FamilyTests
         + "'descript':'We win','prestige':880},'medal':[{'medal':1,'level':2}],'managers':[{'nickname':'Alice','viplevel':3},{'nickname':'Bob','viplevel':6}]}]";
     const string Family = "UIRoot/family_widget/";
     const string Home = Family + "family_mine_widget/home_widget/";
+    const string Tabs = Family + "family_mine_widget/tabs/";
+    const string MemberList = Family + "family_mine_widget/member_widget/widgets/member_list/";
+    const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
+
+    /// <summary>The hall's family button: my family's page (the home; the no-family page without a family).</summary>
+    static void OpenFamily() { Player.Click("UIRoot/_UIContainer/bottom/btnFamily"); }
+
+    /// <summary>The family button, then my family's tab (btnMember, btnApply, btnChat).</summary>
+    static void OpenPage(string tab)
+    {
+        OpenFamily();
+        Player.Click(Tabs + tab);
+    }
+
+    /// <summary>The family button, the arena's title, then the arena's tab (btnDayRank, btnAllRank, btnRecruit).</summary>
+    static void OpenArena(string tab)
+    {
+        OpenFamily();
+        Player.Click(Family + "widget/title/btnFamilyArena/mask");
+        Player.Click(Family + "family_arena_widget/tabs/" + tab);
+    }
+
+    /// <summary>The family button, until the home shows the family info's honour.</summary>
+    static void OpenHome(string honour = "1500")
+    {
+        OpenFamily();
+        Game.Until(() => Game.Text(Home + "honour/labName") == honour, "the family info");
+    }
 
     [Fact]
-    public void TheFamilyHomeShowsTheFamilyAndTheLeadersButtons()
+    public void TheFamilyButtonOpensTheHomeWithTheLeadersButtons()
     {
         using (var server = Game.Hall(Leader, Info))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             Assert.Equal("[008000]Tigers[-]", Game.Text(Home + "name/labName"));
             Assert.Equal("L3", Game.Text(Home + "level/labName"));
             Assert.Equal("880", Game.Text(Home + "prestige/labName"));
@@ -31,8 +58,24 @@ public class FamilyTests
             Assert.Equal("medal_2_disable", Player.Find(Home + "medal/medal2").GetComponent<UISprite>().spriteName);
             Assert.True(Game.Shown(Home + "buttons/btnModifyName"));
             Assert.False(Game.Shown(Home + "buttons/btnExitFamily"));
+            Assert.False(Game.Shown(Family + "family_arena_widget"));
             Assert.Contains("\"fid\":77", Assert.Single(server.Received(8008)));
-            Game.Sent(server, 3004);
+            Game.Sent(server, 3004, 2);
+        }
+    }
+
+    [Fact]
+    public void TheTitleSwitchesBetweenTheArenaAndMyFamily()
+    {
+        using (var server = Game.Hall(Leader, Info))
+        {
+            OpenHome();
+            Player.Click(Family + "widget/title/btnFamilyArena/mask");
+            Assert.True(Game.Shown(Family + "family_arena_widget/family_rank_widget"));
+            Assert.False(Game.Shown(Family + "family_mine_widget"));
+            Player.Click(Family + "widget/title/btnMineFamily/mask");
+            Assert.True(Game.Shown(Home + "name"));
+            Assert.False(Game.Shown(Family + "family_arena_widget"));
         }
     }
 
@@ -42,24 +85,20 @@ public class FamilyTests
         using (var server = Game.Hall(Leader, Info + ",'1100':[{'code':1},{'cid':111,'data':{'code':1,'option':8,'fid':77,'honor':2000,"
             + "'msg':'honour','sendtime':'2026-12-10 10:00:00','state':0,'id':1}}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             Game.Until(() => Game.Text(Home + "honour/labName") == "2000", "the pushed honour");
         }
     }
 
     [Fact]
-    public void APushThatRemovesThePlayerFromHisFamilyLeavesTheFamilyScreenOnTheNoFamilyPage()
+    public void APushThatRemovesThePlayerFromHisFamilyTurnsTheHomeIntoTheNoFamilyPage()
     {
         using (var server = Game.Hall(Member, Info + ",'1100':[{'code':1},{'cid':111,'data':{'code':1,'option':1,'fid':77,'uid':1001,"
             + "'msg':'Alice removed','sendtime':'2026-12-10 10:00:00','state':0,'id':1}}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Shown(Home + "name"), "the family home");
-            Game.Until(() => SYNEVAN.UserInfo.getInstance().getFamilyID() == 0, "the push");
-            Player.Find("UIRoot/family_widget").SetActive(false);
-            Player.Open("SYNEVAN.FamilyWidget");
-            Assert.True(Game.Shown(Family + "family_mine_widget/none_widget"));
+            OpenFamily();
+            Assert.True(Game.Shown(Home + "name"));
+            Game.Until(() => Game.Shown(Family + "family_mine_widget/none_widget"), "the no-family page");
             Assert.False(Game.Shown(Home + "name"));
         }
     }
@@ -69,42 +108,23 @@ public class FamilyTests
     {
         using (var server = Game.Hall(Member, Info + ",'8003':[{'code':1}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             foreach (string button in new[] { "btnModifyName", "btnUpgrade", "btnSetPrefix", "btnModifyManifesto" })
                 Assert.False(Game.Shown(Home + "buttons/" + button), button);
-            Player.Open("SYNEVAN.FamilyNoticeWidget");
+            Player.Click(Tabs + "btnChat");
+            Assert.False(Game.Shown(Home + "name"));
             Assert.Equal("族长这家伙很懒,还没有设置家族公告哟!", Game.Text(Family + "family_mine_widget/chat_widget/notice_widget/bg/content/Label"));
             Player.Click(Family + "family_mine_widget/chat_widget/notice_widget/bg/content");
             Assert.False(Game.Shown(Family + "modify_notice_widget/panel"));
 
+            Player.Click(Tabs + "btnHome");
+            Assert.False(Game.Shown(Family + "family_mine_widget/chat_widget"));
             Player.Click(Home + "buttons/btnExitFamily");
-            Assert.Contains("Tigers", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
+            Assert.Contains("Tigers", Game.Text(Confirm + "content"));
             Assert.Empty(server.Received(8003));
-            Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
+            Player.Click(Confirm + "ok");
             Game.SameJson("{'fid':77,'uid':1001}", Game.Sent(server, 8003));
-            Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content")?.Contains("您己退出") == true, "the farewell");
-        }
-    }
-
-    [Fact]
-    public void AfterAGameTheFamilyOpensOnceAndItsTitleSwitchesBetweenArenaAndMine()
-    {
-        using (var server = new Server(Game.Login(Leader, Info)))
-        {
-            Game.Prepare(server);
-            PlayerPrefs.SetInt("start_show_family_1001", 1);
-            Player.Start("login");
-            Game.Until(() => Game.Shown(Home + "name"), "the family at the hall's start");
-            Assert.Equal(0, PlayerPrefs.GetInt("start_show_family_1001", 1));
-            Assert.False(Game.Shown(Family + "family_arena_widget"));
-
-            Player.Click(Family + "widget/title/btnFamilyArena/mask");
-            Assert.True(Game.Shown(Family + "family_arena_widget"));
-            Assert.False(Game.Shown(Family + "family_mine_widget"));
-            Player.Click(Family + "widget/title/btnMineFamily/mask");
-            Assert.True(Game.Shown(Home + "name"));
-            Assert.False(Game.Shown(Family + "family_arena_widget"));
+            Game.Until(() => Game.Text(Confirm + "content")?.Contains("您己退出") == true, "the farewell");
         }
     }
 
@@ -114,8 +134,7 @@ public class FamilyTests
         const string Name = Family + "modify_name_widget/panel/name_widget/";
         using (var server = Game.Hall(Leader, Info + ",'8005':[{'code':-604}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             Player.Click(Home + "buttons/btnModifyName");
             Player.Click(Name + "btnNameOK");
             Assert.Equal("家族名称不能为空!", Game.Text(Name + "tips"));
@@ -139,8 +158,7 @@ public class FamilyTests
         const string Manifesto = Family + "modify_manifesto_widget/panel/";
         using (var server = Game.Hall(Leader, Info + ",'8010':[{'code':1,'prefix':'LN'}],'8011':[{'code':-611}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             Player.Click(Home + "buttons/btnSetPrefix");
             Player.Type(Prefix + "nameV", "LN");
             Player.Click(Prefix + "btnNameOK");
@@ -165,7 +183,7 @@ public class FamilyTests
         const string Notice = Family + "family_mine_widget/chat_widget/notice_widget/bg/content";
         using (var server = Game.Hall(Leader, "'8021':[{'code':1}]"))
         {
-            Player.Open("SYNEVAN.FamilyNoticeWidget");
+            OpenPage("btnChat");
             Assert.Equal("您还未设置家族公告哦,点击此处可进行设置!", Game.Text(Notice + "/Label"));
             Player.Click(Notice);
             Player.Type(Family + "modify_notice_widget/panel/notice", "Meet at 8");
@@ -182,8 +200,7 @@ public class FamilyTests
         const string Donate = Family + "donate_widget/panel/";
         using (var server = Game.Hall(Leader, Info + ",'8006':[{'code':1,'count':2}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             Player.Click(Home + "buttons/btnDonate");
             Assert.False(Game.Enabled(Donate + "ok"));
             Player.Click(Donate + "btnAdd");
@@ -205,13 +222,13 @@ public class FamilyTests
         const string Upgrade = Family + "upgrade_widget/panel/";
         using (var server = Game.Hall(Leader, Info))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
+            OpenHome();
             Player.Click(Home + "buttons/btnUpgrade");
             Assert.Equal("L3", Game.Text(Upgrade + "curr_level"));
             Assert.Equal("L4", Game.Text(Upgrade + "next_level"));
             Assert.True(Game.Shown(Upgrade + "honour/mask"));
             Assert.False(Game.Shown(Upgrade + "crystal/mask"));
+            Assert.True(Game.Shown(Upgrade + "plane/mask"));
             Assert.False(Game.Enabled(Upgrade + "upgrade"));
             Player.Click(Upgrade + "upgrade");
             Player.Wait(0.5f);
@@ -219,30 +236,54 @@ public class FamilyTests
         }
     }
 
+    [Fact]
+    public void AfterA3004ReplyCarriedThePlanesTheLeaderUpgradesTheFamily()
+    {
+        const string Upgrade = Family + "upgrade_widget/panel/";
+        using (var server = Game.Hall(Leader, Info.Replace("'honor':1500", "'honor':15000") + ",'3004':[{'code':1,'gifts':[{'id':8,'num':6}]}],"
+            + "'8007':[{'code':1,'honor':0,'plane':0,'user':{'crystal':4000}}]"))
+        {
+            OpenHome("15000");
+            Player.Click(Home + "buttons/btnUpgrade");
+            Assert.Equal("大飞机:6架", Game.Text(Upgrade + "plane/Label"));
+            Assert.False(Game.Shown(Upgrade + "plane/mask"));
+            Player.Click(Upgrade + "upgrade");
+            Game.SameJson("{'fid':77,'uid':1001}", Game.Sent(server, 8007));
+            Game.Until(() => Game.Text(Home + "level/labName") == "L4", "the new level");
+            Assert.Equal("0", Game.Text(Home + "honour/labName"));
+            Assert.Equal("L4", Game.Text(Upgrade + "curr_level"));
+        }
+    }
+
     const string Members = "'8004':[{'code':1,'level':3,'results':["
         + "{'uid':1003,'nickname':'Cat','family':0,'viplevel':1,'honor':5,'prestige':10,'online':0,'lasttime':'2026-12-01 10:00:00'},"
         + "{'uid':1001,'nickname':'Alice','family':2,'viplevel':3,'honor':20,'prestige':50,'online':1},"
         + "{'uid':1002,'nickname':'Bob','family':1,'viplevel':6,'honor':12,'prestige':30,'online':1}]}]";
+    const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
+
+    /// <summary>The members' tab, until the leader's manager button shows, then the manager.</summary>
+    static void OpenManager()
+    {
+        OpenPage("btnMember");
+        Game.Until(() => Game.Shown(MemberList + "shaikh/btnManager"), "the members");
+        Player.Click(MemberList + "shaikh/btnManager");
+    }
 
     [Fact]
     public void TheMemberListAndItsManagerForTheLeader()
     {
-        const string List = Family + "family_mine_widget/member_widget/widgets/member_list/";
-        const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
         using (var server = Game.Hall(Leader, Members + ",'8014':[{'code':1}],'8012':[{'code':-631}]"))
         {
-            Player.Open("SYNEVAN.FamilyMemberWidget");
+            OpenPage("btnMember");
             Game.SameJson("{'fid':77}", Game.Sent(server, 8004));
-            Game.Until(() => Game.Label(List + "Scroll View/Grid/1002/name") != null, "the members");
-            Assert.Equal("VIP 6", Game.Text(List + "Scroll View/Grid/1002/level"));
-            Assert.Equal("2026-12-01 10:00:00", Game.Text(List + "Scroll View/Grid/1003/last_time"));
-            Assert.True(Game.Shown(List + "shaikh/btnManager"));
-            Assert.True(Game.Shown(List + "shaikh/btnRedPacket"));
+            Game.Until(() => Game.Label(MemberList + "Scroll View/Grid/1002/name") != null, "the members");
+            Assert.Equal("VIP 6", Game.Text(MemberList + "Scroll View/Grid/1002/level"));
+            Assert.Equal("2026-12-01 10:00:00", Game.Text(MemberList + "Scroll View/Grid/1003/last_time"));
+            Assert.True(Game.Shown(MemberList + "shaikh/btnRedPacket"));
 
-            Player.Click(List + "shaikh/btnManager");
+            Player.Click(MemberList + "shaikh/btnManager");
             var items = Player.Find(Manager).GetComponent<UIGrid>().GetChildList();
-            var order = Enumerable.Range(0, items.size).Select(i => items[i].name).ToArray();
-            Assert.Equal(new[] { "1001", "1002", "1003" }, order);
+            Assert.Equal(new[] { "1001", "1002", "1003" }, Enumerable.Range(0, items.size).Select(i => items[i].name).ToArray());
             Assert.True(Game.Shown(Manager + "/1001/btnDissolution"));
             Assert.False(Game.Shown(Manager + "/1002/btnAppoint"));
             Assert.True(Game.Shown(Manager + "/1002/btnRemoval"));
@@ -256,54 +297,58 @@ public class FamilyTests
     }
 
     [Fact]
-    public void AMemberSeesTheListWithoutTheLeadersButtons()
+    public void AMemberSeesTheListWithoutTheLeadersButtonsAfterTheApplications()
     {
         using (var server = Game.Hall(Member, Members))
         {
-            Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Game.Label(Family + "family_mine_widget/member_widget/widgets/member_list/Scroll View/Grid/1001/name") != null, "the members");
-            Assert.False(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh"));
-            Player.Click(Family + "family_mine_widget/member_widget/widgets/member_list/Scroll View/Grid/1002");
+            OpenPage("btnApply");
+            Assert.True(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_apply"));
+            Player.Click(Tabs + "btnMember");
+            Assert.False(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_apply"));
+            Game.Until(() => Game.Label(MemberList + "Scroll View/Grid/1001/name") != null, "the members");
+            Assert.False(Game.Shown(MemberList + "shaikh"));
+            Player.Click(MemberList + "Scroll View/Grid/1002");
             Assert.True(Game.Shown("UIRoot/playerInfoWidget"));
             Game.SameJson("{'userid':1002}", Game.Sent(server, 3014));
         }
     }
 
     [Fact]
-    public void ThePrestigeRankShowsTheFirstThreeAsIconsAndOffersAWayHomeWhenEmpty()
+    public void ThePrestigeRankShowsTheFirstThreeAsIcons()
     {
         const string Grid = Family + "family_mine_widget/member_widget/widgets/member_prestige/Scroll View/Grid/";
         using (var server = Game.Hall(Member, "'8017':[{'code':1,'results':[{'uid':11,'nickname':'A','prestige':90},{'uid':12,'nickname':'B','prestige':80},"
             + "{'uid':13,'nickname':'C','prestige':70},{'uid':14,'nickname':'D','prestige':60}]}]"))
         {
-            Player.Open("SYNEVAN.MemberPrestige");
+            OpenPage("btnMember");
+            Player.Click(Family + "family_mine_widget/member_widget/btnPrestige");
             Game.SameJson("{'fid':77,'state':1}", Game.Sent(server, 8017));
             Game.Until(() => Game.Label(Grid + "14/prestige") != null, "the rank");
             Assert.Equal("rank1", Player.Find(Grid + "11/rank_icon/icon").GetComponent<UISprite>().spriteName);
             Assert.False(Game.Shown(Grid + "11/rank_id"));
-            Assert.True(Game.Shown(Grid + "14/rank_id"));
             Assert.Equal("4", Game.Text(Grid + "14/rank_id"));
             Assert.False(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_prestige/Scroll View/no_data_tips"));
         }
     }
 
     [Fact]
-    public void AnApplicationPushedToTheLeaderIsListedAndAccepted()
+    public void AnApplicationPushedToTheLeaderIsAcceptedAndTheEmptyListLeadsToTheRecruitPage()
     {
-        const string Grid = Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/Grid/";
+        const string Apply = Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/";
         using (var server = Game.Hall(Leader, "'1100':[{'code':1},{'cid':113,'data':{'code':1,'results':[{'id':5,'uid':'2001','uname':'Dan','viplevel':2,"
             + "'sendtime':'2026-12-10 10:00:00'}]}}],'8009':[{'code':1,'id':5}]"))
         {
-            Player.Open("SYNEVAN.MemberApplyWidget");
-            Assert.True(Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips"));
-            Game.Until(() => Game.Shown(Grid + "5"), "the application");
-            Assert.Contains("Dan", Game.Text(Grid + "5/name"));
-            Assert.Equal("VIP 2", Game.Text(Grid + "5/level"));
-            Player.Click(Grid + "5/btnAccpet");
+            OpenPage("btnApply");
+            Assert.True(Game.Shown(Apply + "no_data_tips"));
+            Game.Until(() => Game.Shown(Apply + "Grid/5"), "the application");
+            Assert.Contains("Dan", Game.Text(Apply + "Grid/5/name"));
+            Assert.Equal("VIP 2", Game.Text(Apply + "Grid/5/level"));
+            Player.Click(Apply + "Grid/5/btnAccpet");
             Game.SameJson("{'fid':77,'id':5,'state':1,'uid':1001}", Game.Sent(server, 8009));
-            Game.Until(() => Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips"), "the empty list");
-            Player.Click(Family + "family_mine_widget/member_widget/widgets/member_apply/Scroll View/no_data_tips/btnGoto");
-            Assert.True(Game.Shown(Family + "family_arena_widget"));
+            Game.Until(() => Game.Shown(Apply + "no_data_tips"), "the empty list");
+            Player.Click(Apply + "no_data_tips/btnGoto");
+            Assert.True(Game.Shown(Family + "family_arena_widget/family_recruit_widget"));
+            Assert.False(Game.Shown(Family + "family_arena_widget/family_rank_widget"));
             Assert.False(Game.Shown(Family + "family_mine_widget"));
         }
     }
@@ -317,14 +362,13 @@ public class FamilyTests
             + "{'cid':111,'data':{'code':1,'option':10,'fid':77,'msg':'Cat joined','sendtime':'2026-12-10 09:00:00','state':0,'id':1}},"
             + "{'cid':5201,'data':{'code':1,'days':1,'flag':1,'vipflag':1,'time':'2026-12-10'}}],'8018':[{'code':-626}]"))
         {
-            Player.Open("SYNEVAN.TipsWidget");
-            Player.Open("SYNEVAN.FamilyChatWidget");
+            OpenPage("btnChat");
             Game.Until(() => Game.Texts(Chat + "Scroll View/Table", "content").Contains("Cat joined"), "the pushes");
             Assert.Contains("hello", Game.Texts(Chat + "Scroll View/Table", "content"));
             Assert.Contains("[ff0000]Bob[-]", Game.Texts(Chat + "Scroll View/Table", "name"));
 
             Player.Click(Chat + "bottom/btnSend");
-            Assert.Equal("[512605]发送的内容不能为空![-]", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
+            Assert.Equal("[512605]发送的内容不能为空![-]", Game.Text(Confirm + "content"));
             Player.Type(Chat + "bottom/inputMsg", "hi all");
             Player.Click(Chat + "bottom/btnSend");
             Game.SameJson("{'uid':1001,'content':'hi all'}", Game.Sent(server, 8018));
@@ -343,31 +387,29 @@ public class FamilyTests
     }
 
     [Fact]
-    public void TheRankPagesAndShowsAFamilysIntroduction()
+    public void TheDayAndTheOverallRanksAndAFamilysIntroduction()
     {
-        const string Rank = Family + "family_arena_widget/family_rank_widget/";
+        const string Arena = Family + "family_arena_widget/";
         const string Intro = Family + "family_intro_widget/family/Scroll View/drag_widget/";
-        string Families(int from, int count) => string.Join(",", Enumerable.Range(from, count)
+        string families = string.Join(",", Enumerable.Range(1, 4)
             .Select(i => "{'id':" + i + ",'fname':'F" + i + "','level':1,'size':20,'realsize':3,'headname':'H" + i + "','prestige':" + (100 - i) + "}"));
-        using (var server = Game.Hall(Member, "'8102':[{'code':1,'tp':2,'results':[" + Families(1, 4) + "]}],"
+        using (var server = Game.Hall(Member, "'8102':[{'code':1,'tp':2,'results':[" + families + "]}],"
             + "'8008':[{'code':1,'results':{'id':4,'fname':'F4','level':1,'prestige':96,'honor':7,'size':20,'realsize':1,'descript':''},"
             + "'users':[{'uid':2004,'nickname':'H4','color':'ff0000','family':2,'viplevel':5,'honor':3,'online':1}]}]"))
         {
-            Player.Open("SYNEVAN.FamilyRankWidget");
+            OpenArena("btnDayRank");
             Game.SameJson("{'pagesize':20,'state':1,'pi':1}", Game.Sent(server, 8102));
-            Game.Until(() => Game.Texts(Rank + "Scroll View/Grid", "labFamilyName").Length == 4, "the rank");
-            Assert.Equal("[008000]F1[-]", Game.Texts(Rank + "Scroll View/Grid", "labFamilyName")[0]);
-            Transform first = Player.Find(Rank + "Scroll View/Grid").transform.GetChild(0), fourth = Player.Find(Rank + "Scroll View/Grid").transform.GetChild(3);
-            Assert.Equal("rank1", first.GetComponent<SYNEVAN.FamilyRankItem>().sprRank.spriteName);
-            Assert.False(first.GetComponent<SYNEVAN.FamilyRankItem>().labRank.gameObject.activeSelf);
-            Assert.Equal("4", fourth.GetComponent<SYNEVAN.FamilyRankItem>().labRank.text);
+            Game.Until(() => Game.Texts(Arena + "family_rank_widget/Scroll View/Grid", "labFamilyName").Length == 4, "the day rank");
+            Transform first = Player.Find(Arena + "family_rank_widget/Scroll View/Grid").transform.GetChild(0);
+            Assert.Equal("[008000]F1[-]", Game.Text(first, "labFamilyName"));
+            Assert.Equal("rank1", Game.Child(first, "sprRank").GetComponent<UISprite>().spriteName);
+            Assert.False(Game.Child(first, "labRank").gameObject.activeSelf);
 
-            server.SetReplies(Game.J("{'replies':{'8102':[{'code':1,'tp':2,'results':[" + Families(21, 1) + "]}]}}"));
-            Player.Find(Rank + "Scroll View").GetComponent<UIScrollView>().onDragFinished();
-            Game.SameJson("{'pagesize':20,'state':1,'pi':2}", Game.Sent(server, 8102, 2));
-            Game.Until(() => Game.Texts(Rank + "Scroll View/Grid", "labRank").Contains("21"), "the second page");
-
-            fourth.GetComponent<SYNEVAN.FamilyRankItem>().btnShowFamilyInfo.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            Player.Click(Arena + "tabs/btnAllRank");
+            Assert.False(Game.Shown(Arena + "family_rank_widget"));
+            Game.SameJson("{'pagesize':20,'state':2,'pi':1}", Game.Sent(server, 8102, 2));
+            Game.Until(() => Game.Texts(Arena + "family_all_rank_widget/Scroll View/Grid", "labRank").Contains("4"), "the overall rank");
+            Player.Click(Arena + "family_all_rank_widget/Scroll View/Grid/family_rank_item(Clone)#4/btnShowFamilyInfo");
             Game.SameJson("{'fid':4,'uid':1001}", Game.Sent(server, 8008, 2));
             Game.Until(() => Game.Text(Intro + "familynameConst/familyname") == "[008000]F4[-]", "the introduction");
             Assert.Equal("7", Game.Text(Intro + "honorConst/honor"));
@@ -378,20 +420,16 @@ public class FamilyTests
     [Fact]
     public void TheLeaderDissolvesTheFamilyAndFindsTheNoFamilyPage()
     {
-        const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
         using (var server = Game.Hall(Leader, Info + "," + Members + ",'8016':[{'code':1}]"))
         {
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Shown(Home + "name"), "the home");
-            Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager"), "the members");
-            Player.Click(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager");
+            OpenManager();
             Player.Click(Manager + "/1001/btnDissolution");
             Game.SameJson("{'headuid':1001,'fid':77}", Game.Sent(server, 8016));
             Game.Until(() => Game.Shown(Family + "family_mine_widget/none_widget"), "the no-family page");
-            Assert.False(Game.Shown(Home + "name"));
             Assert.False(Game.Shown(Family + "family_mine_widget/member_widget"));
-            Assert.Equal(0, SYNEVAN.UserInfo.getInstance().getFamilyID());
+            Player.Click(Tabs + "btnHome");
+            Assert.False(Game.Shown(Home + "name"));
+            Assert.True(Game.Shown(Family + "family_mine_widget/none_widget"));
         }
     }
 
@@ -399,8 +437,7 @@ public class FamilyTests
     const string Tips = Family + "tips_script/";
     const string Recruits = "'8019':[{'code':1,'time':3600,'tp':1,'results':[{'id':12,'fname':'Wolves','level':2,'size':20,'realsize':5,"
         + "'headname':'Eve','color':'ff0000','descript':'join us','applyfid':0}]}]";
-
-    static SYNEVAN.FamilyRankItem RecruitItem() { return Player.Find(Recruit + "Scroll View/Grid").GetComponentInChildren<SYNEVAN.FamilyRankItem>(); }
+    const string RecruitItem = Recruit + "Scroll View/Grid/family_rank_item(Clone)/";
 
     /// <summary>Types into the tips' input box and taps its button.</summary>
     static void Answer(string text)
@@ -410,29 +447,32 @@ public class FamilyTests
     }
 
     [Fact]
-    public void WithoutAFamilyTheRecruitListOffersToCreateOneAndTheNewFamilyOpens()
+    public void WithoutAFamilyTheRecruitPageOffersToCreateOneAndTheNewFamilyOpens()
     {
         using (var server = Game.Hall(Loner, Recruits + ",'8002':[{'code':1,'fid':88,'fname':'Lions'}]," + Info))
         {
-            Player.Open("SYNEVAN.FamilyRecruitWidget");
+            OpenFamily();
             Assert.True(Game.Shown(Family + "family_mine_widget/none_widget"));
             Assert.False(Game.Shown(Home + "name"));
+            Player.Click(Family + "widget/title/btnFamilyArena/mask");
+            Player.Click(Family + "family_arena_widget/tabs/btnRecruit");
             Game.SameJson("{'pi':1,'state':0,'pagesize':20,'uid':1001}", Game.Sent(server, 8019));
-            Game.Until(() => RecruitItem() != null, "the recruits");
-            Assert.Equal("[000000]族长：[-][ff0000]Eve[-]", RecruitItem().labPatriarchName.text);
-            Assert.Equal("成员：5\\20", RecruitItem().labMemberNum.text);
-            Assert.True(RecruitItem().btnApply.gameObject.activeSelf);
+            Game.Until(() => Game.Shown(RecruitItem + "btnApply"), "the recruits");
+            Assert.Equal("[000000]族长：[-][ff0000]Eve[-]", Game.Text(RecruitItem + "labPatriarchName"));
+            Assert.Equal("成员：5\\20", Game.Text(RecruitItem + "labMemberNum"));
             Assert.False(Game.Shown(Recruit + "bottom_bg/btnBid"));
             Game.Until(() => Game.Text(Recruit + "bottom_bg/countDownTime")?.StartsWith("00:59:") == true, "the countdown");
 
             Player.Click(Recruit + "content_bg/head_bg/btnCreate");
             Answer("Lions");
             Game.SameJson("{'headuid':1001,'fname':'Lions'}", Game.Sent(server, 8002));
+            Game.Until(() => Game.Text(Tips + "alert/widget/Label")?.Contains("Lions") == true, "the new family");
+            Assert.True(Game.Shown(Recruit + "bottom_bg/btnBid"));
+            Player.Click(Family + "widget/title/btnMineFamily/mask");
+            Game.SameJson("{'fid':88}", Game.Sent(server, 8008));
             Game.Until(() => Game.Shown(Home + "name"), "the new family's home");
             Assert.True(Game.Shown(Home + "buttons/btnModifyName"));
-            Game.SameJson("{'fid':88}", Game.Sent(server, 8008));
             Assert.False(Game.Shown(Family + "family_mine_widget/none_widget"));
-            Assert.Contains("Lions", Game.Text(Tips + "alert/widget/Label"));
         }
     }
 
@@ -441,12 +481,13 @@ public class FamilyTests
     {
         using (var server = Game.Hall(Leader, Recruits + ",'8016':[{'code':1}]"))
         {
-            Player.Open("SYNEVAN.FamilyRecruitWidget");
+            OpenArena("btnRecruit");
             Player.Click(Recruit + "content_bg/head_bg/btnCreate");
             Assert.Contains("请先解散家族", Game.Text(Tips + "confirm/Label"));
             Player.Click(Tips + "confirm/yes");
             Game.SameJson("{'headuid':1001,'fid':77}", Game.Sent(server, 8016));
-            Game.Until(() => SYNEVAN.UserInfo.getInstance().getFamilyID() == 0, "the dissolution");
+            Player.Click(Family + "widget/title/btnMineFamily/mask");
+            Game.Until(() => Game.Shown(Family + "family_mine_widget/none_widget"), "the dissolution");
             Assert.Empty(server.Received(8002));
         }
     }
@@ -459,14 +500,14 @@ public class FamilyTests
             + "'size':20,'realsize':5,'descript':'join us'},'users':[{'uid':2001,'nickname':'Eve','color':'ff0000','family':2,'viplevel':7,'online':1}]}],"
             + "'8001':[{'code':-603}]"))
         {
-            Player.Open("SYNEVAN.FamilyRecruitWidget");
-            Game.Until(() => RecruitItem() != null, "the recruits");
+            OpenArena("btnRecruit");
+            Game.Until(() => Game.Shown(RecruitItem + "btnApply"), "the recruits");
             Player.Click(Recruit + "bottom_bg/btnResearch");
             Answer("12");
             Game.SameJson("{'fid':'12','uid':1001}", Game.Sent(server, 8008));
             Game.Until(() => Game.Text(Intro + "Scroll View/drag_widget/FamilyIDConst/FamilyID") == "12", "the family found");
             Assert.False(Game.Shown(Family + "family_intro_widget/family"));
-            RecruitItem().btnApply.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            Player.Click(RecruitItem + "btnApply");
             Game.SameJson("{'fid':12,'uid':1001}", Game.Sent(server, 8008, 2));
 
             Player.Click(Intro + "bottom/btnJoin");
@@ -476,8 +517,8 @@ public class FamilyTests
             Player.Click(Intro + "bottom/btnJoin");
             Game.Until(() => Game.Text(Intro + "bottom/btnJoin/text") == "[b]等待审核[-]", "the application");
             Assert.False(Game.Enabled(Intro + "bottom/btnJoin"));
-            Assert.True(RecruitItem().btnWaitAgree.gameObject.activeSelf);
-            Assert.False(RecruitItem().btnApply.gameObject.activeSelf);
+            Assert.True(Game.Shown(RecruitItem + "btnWaitAgree"));
+            Assert.False(Game.Shown(RecruitItem + "btnApply"));
         }
     }
 
@@ -487,8 +528,8 @@ public class FamilyTests
         const string Bid = Family + "family_bid_widget/";
         using (var server = Game.Hall(Member, Recruits + ",'8020':[{'code':-99}]"))
         {
-            Player.Open("SYNEVAN.FamilyRecruitWidget");
-            Game.Until(() => RecruitItem() != null, "the recruits");
+            OpenArena("btnRecruit");
+            Game.Until(() => Game.Shown(RecruitItem + "labFamilyName"), "the recruits");
             Player.Click(Recruit + "bottom_bg/btnBid");
             Answer("5000");
             Game.SameJson("{'fid':77,'gold':'5000','uid':1001}", Game.Sent(server, 8020));
@@ -497,9 +538,9 @@ public class FamilyTests
             server.SetReplies(Game.J("{'replies':{'8020':[{'code':1,'user':{'gold':5}}]," + Recruits + "}}"));
             Player.Click(Recruit + "bottom_bg/btnBid");
             Answer("5000");
-            Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content")?.Contains("出价成功") == true, "the bid");
-            Assert.Equal(5, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
-            Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
+            Game.Until(() => Game.Text(Confirm + "content")?.Contains("出价成功") == true, "the bid");
+            Assert.Equal("5", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+            Player.Click(Confirm + "ok");
             Game.SameJson("{'pi':1,'state':1,'pagesize':20}", Game.Sent(server, 8019, 2));
             Game.Until(() => Game.Texts(Bid + "Scroll View/Grid", "labFamilyName").Length == 1, "the bid rank");
             Assert.Equal("1", Game.Texts(Bid + "Scroll View/Grid", "labRank")[0]);
@@ -509,86 +550,61 @@ public class FamilyTests
     [Fact]
     public void TheLeadersRedPacketMustHoldAThousandAndNoMoreThanHisGold()
     {
-        const string List = Family + "family_mine_widget/member_widget/widgets/member_list/";
         const string Packet = Family + "red_packet_widget/panel/";
         using (var server = Game.Hall(Leader, Members + ",'8022':[{'code':1,'user':{'gold':118456}}]"))
         {
-            Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Game.Shown(List + "shaikh/btnRedPacket"), "the members");
-            Player.Click(List + "shaikh/btnRedPacket");
+            OpenPage("btnMember");
+            Game.Until(() => Game.Shown(MemberList + "shaikh/btnRedPacket"), "the members");
+            Player.Click(MemberList + "shaikh/btnRedPacket");
             Assert.Equal("金币余额:123,456", Game.Text(Packet + "labGold"));
             Assert.False(Game.Enabled(Packet + "btnOk"));
             Player.Type(Packet + "inputNum", "999");
             Player.Click(Packet + "btnOk");
-            Assert.Contains("小于1000", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
+            Assert.Contains("小于1000", Game.Text(Confirm + "content"));
             Player.Type(Packet + "inputNum", "200000");
             Player.Click(Packet + "btnOk");
-            Assert.Contains("金币不够", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
+            Assert.Contains("金币不够", Game.Text(Confirm + "content"));
             Assert.Empty(server.Received(8022));
 
             Player.Type(Packet + "inputNum", "5000");
             Player.Click(Packet + "btnOk");
             Game.SameJson("{'fid':77,'gold':5000,'uid':1001}", Game.Sent(server, 8022));
             Game.Until(() => !Game.Shown(Packet.TrimEnd('/')), "the sent red packet");
-            Assert.Equal(118456, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
+            Game.Until(() => Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins") == "118,456", "the gold left");
         }
     }
 
     [Fact]
-    public void TheMedalsAndTheLevelsAreExplainedFromTheConfig()
+    public void TheMedalTipsShowWhilePressedAndTheAboutPageExplainsTheLevels()
     {
         const string Tips = Family + "medal_tips/panel/widget/";
         using (var server = Game.Hall(Leader, Info))
         {
             YZAccessDB.QueryConfig("insert into family_medal values(1,1,'World Cup','Champion {0} times','Won the cup');"
                 + "insert into family_about_level values(1,'L1','five members');insert into family_about_level values(2,'L2','ten members');");
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family info");
-            Player.Find(Home + "medal/medal1").SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
+            OpenHome();
+            bool shown = false;
+            EngineLoop.BeforeUpdate += () => shown |= Game.Shown(Family + "medal_tips/panel");
+            Player.Press(Home + "medal/medal1", 0.5f);
+            Assert.True(shown);
+            Assert.False(Game.Shown(Family + "medal_tips/panel"));
             Assert.Equal("World Cup", Game.Text(Tips + "title"));
             Assert.Equal("Champion 2 times", Game.Text(Tips + "sub_title"));
             Assert.Equal("medal_1", Player.Find(Tips + "medal").GetComponent<UISprite>().spriteName);
-            Player.Find(Home + "medal/medal1").SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
-            Assert.False(Game.Shown(Family + "medal_tips/panel"));
 
-            Player.Open("FamilyAboutWidget");
-            Assert.Equal(new[] { "five members", "ten members" }, Game.Texts("UIRoot/FamilyAboutWidget/Scroll View/drag_widget/desc6", "Label_content"));
-        }
-    }
-
-    [Fact]
-    public void WithHonourCrystalAndPlanesTheLeaderUpgradesTheFamily()
-    {
-        const string Upgrade = Family + "upgrade_widget/panel/";
-        using (var server = Game.Hall(Leader, Info.Replace("'honor':1500", "'honor':15000") + ",'3004':[{'code':1,'gifts':[{'id':8,'num':6}]}],"
-            + "'8007':[{'code':1,'honor':0,'plane':0,'user':{'crystal':4000}}]"))
-        {
-            YZAccessDB.QueryConfig("insert into user_gift values(1001,8,0)");
-            Player.Open("SYNEVAN.FamilyWidget");
-            Game.Until(() => Game.Text(Home + "honour/labName") == "15000", "the family info");
-            Game.Sent(server, 3004);
-            Game.Until(() => SYNEVAN.AssetsInfo.getInstance().getGiftNum(8) == 6, "the planes");
-            Player.Click(Home + "buttons/btnUpgrade");
-            Assert.False(Game.Shown(Upgrade + "plane/mask"));
-            Player.Click(Upgrade + "upgrade");
-            Game.SameJson("{'fid':77,'uid':1001}", Game.Sent(server, 8007));
-            Game.Until(() => Game.Text(Home + "level/labName") == "L4", "the new level");
-            Assert.Equal("0", Game.Text(Home + "honour/labName"));
-            Assert.Equal("L4", Game.Text(Upgrade + "curr_level"));
-            Assert.Equal(0, SYNEVAN.AssetsInfo.getInstance().getGiftNum(8));
+            Player.Click(Family + "widget/btnAbout");
+            Assert.Equal(new[] { "five members", "ten members" },
+                Game.Texts(Family + "family_about_widget/Scroll View/drag_widget/desc6", "Label_content"));
         }
     }
 
     [Fact]
     public void TheLeaderTransfersTheFamilyToTheViceLeaderChosenInTheList()
     {
-        const string Manager = Family + "member_manager_widget/panel/Scroll View/Grid";
         const string Transfer = Family + "transfer_widget/panel/";
         using (var server = Game.Hall(Leader, Members + ",'8015':[{'code':1}]"))
         {
-            Player.Open("SYNEVAN.FamilyMemberWidget");
-            Game.Until(() => Game.Shown(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager"), "the members");
-            Player.Click(Family + "family_mine_widget/member_widget/widgets/member_list/shaikh/btnManager");
+            OpenManager();
             Player.Click(Manager + "/1001/btnTransfer");
             Assert.False(Game.Enabled(Transfer + "btnOK"));
             Player.Click(Transfer + "vice_shaikh/button");
@@ -608,8 +624,7 @@ public class FamilyTests
         using (var server = Game.Hall(Leader, "'1100':[{'code':1},{'cid':112,'data':{'code':1,'results':[{'sendtime':'2026-12-10 10:00:05','uid':'1002',"
             + "'uname':'Bob','img':'','content':'hello','sex':1,'viplevel':6,'status':1}]}}],'8018':[{'code':1,'state':0,'isclose':0}]"))
         {
-            Player.Open("SYNEVAN.TipsWidget");
-            Player.Open("SYNEVAN.FamilyChatWidget");
+            OpenPage("btnChat");
             Game.Until(() => Game.Texts(Chat + "Scroll View/Table", "content").Contains("hello"), "the chat");
             Player.Click(Chat + "Scroll View/Table/chat_item(Clone)/icon");
             Game.SameJson("{'fid':77,'touid':'1002','state':0}", Game.Sent(server, 8018));

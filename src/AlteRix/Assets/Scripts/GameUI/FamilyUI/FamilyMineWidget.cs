@@ -4,7 +4,7 @@ using UnityEngine;
 namespace SYNEVAN
 {
     /// <summary>
-    /// 我的家族: 没有家族时显示 FamilyNoneWidget, 有家族时在家族主页、家族成员、家族聊天之间切换(显示时没有一页在显示则显示上次的一页).
+    /// 我的家族: 没有家族时显示 FamilyNoneWidget, 有家族时在家族主页、家族成员、家族聊天之间切换(显示时按所属家族显示上次的一页).
     /// 家族命令与竞技场同走 FamilyArenaWidget 按命令号的分发
     /// </summary>
     public class FamilyMineWidget : MonoBehaviour
@@ -67,10 +67,7 @@ namespace SYNEVAN
         void OnEnable()
         {
             UserInfo.addEventListener(UserInfoEvent.kFamilyIDChange, familyIDChange);
-            if (!isWidgetActive(noneWidget) && !isWidgetActive(homeWidget) && !isWidgetActive(memberWidget) && !isWidgetActive(chatWidget))
-            {
-                switchToWidget(m_nIndex);
-            }
+            switchToWidget(m_nIndex);
         }
 
         void OnDisable()
@@ -96,6 +93,10 @@ namespace SYNEVAN
             m_nIndex = nIndex;
             gameObject.SetActive(true);
             switchToWidget(nIndex);
+            if (memberWidget != null && memberWidget.gameObject.activeInHierarchy)
+            {
+                memberWidget.setApplyState(false);
+            }
         }
 
         /// <summary>
@@ -118,11 +119,6 @@ namespace SYNEVAN
             setWidgetActive(homeWidget, bFamily && nIndex == 0);
             setWidgetActive(memberWidget, bFamily && nIndex == 1);
             setWidgetActive(chatWidget, bFamily && nIndex == 2);
-        }
-
-        private bool isWidgetActive(MonoBehaviour widget)
-        {
-            return widget != null && widget.gameObject.activeSelf;
         }
 
         private void setWidgetActive(MonoBehaviour widget, bool bActive)
