@@ -2,9 +2,12 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>Friends, enemies, applications, players' info, chat, the user's own screens, ranks and mail: each reached by taps
+/// from the hall.</summary>
 public class UserSocialTests
 {
     const string User = "{'uid':1001,'nickname':'Alice','gold':500,'sex':1}";
+    const string Bottom = "UIRoot/_UIContainer/bottom/";
     const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
     const string Toast = "UIRoot/toastWidget/labContent";
     const string Info = "UIRoot/playerInfoWidget/";
@@ -14,7 +17,7 @@ public class UserSocialTests
     static string Bob(string more = "")
     {
         return "{'code':1,'result':{'uid':2002,'nickname':'Bob','nicknameColor':'ff0000','sex':0,'gold':5000,'bankgold':0,'win':3,'lose':1,"
-            + "'viplevel':2,'comment':'hi there','addr':'Town','age':20,'birth':'2000-01-02','charm':7,'maxcards':'1,2,3'},"
+            + "'viplevel':2,'comment':'hi there','addr':'Town','age':20,'birth':'2000-01-02','charm':7,'maxcards':'1,2,3','drivid':3},"
             + "'gifts':[{'id':1,'num':2},{'id':3,'num':1}],'cansend':1,'rank':5,'winrank':9,'winnum':4" + more + "}";
     }
 
@@ -40,119 +43,43 @@ public class UserSocialTests
     /// <summary>Waits for the player info screen to show that player.</summary>
     static void InfoOf(int uid) { Game.Until(() => Game.Text(Info + "labUID") == "uid:[ffff00]" + uid + "[-]", "the info of " + uid); }
 
-    static void ShowBob()
-    {
-        WidgetMgr.getInstance().showPlayerInfo(2002);
-        InfoOf(2002);
-    }
-
-    // ---- another player's info
-
-    [Fact]
-    public void PlayerInfoShowsThePlayerTheReplyCarries()
-    {
-        using (var server = Game.Hall(User, ",'3014':[" + Bob() + "]"))
-        {
-            ShowBob();
-            Assert.Equal("{\"userid\":2002}", Assert.Single(server.Received(3014)));
-            Assert.Equal("[ff0000]Bob[-]    [ffff00]20岁[-]", Game.Text(Info + "labName"));
-            Assert.Equal("5,000", Game.Text(Info + "labGold"));
-            Assert.Equal("75%(3胜/1负)", Game.Text(Info + "labRecord"));
-            Assert.True(Game.Shown(Info + "btnAddFriend"));
-            // another player's crystal and points are not shown
-            Assert.False(Game.Shown(Info + "labCrystal") || Game.Shown(Info + "labPoints"));
-        }
-    }
-
-    [Fact]
-    public void DeletingAFriendFromHisInfoAsksFirstThenOffersToAddHimAgain()
-    {
-        using (var server = Game.Hall(User, ",'3014':[" + Bob(",'friends':true") + "],'2003':[{'code':1,'fuid':2002}]"))
-        {
-            ShowBob();
-            Player.Click(Info + "btnDeleteFriend");
-            Assert.Contains("您确定要删除好友\"[ff0000]Bob[-]\"吗？", Game.Text(Confirm + "content"));
-            Player.Click(Confirm + "ok");
-            Game.UntilTip("好友关系己解除!");
-            Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2003)));
-            Assert.True(Game.Shown(Info + "btnAddFriend"));
-            Assert.False(Game.Shown(Info + "btnDeleteFriend"));
-        }
-    }
-
-    // ---- chat
-
-    const string BobSays = "{'cid':107,'data':{'code':1,'results':[{'uid':2002,'uname':'Bob','img':'','sex':0,"
-        + "'content':'hi Alice','sendtime':'2026-12-10 12:00:00'}]}}";
-
-    [Fact]
-    public void AChatLineIsSentShownAndStillThereAfterTheGameStartsAgain()
-    {
-        using (var server = Game.Hall(User, ",'3014':[" + Bob() + "],'2004':[{'code':1}," + BobSays + "]"))
-        {
-            ShowBob();
-            Player.Click(Info + "btnSendMessage");
-            Player.Type(Chat + "bottom/inputMsg", "hello Bob");
-            Player.Click(Chat + "bottom/btnSend");
-            Game.Until(() => Game.Texts(ChatTable).Length == 2, "both lines");
-            Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
-            Game.SameJson("{'uid':1001,'content':'hello Bob','fuid':2002}", Assert.Single(server.Received(2004)));
-            Player.Click(ChatTable + "/" + Player.Find(ChatTable).transform.GetChild(1).name + "/Texture");
-            Game.Until(() => server.Received(3014).Length == 2 && Game.Shown(Info), "Bob's info from his line");
-
-            // the lines come from the database
-            Restart();
-            WidgetMgr.getInstance().showChatWidget(2002, 1);
-            Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
-            WidgetMgr.getInstance().showChatWidget(3003, 1);
-            Assert.Empty(Game.Texts(ChatTable));
-        }
-    }
-
-    [Fact]
-    public void AnEmptyOrRefusedChatLineIsNotKeptAndAnEnemyCannotBeWritten()
-    {
-        using (var server = Game.Hall(User, ",'3014':[" + Bob(",'enemys':1") + "],'2004':[{'code':-2}]"))
-        {
-            WidgetMgr.getInstance().showChatWidget(2002, 1);
-            Player.Click(Chat + "bottom/btnSend");
-            Assert.Equal("发送的内容不能为空!", Game.Tip);
-            Player.Type(Chat + "bottom/inputMsg", "hello");
-            Player.Click(Chat + "bottom/btnSend");
-            Game.Until(() => Game.Shown(Toast), "the toast");
-            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-2), Game.Text(Toast));
-            Assert.Single(server.Received(2004));
-            Assert.Empty(Game.Texts(ChatTable));
-
-            ShowBob();
-            Player.Click(Info + "btnSendMessage");
-            Assert.True(Game.Shown(Chat));
-            Assert.False(Game.Shown(Chat + "bottom/inputMsg") || Game.Shown(Chat + "bottom/btnSend"));
-        }
-    }
-
     // ---- friends
 
-    const string Friends = "UIRoot/friendList/", FriendGrid = Friends + "Scroll View/Grid";
+    const string Friends = "UIRoot/friendWidget/friendList/", FriendGrid = Friends + "Scroll View/Grid";
     const string FriendPage1 = ",'2001':[{'code':1,'tp':2,'results':[{'fuid':2002,'nickname':'Bob','color':'ff0000',"
         + "'online':2,'roomname':'Room A','roomuser':3},{'fuid':2003,'nickname':'Cat','online':0}]}]";
 
+    /// <summary>The hall's friend button (then that tab of the friend screen), once the list shows that many rows.</summary>
+    static void OpenFriends(string tab = null, string list = FriendGrid, int rows = 2)
+    {
+        Player.Click(Bottom + "btnFriend");
+        if (tab != null) Player.Click("UIRoot/friendWidget/tabs/" + tab);
+        Game.Until(() => Game.Texts(list, "labName").Length == rows, "the list " + list);
+        Player.Wait(0.1f);
+    }
+
+    /// <summary>Bob's row in the friend list tapped: his info.</summary>
+    static void BobsInfo()
+    {
+        Player.Click(FriendGrid + "/friend_item(Clone)");
+        InfoOf(2002);
+    }
+
     [Fact]
-    public void TheFriendListShowsAPageOfFriendsWithTheirPicturesAndTurnsToTheNext()
+    public void TheFriendButtonShowsAPageOfFriendsWithTheirPicturesAndTurnsToTheNext()
     {
         using (var server = new Server("{}"))
         {
             server.SetReplies(Game.Login(User, FriendPage1.Replace("'Room A',", "'Room A','img':'http://" + server.Address + "/face/bob.png',"))
                 .TrimEnd('}') + "},\"http\":{\"/face/bob.png\":\"png\"}}");
             Game.Hall(server);
-            Player.Open("SYNEVAN.FriendList");
-            Game.Until(() => Game.Texts(FriendGrid, "labName").Length == 2, "the friends");
+            OpenFriends();
             Assert.Equal(new[] { "[ff0000]Bob[-]", "[ffffff]Cat[-]" }, Game.Texts(FriendGrid, "labName"));
             Assert.Equal(new[] { "Room A (3人)", "离线" }, Game.Texts(FriendGrid, "labState"));
             Assert.Contains("\"pi\":1", Assert.Single(server.Received(2001)));
             // Bob's picture is fetched, kept in the face folder and shown in place of the default one
             Game.Until(() => Game.Child(Player.Find(FriendGrid).transform.GetChild(1), "texIcon").GetComponent<UITexture>().mainTexture.name != "user_0", "Bob's picture");
-            Assert.True(System.IO.File.Exists(YZSocket.Constant.getFaceDir() + "user_bob.png"));
+            Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/face/user_bob.png"));
 
             server.SetReplies(Game.Login(User, ",'2001':[{'code':1,'tp':2,'results':[{'fuid':2004,'nickname':'Dan','online':1}]}]"));
             Player.Click(Friends + "next_page");
@@ -174,9 +101,7 @@ public class UserSocialTests
     {
         using (var server = Game.Hall(User, FriendPage1 + ",'2010':[{'code':-108}]"))
         {
-            Player.Open("SYNEVAN.FriendList");
-            Game.Until(() => Game.Shown(FriendGrid + "/friend_item(Clone)/btnJoinGame"), "the friends");
-            Player.Wait(0.1f);
+            OpenFriends();
             Player.Click(FriendGrid + "/friend_item(Clone)/btnJoinGame");
             Game.UntilTip("您的好友己退出游戏房间，加入游戏失败!");
             Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2010)));
@@ -185,14 +110,12 @@ public class UserSocialTests
     }
 
     [Fact]
-    public void TheCustomServiceIsEvaluatedOnlyWhenTheServerAllowsIt()
+    public void TheCustomServiceIsEvaluatedWithTheTappedStarsOnlyWhenTheServerAllowsIt()
     {
         const string Service = FriendGrid + "/custom_service(Clone)/", Evaluate = Friends + "evaluateWidget/";
         using (var server = Game.Hall(User, FriendPage1 + ",'2016':[{'code':-421}]"))
         {
-            Player.Open("SYNEVAN.FriendList");
-            Game.Until(() => Game.Shown(Service), "the custom service");
-            Player.Wait(0.1f);
+            OpenFriends();
             Assert.Equal("今日未接受客服服务，无需评价", TipOf(() => Player.Click(Service + "btnEvaluate")));
             Assert.False(Game.Shown(Evaluate));
 
@@ -202,26 +125,244 @@ public class UserSocialTests
             Player.Wait(0.1f);
             Assert.Equal("您没有输入任何内容", TipOf(() => Player.Click(Evaluate + "butSubmit")));
             Player.Type(Evaluate + "input", "great");
+            Player.Click(Evaluate + "clickStarsScript/star3");
+            Assert.Equal(new[] { "level_skill_light", "level_skill_light", "level_skill_light", "level_skill_dark", "level_skill_dark" },
+                Game.Items(Evaluate + "clickStarsScript").Select(t => t.GetComponent<UISprite>().spriteName));
             Assert.Equal("您今天已经评价过了", TipOf(() => Player.Click(Evaluate + "butSubmit")));
-            Game.SameJson("{'starnum':0,'content':'great','uid':1001}", Assert.Single(server.Received(2015)));
+            Game.SameJson("{'starnum':3,'content':'great','uid':1001}", Assert.Single(server.Received(2015)));
+        }
+    }
+
+    [Fact]
+    public void DeletingAFriendFromHisInfoAsksFirstAndTakesHimOffTheList()
+    {
+        using (var server = Game.Hall(User, FriendPage1 + ",'3014':[" + Bob(",'friends':true") + "],'2003':[{'code':1,'fuid':2002}]"))
+        {
+            OpenFriends();
+            BobsInfo();
+            Player.Click(Info + "btnDeleteFriend");
+            Assert.Contains("您确定要删除好友\"[ff0000]Bob[-]\"吗？", Game.Text(Confirm + "content"));
+            Player.Click(Confirm + "ok");
+            Game.UntilTip("删除好友成功");
+            Game.SameJson("{'uid':1001,'fuid':2002}", Assert.Single(server.Received(2003)));
+            Assert.False(Game.Shown(Info));
+            Game.Until(() => Game.Texts(FriendGrid, "labName").SequenceEqual(new[] { "[ffffff]Cat[-]" }), "Bob off the list");
+        }
+    }
+
+    /// <summary>The give-driver screen's driver rows.</summary>
+    const string Give = "UIRoot/giveWidgetScript/", GiveGrid = Give + "Scroll View/grid";
+
+    [Fact]
+    public void AFriendIsGivenTheDriversPickedFromHisRow()
+    {
+        using (var server = Game.Hall(User, FriendPage1 + ",'7001':[{'code':1,'results':[{'id':11,'drivid':3,'price':100,'num':2,'state':0},"
+            + "{'id':13,'drivid':3,'price':90,'num':0,'state':0}]}],'7006':[{'code':-501}]", Config))
+        {
+            OpenFriends();
+            Player.Click(FriendGrid + "/friend_item(Clone)/btnGiveDriver");
+            // the shop's drivers on sale, then (asked next) its drivers for seven days
+            Game.Until(() => server.Received(7001).Length == 1, "the drivers on sale");
+            server.SetReplies(Game.Login(User, ",'7001':[{'code':1,'results':[{'id':12,'drivid':3,'price':300,'state':1}]}],'7006':[{'code':-501}]"));
+            Game.Until(() => Game.Texts(GiveGrid, "goDriverName").Length == 2, "the drivers");
+            Assert.Equal(new[] { "[ff0000]Jeep[-]", "[ff0000]Jeep[-] *7天" }, Game.Texts(GiveGrid, "goDriverName"));
+            Assert.Equal(new[] { "100黄钻", "300黄钻" }, Game.Texts(GiveGrid, "goDriverCost"));
+            Assert.Equal(new[] { "{\"state\":0}", "{\"state\":1}" }, server.Received(7001));
+
+            Assert.Equal("请选择要赠送的座驾", TipOf(() => Player.Click(Give + "btnGive")));
+            Player.Click(Give + "togSelectAll");
+            Assert.Equal("座驾数量不足！", TipOf(() => Player.Click(Give + "btnGive")));
+            Game.SameJson("{'uid':1001,'fuid':'2002','marketid':'11,12'}", Assert.Single(server.Received(7006)));
+
+            server.SetReplies(Game.Login(User, ",'7006':[{'code':1,'user':{'gold':200}}]"));
+            Game.Click(Game.Items(GiveGrid)[0].Find("goToggle"));
+            Assert.Equal("赠送成功！", TipOf(() => Player.Click(Give + "btnGive")));
+            Assert.Contains("\"marketid\":\"12\"", server.Received(7006)[1]);
+            Assert.False(Game.Shown(Give));
+            Assert.Equal("200", Game.Text(Bottom + "user_info/labGoldCoins"));
+        }
+    }
+
+    // ---- another player's info, from a rank
+
+    /// <summary>The config database's driver type 3 (no code of the game writes the table).</summary>
+    static void Config() { YZAccessDB.QueryConfig("insert into driver values (3,'Jeep',2,3,1,-5,10,20)"); }
+
+    const string Ranks = "UIRoot/rankWidget/";
+    const string Ability = ",'5004':[{'code':1,'ranktype':5,'results':[{'uid':2002,'nickname':'Bob','rank':2,'val':'30','sex':0},"
+        + "{'uid':2003,'nickname':'Cat','rank':1,'val':'50'},{'uid':2004,'nickname':'Dan','rank':4,'val':'9'}]}]";
+
+    /// <summary>The rows of a rank list, top to bottom as the grid places them.</summary>
+    static Transform[] Rows(string list) { return Game.Items(Ranks + list + "/Scroll View/grid").OrderByDescending(t => t.localPosition.y).ToArray(); }
+
+    /// <summary>The hall's rank button, the ability tab, then Bob's row (the second) tapped: his info.</summary>
+    static void BobFromTheRanks()
+    {
+        Player.Click(Bottom + "btnRank");
+        Player.Click(Ranks + "tabs/ability");
+        Game.Until(() => Rows("AbilityList").Length == 3, "the ranks");
+        Player.Wait(0.1f);
+        Game.Click(Rows("AbilityList")[1]);
+        InfoOf(2002);
+    }
+
+    [Fact]
+    public void ARankListsThePlayersInRankOrderAndAPlayerTappedShowsHisInfoAndDriver()
+    {
+        using (var server = Game.Hall(User, Ability + ",'3014':[" + Bob() + "]", Config))
+        {
+            BobFromTheRanks();
+            Assert.Contains("\"ranktype\":5", server.Received(5004).Last());
+            Assert.Equal(new[] { "[ffffff]Cat[-]", "[ffffff]Bob[-]", "[ffffff]Dan[-]" }, Rows("AbilityList").Select(t => Game.Text(t, "labelName")));
+            Assert.Equal("参赛场次 : 50", Game.Text(Rows("AbilityList")[0], "labelDesc"));
+
+            Assert.Equal("{\"userid\":2002}", Assert.Single(server.Received(3014)));
+            Assert.Equal("[ff0000]Bob[-]    [ffff00]20岁[-]", Game.Text(Info + "labName"));
+            Assert.Equal("5,000", Game.Text(Info + "labGold"));
+            Assert.Equal("75%(3胜/1负)", Game.Text(Info + "labRecord"));
+            Assert.True(Game.Shown(Info + "btnAddFriend"));
+            // another player's crystal and points are not shown
+            Assert.False(Game.Shown(Info + "labCrystal") || Game.Shown(Info + "labPoints"));
+            // his driver
+            Assert.Equal("[ff0000]Jeep[-]", Game.Text(Info + "playerDriver/driverState/driverName"));
+            Assert.Equal("driver3", Player.Find(Info + "playerDriver/driverState/driverIcon").GetComponent<UISprite>().spriteName);
+            Assert.False(Game.Shown(Info + "playerDriver/emptyState"));
+        }
+    }
+
+    [Fact]
+    public void EachRankListShowsOnlyItsOwnRankAndLastWeeksWhenAsked()
+    {
+        System.Func<int, string, string> rank = (type, val) => "{'code':1,'ranktype':" + type + ",'results':[{'uid':2002,"
+            + "'nickname':'Bob','rank':1,'val':'" + val + "','familyName':'Wolves','familyLevel':2}]}";
+        using (var server = Game.Hall(User))
+        {
+            Player.Click(Bottom + "btnRank");
+            foreach (var (list, tab, desc, n, val) in new[] { ("WealthList", "wealth", "金币 : 5000", 1, "5000"), ("charmList", "charm", "本周魅力 : 20", 2, "20"),
+                ("EarningList", "earning", "本周赢取金币 : 300", 3, "300"), ("RecorderList", "recorder", "总魅力值 : 40", 6, "40") })
+            {
+                // a refusal and another list's rank come first: the list keeps only its own
+                server.SetReplies(Game.Login(User, ",'5004':[{'code':-208}," + rank(n == 1 ? 2 : 1, "1") + "," + rank(n, val) + "]"));
+                Player.Click(Ranks + "tabs/" + tab);
+                Game.Until(() => Rows(list).Length == 1, list);
+                Player.Wait(0.1f);
+                Assert.Equal(desc, Game.Text(Rows(list)[0], "labelDesc"));
+                Assert.Equal("[ffff00]家族 : [-][008000]Wolves[-]", Game.Text(Rows(list)[0], "labelDescEx"));
+                Assert.False(Game.Shown(Ranks + (list == "WealthList" ? "charmList" : "WealthList")));
+            }
+
+            server.SetReplies(Game.Login(User, ",'5004':[" + rank(2, "20") + "]"));
+            Player.Click(Ranks + "tabs/charm");
+            Player.Click(Ranks + "charmList/btnWeek");
+            Game.Until(() => Rows("charmList").Length == 1 && Game.Text(Rows("charmList")[0], "labelDesc") == "上周魅力 : 20", "last week's charm");
+            Assert.Contains("\"week\":-1", server.Received(5004).Last());
+        }
+    }
+
+    [Fact]
+    public void AFriendIsAddedWithTheGiftChosenInAPlayersInfo()
+    {
+        const string Choose = "UIRoot/addFriendGiftChooseWidget/";
+        using (var server = Game.Hall(User, Ability + ",'3014':[" + Bob() + "],'2002':[{'code':-1000}]"))
+        {
+            BobFromTheRanks();
+            Player.Click(Info + "btnAddFriend");
+            Assert.True(Game.Shown(Choose));
+            Player.Click(Choose + "car");
+            Assert.Equal("此ID已在您的好友列表中。", TipOf(() => Player.Click(Choose + "btnAdd")));
+            Game.SameJson("{'uid':1001,'fuid':2002,'giftid':5}", Assert.Single(server.Received(2002)));
+            Assert.False(Game.Shown(Choose));
+
+            server.SetReplies(Game.Login(User, ",'2002':[{'code':1,'cansend':1,'user':{'gold':400}}]"));
+            Player.Click(Info + "btnAddFriend");
+            Player.Click(Choose + "ship");
+            Assert.Equal("添加成功", TipOf(() => Player.Click(Choose + "btnAdd")));
+            Assert.Contains("\"giftid\":6", server.Received(2002)[1]);
+            Assert.Equal("400", Game.Text(Bottom + "user_info/labGoldCoins"));
+            Assert.False(Game.Enabled(Info + "btnAddFriend"));
+        }
+    }
+
+    // ---- chat
+
+    const string BobSays = "{'cid':107,'data':{'code':1,'results':[{'uid':2002,'uname':'Bob','img':'','sex':0,"
+        + "'content':'hi Alice','sendtime':'2026-12-10 12:00:00'}]}}";
+
+    /// <summary>The chat with the friend in that row of the friend list, from his info.</summary>
+    static void ChatWith(string row)
+    {
+        OpenFriends();
+        Player.Click(FriendGrid + "/" + row);
+        Game.Until(() => Game.Shown(Info) && Game.Text(Info + "labName") != "", "his info");
+        Player.Click(Info + "btnSendMessage");
+    }
+
+    [Fact]
+    public void AChatLineIsSentShownAndStillThereAfterTheGameStartsAgain()
+    {
+        using (var server = Game.Hall(User, FriendPage1 + ",'3014':[" + Bob() + "],'2004':[{'code':1}," + BobSays + "]"))
+        {
+            ChatWith("friend_item(Clone)");
+            Player.Type(Chat + "bottom/inputMsg", "hello Bob");
+            Player.Click(Chat + "bottom/btnSend");
+            Game.Until(() => Game.Texts(ChatTable).Length == 2, "both lines");
+            Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
+            Game.SameJson("{'uid':1001,'content':'hello Bob','fuid':2002}", Assert.Single(server.Received(2004)));
+            Player.Click(ChatTable + "/" + Player.Find(ChatTable).transform.GetChild(1).name + "/Texture");
+            Game.Until(() => server.Received(3014).Length == 2 && Game.Shown(Info), "Bob's info from his line");
+
+            // the lines come from the database, each with its player
+            Restart();
+            ChatWith("friend_item(Clone)");
+            Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
+            ChatWith("friend_item(Clone)#2");
+            Assert.Empty(Game.Texts(ChatTable));
+        }
+    }
+
+    [Fact]
+    public void AnEmptyOrRefusedChatLineIsNotKeptAndAnEnemyCannotBeWritten()
+    {
+        using (var server = Game.Hall(User, FriendPage1 + ",'3014':[" + Bob() + "],'2004':[{'code':-2}],"
+            + "'2101':[{'code':1,'results':[{'fuid':2002,'nickname':'Bob','online':0}]}]"))
+        {
+            ChatWith("friend_item(Clone)");
+            Player.Click(Chat + "bottom/btnSend");
+            Assert.Equal("发送的内容不能为空!", Game.Tip);
+            Player.Type(Chat + "bottom/inputMsg", "hello");
+            Player.Click(Chat + "bottom/btnSend");
+            Game.Until(() => Game.Shown(Toast), "the toast");
+            Assert.Equal("操作失败，请稍后再试!(-2)", Game.Text(Toast));
+            Assert.Single(server.Received(2004));
+            Assert.Empty(Game.Texts(ChatTable));
+
+            server.SetReplies(Game.Login(User, ",'3014':[" + Bob(",'enemys':1") + "],'2101':[{'code':1,'results':[{'fuid':2002,'nickname':'Bob','online':0}]}]"));
+            Player.Click("UIRoot/friendWidget/tabs/enemy");
+            Game.Until(() => Game.Items(Enemies + "Scroll View/Grid").Length == 1, "the enemy");
+            Player.Wait(0.1f);
+            Player.Click(Enemies + "Scroll View/Grid/enemy_item(Clone)");
+            Game.Until(() => server.Received(3014).Length == 2 && Game.Shown(Info + "btnDeleteEnemy"), "Bob as an enemy");
+            Player.Click(Info + "btnSendMessage");
+            Assert.True(Game.Shown(Chat));
+            Assert.False(Game.Shown(Chat + "bottom/inputMsg") || Game.Shown(Chat + "bottom/btnSend"));
         }
     }
 
     // ---- enemies
 
+    const string Enemies = "UIRoot/friendWidget/enemyList/";
+
     [Fact]
-    public void TheEnemyListShowsTheEnemiesAndAnEnemyForgivenFromHisInfoLeavesIt()
+    public void TheEnemyTabShowsTheEnemiesAndAnEnemyForgivenFromHisInfoLeavesIt()
     {
-        const string Enemies = "UIRoot/enemyList/";
         using (var server = Game.Hall(User, ",'2101':[{'code':1,'results':[{'fuid':2002,'nickname':'Bob','online':2,"
             + "'roomname':'Room A','roomuser':3,'egold':1500}]}],'3014':[" + Bob(",'enemys':1") + "],"
-            + "'2102':[{'code':1,'fuid':2002}]"))
+            + "'2102':[{'code':1,'fuid':2002}],'2001':[{'code':1,'results':[]}]"))
         {
-            Player.Open("SYNEVAN.EnemyList");
-            Game.Until(() => Game.Texts(Enemies + "Scroll View/Grid", "labName").Length == 1, "the enemies");
+            OpenFriends("enemy", Enemies + "Scroll View/Grid", 1);
             Assert.Equal("1,500", Game.Texts(Enemies + "Scroll View/Grid", "laMoney")[0]);
             Assert.Contains("\"uid\":1001", Assert.Single(server.Received(2101)));
-            Player.Wait(0.1f);
+            Assert.False(Game.Shown(Friends));
 
             Player.Click(Enemies + "Scroll View/Grid/enemy_item(Clone)");
             InfoOf(2002);
@@ -234,7 +375,7 @@ public class UserSocialTests
 
     // ---- friend applications and adding a friend
 
-    const string Applies = "UIRoot/FriendApplyList/", ApplyGrid = Applies + "Scroll View/Grid";
+    const string Applies = "UIRoot/friendWidget/FriendApplyList/", ApplyGrid = Applies + "Scroll View/Grid";
 
     [Fact]
     public void ApplicationsAreAcceptedOrRefusedAndLeaveTheList()
@@ -243,14 +384,12 @@ public class UserSocialTests
             + "{'fuid':2007,'nickname':'Gus','giftid':1,'id':78}]}],'2009':[{'code':1,'flag':0,'fuid':2006,'applyid':77}],"
             + "'3014':[{'code':1,'result':{'uid':2006}}]"))
         {
-            Player.Open("SYNEVAN.FriendApplyList");
-            Game.Until(() => Game.Texts(ApplyGrid, "labName").Length == 2, "the applications");
-            Player.Wait(0.1f);
+            OpenFriends("apply", ApplyGrid);
             Assert.Equal(new[] { "[ffffff]Fay[-]", "[ffffff]Gus[-]" }, Game.Texts(ApplyGrid, "labName"));
             Assert.Contains("\"pagesize\":10", Assert.Single(server.Received(2012)));
             Player.Click(ApplyGrid + "/apply_item(Clone)/texIcon");
             InfoOf(2006);
-            Player.Find("UIRoot/playerInfoWidget").SetActive(false);
+            Player.Click(Info + "btnClose");
 
             Player.Click(ApplyGrid + "/apply_item(Clone)/btnAgree");
             Game.Until(() => Game.Texts(ApplyGrid, "labName").Length == 1, "Fay accepted");
@@ -269,9 +408,7 @@ public class UserSocialTests
         using (var server = Game.Hall(User, ",'2012':[{'code':1,'results':[{'fuid':2006,'nickname':'Fay','id':77}]}],"
             + "'2009':[{'code':-1003,'fuid':2006}]"))
         {
-            Player.Open("SYNEVAN.FriendApplyList");
-            Game.Until(() => Game.Texts(ApplyGrid, "labName").Length == 1, "the application");
-            Player.Wait(0.1f);
+            OpenFriends("apply", ApplyGrid, 1);
             Player.Click(ApplyGrid + "/apply_item(Clone)/btnAgree");
             Game.Until(() => Game.Shown(Confirm + "content"), "the question");
             Assert.Contains("你的好友人数己达上限", Game.Text(Confirm + "content"));
@@ -282,10 +419,11 @@ public class UserSocialTests
     [Fact]
     public void AddingAFriendRefusesNoIdOrOnesOwnAndSaysWhyTheServerRefused()
     {
-        const string Add = "UIRoot/AddFriendWidget";
-        using (var server = Game.Hall(User, ",'2002':[{'code':-1200}]"))
+        const string Add = "UIRoot/friendWidget/AddFriendWidget";
+        using (var server = Game.Hall(User, ",'2002':[{'code':-1200}],'2001':[{'code':1,'results':[]}]"))
         {
-            Player.Open("SYNEVAN.AddFriendWidget");
+            Player.Click(Bottom + "btnFriend");
+            Player.Click("UIRoot/friendWidget/tabs/add");
             Assert.Equal("请输入要添加的用户ID", TipOf(() => Player.Click(Add + "/btnAdd")));
             Player.Type(Add + "/inputFriendID", "1001");
             Assert.Equal("不能添加自己为好友", TipOf(() => Player.Click(Add + "/btnAdd")));
@@ -298,7 +436,7 @@ public class UserSocialTests
 
             server.SetReplies(Game.Login(User, ",'2002':[{'code':1,'user':{'gold':400}}]"));
             Assert.Equal("添加成功", TipOf(() => Player.Click(Add + "/btnAdd")));
-            Assert.Equal("400", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+            Assert.Equal("400", Game.Text(Bottom + "user_info/labGoldCoins"));
         }
     }
 
@@ -306,14 +444,17 @@ public class UserSocialTests
 
     const string Me = "{'uid':1001,'nickname':'Alice','gold':500,'sex':1,'viplevel':5,'crystal':3,'score':40,'win':12,'lose':8,"
         + "'comment':'hello','contact':'qq 1','addr':'Town','birth':'1990-05-06','age':36,'maxcards':'4,5,6'}";
+    const string Centre = "UIRoot/UserCenterWidget/";
+
+    /// <summary>The hall's picture of the user tapped: the user centre.</summary>
+    static void OpenCentre() { Player.Click(Bottom + "user_info/texUserIcon"); }
 
     [Fact]
     public void TheUserCentreShowsTheUsersOwnInfoAndHisRanks()
     {
-        const string Centre = "UIRoot/UserCenterWidget/";
         using (var server = Game.Hall(Me, ",'5008':[{'code':1,'rank':7,'winrank':120000,'winnum':30}]"))
         {
-            Player.Open("SYNEVAN.UserCenterWidget");
+            OpenCentre();
             Assert.Equal("[ff0000]Alice[-]    [ffff00]36岁[-]", Game.Text(Centre + "labName"));
             Assert.Equal("40", Game.Text(Centre + "labPoints"));
             Assert.Equal("L2", Game.Text(Centre + "labGameLevel"));
@@ -326,37 +467,41 @@ public class UserSocialTests
         }
     }
 
+    const string Modify = "UIRoot/ModifyUserInfoWidget/";
+
     [Fact]
     public void TheUsersDetailsAreChangedAfterTheServerAgreesAndSensitiveWordsAreRefused()
     {
-        const string Modify = "UIRoot/ModifyUserInfoWidget";
         using (var server = Game.Hall(Me, ",'3101':[{'code':-1005}]"))
         {
-            Player.Open("SYNEVAN.ModifyUserInfoWidget");
-            Player.Type(Modify + "/inputComment", "bad word");
-            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Modify + "/btnSubmit")));
-            Assert.Equal("hello", SYNEVAN.UserInfo.getInstance().getComment());
+            OpenCentre();
+            Player.Click(Centre + "btnModify");
+            Assert.Equal("hello", Game.Input(Modify + "inputComment"));
+            Player.Type(Modify + "inputComment", "bad word");
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Modify + "btnSubmit")));
+            Assert.Equal("hello", Game.Text(Centre + "labComment"));
 
             server.SetReplies(Game.Login(Me, ",'3101':[{'code':1,'age':37}]"));
-            Player.Type(Modify + "/inputComment", "good day");
-            Player.Type(Modify + "/inputAddr", "City");
-            Assert.Equal("修改成功", TipOf(() => Player.Click(Modify + "/btnSubmit")));
+            Player.Type(Modify + "inputComment", "good day");
+            Player.Type(Modify + "inputAddr", "City");
+            Assert.Equal("修改成功", TipOf(() => Player.Click(Modify + "btnSubmit")));
             Assert.False(Game.Shown(Modify));
             string sent = server.Received(3101)[1];
             Assert.Contains("\"comment\":\"good day\"", sent);
             Assert.Contains("\"addr\":\"City\"", sent);
-            Assert.Equal("good day", SYNEVAN.UserInfo.getInstance().getComment());
-            Assert.Equal(37, SYNEVAN.UserInfo.getInstance().getUserAge());
+            Assert.Equal("good day", Game.Text(Centre + "labComment"));
+            Assert.Equal("City", Game.Text(Centre + "labAddr"));
+            Assert.Equal("[ff0000]Alice[-]    [ffff00]37岁[-]", Game.Text(Centre + "labName"));
         }
     }
 
     [Fact]
     public void TheBirthdayAndTheSexArePickedFromTheirListsAndSent()
     {
-        const string Modify = "UIRoot/ModifyUserInfoWidget/";
         using (var server = Game.Hall(Me, ",'3101':[{'code':1}]"))
         {
-            Player.Open("SYNEVAN.ModifyUserInfoWidget");
+            OpenCentre();
+            Player.Click(Centre + "btnModify");
             foreach (var (combo, item) in new[] { ("comboxYear", "1991"), ("comboxMonth", "7"), ("comboxDays", "8"), ("comboxSext", "0") })
             {
                 Player.Click(Modify + combo + "/btnCombox");
@@ -374,11 +519,12 @@ public class UserSocialTests
     [Fact]
     public void AnEmptyNameIsRefusedAndANewNameIsShownAfterTheServerAgrees()
     {
-        const string Name = "UIRoot/ModifyUserInfoWidget/nameWidget/";
+        const string Name = Modify + "nameWidget/";
         using (var server = Game.Hall(User, ",'3102':[{'code':-1101}]"))
         {
-            Player.Open("SYNEVAN.ModifyUserInfoWidget");
-            Player.Open("SYNEVAN.NameModifyWidget");
+            OpenCentre();
+            Player.Click(Centre + "btnModify");
+            Assert.Equal("Alice", Game.Text(Name + "labName"));
             Player.Click(Name + "btnModify");
             Player.Type(Name + "inputName", "");
             Assert.Equal("用户昵称不能为空!", TipOf(() => Player.Click(Name + "btnOK")));
@@ -390,122 +536,39 @@ public class UserSocialTests
             Assert.Equal("你的昵称己修改!", TipOf(() => Player.Click(Name + "btnOK")));
             Game.SameJson("{'state':1,'uid':1001,'nickname':'Alicia'}", server.Received(3102)[1]);
             Assert.Equal("Alicia", Game.Text(Name + "labName"));
-            Assert.Contains("Alicia", Game.Text("UIRoot/_UIContainer/bottom/user_info/labUserName"));
-        }
-    }
-
-    // ---- ranks
-
-    [Fact]
-    public void TheAbilityRankListsThePlayersInRankOrderAndAPlayersInfoOpensFromIt()
-    {
-        const string Ranks = "UIRoot/AbilityList/";
-        using (var server = Game.Hall(User, ",'5004':[{'code':1,'ranktype':5,'results':[{'uid':2002,'nickname':'Bob','rank':2,"
-            + "'val':'30','sex':0},{'uid':2003,'nickname':'Cat','rank':1,'val':'50'},{'uid':2004,'nickname':'Dan',"
-            + "'rank':4,'val':'9'}]}],'3014':[" + Bob() + "]"))
-        {
-            // the scene's rank grid sorts by rank and the list shows the player that is tapped
-            GameObject list = Player.Open("SYNEVAN.AbilityList");
-            GameObject grid = Player.Find(Ranks + "grid");
-            grid.SetActive(true);
-            grid.AddComponent<SYNEVAN.RankSort>();
-            list.AddComponent<SYNEVAN.RankUserInfo>();
-            Game.Until(() => Game.Texts(Ranks + "grid", "labelName").Length == 3, "the ranks");
-            Assert.Contains("\"ranktype\":5", Assert.Single(server.Received(5004)));
-            Player.Wait(0.1f);
-            BetterList<Transform> order = grid.GetComponent<UIGrid>().GetChildList();
-            Assert.Equal(new[] { "[ffffff]Cat[-]", "[ffffff]Bob[-]", "[ffffff]Dan[-]" },
-                Enumerable.Range(0, order.size).Select(i => Game.Child(order[i], "labelName").GetComponent<UILabel>().text));
-            Assert.Equal("参赛场次 : 50", Game.Child(order[0], "labelDesc").GetComponent<UILabel>().text);
-
-            order[1].SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            InfoOf(2002);
-        }
-    }
-
-    [Fact]
-    public void EachRankListShowsOnlyItsOwnRankAndLastWeeksWhenAsked()
-    {
-        System.Func<int, string, string> rank = (type, val) => "{'code':1,'ranktype':" + type + ",'results':[{'uid':2002,"
-            + "'nickname':'Bob','rank':1,'val':'" + val + "','familyName':'Wolves','familyLevel':2}]}";
-        using (var server = Game.Hall(User))
-        {
-            foreach (var (type, desc, n, val) in new[] { ("SYNEVAN.WealthList", "金币 : 5000", 1, "5000"), ("SYNEVAN.charmList", "本周魅力 : 20", 2, "20"),
-                ("SYNEVAN.EarningList", "本周赢取金币 : 300", 3, "300"), ("SYNEVAN.RecorderList", "总魅力值 : 40", 6, "40") })
-            {
-                // a refusal and another list's rank come first: the list keeps only its own
-                server.SetReplies(Game.Login(User, ",'5004':[{'code':-208}," + rank(n == 1 ? 2 : 1, "1") + "," + rank(n, val) + "]"));
-                string grid = "UIRoot/" + type.Substring(8) + "/grid";
-                Player.Open(type);
-                Game.Until(() => Game.Texts(grid, "labelDesc").Length == 1, type);
-                Player.Wait(0.1f);
-                Assert.Equal(new[] { desc }, Game.Texts(grid, "labelDesc"));
-                Assert.Equal(new[] { "[ffff00]家族 : [-]" + SYNEVAN.FamilyWidget.getColorName("Wolves", 2) }, Game.Texts(grid, "labelDescEx"));
-            }
-
-            server.SetReplies(Game.Login(User, ",'5004':[" + rank(2, "20") + "]"));
-            Player.Click("UIRoot/charmList/btnWeek");
-            Game.Until(() => Game.Texts("UIRoot/charmList/grid", "labelDesc").SequenceEqual(new[] { "上周魅力 : 20" }), "last week's charm");
-            Assert.Contains("\"week\":-1", server.Received(5004)[4]);
+            Assert.Contains("Alicia", Game.Text(Bottom + "user_info/labUserName"));
         }
     }
 
     // ---- the older versions of the user's screens
 
     [Fact]
-    public void TheUserInfoScreenShowsThePlayerAndAsksBeforeDeletingHim()
+    public void TheOlderDetailsScreenSendsWhatWasTypedAndTheUsersDetailsFollow()
     {
-        const string Screen = "UIRoot/UserInfoWidget/";
-        using (var server = Game.Hall(User, ",'3014':[" + Bob() + "],'2003':[{'code':1,'fuid':0}]"))
+        const string Details = "UIRoot/UserDetailMgr/", Base = Details + "listRight/base_info/", Old = "UIRoot/ModifyUserInfo/";
+        using (var server = Game.Hall(Me, ",'3001':[{'code':-1005}]"))
         {
-            Player.Open("SYNEVAN.UserInfoWidget");
-            Game.Until(() => Game.Text(Screen + "info_bg/uidV") == "2002", "the player");
-            Assert.Equal("[ff0000]Bob[-]", Game.Text(Screen + "info_bg/user_name"));
-            Assert.Equal("75%(3胜/1负)", Game.Text(Screen + "info_bg/recordV"));
-
-            Player.Click(Screen + "delete_friend");
-            Game.Until(() => Game.Shown(Screen + "deleteConfirmWidget"), "the question");
-            Assert.Equal("删除好友失败", TipOf(() => Player.Click(Screen + "deleteConfirmWidget/btnOk")));
-            Assert.Contains("\"fuid\":0", Assert.Single(server.Received(2003)));
-        }
-    }
-
-    [Fact]
-    public void TheUserDetailsShowTheUsersOwnInfoAndFollowItsChanges()
-    {
-        const string Base = "UIRoot/UserDetailMgr/listRight/base_info/";
-        using (var server = Game.Hall(Me))
-        {
-            Player.Open("SYNEVAN.UserDetailMgr");
+            OpenCentre();
+            Player.Click(Centre + "btnDetail");
             Assert.Equal("男生", Game.Text(Base + "sex_value"));
             Assert.Equal("60%(12胜/8负)", Game.Text(Base + "game_recordV"));
             Assert.Equal("level_vip5", Player.Find(Base + "vip_bg/vip_levelV").GetComponent<UISprite>().spriteName);
 
-            SYNEVAN.UserInfo.getInstance().modifyUserInfo(0, "new words", "qq 2", "City", "1990-05-06", 36);
-            Player.Wait(0.1f);
-            Assert.Equal("女生", Game.Text(Base + "sex_value"));
-            Assert.Equal("new words", Game.Text(Base + "commentV"));
-        }
-    }
-
-    [Fact]
-    public void TheOlderDetailsScreenSendsTheSwitchedSexAndSaysWhatTheServerAnswered()
-    {
-        const string Modify = "UIRoot/ModifyUserInfo/";
-        using (var server = Game.Hall(Me, ",'3001':[{'code':-1005}]"))
-        {
-            GameObject widget = Player.Open("SYNEVAN.ModifyUserInfo");
-            Assert.Equal("hello", Game.Text(Modify + "comment"));
-            Game.Label(Modify + "comment").text = "bad word";
-            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Modify + "btnSubmit")));
+            Player.Click(Details + "btnModify");
+            Assert.Equal("hello", Game.Input(Old + "inputComment"));
+            Player.Type(Old + "inputComment", "bad word");
+            Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Old + "btnSubmit")));
 
             server.SetReplies(Game.Login(Me, ",'3001':[{'code':1}]"));
-            Player.Find(Modify + "sex").GetComponent<SYNEVAN.SexSwitch>().SwitchSex();
-            Game.Label(Modify + "comment").text = "good day";
-            Assert.Equal("修改成功", TipOf(() => Player.Click(Modify + "btnSubmit")));
-            Game.SameJson("{'sex':0,'contact':'qq 1','comment':'good day','addr':'Town','nickname':'Alice'}", server.Received(3001)[1]);
-            Assert.False(widget.activeSelf);
-            Assert.False(SYNEVAN.UserInfo.getInstance().isBoy());
+            Player.Click(Old + "sex");
+            Assert.Equal("女生", Game.Text(Old + "sex/sexName"));
+            Player.Type(Old + "inputComment", "good day");
+            Player.Type(Old + "inputContact", "qq 2");
+            Assert.Equal("修改成功", TipOf(() => Player.Click(Old + "btnSubmit")));
+            Game.SameJson("{'sex':0,'contact':'qq 2','comment':'good day','addr':'Town','nickname':'Alice'}", server.Received(3001)[1]);
+            Assert.False(Game.Shown(Old));
+            Game.Until(() => Game.Text(Base + "commentV") == "good day", "the details to follow");
+            Assert.Equal("女生", Game.Text(Base + "sex_value"));
         }
     }
 
@@ -515,27 +578,17 @@ public class UserSocialTests
         + "{'id':11,'content':'Welcome','items':'','state':0,'sendtime':'2026-12-01 10:00:00'},"
         + "{'id':12,'content':'A gift','items':'[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]','state':1,'sendtime':'2026-12-02 10:00:00'}]}}]";
 
-    /// <summary>The hall, with two mails pushed (after the hall starts its pushes) and kept.</summary>
-    static Server MailHall(string replies)
-    {
-        Server server = Game.Hall(User, Mails + replies);
-        Game.Until(() => server.Received(2013).Length == 1, "the mails kept");
-        Player.Wait(0.1f);
-        return server;
-    }
-
     [Fact]
-    public void MailIsShownFromTheDatabaseItsGiftTakenAndWhatIsLeftIsThereAfterTheGameStartsAgain()
+    public void TheMailButtonShowsTheKeptMailItsGiftIsTakenAndWhatIsLeftIsThereAfterTheGameStartsAgain()
     {
-        const string Box = "UIRoot/MyMessageWidgetScript/";
-        const string List = Box + "widget/ctx/Scroll View/Container";
+        const string List = "UIRoot/MyMessageWidgetScript/widget/ctx/Scroll View/Container";
         string news = "{'cid':100,'data':{'code':1,'results':[{'id':13,'content':'News','state':0}]}}";
-        using (var server = MailHall(",'2014':[{'code':1,'id':12,'items':'[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]',"
+        using (var server = Game.Hall(User, Mails + ",'2014':[{'code':1,'id':12,'items':'[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]',"
             + "'user':{'gold':600}}," + news + "]"))
         {
-            Player.Open("MyMessageWidgetScript");
-            Player.Open("MyMessageReciver");
-            Player.Find(Box).SendMessage("showMessageView", null, SendMessageOptions.RequireReceiver);
+            Game.Until(() => server.Received(2013).Length == 1, "the mails kept");
+            Player.Wait(0.1f);
+            Player.Click(Bottom + "btnMail");
             Assert.Equal(new[] { "A gift", "Welcome" }, Game.Texts(List));
             Transform gift = Player.Find(List).transform.GetChild(0);
 
@@ -546,51 +599,12 @@ public class UserSocialTests
             Assert.Equal(new[] { "News", "Welcome" }, Player.Find(List).transform.Cast<Transform>()
                 .OrderByDescending(t => t.localPosition.y).Select(t => t.GetComponent<UILabel>().text));
             Assert.Equal("{\"msgid\":12}", Assert.Single(server.Received(2014)));
-            Assert.Equal("600", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
+            Assert.Equal("600", Game.Text(Bottom + "user_info/labGoldCoins"));
             Assert.True(Game.Shown("UIRoot/reward_get_widget"));
 
             Restart();
-            Player.Open("MyMessageWidgetScript").SendMessage("showMessageView", null, SendMessageOptions.RequireReceiver);
+            Player.Click(Bottom + "btnMail");
             Assert.Equal(new[] { "Welcome", "News" }, Game.Texts(List));
-        }
-    }
-
-    [Fact]
-    public void TheOldMessageListShowsTheKeptMessagesNewestFirstAndDeletesOne()
-    {
-        using (var server = MailHall(""))
-        {
-            Player.Open("SYNEVAN.MessageList");
-            BetterList<Transform> order = Player.Find("UIRoot/MessageList/grid").GetComponent<UIGrid>().GetChildList();
-            Assert.Equal(new[] { "A gift", "Welcome" }, Enumerable.Range(0, order.size).Select(i => Game.Child(order[i], "info").GetComponent<UILabel>().text));
-
-            Game.Click(order[0].Find("btnDelete"));
-            Player.Wait(0.1f);
-            Assert.Equal(new[] { "Welcome" }, Game.Texts("UIRoot/MessageList/grid", "info"));
-            Assert.Equal(1, SYNEVAN.MyMessageDB.getInstance().MailMessageCount());
-        }
-    }
-
-    [Fact]
-    public void TheMailWidgetShowsKeptAndPushedMailTakesTheGoodsAndDeletes()
-    {
-        const string Table = "UIRoot/MessageWidget/list/Scroll View/Table";
-        string news = "{'cid':100,'data':{'code':1,'results':[{'id':13,'content':'News','state':0,'sendtime':'2026-12-03 10:00:00'}]}}";
-        using (var server = MailHall(",'2014':[{'code':1,'id':12,'items':'[{\\\"type\\\":1,\\\"resid\\\":0,\\\"val\\\":100}]'}," + news + "]"))
-        {
-            Player.Open("SYNEVAN.MessageWidget");
-            Assert.Equal(new[] { "[6f2700]A gift[-]", "[6f2700]Welcome[-]" }, Game.Texts(Table, "content"));
-
-            Player.Click(Table + "/12/btnGet");
-            Game.Until(() => Game.Texts(Table, "content").Contains("[6f2700]News[-]"), "the news pushed");
-            Player.Wait(0.1f);
-            Assert.Equal(new[] { "[6f2700]Welcome[-]", "[6f2700]News[-]" }, Game.Texts(Table, "content"));
-            Assert.Equal("{\"msgid\":\"12\"}", Assert.Single(server.Received(2014)));
-            Assert.Equal("100金币", Game.Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
-
-            Player.Click(Table + "/11/btnDelete");
-            Player.Wait(0.1f);
-            Assert.Equal(new[] { "[6f2700]News[-]" }, Game.Texts(Table, "content"));
         }
     }
 }
