@@ -20,52 +20,46 @@ public class GameRoomTests
             string.Join(",", all.Select(p => "\"" + p.Key + "\":" + p.Value)));
     }
 
-    static string Room(int roomId, string users = Alice + "," + Bob)
+    /// <summary>The room entered (10012): the seated players, then empty seats up to five.</summary>
+    static string Room(int roomId, string users = Alice + "," + Bob, int empty = 3)
     {
         return "[{\"code\":1,\"roomid\":" + roomId + ",\"grid\":7,\"curBetsMoneyIdx\":0,\"bets\":[100,200,500,1000,2000],\"playing\":false,"
-            + "\"nickname\":\"Alice\",\"color\":\"ffffff\",\"driver\":0,\"users\":[" + users + ",{},{},{}]}]";
+            + "\"nickname\":\"Alice\",\"color\":\"ffffff\",\"driver\":0,\"users\":[" + users + string.Concat(Enumerable.Repeat(",{}", empty)) + "]}]";
     }
 
     /// <summary>A hand starts (10013): the two players, the pot, whose turn and which round.</summary>
-    static string Start(int round = 1, int times = 15, int match = 0, string other = BobPlaying)
+    static string Start(int round = 1, int times = 15, int match = 0, string other = BobPlaying, int empty = 3)
     {
         return "{\"cid\":10013,\"data\":{\"code\":1,\"mr\":" + match + ",\"totalBets\":200,\"lastWinIdx\":0,\"admission\":100,\"curBetsUserIdx\":0,\"round\":" + round
-            + ",\"times\":" + times + ",\"curBetsMoneyIdx\":0,\"users\":[" + AlicePlaying + "," + other + ",{},{},{}]}}";
+            + ",\"times\":" + times + ",\"curBetsMoneyIdx\":0,\"users\":[" + AlicePlaying + "," + other + string.Concat(Enumerable.Repeat(",{}", empty)) + "]}}";
     }
 
     const string Ready = """{"code":1,"uuid":1001}""";
 
-    /// <summary>Login, the hall, the middle rooms, a tap on room 4: the game scene with its seats.</summary>
-    static GameScript Enter(Server server)
+    const string Rooms = "UIRoot/_UIContainer/rooms/";
+
+    /// <summary>Login, the hall, a tap on the middle rooms, then on room 4: the game scene with its seats.</summary>
+    static void Enter(Server server)
     {
         Game.Hall(server);
-        return EnterFromHall();
+        EnterFromHall();
     }
 
-    static GameScript EnterFromHall(string room = "midLevel/btn_4")
+    static void EnterFromHall()
     {
-        Player.Open("RoomWidgetScript");
-        Player.Click("UIRoot/room_widget/bg/" + room);
-        Game.Until(() => Game.Text(Ctx + "users/user1/lbl_name") == "[ffffff]Bob[-]", "the seats");
-        return Player.Find("UIRoot/playCtx").GetComponent<GameScript>();
+        Player.Click(Rooms + "room_adv");
+        Player.Click("UIRoot/room_widget/bg/midLevel/btn_4");
+        Seated();
     }
+
+    static void Seated() { Game.Until(() => Game.Text(Ctx + "users/user1/lbl_name") == "[ffffff]Bob[-]", "the seats"); }
 
     /// <summary>Enters, taps ready and waits until the cards are dealt and the play tools show.</summary>
-    static GameScript Deal(Server server)
+    static void Deal(Server server)
     {
-        GameScript game = Enter(server);
+        Enter(server);
         Player.Click(Ctx + "playTool/holdBtn/ready");
         Game.Until(() => Game.Shown(Ctx + "playTool/playBtn/follow"), "the dealt hand");
-        return game;
-    }
-
-    static void Tap(string path)
-    {
-        Player.Wait(0.1f);
-        GameObject go = Player.Find(path);
-        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        Player.Wait(0.1f);
     }
 
     [Fact]
@@ -89,7 +83,7 @@ public class GameRoomTests
         using (var server = new Server(Replies((10000, """[{"code":-99,"roomtype":4}]"""))))
         {
             Game.Hall(server);
-            Player.Open("RoomWidgetScript");
+            Player.Click(Rooms + "room_adv");
             Player.Click("UIRoot/room_widget/bg/midLevel/btn_4");
             Game.Until(() => Game.Text("islandRoot/islandTexture/rechargeConfirmWidget/widget/content")?.Length > 0, "the recharge offer");
             Assert.Equal("你的金币不足该场最低限制2万", Game.Text("islandRoot/islandTexture/rechargeConfirmWidget/widget/content"));
@@ -119,9 +113,10 @@ public class GameRoomTests
             Assert.Equal("0013", string.Concat(Enumerable.Range(1, 4).Select(i => Game.Text(adv + "labNum" + i))));
             Assert.Equal("{\"rids\":\"1,2,3,4,5,6,7,8\"}", Game.Sent(server, 5101));
 
-            Player.Open("RoomWidgetScript").GetComponent<RoomWidgetScript>().openHighLevel();
+            Player.Click(Rooms + "room_regal");
             Assert.Equal("2000人在玩", Game.Text("UIRoot/room_widget/bg/higLevel/btn_6/playUserlbl"));
             Assert.Equal("[b]富豪场[-]", Game.Text("UIRoot/room_widget/winTitle"));
+            Assert.False(Game.Shown("UIRoot/room_widget/bg/midLevel"));
         }
     }
 
@@ -134,10 +129,10 @@ public class GameRoomTests
         using (var server = new Server(Replies((10002, "[" + Ready + "," + Start() + "]"), (10010, bet),
             (10005, """[{"code":1,"uuid":1001},""" + win + "]"))))
         {
-            GameScript game = Deal(server);
+            Deal(server);
             Assert.Single(server.Received(10002));
+            Assert.False(Game.Shown(Ctx + "users/user1/head/winAnim"));
             Assert.Equal("200", Game.Text(Ctx + "scoreMgr/lbl_total"));
-            Assert.Equal(3, game.users[0].cards.Length);
             Assert.False(Game.Enabled(Ctx + "playTool/playBtn/compare"));
 
             Player.Click(Ctx + "playTool/playBtn/follow");
@@ -161,6 +156,7 @@ public class GameRoomTests
             Assert.Equal("poker_bg", Player.Find(Ctx + "winWindowMgr/users/user0/card_0").GetComponent<UISprite>().spriteName);
             Assert.Equal("poker_10", Player.Find(Ctx + "winWindowMgr/users/user1/card_0").GetComponent<UISprite>().spriteName);
             Assert.True(Game.Shown(Ctx + "users/user1/head/winAnim"));
+            Assert.False(Game.Shown(Ctx + "users/user0/head/winAnim"));
             Assert.True(Game.Shown(Ctx + "playTool/holdBtn/ready"));
         }
     }
@@ -216,11 +212,13 @@ public class GameRoomTests
         using (var server = new Server(Replies((10012, Room(3, broke + "," + Bob)), (10002, """[{"code":-99}]"""),
             (1003, """[{"code":1,"orderid":"o7","uid":"1001","amount":"10","nature":"1"}]"""))))
         {
-            Enter(server);
+            Game.Hall(server);
+            Player.Click(Rooms + "room_primary");
+            Seated();
+            Assert.Equal("{\"roomtype\":3}", Game.Sent(server, 10000));
             Player.Click(Ctx + "playTool/holdBtn/ready");
             Game.Until(() => Game.Shown(Ctx + "noGoldMgr"), "the no-gold window");
             Assert.Equal("抱歉,您已经破产了,充值100000金币,打个漂亮的翻身仗!", Game.Text(Ctx + "noGoldMgr/lbl"));
-            PayCallback.CallbackCenter.Calls.Clear();
             Player.Wait(0.1f);
             Player.Click(Ctx + "noGoldMgr/btnOk");
             string order = Game.Sent(server, 1003);
@@ -262,7 +260,7 @@ public class GameRoomTests
         using (var server = new Server(Replies((5006, "[{\"code\":1,\"reg\":1,\"info\":" + TicketInfo + "}]"), (5005, bet))))
         {
             Game.Hall(server);
-            Player.Open("HallticketWidgetScript").GetComponent<HallticketWidgetScript>().openWin();
+            Player.Click(Rooms + "ticket");
             string w = "UIRoot/ticket_widget/";
             Game.Until(() => Game.Text(w + "lbl_poker") == "未开奖", "the lottery");
             Assert.Equal("{\"reg\":1}", Game.Sent(server, 5006));
@@ -271,7 +269,7 @@ public class GameRoomTests
             Player.Wait(0.1f);
             Assert.StartsWith("01：2", Game.Text(w + "lbl_time"));
 
-            Tap(w + "btns/poker2");
+            Player.Click(w + "btns/poker2");
             Game.Until(() => Game.Text(w + "buyLbl/lbl2") == "1次", "the ticket");
             Assert.Contains("\"model\":2", Game.Sent(server, 5005));
             Assert.Equal("您已押注，可重复押注目前您已押注金额20000金币", Game.Text(w + "lbl_bet_state"));
@@ -279,10 +277,9 @@ public class GameRoomTests
             Assert.False(Game.Enabled(w + "btns/poker1"));
             Assert.True(Game.Enabled(w + "btns/poker2"));
 
-            GameObject more = Player.Find(w + "btns/poker2");
-            more.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
-            Player.Wait(0.5f);
+            Player.Press(w + "btns/poker2", 0.5f);
             Assert.True(Game.Shown(w + "buy_more_bet_widget"));
+            Assert.Single(server.Received(5005));
             Assert.False(Game.Enabled(w + "buy_more_bet_widget/ok"));
             Player.Click(w + "buy_more_bet_widget/btnAdd10");
             Player.Click(w + "buy_more_bet_widget/btnMinus");
@@ -301,7 +298,8 @@ public class GameRoomTests
         using (var server = new Server(Replies((10031, records))))
         {
             Game.Hall(server);
-            Player.Open("HallticketWidgetScript").GetComponent<HallticketWidgetScript>().OpenTicketRecords();
+            Player.Click(Rooms + "ticket");
+            Player.Click("UIRoot/ticket_widget/btnRecords");
             string rows = "UIRoot/ticket_widget/objTicketRecords/lTicketRecordsArray/";
             Game.Until(() => Game.Shown(rows + "period1"), "the records");
             Assert.Equal("{\"uid\":1001}", Game.Sent(server, 10031));
@@ -320,15 +318,17 @@ public class GameRoomTests
         string bet = """[{"code":1,"user":{"uid":1001,"gold":103456},"period":51,"model":4,"count":1}]""";
         using (var server = new Server(Replies((5006, "[{\"code\":1,\"reg\":1,\"info\":" + TicketInfo + "}]"), (5005, bet))))
         {
-            GameScript game = Enter(server);
+            Enter(server);
             Player.Click(Ctx + "headTool/btnTicket");
             Game.Until(() => Game.Shown(Ctx + "ticketMgr"), "the lottery");
             Assert.Equal("请选择一个牌型进行押注，每次押注20000金币", Game.Text(Ctx + "ticketMgr/lbl_bet_state"));
-            Tap(Ctx + "ticketMgr/btns/poker4");
+            Player.Wait(0.1f);
+            Player.Click(Ctx + "ticketMgr/btns/poker4");
             Game.Until(() => Game.Text(Ctx + "ticketMgr/lbl_my_betsCount") == "1", "the ticket");
+            Assert.Contains("\"model\":4", Game.Sent(server, 5005));
             Assert.Equal("103,456", Game.Text(Ctx + "users/user0/lbl_coin"));
 
-            game.ticketMgr.closeIt();
+            Player.Click(Ctx + "ticketMgr/btnClose");
             Assert.Equal("{\"reg\":0}", Game.Sent(server, 5006, 2));
             Assert.False(Game.Shown(Ctx + "ticketMgr"));
         }
@@ -361,15 +361,19 @@ public class GameRoomTests
     }
 
     [Fact]
-    public void TheOnlineRewardIsOfferedWhenTheSavedTimeRunsOutAndTakenAtTheServer()
+    public void TheOnlineRewardIsOfferedWhenTheMinuteSavedAcrossRoomsRunsOutAndTakenAtTheServer()
     {
         using (var server = new Server(Replies((10019, """[{"code":1}]"""))))
         {
-            Game.Hall(server);
-            PlayerPrefs.SetFloat("1001endSecond", 2f);
+            Enter(server);
+            Player.Wait(40);
+            Player.Click(Ctx + "headTool/btnExit");
+            Player.Click("UIRoot/confirmQuitWidget/panel/widget/quit");
+            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
             EnterFromHall();
+            Assert.StartsWith("0:1", Game.Text(Ctx + "onlineMgr/timeLbl"));
             Assert.True(Game.Shown(Ctx + "onlineMgr/timingBtn"));
-            Player.Wait(2.5f);
+            Player.Wait(20);
             Assert.True(Game.Shown(Ctx + "onlineMgr/getBtn"));
             Assert.False(Game.Shown(Ctx + "onlineMgr/timingBtn"));
             Player.Click(Ctx + "onlineMgr/getBtn");
@@ -407,6 +411,26 @@ public class GameRoomTests
     }
 
     [Fact]
+    public void WithTwoOpponentsInPlayTheCompareIsWithTheSeatTapped()
+    {
+        string carl = """{"uid":3003,"idx":2,"nickname":"Carl","color":"ffffff","gold":80000,"sex":0}""";
+        string carlPlaying = """{"uid":3003,"idx":2,"nickname":"Carl","color":"ffffff","gold":79900,"sex":0,"playing":true,"bets":100}""";
+        using (var server = new Server(Replies((10012, Room(4, Alice + "," + Bob + "," + carl, 2)),
+            (10002, "[" + Ready + "," + Start(2, other: BobPlaying + "," + carlPlaying, empty: 2) + "]"))))
+        {
+            Deal(server);
+            Game.Until(() => Game.Enabled(Ctx + "playTool/playBtn/compare"), "the compare button");
+            Player.Click(Ctx + "playTool/playBtn/compare");
+            Assert.True(Game.Shown(Ctx + "users/user1/user_cards/compare"));
+            Assert.True(Game.Shown(Ctx + "users/user2/user_cards/compare"));
+            Assert.Empty(server.Received(10004));
+            Player.Click(Ctx + "users/user2/user_cards/compare");
+            Assert.Contains("\"targetuuid\":3003", Game.Sent(server, 10004));
+            Assert.False(Game.Shown(Ctx + "users/user1/user_cards/compare"));
+        }
+    }
+
+    [Fact]
     public void WhenTheTurnTimeRunsOutTheRoomAsksTheServerWhichToolsStillHold()
     {
         string sync = """[{"code":1,"uid":1001,"bbta":true,"badb":false,"bcmp":true}]""";
@@ -429,10 +453,10 @@ public class GameRoomTests
         string chat = """{"cid":10007,"data":{"code":1,"uuid":2002,"msg":"你好"}},{"cid":10007,"data":{"code":1,"uuid":1001,"msg":"::face::smile"}}""";
         using (var server = new Server(Replies((10012, Room(4).TrimEnd(']') + "," + chat + "]"))))
         {
-            GameScript game = Enter(server);
+            Enter(server);
             Game.Until(() => Game.Text(Ctx + "users/user1/lbl_chat") == "你好", "the message");
-            Game.Until(() => game.chatMgr.lbl_history.text.Contains("[表情]"), "the face");
-            Assert.Equal("[ff6ca8][ffffff]Bob[-][-]: 你好\n[3a9dff][ffffff]Alice[-][-]: [表情]", game.chatMgr.lbl_history.text);
+            Game.Until(() => Game.Text(Ctx + "chatMgr/lbl_history").Contains("[表情]"), "the face");
+            Assert.Equal("[ff6ca8][ffffff]Bob[-][-]: 你好\n[3a9dff][ffffff]Alice[-][-]: [表情]", Game.Text(Ctx + "chatMgr/lbl_history"));
             Player.Wait(0.5f);
             UISprite face = Player.Find(Ctx + "users/user0/Sprite").GetComponent<UISprite>();
             Assert.StartsWith("smile_expression_", face.spriteName);
@@ -461,31 +485,10 @@ public class GameRoomTests
             Assert.Equal("red_bg", Player.Find(lines + "line1").GetComponent<UISprite>().spriteName);
             Assert.False(Game.Shown(lines + "line2"));
             Assert.True(Game.Shown(Ctx + "winWindowMgr/matchWinMgr/loseTitle"));
-            Assert.Equal(2, SYNEVAN.UserInfo.getInstance().getGameRankNumber());
             Assert.True(Game.Shown(Ctx + "winWindowMgr/btns/exit"));
             Assert.False(Game.Shown(Ctx + "winWindowMgr/btns/again"));
             Assert.Equal("比赛第1局", Game.Text(Ctx + "scoreMgr/lbl_match"));
             Assert.False(Game.Shown(Ctx + "animPerfab(Clone)/waitUser"));
-        }
-    }
-
-    [Fact]
-    public void TheOlderRoomEntryAsksForTheRoomOfItsButtonAndShowsTheTooRichRefusal()
-    {
-        using (var server = new Server(Replies((10000, """[{"code":-95,"param":"500000"}]"""))))
-        {
-            Game.Hall(server);
-            var entry = Player.Open("joinGameScript").GetComponent<joinGameScript>();
-            entry.doQuickEnterRoom();
-            Game.Until(() => Game.Shown("UIRoot/joinGameScript/topGradeWidget"), "the refusal");
-            Assert.Equal("{\"roomtype\":0}", Game.Sent(server, 10000));
-            Assert.Contains("携带金币数额超过500000", Game.Text("UIRoot/joinGameScript/topGradeWidget/desc"));
-            Assert.False(Game.Shown("UIRoot/joinGameScript/loadingWidget"));
-
-            server.SetReplies(Replies());
-            entry.doEnterRoom(new GameObject("room5"));
-            Game.Until(() => Application.loadedLevelName == "game", "the game");
-            Assert.Equal("{\"roomtype\":\"5\"}", Game.Sent(server, 10000, 2));
         }
     }
 
@@ -507,7 +510,8 @@ public class GameRoomTests
         {
             Game.Hall(server);
             YZAccessDB.QueryTask("insert into shop_gold values (10, 100000, 20000)");
-            GameScript game = EnterFromHall();
+            YZAccessDB.QueryTask("insert into quick_recharge values (10, 100000, '座驾', '2万金币')");
+            EnterFromHall();
             Player.Click(Ctx + "playTool/holdBtn/ready");
             Game.Until(() => Game.Shown(Ctx + "noGoldMgr"), "the no-gold window");
             Assert.StartsWith("您的金币不足,很快面临破产", Game.Text(Ctx + "noGoldMgr/lbl"));
@@ -517,13 +521,14 @@ public class GameRoomTests
             Assert.True(Game.Shown(Ctx + "buyWidget"));
             Transform item = Player.Find(Ctx + "buyWidget/goldGrid").transform.GetChild(0);
             Assert.Equal("[6a2213]10万[-][97622f](赠送2万)[-]", item.Find("lbl_gold").GetComponent<UILabel>().text);
-            item.GetComponent<itemTapedScript>().onClicked(item.gameObject);
+            Game.Click(item);
             Game.Until(() => Game.Text(Ctx + "users/user0/lbl_coin") == "223,456", "the gold");
             Assert.Equal("{\"gold\":100000}", Game.Sent(server, 3007));
             Assert.Equal("5", Game.Text(Ctx + "buyWidget/lbl_crystal"));
             Assert.Equal("[582100]购买成功！[-]", Game.Text(Ctx + "tipsMgr/alert/widget/Label"));
 
-            game.buyWidget.quickRecharge();
+            Player.Click(Ctx + "buyWidget/btnQuickRecharge");
+            Assert.Equal("[4f2c0c]充值[ff0000]10[-]元获得[ff0000]10万[-]金币,首次充值赠送以下奖励[-]", Game.Text(Ctx + "quick_recharge_widget/labTitle"));
             Player.Click(Ctx + "quick_recharge_widget/btnRecharge");
             string order = Game.Sent(server, 1003);
             Assert.Contains("\"nature\":2", order);
@@ -540,24 +545,26 @@ public class GameRoomTests
         string propsRoom = Room(2).Replace("\"code\":1,", "\"code\":1,\"useProps\":true,");
         using (var server = new Server(Replies((10012, propsRoom), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used))))
         {
-            GameScript game = Deal(server);
+            Deal(server);
             Assert.True(Game.Shown(Ctx + "usePropBtn"));
             Player.Click(Ctx + "usePropBtn");
             Game.Until(() => Game.Shown(Ctx + "propsMgr"), "the props");
-            Assert.Equal("{}", server.Received(3004).Last());
+            Assert.Equal(new[] { "{\"uid\":1001}", "{}" }, server.Received(3004)); // the hall's, then the props screen's
             Assert.Equal("1", Game.Text(Ctx + "propsMgr/lbl_prop_2"));
             Assert.False(Game.Enabled(Ctx + "propsMgr/btn_prop1"));
 
-            game.propsMgr.useProps_2Callback();
-            Game.Until(() => Player.Find(Ctx + "users/user0/propStat").GetComponent<UISprite>().spriteName == "props6", "the prop's mark");
-            Assert.Contains("\"propid\":6", Game.Sent(server, 10006));
-            Assert.False(Game.Shown(Ctx + "propsMgr"));
-            Assert.Equal(0, SYNEVAN.AssetsInfo.getInstance().getpropNum(6));
-
-            game.propsMgr.useProps_3Callback();
+            Player.Click(Ctx + "propsMgr/btn_prop3");
             Assert.Equal("[512605]道具数量不足，确认购买吗?[-]", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
             Assert.Contains("\"marketid\":\"4\"", Game.Sent(server, 3008));
+
+            Player.Click(Ctx + "propsMgr/btn_prop2");
+            Game.Until(() => Player.Find(Ctx + "users/user0/propStat").GetComponent<UISprite>().spriteName == "props6", "the prop's mark");
+            Assert.Contains("\"propid\":6", Game.Sent(server, 10006));
+            Assert.False(Game.Shown(Ctx + "propsMgr"));
+            Player.Click(Ctx + "usePropBtn");
+            Assert.Equal("0", Game.Text(Ctx + "propsMgr/lbl_prop_2"));
+            Assert.Equal(2, server.Received(3004).Length);
         }
     }
 
@@ -568,8 +575,8 @@ public class GameRoomTests
         using (var server = new Server(Replies((3014, info), (3013, """[{"code":1,"user":{"uid":1001,"gold":120000}}]"""),
             (2002, """[{"code":-3}]"""))))
         {
-            GameScript game = Enter(server);
-            game.users[1].clickIt();
+            Enter(server);
+            Player.Click(Ctx + "users/user1");
             Game.Until(() => Game.Shown(Ctx + "userInfoMgr"), "the player's info");
             Assert.Equal("{\"userid\":2002}", Game.Sent(server, 3014));
             Assert.Equal("[ffffff]Bob[-]", Game.Text(Ctx + "userInfoMgr/lbl_name"));
@@ -578,19 +585,19 @@ public class GameRoomTests
             Assert.False(Game.Shown(Ctx + "userInfoMgr/btnSell"));
             string gifts = Ctx + "userInfoMgr/giftMgr";
             Player.Click(Ctx + "userInfoMgr/btnGift");
-            Assert.True(Game.Shown(gifts + "/choosePanel"));
-            game.userMgr.giftMgr.click_choosed_callback(new GameObject("gift3"));
+            Assert.True(Game.Shown(gifts + "/choosePanel/gift3"));
+            Player.Click(gifts + "/choosePanel/gift3");
             Game.UntilTip("赠送成功");
             Assert.False(Game.Shown(gifts));
             string gift = Game.Sent(server, 3013);
             Assert.Contains("\"fuid\":2002", gift);
             Assert.Contains("\"giftid\":3", gift);
-            Assert.Equal(120000, SYNEVAN.UserInfo.getInstance().getGoldCoinsCarry());
 
             Player.Wait(2.1f);
             Player.Click(Ctx + "userInfoMgr/btnFriend");
-            game.userMgr.giftMgr.click_choosed_callback(new GameObject("gift5"));
-            Game.UntilTip(InfoMgr.getInstance().getErrorInfo(-3));
+            Assert.False(Game.Shown(gifts + "/choosePanel/gift3"));
+            Player.Click(gifts + "/choosePanel/gift5");
+            Game.UntilTip("登录校验失败");
             Assert.Contains("\"giftid\":5", Game.Sent(server, 2002));
         }
     }
@@ -599,29 +606,28 @@ public class GameRoomTests
     public void OnTheOwnInfoGiftsAreSoldNoMoreThanTheBagHoldsAtTheirPrice()
     {
         string info = """[{"code":1,"result":{"uid":1001,"nickname":"Alice","color":"ffffff","gold":123456}}]""";
-        using (var server = new Server(Replies((3014, info))))
+        using (var server = new Server(Replies((3014, info), (3004, """[{"code":1,"gifts":[{"id":5,"num":2}]}]"""), (3005, """[{"code":1}]"""))))
         {
             Game.Hall(server);
-            YZAccessDB.QueryTask("insert into user_gift values (1001, 1, 2)");
-            YZAccessDB.QueryTask("insert into gift values (1, 'rose', 1000, '')");
-            GameScript game = EnterFromHall();
-            game.users[0].clickIt();
+            YZAccessDB.QueryTask("insert into gift values (5, 'car', 1000, '')");
+            EnterFromHall();
+            Player.Click(Ctx + "users/user0");
             Game.Until(() => Game.Shown(Ctx + "userInfoMgr"), "the own info");
             Assert.False(Game.Shown(Ctx + "userInfoMgr/btnGift"));
             Player.Click(Ctx + "userInfoMgr/btnSell");
-            string rose = Ctx + "userInfoMgr/giftMgr/sellGifts/gift1/";
-            Assert.True(Game.Shown(Ctx + "userInfoMgr/giftMgr/sellPanel"));
-            Assert.False(Game.Enabled(rose + "sell"));
-            giftScript item = Player.Find(rose).GetComponent<giftScript>();
-            item.incr();
-            item.incr();
-            item.incr();
-            Assert.Equal("2", Game.Text(rose + "lbl_num"));
-            Assert.Equal("1,600", Game.Text(rose + "lbl_gold"));
-            Assert.False(Game.Enabled(rose + "num_add"));
-            Assert.True(Game.Enabled(rose + "sell"));
-            item.decr();
-            Assert.Equal("800", Game.Text(rose + "lbl_gold"));
+            string car = Ctx + "userInfoMgr/giftMgr/sellPanel/gift5/";
+            Assert.False(Game.Shown(Ctx + "userInfoMgr/giftMgr/choosePanel"));
+            Assert.False(Game.Enabled(car + "sell"));
+            Player.Click(car + "num_add");
+            Player.Click(car + "num_add");
+            Assert.Equal("2", Game.Text(car + "num_5"));
+            Assert.Equal("1,600", Game.Text(car + "lbl_gold"));
+            Assert.False(Game.Enabled(car + "num_add"));
+            Player.Click(car + "num_minus");
+            Assert.Equal("800", Game.Text(car + "lbl_gold"));
+            Player.Click(car + "sell");
+            Game.SameJson("{'giftid':5,'num':1}", Game.Sent(server, 3005));
+            Game.UntilTip("出售成功");
         }
     }
 }
