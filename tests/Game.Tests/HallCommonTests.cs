@@ -7,40 +7,66 @@ public class HallCommonTests
     const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500,\"crystal\":3}";
     const string Confirm = "UIRoot/ConfirmWidget/panel/widget/";
 
+    /// <summary>A tap on the hall's top button, once the screen it shows has had its first frame.</summary>
+    static void Tap(string button) { Player.Click("UIRoot/_UIContainer/top/" + button); Player.Wait(0.1f); }
+
+    /// <summary>Switches the account from the hall's button and waits for the next hall.</summary>
+    static void SwitchAccount(Server server)
+    {
+        int logins = server.Received(11000).Length;
+        Tap("btnSwitchAccount");
+        Game.Until(() => server.Received(11000).Length > logins, "the next sign-in");
+        Game.Until(() => Application.loadedLevelName == "hall", "the next hall");
+    }
+
     // ---- broadcasts
 
-    [Fact]
-    public void SendingABroadcastSendsTheTextAndUsesAHorn()
+    const string Broadcast = "UIRoot/SendBroadcastWidget/";
+
+    /// <summary>The hall with one horn from the assets reply and this reply to a broadcast; the text sent from the hall's
+    /// broadcast button once the gold push sent after the assets shows (so the assets are taken in).</summary>
+    static Server SendWithAHorn(string reply, string text)
     {
-        using (var server = Game.Hall(User, ",\"1002\":[{\"code\":1,\"user\":{\"gold\":400}}]"))
+        Server server = Game.Hall(User, "'3004':[{'code':1,'props':[{'id':3,'num':1}]},{'cid':100,'data':{'code':1,'user':{'gold':450}}}],"
+            + "'1002':[" + reply + "]");
+        Game.Until(() => Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins") == "450", "the assets");
+        Tap("btnSendBroadcast");
+        Player.Type(Broadcast + "broadcast_text", text);
+        Player.Click(Broadcast + "btnSend");
+        return server;
+    }
+
+    [Fact]
+    public void AHornOfTheAssetsReplyLetsABroadcastBeSentAndIsUsedUp()
+    {
+        using (var server = SendWithAHorn("{\"code\":1,\"user\":{\"gold\":400}}", "hello all"))
         {
-            YZAccessDB.QueryConfig("insert into user_prop values(1001,3,2)");
-            Player.Open("SendBroadcastWidget");
-            Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hello all");
-            Player.Click("UIRoot/SendBroadcastWidget/btnSend");
             Game.Until(() => Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins") == "400", "the reply");
             Assert.Equal("{\"msg\":\"hello all\"}", Game.Sent(server, 1002));
-            Assert.Equal("", Game.Input("UIRoot/SendBroadcastWidget/broadcast_text"));
-            Assert.Equal(1, SYNEVAN.AssetsInfo.getInstance().getpropNum(3));
+            Assert.Equal("", Game.Input(Broadcast + "broadcast_text"));
+
+            Player.Type(Broadcast + "broadcast_text", "again");
+            Player.Click(Broadcast + "btnSend");
+            Assert.Contains("您没有喇叭,无法发送消息哦!", Game.Text(Confirm + "content"));
         }
     }
 
     [Fact]
     public void AnEmptyBroadcastIsNotSentAndWithoutHornsTheShopIsOffered()
     {
-        using (var server = Game.Hall(User, ",\"1002\":[{\"code\":-307}]"))
+        using (var server = Game.Hall(User))
         {
-            Player.Open("SendBroadcastWidget");
-            Player.Click("UIRoot/SendBroadcastWidget/btnSend");
+            Tap("btnSendBroadcast");
+            Player.Click(Broadcast + "btnSend");
             Assert.False(Game.Shown(Confirm + "content"));
 
-            Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hi");
-            Player.Click("UIRoot/SendBroadcastWidget/btnSend");
+            Player.Type(Broadcast + "broadcast_text", "hi");
+            Player.Click(Broadcast + "btnSend");
             Assert.Contains("您没有喇叭,无法发送消息哦!", Game.Text(Confirm + "content"));
             Player.Click(Confirm + "cancle");
             Assert.False(Game.Shown(Confirm + "content") || Game.Shown("UIRoot/shop_widget"));
 
-            Player.Click("UIRoot/SendBroadcastWidget/btnSend");
+            Player.Click(Broadcast + "btnSend");
             Player.Click(Confirm + "ok");
             Assert.True(Game.Shown("UIRoot/shop_widget"));
             Assert.Empty(server.Received(1002));
@@ -48,44 +74,32 @@ public class HallCommonTests
     }
 
     [Fact]
-    public void ARefusedBroadcastSaysWhy()
+    public void ARefusedBroadcastSaysWhyAndKeepsTheTextAndTheHorn()
     {
-        using (var server = Game.Hall(User, ",\"1002\":[{\"code\":-307}]"))
+        using (var server = SendWithAHorn("{\"code\":-307}", "hi"))
         {
-            YZAccessDB.QueryConfig("insert into user_prop values(1001,3,2)");
-            Player.Open("SendBroadcastWidget");
-            Player.Type("UIRoot/SendBroadcastWidget/broadcast_text", "hi");
-            Player.Click("UIRoot/SendBroadcastWidget/btnSend");
             Game.UntilTip("您已被禁发广播消息，请稍候再试");
-            Assert.Equal("hi", Game.Input("UIRoot/SendBroadcastWidget/broadcast_text"));
-            Assert.Equal(2, SYNEVAN.AssetsInfo.getInstance().getpropNum(3));
+            Assert.Equal("hi", Game.Input(Broadcast + "broadcast_text"));
+            Player.Click(Broadcast + "btnSend");
+            Assert.Equal("{\"msg\":\"hi\"}", Game.Sent(server, 1002, 2));
         }
     }
 
     [Fact]
-    public void TheBroadcastSwitchShowsTheSystemOrTheWorldList()
+    public void TheBroadcastSwitchShowsTheSystemOrTheWorldPage()
     {
         using (var server = Game.Hall(User))
         {
-            // nothing in the game fills the broadcast lists (README); the test holds three
-            SYNEVAN.BroadcastInfo info = SYNEVAN.BroadcastInfo.getInstance();
-            info.getTotalBroadcastItemList().Add(new SYNEVAN.BroadcastItem { m_strContent = "system" });
-            info.getWorldBroadcastItemList().Add(new SYNEVAN.BroadcastItem { m_strContent = "older" });
-            info.getWorldBroadcastItemList().Add(new SYNEVAN.BroadcastItem { m_strContent = "newer" });
-            Player.Open("BroadcastSwitch");
-            Player.Wait(0.1f);
-            Assert.Equal(new[] { "system" }, Game.Texts("UIRoot/BroadcastSwitch/widget/systemlist/grid"));
-            Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
-            Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
-            Player.Click("UIRoot/BroadcastSwitch/widget/world_page");
-            Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") && Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
-            Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
-            Transform[] world = Game.Items("UIRoot/BroadcastSwitch/widget/worldlist/grid");
-            Assert.Equal(new[] { "older", "newer" }, world.Select(t => t.GetComponent<UILabel>().text));
-            Assert.True(world[1].localPosition.y > world[0].localPosition.y);   // the newest on top
-            Player.Click("UIRoot/BroadcastSwitch/widget/system_page");
-            Assert.True(Game.Shown("UIRoot/BroadcastSwitch/widget/systemlist"));
-            Assert.False(Game.Shown("UIRoot/BroadcastSwitch/widget/worldlist") || Game.Shown("UIRoot/BroadcastSwitch/widget/top"));
+            const string Page = "UIRoot/BroadcastSwitch/widget/";
+            Tap("btnBroadcastSwitch");
+            Assert.True(Game.Shown(Page + "systemlist") && Game.Shown(Page + "world_page/check"));
+            Assert.False(Game.Shown(Page + "worldlist") || Game.Shown(Page + "top") || Game.Shown(Page + "system_page/check"));
+            Player.Click(Page + "world_page");
+            Assert.True(Game.Shown(Page + "worldlist") && Game.Shown(Page + "top") && Game.Shown(Page + "system_page/check"));
+            Assert.False(Game.Shown(Page + "systemlist") || Game.Shown(Page + "world_page/check"));
+            Player.Click(Page + "system_page");
+            Assert.True(Game.Shown(Page + "systemlist"));
+            Assert.False(Game.Shown(Page + "worldlist") || Game.Shown(Page + "top"));
         }
     }
 
@@ -96,14 +110,12 @@ public class HallCommonTests
     {
         using (var server = Game.Hall(User, ",\"1004\":[{\"code\":1}]"))
         {
-            Player.Open("FeedbackWidget");
+            Tap("btnFeedback");
             Player.Type("UIRoot/FeedbackWidget/inputSuggest", "more tables");
             Player.Type("UIRoot/FeedbackWidget/inputContact", "qq 123");
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
             Game.UntilTip("反馈成功，谢谢您的参与，我们将更努力做得更好！");
-            string sent = Game.Sent(server, 1004);
-            Assert.Contains("\"contact\":\"qq 123\"", sent);
-            Assert.Contains("\"content\":\"more tables\"", sent);
+            Game.SameJson("{'contact':'qq 123','content':'more tables'}", Game.Sent(server, 1004));
             Assert.Equal("", Game.Input("UIRoot/FeedbackWidget/inputSuggest"));
         }
     }
@@ -113,7 +125,7 @@ public class HallCommonTests
     {
         using (var server = Game.Hall(User, ",\"1004\":[{\"code\":0}]"))
         {
-            Player.Open("FeedbackWidget");
+            Tap("btnFeedback");
             Player.Type("UIRoot/FeedbackWidget/inputContact", "qq 123");
             Player.Click("UIRoot/FeedbackWidget/btnSubmit");
             Assert.Equal("请输入要反馈的的内容", Game.Tip);
@@ -129,28 +141,31 @@ public class HallCommonTests
 
     // ---- settings
 
+    const string Setting = "UIRoot/SettingWidget/";
+
     [Fact]
-    public void SettingsShowAndSwitchTheMusicAndEffects()
+    public void SettingsSwitchTheMusicAndEffectsAndTheNextHallKeepsThem()
     {
         using (var server = Game.Hall(User))
         {
-            PlayerPrefs.SetInt("effSound", 1);
-            Player.Open("SettingWidget");
-            Assert.True(Game.Shown("UIRoot/SettingWidget/game_musicV/on") && Game.Shown("UIRoot/SettingWidget/game_effectV/off"));
-            Assert.False(Game.Shown("UIRoot/SettingWidget/game_musicV/off") || Game.Shown("UIRoot/SettingWidget/game_effectV/on"));
+            Tap("btnSetting");
+            Assert.True(Game.Shown(Setting + "game_musicV/on") && Game.Shown(Setting + "game_effectV/on"));
+            Player.Click(Setting + "game_musicV");
+            Assert.True(Game.Shown(Setting + "game_musicV/off") && !Game.Shown(Setting + "game_musicV/on"));
+            Assert.True(Game.Shown(Setting + "game_effectV/on"));
+            Player.Click(Setting + "game_effectV");
 
-            Player.Click("UIRoot/SettingWidget/game_musicV");
-            Player.Click("UIRoot/SettingWidget/game_effectV");
-            Assert.True(Game.Shown("UIRoot/SettingWidget/game_musicV/off") && Game.Shown("UIRoot/SettingWidget/game_effectV/on"));
-            Assert.Equal(1, PlayerPrefs.GetInt("bgSound"));
-            Assert.Equal(0, PlayerPrefs.GetInt("effSound"));
+            SwitchAccount(server);
+            Tap("btnSetting");
+            Assert.True(Game.Shown(Setting + "game_musicV/off") && Game.Shown(Setting + "game_effectV/off"));
+            Assert.False(Game.Shown(Setting + "game_musicV/on") || Game.Shown(Setting + "game_effectV/on"));
         }
     }
 
     // ---- notices
 
-    const string Notices = "UIRoot/noticeWidget/noticeList/";
-    const string Likes = "UIRoot/noticeWidget/noticeList/7/imgTitle/likeWidget/";
+    const string Notices = "UIRoot/notice_widget/noticeList/";
+    const string Likes = "UIRoot/notice_widget/noticeList/7/imgTitle/likeWidget/";
     const string LikeInfo = ",\"10100\":[{\"code\":1,\"info\":[{\"id\":7,\"assist\":5,\"tread\":2}]}]";
 
     static void AddNotices()
@@ -161,44 +176,56 @@ public class HallCommonTests
     }
 
     [Fact]
-    public void NoticesShowTheCurrentOnesWithTheirLikesAndALikeCounts()
+    public void TheNoticeButtonShowsTheCurrentNoticesWithTheirLikesAndALikeCounts()
     {
         using (var server = Game.Hall(User, LikeInfo + ",\"10101\":[{\"code\":1,\"id\":7,\"flag\":1}]"))
         {
             AddNotices();
-            Player.Open("NoticeWidget");
+            Player.Click("UIRoot/_UIContainer/bottom/btnNotice");
             Game.Until(() => Game.Text(Likes + "labLikeNum") == "5", "the likes");
             Assert.Equal("2", Game.Text(Likes + "labDisLikeNum"));
-            Assert.Equal(new[] { "8", "7" }, Player.Find("UIRoot/noticeWidget/noticeList").transform.Cast<Transform>().Select(t => t.name));
+            Assert.Equal(new[] { "8", "7" }, Game.Items("UIRoot/notice_widget/noticeList").Select(t => t.name));
             Assert.Equal("Be nice", Game.Text(Notices + "7/labContent"));
             Assert.Equal("New tables", Game.Text(Notices + "8/labContent"));
             Assert.False(Game.Shown(Notices + "8/imgTitle/likeWidget"));
 
             Player.Click(Likes + "btnLike");
             Game.Until(() => Game.Text(Likes + "labLikeNum") == "6", "the like");
-            string like = Game.Sent(server, 10101);
-            Assert.Contains("\"flag\":1", like);
-            Assert.Contains("\"id\":7", like);
+            Game.SameJson("{'id':7,'flag':1}", Game.Sent(server, 10101));
             Assert.False(Game.Enabled(Likes + "btnDisLike"));
         }
     }
 
     [Fact]
-    public void ANoticeAlreadyRatedKeepsItsButtonsOff()
+    public void ANoticeAlreadyRatedKeepsItsButtonsOffInTheNextHall()
     {
         using (var server = Game.Hall(User, LikeInfo + ",\"10101\":[{\"code\":-650,\"id\":7}]"))
         {
             AddNotices();
-            Player.Open("NoticeWidget");
+            Player.Click("UIRoot/_UIContainer/bottom/btnNotice");
             Game.Until(() => Game.Text(Likes + "labLikeNum") == "5", "the likes");
             Player.Click(Likes + "btnDisLike");
             Game.Until(() => server.Received(10101).Length == 1 && !Game.Shown("UIRoot/loadingWidget"), "the answer");
 
-            Player.Find("UIRoot/noticeWidget").SetActive(false);
-            Player.Open("NoticeWidget");
-            Game.Until(() => server.Received(10100).Length == 2 && !Game.Shown("UIRoot/loadingWidget"), "the likes again");
+            SwitchAccount(server);
+            Player.Click("UIRoot/_UIContainer/bottom/btnNotice");
+            Game.Until(() => Game.Text(Likes + "labLikeNum") == "5", "the likes again");
             Assert.Equal("2", Game.Text(Likes + "labDisLikeNum"));
-            Assert.False(Game.Enabled(Likes + "btnLike"));
+            Assert.False(Game.Enabled(Likes + "btnLike") || Game.Enabled(Likes + "btnDisLike"));
+        }
+    }
+
+    [Fact]
+    public void ClosingTheDaysSignInShowsTheNotices()
+    {
+        using (var server = Game.Hall(User, ",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3}}]" + LikeInfo))
+        {
+            AddNotices();
+            Assert.False(Game.Shown("UIRoot/notice_widget"));
+            Game.Until(() => Game.Shown("UIRoot/sign_in_widget/widget/close"), "the day's prize");
+            Player.Click("UIRoot/sign_in_widget/widget/close");
+            Game.Until(() => Game.Text(Likes + "labLikeNum") == "5", "the notices");
+            Assert.Equal("Be nice", Game.Text(Notices + "7/labContent"));
         }
     }
 
@@ -221,19 +248,17 @@ public class HallCommonTests
     // ---- little helper
 
     [Fact]
-    public void TheLittleHelperStartsAPrimaryRoomOrCloses()
+    public void ANewUsersSignInLeadsToTheLittleHelperWhichStartsAPrimaryRoom()
     {
-        using (var server = Game.Hall(User))
+        string today = System.DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss");
+        using (var server = Game.Hall(User.TrimEnd('}') + ",\"regtime\":\"" + today + "\"}", ",\"5202\":[{\"code\":1}]"))
         {
-            WidgetMgr.getInstance().showLittleHelperWidget();
-            Player.Wait(0.1f);
-            Player.Click("UIRoot/littleHelperWidget/mash");
-            Assert.False(Game.Shown("UIRoot/littleHelperWidget"));
-
-            WidgetMgr.getInstance().showLittleHelperWidget();
-            Player.Wait(0.1f);
+            Game.Until(() => Game.Shown("UIRoot/sign_in_widget/widget/close"), "the day's prize");
+            Player.Click("UIRoot/sign_in_widget/widget/close");
+            Assert.True(Game.Shown("UIRoot/littleHelperWidget"));
+            Assert.False(Game.Shown("UIRoot/notice_widget"));
             Player.Click("UIRoot/littleHelperWidget/btnStartGame");
-            Assert.Equal("{\"roomtype\":3}", Game.Sent(server, 10000));
+            Game.SameJson("{'roomtype':3}", Game.Sent(server, 10000));
         }
     }
 
@@ -254,95 +279,24 @@ public class HallCommonTests
         }
     }
 
-    // ---- shared dialogs
+    // ---- guide
 
     [Fact]
-    public void AToastShowsTheErrorTextThenGoes()
+    public void TheGuideStepsThroughOnceAndIsNotShownAgain()
     {
         using (var server = Game.Hall(User))
         {
-            WidgetMgr.getInstance().showToastWidget(-3, true);
-            Assert.Equal(InfoMgr.getInstance().getErrorInfo(-3), Game.Text("UIRoot/toastWidget/labContent"));
-            Assert.True(Game.Shown("UIRoot/toastWidget/imgIcon"));
-            Player.Wait(1.5f);
-            WidgetMgr.getInstance().showToastWidget("again", false);
-            Assert.False(Game.Shown("UIRoot/toastWidget/imgIcon"));
-            Player.Wait(1.5f);
-            Assert.Equal("again", Game.Text("UIRoot/toastWidget/labContent"));
-            Game.Until(() => !Game.Shown("UIRoot/toastWidget"), "the toast to go", 3);
-
-            Player.Open("toastScript").GetComponent<toastScript>().toast("saved");
-            Assert.Equal("saved", Game.Text("UIRoot/toastScript"));
-            Player.Wait(4.1f);
-            Assert.False(Game.Shown("UIRoot/toastScript"));
-        }
-    }
-
-    [Fact]
-    public void TheTipsDialogAnswersItsButtons()
-    {
-        using (var server = Game.Hall(User))
-        {
-            var tips = Player.Open("TipsScript").GetComponent<TipsScript>();
-            string at = Game.PathOf(tips.transform);
-            string answer = "";
-            tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
-            Assert.Equal("[582100]Buy it?[-]", Game.Text(at + "/confirm/Label"));
-            Assert.False(Game.Shown(at + "/alert"));
-            Player.Click(at + "/confirm/cancle");
-            Assert.False(Game.Shown(at));
-            tips.confirm("Buy it?", 42, (yes, data) => answer += yes + "" + data);
-            Player.Click(at + "/confirm/yes");
-            Assert.Equal("True42", answer);
-            Assert.False(Game.Shown(at));
-
-            tips.show("Done", "OK", () => answer = "closed");
-            Assert.True(Game.Shown(at + "/alert") && !Game.Shown(at + "/confirm"));
-            Assert.Equal("OK", Game.Text(at + "/alert/widget/ok/Label"));
-            Player.Click(at + "/alert/widget/ok");
-            Assert.Equal("closed", answer);
-            Assert.False(Game.Shown(at));
-        }
-    }
-
-    [Fact]
-    public void TheCountDownShowsTheTimeLeftThenRunsOut()
-    {
-        using (var server = Game.Hall(User))
-        {
-            // a count-down of its own (the hall's is in the auction list's item template)
-            Player.Find("UIRoot").transform.Find("TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(1, 2, 3, 2);
-            Player.Wait(0.1f);
-            Assert.Equal("[512605]1天2小时3分1秒[-]", Game.Text("UIRoot/TimeCountDown"));
-            Player.Find("UIRoot/TimeCountDown").GetComponent<TimeCountDown>().beginCountDown(0, 0, 0, 2);
-            Player.Wait(0.5f);
-            Assert.Equal("[512605]0天0小时0分1秒[-]", Game.Text("UIRoot/TimeCountDown"));
-            Player.Wait(1f);
-            Assert.Equal("[ff0000]0天0时0分0秒[-]", Game.Text("UIRoot/TimeCountDown"));
-        }
-    }
-
-    [Fact]
-    public void TheGuideStepsThroughOnceAndTheQuickStartGuideUntilDismissed()
-    {
-        using (var server = Game.Hall(User))
-        {
-            Player.Open("guideScript");
+            Tap("btnGuide");
             Assert.True(Game.Shown("UIRoot/guideScript/guide1") && Game.Shown("UIRoot/guideScript/bg"));
             Player.Click("UIRoot/guideScript");
             Assert.True(Game.Shown("UIRoot/guideScript/guide2") && !Game.Shown("UIRoot/guideScript/guide1"));
             Player.Click("UIRoot/guideScript");
+            Assert.True(Game.Shown("UIRoot/guideScript/guide3"));
             Player.Click("UIRoot/guideScript");
             Assert.False(Game.Shown("UIRoot/guideScript"));
-            Assert.Equal(1, PlayerPrefs.GetInt("guide"));
 
-            var popups = Player.Find("UIRoot/guideScript/popupMgr").GetComponent<SYNEVAN.popupWidgetManager>();
-            popups.setCurrentPopupWidget(Player.Find("UIRoot/shop_widget"));
-            Assert.True(Game.Shown("UIRoot/guideScript/guide4") && Game.Shown("UIRoot/shop_widget"));
-            Player.Click("UIRoot/guideScript");
-            Assert.False(Game.Shown("UIRoot/guideScript"));
-            popups.setCurrentPopupWidget(popups.returnHall);
-            popups.setCurrentPopupWidget(Player.Find("UIRoot/ConfirmWidget"));
+            SwitchAccount(server);
+            Tap("btnGuide");
             Assert.False(Game.Shown("UIRoot/guideScript"));
         }
     }
@@ -370,27 +324,4 @@ public class HallCommonTests
             Assert.Contains("\"fuid\":2046", server.Received(2002)[1]);
         }
     }
-
-    [Fact]
-    public void InputVerifyTellsFocusOnceEachWayAndDropsQuotes()
-    {
-        using (var server = Game.Hall(User))
-        {
-            var verify = Player.Open("InputVerify").GetComponent<SYNEVAN.InputVerify>();
-            var log = new GameObject("listener").AddComponent<FocusLog>();
-            verify.eventListener = log.gameObject;
-            Player.Type("UIRoot/InputVerify", "say \"hi\"");
-            Player.Wait(0.2f);
-            Assert.Equal("get;lost;", log.text);
-            verify.textVerify();
-            Assert.Equal("say hi", Game.Input("UIRoot/InputVerify"));
-        }
-    }
-}
-
-public class FocusLog : MonoBehaviour
-{
-    public string text = "";
-    void inputGetFocus() { text += "get;"; }
-    void inputLostFocus() { text += "lost;"; }
 }

@@ -42,13 +42,15 @@ public class LoginHallTests
     }
 
     [Fact]
-    public void SwitchingTheAccountGoesBackToTheLoginWhichSignsInAgain()
+    public void SwitchingTheAccountSignsInAgainAndTheNextHallAsksForPushesAgain()
     {
-        using (var server = Game.Hall(User))
+        using (var server = Game.Hall(User, "'1100':[{'code':1},{'cid':100,'data':{'code':1,'user':{'gold':999}}}]"))
         {
+            Game.Until(() => Game.Text(GoldLabel) == "999", "the pushes");
             Player.Click("UIRoot/_UIContainer/top/btnSwitchAccount");
             Game.Until(() => server.Received(11000).Length == 2, "the second sign-in");
             Game.Until(() => Application.loadedLevelName == "hall", "the hall again");
+            Game.Sent(server, 1100, 2);
         }
     }
 }
