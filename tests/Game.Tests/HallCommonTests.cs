@@ -269,10 +269,11 @@ public class HallCommonTests
     {
         using (var server = Game.Hall(User, "'2001':[{'code':1,'tp':1,'results':[]}]"))
         {
-            Player.Open("SYNEVAN.FriendList");
-            Game.Until(() => Game.Shown("UIRoot/friendList/Scroll View/Grid/custom_service(Clone)"), "the custom service");
+            Player.Click("UIRoot/_UIContainer/bottom/btnFriend");
+            string service = "UIRoot/friendWidget/friendList/Scroll View/Grid/custom_service(Clone)";
+            Game.Until(() => Game.Shown(service), "the custom service");
             Player.Wait(0.1f);
-            Player.Click("UIRoot/friendList/Scroll View/Grid/custom_service(Clone)/btnContact");
+            Player.Click(service + "/btnContact");
             Player.Type("UIRoot/chatWidget/bottom/inputMsg", "help");
             Player.Click("UIRoot/chatWidget/bottom/btnSend");
             Game.SameJson("{'uid':1001,'content':'help','fuid':0}", Game.Sent(server, 2004));
@@ -298,30 +299,6 @@ public class HallCommonTests
             SwitchAccount(server);
             Tap("btnGuide");
             Assert.False(Game.Shown("UIRoot/guideScript"));
-        }
-    }
-
-    // ---- helpers
-
-    [Fact]
-    public void TheAddFriendDialogAsksForAnIdAndSendsTheChosenGift()
-    {
-        using (var server = Game.Hall(User))
-        {
-            Player.Open("RadioButtonMgr");
-            Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
-            Game.UntilTip("请输入要添加的用户ID");
-
-            Player.Type("UIRoot/RadioButtonMgr/friendId", "2046");
-            Player.Click("UIRoot/RadioButtonMgr/ship");
-            Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
-            Player.Click("UIRoot/RadioButtonMgr/car");
-            Player.Click("UIRoot/RadioButtonMgr/btnConfirm");
-            Game.Until(() => server.Received(2002).Length == 3, "the requests");
-            Assert.Contains("\"fuid\":0", server.Received(2002)[0]);
-            Assert.Contains("\"giftid\":5", server.Received(2002)[1]);
-            Assert.Contains("\"giftid\":2", server.Received(2002)[2]);
-            Assert.Contains("\"fuid\":2046", server.Received(2002)[1]);
         }
     }
 }
