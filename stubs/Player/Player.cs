@@ -34,7 +34,7 @@ public static class Player
     static void BuildScene(string scene)
     {
         var roots = new List<GameObject>();
-        var clicks = new List<(GameObject, MonoBehaviour, string)>();
+        var clicks = new List<(GameObject, MonoBehaviour, string, bool)>();
         var fields = new List<(Component, string, string)>();
         EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
@@ -54,7 +54,8 @@ public static class Player
                 if (word == "inactive") { go.SetActive(false); continue; }
                 if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
-                if (word.StartsWith("onClick=")) { clicks.Add((go, last as MonoBehaviour, word.Substring(8))); continue; }
+                bool click = word.StartsWith("onClick=");
+                if (click || word.StartsWith("onChange=")) { clicks.Add((go, last as MonoBehaviour, word.Substring(eq + 1), click)); continue; }
                 if (eq > 0 && last != null) { fields.Add((last, word.Substring(0, eq), word.Substring(eq + 1))); continue; }
                 try { last = go.AddComponent(GameType(word)); }
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
@@ -62,7 +63,7 @@ public static class Player
         }
         foreach (var (script, name, value) in fields) SetField(script, name, value, roots); // once every object is made
         EngineLoop.EndSceneObjects();
-        foreach (var (button, script, binding) in clicks)
+        foreach (var (button, script, binding, click) in clicks)
         {
             // [PATH.]METHOD[(ARG)]: the script before it on the line, else the nearest one above that has the method (the screen
             // holding the button), or above the object at PATH; a method that takes a GameObject gets ARG's object, else the button
@@ -78,7 +79,7 @@ public static class Player
             if (target == null) { UnityEngine.Debug.LogError("no script above " + button.name + " has " + method); continue; }
             var call = new EventDelegate(target, method);
             if (call.parameters.Length == 1) call.parameters[0] = new EventDelegate.Parameter(argument, null);
-            button.GetComponent<UIButton>().onClick.Add(call);
+            (click ? button.GetComponent<UIButton>().onClick : button.GetComponent<UIInput>().onChange).Add(call);
         }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);

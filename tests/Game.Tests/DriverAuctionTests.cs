@@ -1,232 +1,188 @@
 using System.Linq;
-using SYNEVAN;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Drivers, the driver shop, descriptions and owners, the bullet screen, auctions, gifts and the combo controls.</summary>
+/// <summary>Drivers, reached from the hall: my drivers (the backpack's drivers tab), the shop's driver shop, auction, famous
+/// drivers and descriptions tabs, the owners, giving a driver or a gift, and the bullet screen of pushed drivers.</summary>
 public class DriverAuctionTests
 {
     /// <summary>The user wears driver 501 (type 3).</summary>
-    const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":5000000,\"sex\":1,\"did\":501,\"drivid\":3}";
+    const string User = "{'uid':1001,'nickname':'Alice','gold':5000000,'sex':1,'did':501,'drivid':3}";
     const string Jeep = "[ff0000]Jeep[-]", Bike = "[008000]Bike[-]", Ferrari = "[800080]Ferrari[-]";
+    const string Shop = "UIRoot/shop_widget/list_right/", Confirm = "UIRoot/ConfirmWidget/panel/widget/";
 
     /// <summary>The config database's three driver types and two gifts.</summary>
     static void Config()
     {
-        YZAccessDB.QueryConfig("insert into driver values (9,'Ferrari',3,5,2,-10,-20,-30);"
-            + "insert into driver values (1,'Bike',1,1,1,0,0,0);insert into driver values (3,'Jeep',2,3,1,-5,10,20);"
-            + "insert into gift values (1,'Rose',1000,'gift_rose');insert into gift values (2,'Car',50000,'gift_car');");
+        YZAccessDB.QueryConfig("insert into driver values (9,'Ferrari',3,5,2,-10,-20,-30),(1,'Bike',1,1,1,0,0,0),(3,'Jeep',2,3,1,-5,10,20);"
+            + "insert into gift values (1,'Rose',1000,'gift_rose'),(2,'Car',50000,'gift_car');");
     }
 
-    static bool Shown(Transform t, string path) { return t.Find(path).gameObject.activeInHierarchy; }
+    static Server Hall(string replies) { return Game.Hall(User, replies, Config); }
+    static void Replies(Server server, string replies) { server.SetReplies(Game.Login(User, replies)); Player.Wait(2.5f); }
+    static void Request(Server server, int cid, string expected, int n = 1) { Game.SameJson(expected, Game.Sent(server, cid, n)); }
 
-    static Transform ConfirmPanel() { return Object.FindObjectsOfType<ConfirmWidget>()[0].transform.Find("panel"); }
+    /// <summary>The hall's shop button, then the tab.</summary>
+    static void ShopTab(string tab)
+    {
+        Player.Click("UIRoot/_UIContainer/top/btnShop");
+        Player.Click("UIRoot/shop_widget/list_left/" + tab);
+    }
 
     /// <summary>Waits for the confirm box with that text and taps OK (or Cancel).</summary>
-    static void Confirm(string contains, bool ok = true)
+    static void Answer(string contains, bool ok = true)
     {
-        Game.Until(() => ConfirmPanel().gameObject.activeSelf && Game.Text(ConfirmPanel(), "widget/content").Contains(contains), "the question " + contains);
-        Game.Click(ConfirmPanel().Find(ok ? "widget/ok" : "widget/cancle"));
+        Game.Until(() => Game.Shown(Confirm) && Game.Text(Confirm + "content").Contains(contains), "the question " + contains);
+        Player.Click(Confirm + (ok ? "ok" : "cancle"));
     }
 
-    // ---- my drivers ----
+    // ---- my drivers (the backpack's second tab)
 
-    const string MyDrivers = "\"3011\":[{\"code\":1,\"results\":[{\"id\":3,\"drivid\":501,\"endday\":0,\"state\":0},{\"id\":1,\"drivid\":502,\"endday\":7,\"state\":2}]}]";
-    const string DriverGrid = "UIRoot/DriverWidget/Scroll View/drag_widget/Grid";
+    const string MyDrivers = ",'3011':[{'code':1,'results':[{'id':3,'drivid':501,'endday':0,'state':0},{'id':1,'drivid':502,'endday':7,'state':2}]}]";
+    const string Mine = "UIRoot/backpack_widget/list_right/drivers/", Driver = Mine + "Scroll View/drag_widget/Grid/backpack_driver_item(Clone)";
+
+    static void MyDriversTab(int count = 2)
+    {
+        Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
+        Player.Click("UIRoot/backpack_widget/list_left/drivers");
+        Game.Until(() => Game.Items(Mine + "Scroll View/drag_widget/Grid").Length == count, "my drivers");
+    }
 
     [Fact]
     public void MyDriversShowTheServersDriversWithTheCurrentOneWorn()
     {
-        using (var server = Game.Hall(User, MyDrivers, Config))
+        using (var server = Hall(MyDrivers))
         {
-            Player.Open("SYNEVAN.DriverWidget");
-            Game.Until(() => Game.Items(DriverGrid).Length == 2, "the drivers");
-            Player.Wait(0.1f);
-            Transform[] items = Game.Items(DriverGrid);
-            Assert.Equal(Jeep, Game.Text(items[0], "driverName"));
-            Assert.Equal("driver_bg3", items[0].Find("driverBg").GetComponent<UISprite>().spriteName);
-            Assert.True(Shown(items[0], "btnPutoff") && !Shown(items[0], "btnPickup"));
-            Assert.Equal(Bike, Game.Text(items[1], "driverName"));
-            Assert.True(Shown(items[1], "btnPickup") && !Shown(items[1], "btnPutoff"));
-            Assert.Equal("7天", Game.Text(items[1], "labLimit"));
-            Assert.True(Shown(items[1], "spriteLock") && !Shown(items[0], "spriteLock") && !Shown(items[0], "labLimit"));
-            Assert.Single(server.Received(3011));
+            MyDriversTab();
+            Request(server, 3011, "{}");
+            Assert.Equal(Jeep, Game.Text(Driver + "/driverName"));
+            Assert.Equal("driver_bg3", Player.Find(Driver + "/driverBg").GetComponent<UISprite>().spriteName);
+            Assert.True(Game.Shown(Driver + "/btnPutoff") && !Game.Shown(Driver + "/btnPickup"));
+            Assert.Equal(Bike, Game.Text(Driver + "#2/driverName"));
+            Assert.True(Game.Shown(Driver + "#2/btnPickup") && !Game.Shown(Driver + "#2/btnPutoff"));
+            Assert.Equal("7天", Game.Text(Driver + "#2/labLimit"));
+            Assert.True(Game.Shown(Driver + "#2/spriteLock") && !Game.Shown(Driver + "/spriteLock") && !Game.Shown(Driver + "/labLimit"));
         }
     }
 
     [Fact]
     public void NoDriversShowsTheNoDriverTip()
     {
-        using (var server = Game.Hall(User, "\"3011\":[{\"code\":1,\"results\":[]}]", Config))
+        using (var server = Hall(",'3011':[{'code':1,'results':[]}]"))
         {
-            Player.Open("SYNEVAN.DriverWidget");
-            Game.Until(() => !Player.Find(DriverGrid).activeSelf, "the list hidden");
-            Assert.True(Player.Find("UIRoot/DriverWidget/no_driver_tips").activeSelf);
+            Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
+            Player.Click("UIRoot/backpack_widget/list_left/drivers");
+            Game.Until(() => !Game.Shown(Mine + "Scroll View/drag_widget/Grid"), "the list hidden");
+            Assert.True(Game.Shown(Mine + "no_driver_tips"));
         }
     }
 
     [Fact]
-    public void WearingAnotherDriverSendsItAndMovesTheWornMark()
+    public void WearingTheSecondDriverSendsItAndMovesTheWornMark()
     {
-        using (var server = Game.Hall(User, MyDrivers + ",\"3012\":[{\"code\":1,\"id\":502,\"drivid\":1}]", Config))
+        using (var server = Hall(MyDrivers + ",'3012':[{'code':1,'id':502,'drivid':1}]"))
         {
-            Player.Open("SYNEVAN.DriverWidget");
-            Game.Until(() => Game.Items(DriverGrid).Length == 2, "the drivers");
-            Player.Wait(0.1f);
-            Transform[] items = Game.Items(DriverGrid);
-            Game.Click(items[1].Find("btnPickup"));
-            Game.Until(() => Shown(items[1], "btnPutoff"), "the worn mark on the bike");
-            Assert.Contains("\"id\":502", Assert.Single(server.Received(3012)));
-            Assert.Contains("\"drivid\":1", server.Received(3012)[0]);
-            Assert.True(Shown(items[0], "btnPickup") && !Shown(items[1], "btnPickup"));
-            Assert.Equal(502, UserInfo.getInstance().getCurrentDriver());
-            Assert.Equal(1, UserInfo.getInstance().getCurrentDriverSortID());
+            MyDriversTab();
+            Player.Click(Driver + "#2/btnPickup");
+            Request(server, 3012, "{'id':502,'drivid':1}");
+            Game.Until(() => Game.Shown(Driver + "#2/btnPutoff"), "the worn mark on the bike");
+            Assert.True(Game.Shown(Driver + "/btnPickup") && !Game.Shown(Driver + "#2/btnPickup"));
         }
     }
 
     [Fact]
     public void DeletingADriverAsksFirstThenRemovesItOrSaysItIsGone()
     {
-        using (var server = Game.Hall(User, MyDrivers + ",\"7007\":[{\"code\":-500,\"did\":502}]", Config))
+        using (var server = Hall(MyDrivers + ",'7007':[{'code':-500,'did':502}]"))
         {
-            Player.Open("SYNEVAN.DriverWidget");
-            Game.Until(() => Game.Items(DriverGrid).Length == 2, "the drivers");
-            Player.Wait(0.1f);
-            Game.Click(Game.Items(DriverGrid)[0].Find("btnDelete"));
-            Confirm(Jeep + " 正在装备使用", false);
-            Game.Click(Game.Items(DriverGrid)[1].Find("btnDelete"));
-            Confirm("您确定要删除座驾 " + Bike + " 吗?");
+            MyDriversTab();
+            Player.Click(Driver + "/btnDelete");
+            Answer(Jeep + " 正在装备使用", false);
+            Player.Click(Driver + "#2/btnDelete");
+            Answer("您确定要删除座驾 " + Bike + " 吗?");
             Game.UntilTip("座驾不存在");
-            Assert.Equal(2, Game.Items(DriverGrid).Length);
-            Assert.Contains("\"did\":502", Assert.Single(server.Received(7007)));
+            Request(server, 7007, "{'uid':1001,'did':502}");
+            Assert.Equal(2, Game.Items(Mine + "Scroll View/drag_widget/Grid").Length);
 
-            server.SetReplies(Game.Login(User, ",\"7007\":[{\"code\":1,\"did\":502}]"));
-            Player.Wait(2.5f);
-            Game.Click(Game.Items(DriverGrid)[1].Find("btnDelete"));
-            Confirm("删除座驾");
+            Replies(server, MyDrivers + ",'7007':[{'code':1,'did':502}]");
+            Player.Click(Driver + "#2/btnDelete");
+            Answer("删除座驾");
             Game.UntilTip("删除成功");
-            Game.Until(() => Game.Items(DriverGrid).Length == 1, "the bike gone");
-            Assert.Equal(Jeep, Game.Text(Game.Items(DriverGrid)[0], "driverName"));
+            Game.Until(() => Game.Items(Mine + "Scroll View/drag_widget/Grid").Length == 1, "the bike gone");
+            Assert.Equal(Jeep, Game.Text(Driver + "/driverName"));
         }
     }
 
     [Fact]
-    public void DriverSortPutsLowerTypesFirstThenLowerIds()
+    public void MyDriversAreSortedLowerTypesFirstThenLowerIds()
     {
-        using (var server = Game.Hall(User, "\"3011\":[{\"code\":1,\"results\":[{\"id\":3,\"drivid\":9},{\"id\":1,\"drivid\":8},{\"id\":9,\"drivid\":2},{\"id\":1,\"drivid\":5}]}]", Config))
+        using (var server = Hall(",'3011':[{'code':1,'results':[{'id':3,'drivid':9},{'id':1,'drivid':8},{'id':9,'drivid':2},{'id':1,'drivid':5}]}]"))
         {
-            Player.Open("SYNEVAN.DriverWidget");
-            Game.Until(() => Game.Items(DriverGrid).Length == 4, "the drivers");
-            BetterList<Transform> list = Player.Find(DriverGrid).GetComponent<UIGrid>().GetChildList();
-            var order = Enumerable.Range(0, list.size).Select(i => list[i].GetComponent<DriverItem>())
-                .Select(d => d.getDriverTypeID() + ":" + d.getDriverID());
-            Assert.Equal(new[] { "1:5", "1:8", "3:9", "9:2" }, order);
+            MyDriversTab(4);
+            BetterList<Transform> list = Player.Find(Mine + "Scroll View/drag_widget/Grid").GetComponent<UIGrid>().GetChildList();
+            Assert.Equal(new[] { Bike, Bike, Jeep, Ferrari }, Enumerable.Range(0, list.size).Select(i => Game.Text(list[i], "driverName")));
         }
     }
 
-    [Fact]
-    public void TheOlderDriverListShowsTheDriversOfTheServer()
+    // ---- the driver shop (a tab of the shop)
+
+    const string ShopList = ",'7001':[{'code':1,'results':[{'id':11,'drivid':3,'price':500,'days':0,'num':2,'cycle':1},"
+        + "{'id':12,'drivid':9,'price':9000,'days':0,'num':0,'cycle':0},{'id':13,'drivid':1,'price':50,'days':7,'num':0,'cycle':2}]}]";
+    const string ShopItem = Shop + "drivers/Scroll View/Grid/driver_shop_item(Clone)";
+
+    static void DriverShop()
     {
-        using (var server = Game.Hall(User, MyDrivers, Config))
-        {
-            GameObject list = Player.Open("SYNEVAN.DriverList");
-            Game.Until(() => Game.Items(Game.PathOf(list.transform) + "/grid").Length == 2, "the drivers");
-            Transform[] items = Game.Items(Game.PathOf(list.transform) + "/grid");
-            Assert.Equal(Jeep, Game.Text(items[0], "name"));
-            Assert.Equal("type2", items[0].Find("type").GetComponent<UISprite>().spriteName);
-            Assert.False(Shown(items[0], "endDay"));
-            Assert.Equal("7天", Game.Text(items[1], "endDay"));
-        }
+        ShopTab("drivers");
+        Game.Until(() => Game.Items(Shop + "drivers/Scroll View/Grid").Length == 3, "the shop's drivers");
     }
-
-    [Fact]
-    public void APlayersDriverShowsItsNameOrTheEmptyState()
-    {
-        using (var server = Game.Hall(User, "", Config))
-        {
-            PlayerDriver driver = Player.Open("SYNEVAN.PlayerDriver").GetComponent<PlayerDriver>();
-            Assert.True(driver.emptyState.activeSelf && !driver.driverState.activeSelf);
-            driver.setDriverID(9);
-            Assert.True(!driver.emptyState.activeSelf && driver.driverState.activeSelf);
-            Assert.Equal(Ferrari, driver.driverName.text);
-            Assert.Equal("driver_bg5", driver.driver_bg.spriteName);
-        }
-    }
-
-    [Fact]
-    public void TheDriverHelpListsEveryDriverTypeByLevel()
-    {
-        using (var server = Game.Hall(User, "", Config))
-        {
-            GameObject help = Player.Open("DriverScript");
-            Transform[] items = Game.Items(Game.PathOf(help.transform) + "/Grid");
-            Assert.Equal(new[] { Bike, Jeep, Ferrari }, items.Select(t => Game.Text(t, "name")));
-            Assert.Equal("driver_bg5", items[2].Find("driver_bg").GetComponent<UISprite>().spriteName);
-        }
-    }
-
-    // ---- driver shop ----
-
-    const string ShopList = "\"7001\":[{\"code\":1,\"results\":[{\"id\":11,\"drivid\":3,\"price\":500,\"days\":0,\"num\":2,\"cycle\":1},"
-        + "{\"id\":12,\"drivid\":9,\"price\":9000,\"days\":0,\"num\":0,\"cycle\":0},{\"id\":13,\"drivid\":1,\"price\":50,\"days\":7,\"num\":0,\"cycle\":2}]}]";
-    const string ShopGrid = "UIRoot/DriverShopWidget/Scroll View/Grid";
 
     [Fact]
     public void TheDriverShopShowsPricesAndWhatRemains()
     {
-        using (var server = Game.Hall(User, ShopList, Config))
+        using (var server = Hall(ShopList))
         {
-            Player.Open("SYNEVAN.DriverShopWidget");
-            Game.Until(() => Game.Items(ShopGrid).Length == 3, "the shop's drivers");
-            Assert.Equal("{\"state\":0}", Assert.Single(server.Received(7001)));
-            Transform[] items = Game.Items(ShopGrid);
-            Assert.Equal(Jeep, Game.Text(items[0], "name"));
-            Assert.Equal("[512605]售价: [ffff00]500[-] 黄钻[-]", Game.Text(items[0], "price"));
-            Assert.Equal("本周剩余：2辆", Game.Text(items[0], "remain/num"));
-            Assert.Equal("己售完", Game.Text(items[1], "remain/num"));
-            Assert.False(items[1].Find("buy").GetComponent<UIButton>().isEnabled || items[1].Find("give").GetComponent<UIButton>().isEnabled);
-            Assert.Equal("限时7天", Game.Text(items[2], "remain/num"));
-            Assert.True(items[2].Find("buy").GetComponent<UIButton>().isEnabled);
-            Game.Click(items[0].Find("give"));
-            Assert.True(Object.FindObjectsOfType<GiveWidgetScript>()[0].gameObject.activeInHierarchy);
+            DriverShop();
+            Request(server, 7001, "{'state':0}");
+            Assert.Equal(Jeep, Game.Text(ShopItem + "/name"));
+            Assert.Equal("[512605]售价: [ffff00]500[-] 黄钻[-]", Game.Text(ShopItem + "/price"));
+            Assert.Equal("本周剩余：2辆", Game.Text(ShopItem + "/remain/num"));
+            Assert.Equal("己售完", Game.Text(ShopItem + "#2/remain/num"));
+            Assert.False(Game.Enabled(ShopItem + "#2/buy") || Game.Enabled(ShopItem + "#2/give"));
+            Assert.Equal("限时7天", Game.Text(ShopItem + "#3/remain/num"));
+            Assert.True(Game.Enabled(ShopItem + "#3/buy"));
         }
     }
 
     [Fact]
     public void BuyingADriverAsksSendsAndCountsItDown()
     {
-        using (var server = Game.Hall(User, ShopList + ",\"7002\":[{\"code\":1,\"drivid\":3,\"num\":1,\"user\":{\"gold\":4000000}}]", Config))
+        using (var server = Hall(ShopList + ",'7002':[{'code':1,'drivid':3,'num':1,'user':{'gold':4000000}}]"))
         {
-            Player.Open("SYNEVAN.DriverShopWidget");
-            Game.Until(() => Game.Items(ShopGrid).Length == 3, "the shop's drivers");
-            Game.Click(Game.Items(ShopGrid)[0].Find("buy"));
-            Confirm("你确定要消费[ffff00]500[-] 黄钻购买座驾" + Jeep + "吗？");
+            DriverShop();
+            Player.Click(ShopItem + "/buy");
+            Answer("你确定要消费[ffff00]500[-] 黄钻购买座驾" + Jeep + "吗？");
             Game.UntilTip("购买座驾成功，可以在\"背包\"中查看己购买的座驾。");
-            Assert.Equal("本周剩余：1辆", Game.Text(Game.Items(ShopGrid)[0], "remain/num"));
-            string sent = Assert.Single(server.Received(7002));
-            Assert.Contains("\"drivid\":3", sent);
-            Assert.Contains("\"price\":500", sent);
-            Assert.Contains("\"state\":0", sent);
-            Assert.Equal(4000000, UserInfo.getInstance().getGoldCoinsCarry());
+            Request(server, 7002, "{'uid':1001,'drivid':3,'price':500,'state':0}");
+            Assert.Equal("本周剩余：1辆", Game.Text(ShopItem + "/remain/num"));
+            Assert.Equal("4,000,000", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
         }
     }
 
     [Fact]
     public void ARefusedPurchaseSaysWhy()
     {
-        using (var server = Game.Hall(User, ShopList + ",\"7002\":[{\"code\":-501}]", Config))
+        using (var server = Hall(ShopList + ",'7002':[{'code':-501}]"))
         {
-            Player.Open("SYNEVAN.DriverShopWidget");
-            Game.Until(() => Game.Items(ShopGrid).Length == 3, "the shop's drivers");
-            Game.Click(Game.Items(ShopGrid)[2].Find("buy"));
-            Confirm("黄钻购买限时座驾" + Bike);
+            DriverShop();
+            Player.Click(ShopItem + "#3/buy");
+            Answer("黄钻购买限时座驾" + Bike);
             Game.UntilTip("该座驾己经售完,明日请早!");
-            Assert.Contains("\"state\":1", Assert.Single(server.Received(7002)));
+            Assert.Contains("\"state\":1", Game.Sent(server, 7002));
 
-            server.SetReplies(Game.Login(User, ",\"7002\":[{\"code\":-98}]"));
-            Game.Click(Game.Items(ShopGrid)[0].Find("buy"));
-            Confirm("黄钻购买座驾");
-            Confirm("由于你的黄钻不足,购买座驾失败,是否立即充值？", false);
+            Replies(server, ",'7002':[{'code':-98}]");
+            Player.Click(ShopItem + "/buy");
+            Answer("黄钻购买座驾");
+            Answer("由于你的黄钻不足,购买座驾失败,是否立即充值？", false);
             Assert.Equal(2, server.Received(7002).Length);
         }
     }
@@ -234,297 +190,259 @@ public class DriverAuctionTests
     [Fact]
     public void ADriverOfTheShopShowsItsDescription()
     {
-        using (var server = Game.Hall(User, ShopList, Config))
+        using (var server = Hall(ShopList))
         {
-            Player.Open("SYNEVAN.DriverShopWidget");
-            Game.Until(() => Game.Items(ShopGrid).Length == 3, "the shop's drivers");
-            Game.Click(Game.Items(ShopGrid)[0]);
-            DriverIntroductionWidget intro = Object.FindObjectsOfType<DriverIntroductionWidget>()[0];
-            Assert.True(intro.gameObject.activeInHierarchy);
-            Assert.Equal(Jeep, intro.labName.text);
-            Assert.Equal("座驾等级: 3 \n玩牌税率-0.5%\n出售金币税率+2.0%\n出售礼物价格+1.0%", intro.labDesc.text);
-            Assert.Equal("可拍卖", intro.labAuctionState.text);
-            Game.Click(Game.Items(ShopGrid)[2]);
-            Assert.Equal("不可拍卖", intro.labAuctionState.text);
-            Assert.Equal("座驾等级: 1 \n", intro.labDesc.text);
+            DriverShop();
+            const string Intro = "UIRoot/driverIntroductionWidget/";
+            Player.Click(ShopItem);
+            Assert.True(Game.Shown(Intro));
+            Assert.Equal(Jeep, Game.Text(Intro + "labName"));
+            Assert.Equal("座驾等级: 3 \n玩牌税率-0.5%\n出售金币税率+2.0%\n出售礼物价格+1.0%", Game.Text(Intro + "labDesc"));
+            Assert.Equal("可拍卖", Game.Text(Intro + "labAuctionState"));
+            Player.Click(ShopItem + "#3");
+            Assert.Equal("不可拍卖", Game.Text(Intro + "labAuctionState"));
+            Assert.Equal("座驾等级: 1 \n", Game.Text(Intro + "labDesc"));
         }
     }
 
-    // ---- descriptions ----
-
     [Fact]
-    public void TheDriverListOfDescriptionsShowsEachTypeAndItsDescription()
+    public void GivingADriverSendsItToTheFriendsChosen()
     {
-        using (var server = Game.Hall(User, "", Config))
+        const string Friends = ",'7008':[{'code':1,'results':[{'uid':2002,'nickname':'Bob'},{'uid':2003,'nickname':'Carol','color':'ff0000'},{'uid':2004,'nickname':'Dan'}]}]";
+        using (var server = Hall(ShopList + Friends + ",'7006':[{'code':1,'user':{'crystal':20}}]"))
         {
-            Player.Open("SYNEVAN.DriverDescList");
-            Transform[] items = Game.Items("UIRoot/DriverDescList/Scroll View/Grid");
-            Assert.Equal(new[] { Bike, Jeep, Ferrari }, items.Select(t => Game.Text(t, "driverName")));
-            Game.Click(items[2]);
-            DriverIntroductionWidget intro = Object.FindObjectsOfType<DriverIntroductionWidget>()[0];
-            Assert.True(intro.gameObject.activeInHierarchy && !intro.auctionStateBg.activeSelf);
-            Assert.Equal("driver9", intro.spriteDriver.spriteName);
-            Assert.Equal("座驾等级: 5 \n上线广播\n玩牌税率-1.0%\n出售金币税率-3.0%\n出售礼物价格-2.0%", intro.labDesc.text);
+            DriverShop();
+            const string Give = "UIRoot/GiveWidgetScript/", Friend = Give + "Scroll View/grid/item(Clone)";
+            Player.Click(ShopItem + "/give");
+            Request(server, 7008, "{'uid':1001}");
+            Game.Until(() => Game.Items(Give + "Scroll View/grid").Length == 3, "the friends");
+            Assert.Equal("[ff0000]Carol[-]", Game.Text(Friend + "#2/goFriendName"));
+
+            Player.Click(Give + "btnGive");
+            Assert.Equal("请选择要赠送的好友", Game.Tip);
+            Game.TipGone();
+            Player.Click(Give + "togSelectAll");
+            Answer("座驾：" + Jeep + "只剩[ffffff]2[-]辆，不足以赠送所有好友");
+            Player.Click(Friend + "/goToggle");
+            Player.Click(Friend + "#2/goToggle");
+            Assert.Equal("[5b2100]花费：[-][fef500]1000黄钻[-]", Game.Text(Give + "labTotalCost"));
+            Assert.False(Player.Find(Friend + "#3/goToggle").GetComponent<UIToggle>().enabled);
+            Player.Click(Give + "btnGive");
+            Request(server, 7006, "{'uid':1001,'fuid':'2002,2003','marketid':'11'}");
+            Game.UntilTip("赠送成功！");
+            Assert.False(Game.Shown(Give));
         }
     }
 
-    // ---- the bullet screen ----
-
-    static DriverBulletScreenWidget Bullet() { return WidgetMgr.getInstance().driverBulletScreenWidget; }
-    static string Playing() { return Bullet().gameObject.activeSelf ? Game.Text(Bullet().transform, "labContent") : null; }
-    static void Add(int nType, string text)
-    {
-        DriverBulletScreenMgr.getInstance().addDriverBulletScreen(new DriverBulletScreenInfo { nDriverTypeID = nType, strContent = text });
-    }
+    // ---- descriptions (a tab of the shop)
 
     [Fact]
-    public void TheBulletScreenSkipsLowDriversAndPlaysTheNextWhenOneEnds()
+    public void TheDescriptionsListEachTypeAndShowItsDescription()
     {
-        using (var server = Game.Hall(User, "", Config))
+        using (var server = Hall(""))
         {
-            Add(3, "jeep");
-            Assert.Null(Playing());
-            Add(9, "first");
-            Add(1, "bike");
-            Add(9, "second");
-            Assert.Equal("first", Playing());
-            Assert.Equal("driver9", Bullet().transform.Find("imgDriver").GetComponent<UISprite>().spriteName);
-            Game.Until(() => Playing() == "second", "the next one", 60);
-            Game.Until(() => Playing() == null, "the end", 60);
+            ShopTab("driver_desc");
+            const string Grid = Shop + "driver_desc/Scroll View/Grid";
+            Assert.Equal(new[] { Bike, Jeep, Ferrari }, Game.Texts(Grid, "driverName"));
+            Player.Click(Grid + "/driver_desc_item(Clone)#3");
+            const string Intro = "UIRoot/driverIntroductionWidget/";
+            Assert.True(Game.Shown(Intro) && !Game.Shown(Intro + "auctionStateBg"));
+            Assert.Equal("driver9", Player.Find(Intro + "spriteDriver").GetComponent<UISprite>().spriteName);
+            Assert.Equal("座驾等级: 5 \n上线广播\n玩牌税率-1.0%\n出售金币税率-3.0%\n出售礼物价格-2.0%", Game.Text(Intro + "labDesc"));
         }
     }
 
-    static string Push(string msg, int type) { return "{'cid':120,'data':{'code':1,'msg':'" + msg + "','uid':2002,'type':" + type + ",'val':9}}"; }
+    // ---- the bullet screen of pushed drivers
+
+    const string Bullet = "UIRoot/driverBulletScreenWidget";
+    static string Playing() { return Game.Shown(Bullet) ? Game.Text(Bullet + "/labContent") : null; }
+    static string Push(string msg, int type, int driver = 9)
+    {
+        return "{'cid':120,'data':{'code':1,'msg':'" + msg + "','uid':2002,'type':" + type + ",'val':" + driver + "}}";
+    }
 
     [Fact]
-    public void TheHallPlaysThePushedDriversOfTypeOneOrTwo()
+    public void TheHallPlaysThePushedTopDriversOfTypeOneOrTwoOneAfterAnother()
     {
-        using (var server = Game.Hall(User, "'1100':[{'code':1}," + Push("other", 3) + "," + Push("first", 1) + "," + Push("second", 2) + "]", Config))
+        using (var server = Hall("'1100':[{'code':1}," + Push("other", 3) + "," + Push("jeep", 1, 3) + "," + Push("first", 1) + ","
+            + Push("bike", 2, 1) + "," + Push("second", 2) + "]"))
         {
             Game.Until(() => Playing() != null, "the pushed driver");
             Assert.Equal("first", Playing());
+            Assert.Equal("driver9", Player.Find(Bullet + "/imgDriver").GetComponent<UISprite>().spriteName);
             Game.Until(() => Playing() == "second", "the next one", 60);
+            Game.Until(() => Playing() == null, "the end", 60);
         }
     }
 
     [Fact]
     public void TheBulletScreenKeepsTheLastHundredWaiting()
     {
-        using (var server = Game.Hall(User, "", Config))
+        string pushes = string.Join(",", Enumerable.Range(0, 101).Select(i => Push("waiting" + i, 1)));
+        using (var server = Hall("'1100':[{'code':1}," + Push("playing", 1) + "," + pushes + "]"))
         {
-            Add(9, "playing");
-            for (int i = 0; i <= 100; i++) Add(9, "waiting" + i);
+            Game.Until(() => Playing() == "playing", "the first pushed driver");
             Game.Until(() => Playing() != "playing", "the next one", 60);
             Assert.Equal("waiting1", Playing());
         }
     }
 
-    // ---- giving a gift ----
+    // ---- famous drivers (a tab of the shop), their owners, and a gift to an owner
+
+    const string Famous = ",'7009':[{'code':1,'results':[{'id':9,'counts':3},{'id':1,'counts':0}]}]";
+    const string Owners = ",'7010':[{'code':1,'tp':2,'results':[{'uid':2002,'uname':'Bob','unamecolor':'ff0000',"
+        + "'lasttime':'2016-05-01','sex':1,'family':{'fid':7,'fname':'Kings','flevel':5}}]}]";
+    const string FamousItem = Shop + "famous_drivers/Scroll View/Grid/famousDriverItem(Clone)";
+    const string Owner = "UIRoot/driverOwnerWidget/", OwnerItem = Owner + "Scroll View/Grid/item(Clone)";
+
+    static void FamousDrivers()
+    {
+        ShopTab("famous_drivers");
+        Game.Until(() => Game.Items(Shop + "famous_drivers/Scroll View/Grid").Length == 2, "the famous drivers");
+    }
 
     [Fact]
-    public void ChoosingAGiftForAPlayerSendsItAndSaysItWasGiven()
+    public void FamousDriversShowTheirSalesAndTheirDescription()
     {
-        using (var server = Game.Hall(User, "\"3013\":[{\"code\":1,\"user\":{\"gold\":4950000}}]", Config))
+        using (var server = Hall(Famous))
         {
-            WidgetMgr.getInstance().chooseGiftToPlayer(2002);
-            ChooseGiftToPlayerWidget widget = WidgetMgr.getInstance().chooseGiftToPlayerWidget;
-            Transform[] gifts = Game.Items(Game.PathOf(widget.transform) + "/widget/gift_list/Grid");
-            Assert.Equal(new[] { "1000", "5万" }, gifts.Select(t => Game.Text(t, "price")));
-            Assert.Equal("gift_car", gifts[1].Find("icon").GetComponent<UISprite>().spriteName);
-            Game.Click(gifts[1]);
+            FamousDrivers();
+            Request(server, 7009, "{}");
+            Assert.Equal(new[] { Ferrari, Bike }, Game.Texts(Shop + "famous_drivers/Scroll View/Grid", "labDriverName"));
+            Assert.Equal(new[] { "已售数量：3辆", "已售数量：0辆" }, Game.Texts(Shop + "famous_drivers/Scroll View/Grid", "sellNumBg/labSellNum"));
+            Assert.True(Game.Enabled(FamousItem + "/btnCheckOwner") && !Game.Enabled(FamousItem + "#2/btnCheckOwner"));
+            Player.Click(FamousItem);
+            Assert.True(Game.Shown("UIRoot/driverIntroductionWidget"));
+            Assert.Equal(Ferrari, Game.Text("UIRoot/driverIntroductionWidget/labName"));
+            Assert.StartsWith("座驾等级: 5 \n上线广播", Game.Text("UIRoot/driverIntroductionWidget/labDesc"));
+        }
+    }
+
+    [Fact]
+    public void TheOwnersOfAFamousDriverComePageByPageAndATapShowsThePlayer()
+    {
+        using (var server = Hall(Famous + Owners))
+        {
+            FamousDrivers();
+            Player.Click(FamousItem + "/btnCheckOwner");
+            Request(server, 7010, "{'pi':1,'id':9,'pagesize':10}");
+            Game.Until(() => Game.Shown(OwnerItem), "the owners");
+            Assert.Equal("[ff0000]Bob[-]", Game.Text(OwnerItem + "/labName"));
+            Assert.Equal("[ffff00]家族：[-][ffa500]Kings[-]", Game.Text(OwnerItem + "/labFamilyName"));
+            Assert.Equal("2016-05-01", Game.Text(OwnerItem + "/labTime"));
+            Assert.False(Game.Enabled(Owner + "btnPrevPage"));
+            Player.Click(OwnerItem);
+            Request(server, 3014, "{'userid':2002}");
+            Assert.True(Game.Shown("UIRoot/playerInfoWidget"));
+
+            Player.Click(Owner + "btnNextPage");
+            Request(server, 7010, "{'pi':2,'id':9,'pagesize':10}", 2);
+        }
+    }
+
+    /// <summary>Famous drivers, the owners, a tap on the owner, and the player's send-gift button: the gifts to choose.</summary>
+    static string GiftsForTheOwner()
+    {
+        FamousDrivers();
+        Player.Click(FamousItem + "/btnCheckOwner");
+        Game.Until(() => Game.Shown(OwnerItem), "the owners");
+        Player.Click(OwnerItem);
+        Player.Click("UIRoot/playerInfoWidget/btnSendGift");
+        const string Grid = "UIRoot/chooseGiftToPlayerWidget/widget/gift_list/Grid";
+        Game.Until(() => Game.Items(Grid).Length == 2, "the gifts");
+        return Grid;
+    }
+
+    [Fact]
+    public void AGiftChosenForAnOwnerIsSentAndSaidToBeGiven()
+    {
+        using (var server = Hall(Famous + Owners + ",'3013':[{'code':1,'user':{'gold':4950000}}]"))
+        {
+            string grid = GiftsForTheOwner();
+            Assert.Equal(new[] { "1000", "5万" }, Game.Texts(grid, "price"));
+            Assert.Equal("gift_car", Game.Items(grid)[1].Find("icon").GetComponent<UISprite>().spriteName);
+            Game.Click(Game.Items(grid)[1]);
+            Request(server, 3013, "{'fuid':2002,'giftid':2}");
             Game.UntilTip("礼物赠送成功；赠人玫瑰，手有余香哦!");
-            Assert.False(widget.gameObject.activeSelf);
-            Assert.Contains("\"giftid\":2", Assert.Single(server.Received(3013)));
-            Assert.Contains("\"fuid\":2002", server.Received(3013)[0]);
-            Assert.Equal(4950000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.False(Game.Shown("UIRoot/chooseGiftToPlayerWidget"));
+            Assert.Equal("4,950,000", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
         }
     }
 
     [Fact]
     public void ARefusedGiftSaysWhy()
     {
-        using (var server = Game.Hall(User, "\"3013\":[{\"code\":-114}]", Config))
+        using (var server = Hall(Famous + Owners + ",'3013':[{'code':-114}]"))
         {
-            WidgetMgr.getInstance().chooseGiftToPlayer(2002);
-            Game.Click(Game.Items(Game.PathOf(WidgetMgr.getInstance().chooseGiftToPlayerWidget.transform) + "/widget/gift_list/Grid")[0]);
+            Game.Click(Game.Items(GiftsForTheOwner())[0]);
             Game.UntilTip("礼物不存在");
-            server.SetReplies(Game.Login(User, ",\"3013\":[{\"code\":-99}]"));
-            WidgetMgr.getInstance().chooseGiftToPlayer(2002);
-            Game.Click(Game.Items(Game.PathOf(WidgetMgr.getInstance().chooseGiftToPlayerWidget.transform) + "/widget/gift_list/Grid")[0]);
-            Confirm("由于你的金币不足，赠送礼物失败，是否立即充值？", false);
+            Replies(server, Famous + Owners + ",'3013':[{'code':-99}]");
+            Player.Click(OwnerItem);
+            Player.Click("UIRoot/playerInfoWidget/btnSendGift");
+            Game.Until(() => Game.Items("UIRoot/chooseGiftToPlayerWidget/widget/gift_list/Grid").Length == 2, "the gifts");
+            Game.Click(Game.Items("UIRoot/chooseGiftToPlayerWidget/widget/gift_list/Grid")[0]);
+            Answer("由于你的金币不足，赠送礼物失败，是否立即充值？", false);
+            Assert.Equal(2, server.Received(3013).Length);
         }
     }
 
-    // ---- the combo and star controls ----
+    // ---- auctions (a tab of the shop)
 
-    [Fact]
-    public void TheStarsLightUpToTheTappedOne()
+    const string Auctions = ",'7000':[{'code':1,'tp':2,'results':[{'id':71,'uid':2002,'did':601,'drivid':9,'fixprice':500000,"
+        + "'sellprice':120000,'day':1,'uname':'Bob','unamecolor':'ff0000','family':{'id':7,'fname':'Kings','flevel':5}},"
+        + "{'id':72,'uid':1001,'did':501,'drivid':3,'sellprice':100000,'hour':5,'uname':'Alice'}]}]";
+    const string Auction = Shop + "auction/", AuctionGrid = Auction + "Scroll View/Grid", Item = AuctionGrid + "/acution_item(Clone)";
+    const string Bid = Auction + "buyActionDriverWidget/";
+
+    static void AuctionTab(int count = 2)
     {
-        using (var server = Game.Hall(User, "", Config))
-        {
-            ClickStarsScript stars = Player.Open("ClickStarsScript").GetComponent<ClickStarsScript>();
-            GameObject[] star = { stars.star1, stars.star2, stars.star3, stars.star4, stars.star5 };
-            foreach (GameObject go in star) go.SetActive(true); // the stars the scene shows
-            Assert.Equal(5, stars.getClickWhichStar());
-            Game.Click(stars.star2.transform);
-            Assert.Equal(2, stars.getClickWhichStar());
-            Assert.Equal(new[] { "level_skill_light", "level_skill_light", "level_skill_dark", "level_skill_dark", "level_skill_dark" },
-                star.Select(go => go.GetComponent<UISprite>().spriteName));
-        }
-    }
-
-    [Fact]
-    public void TheComboButtonListsItsRangeAndShowsTheChosenValue()
-    {
-        using (var server = Game.Hall(User, "", Config))
-        {
-            ComboxButton combo = Player.Open("SYNEVAN.ComboxButton").GetComponent<ComboxButton>();
-            combo.strExtUnit = "月";
-            combo.resetList(1, 12);
-            Assert.Equal(12, combo.grid.transform.childCount);
-            combo.setValue("3");
-            Assert.Equal("3月", combo.labShow.text);
-            Assert.Equal("3", combo.getValue());
-            combo.setValue("5");
-            Assert.Equal("5", combo.getValue());
-            Assert.False(combo.grid.transform.Find("3").GetComponent<ComboxButtonItem>().spriteSelect.gameObject.activeSelf);
-            Assert.True(combo.grid.transform.Find("5").GetComponent<ComboxButtonItem>().spriteSelect.gameObject.activeSelf);
-            combo.resetList(3, 1);
-            Assert.Equal(new[] { "3", "2" }, combo.grid.transform.Cast<Transform>().Select(t => t.name));
-        }
-    }
-
-    [Fact]
-    public void TheComboListPopsUpAndTellsTheChoice()
-    {
-        using (var server = Game.Hall(User, "", Config))
-        {
-            UICombox combo = Player.Open("SYNEVAN.UICombox").GetComponent<UICombox>();
-            var chosen = new System.Collections.Generic.List<string>();
-            combo.initList(new[] { "1 hour", "", "1 day", "1 week" }, 2, s => chosen.Add(s));
-            Player.Click("UIRoot/UICombox/button");
-            Assert.Equal("1 day", Game.Text("UIRoot/UICombox/button/content"));
-            Assert.Equal(new[] { "0", "2", "3" }, Game.Items("UIRoot/UICombox/popup_list/Scroll View/Grid").Select(t => t.name));
-            Player.Click("UIRoot/UICombox/popup_list/Scroll View/Grid/3");
-            Assert.False(Player.Find("UIRoot/UICombox/popup_list").activeSelf);
-            Assert.Equal("1 week", combo.getCurrContent());
-            Assert.Equal(3, combo.getCurrIndex());
-            Assert.Equal(new[] { "1 day", "1 week" }, chosen);
-        }
-    }
-
-    // ---- famous drivers and their owners ----
-
-    const string Famous = "\"7009\":[{\"code\":1,\"results\":[{\"id\":9,\"counts\":3},{\"id\":1,\"counts\":0}]}]";
-    const string FamousGrid = "UIRoot/FamousDriverWidget/Scroll View/Grid";
-
-    [Fact]
-    public void FamousDriversShowTheirSalesAndTheirDescription()
-    {
-        using (var server = Game.Hall(User, Famous, Config))
-        {
-            Player.Open("FamousDriverWidget");
-            Game.Until(() => Game.Items(FamousGrid).Length == 2, "the famous drivers");
-            Transform[] items = Game.Items(FamousGrid);
-            Assert.Equal(Ferrari, Game.Text(items[0], "labDriverName"));
-            Assert.Equal("已售数量：3辆", Game.Text(items[0], "sellNumBg/labSellNum"));
-            Assert.True(items[0].Find("btnCheckOwner").GetComponent<UIButton>().isEnabled);
-            Assert.False(items[1].Find("btnCheckOwner").GetComponent<UIButton>().isEnabled);
-            Game.Click(items[0]);
-            DriverIntroductionWidget intro = WidgetMgr.getInstance().driverIntroductionWidget;
-            Assert.True(intro.gameObject.activeSelf);
-            Assert.Equal(Ferrari, intro.labName.text);
-            Assert.StartsWith("座驾等级: 5 \n上线广播", intro.labDesc.text);
-        }
-    }
-
-    [Fact]
-    public void TheOwnersOfAFamousDriverComePageByPage()
-    {
-        using (var server = Game.Hall(User, Famous + ",\"7010\":[{\"code\":1,\"tp\":2,\"results\":[{\"uid\":2002,\"uname\":\"Bob\",\"unamecolor\":\"ff0000\","
-            + "\"lasttime\":\"2016-05-01\",\"sex\":1,\"family\":{\"fid\":7,\"fname\":\"Kings\",\"flevel\":5}}]}]", Config))
-        {
-            Player.Open("FamousDriverWidget");
-            Game.Until(() => Game.Items(FamousGrid).Length == 2, "the famous drivers");
-            Game.Click(Game.Items(FamousGrid)[0].Find("btnCheckOwner"));
-            string owners = Game.PathOf(WidgetMgr.getInstance().driverOwnerWidget.transform);
-            Game.Until(() => Game.Items(owners + "/Scroll View/Grid").Length == 1, "the owners");
-            Transform owner = Game.Items(owners + "/Scroll View/Grid")[0];
-            Assert.Equal("[ff0000]Bob[-]", Game.Text(owner, "labName"));
-            Assert.Equal("[ffff00]家族：[-][ffa500]Kings[-]", Game.Text(owner, "labFamilyName"));
-            Assert.Equal("2016-05-01", Game.Text(owner, "labTime"));
-            Assert.False(Game.Enabled(owners + "/btnPrevPage"));
-            Game.Click(owner);
-            Game.Until(() => server.Received(3014).Length == 1, "the owner's info");
-            Assert.Equal("{\"userid\":2002}", server.Received(3014)[0]);
-            Assert.True(WidgetMgr.getInstance().playerInfoWidget.gameObject.activeSelf);
-            Player.Click(owners + "/btnNextPage");
-            Game.Until(() => server.Received(7010).Length == 2, "the second page");
-            Assert.Contains("\"pi\":1", server.Received(7010)[0]);
-            Assert.Contains("\"id\":9", server.Received(7010)[0]);
-            Assert.Contains("\"pi\":2", server.Received(7010)[1]);
-        }
-    }
-
-    // ---- auctions ----
-
-    const string Auctions = "\"7000\":[{\"code\":1,\"tp\":2,\"results\":[{\"id\":71,\"uid\":2002,\"did\":601,\"drivid\":9,\"fixprice\":500000,"
-        + "\"sellprice\":120000,\"day\":1,\"uname\":\"Bob\",\"unamecolor\":\"ff0000\",\"family\":{\"id\":7,\"fname\":\"Kings\",\"flevel\":5}},"
-        + "{\"id\":72,\"uid\":1001,\"did\":501,\"drivid\":3,\"sellprice\":100000,\"hour\":5,\"uname\":\"Alice\"}]}]";
-    const string AuctionGrid = "UIRoot/AcutionDriverWidget/Scroll View/Grid";
-    const string Bid = "UIRoot/AcutionDriverWidget/buyActionDriverWidget";
-
-    static Transform[] OpenAuctions(int count = 2)
-    {
-        Player.Open("SYNEVAN.AcutionDriverWidget");
+        ShopTab("auction");
         Game.Until(() => Game.Items(AuctionGrid).Length == count, "the auctions");
-        Player.Wait(0.1f);
-        return Game.Items(AuctionGrid);
     }
 
     [Fact]
     public void TheAuctionsShowPricesSellersAndPages()
     {
-        using (var server = Game.Hall(User, Auctions, Config))
+        using (var server = Hall(Auctions))
         {
-            Transform[] items = OpenAuctions();
-            Assert.Equal(Ferrari, Game.Text(items[0], "labName"));
-            Assert.Equal("500K", Game.Text(items[0], "labFixPrice"));
-            Assert.Equal("120K", Game.Text(items[0], "labCurrPrice"));
-            Assert.Equal("[ff0000]Bob[-]", Game.Text(items[0], "labSellerName"));
-            Assert.Equal("[ffa500]Kings[-]", Game.Text(items[0], "labSellerFamilyName"));
-            Assert.True(Shown(items[0], "btnAcution") && !Shown(items[0], "btnPutOff"));
-            Assert.True(Shown(items[1], "btnPutOff") && !Shown(items[1], "btnAcution"));
-            Assert.Equal("", Game.Text(items[1], "labFixPrice"));
-            Assert.False(Game.Enabled("UIRoot/AcutionDriverWidget/prev_page"));
+            AuctionTab();
+            Assert.Equal(Ferrari, Game.Text(Item + "/labName"));
+            Assert.Equal("500K", Game.Text(Item + "/labFixPrice"));
+            Assert.Equal("120K", Game.Text(Item + "/labCurrPrice"));
+            Assert.Equal("[ff0000]Bob[-]", Game.Text(Item + "/labSellerName"));
+            Assert.Equal("[ffa500]Kings[-]", Game.Text(Item + "/labSellerFamilyName"));
+            Assert.True(Game.Shown(Item + "/btnAcution") && !Game.Shown(Item + "/btnPutOff"));
+            Assert.True(Game.Shown(Item + "#2/btnPutOff") && !Game.Shown(Item + "#2/btnAcution"));
+            Assert.Equal("", Game.Text(Item + "#2/labFixPrice"));
+            Assert.False(Game.Enabled(Auction + "prev_page"));
             // the grid puts my own auctions first
             Assert.Equal(Jeep, Game.Text(Player.Find(AuctionGrid).GetComponent<UIGrid>().GetChildList()[0], "labName"));
-            Player.Click("UIRoot/AcutionDriverWidget/next_page");
-            Game.Until(() => server.Received(7000).Length == 2, "the second page");
-            Assert.Equal(new[] { "{\"pi\":1}", "{\"pi\":2}" }, server.Received(7000));
+            Player.Click(Auction + "next_page");
+            Request(server, 7000, "{'pi':2}", 2);
+            Assert.Equal("{\"pi\":1}", server.Received(7000)[0]);
         }
     }
 
     [Fact]
     public void NoAuctionsShowTheTipAndAFailedListSaysSo()
     {
-        using (var server = Game.Hall(User, "\"7000\":[{\"code\":0}]", Config))
+        using (var server = Hall(",'7000':[{'code':0}]"))
         {
-            Player.Open("SYNEVAN.AcutionDriverWidget");
+            ShopTab("auction");
             Game.UntilTip("加载数据时发生错误,请检查网络后重试!");
-            server.SetReplies(Game.Login(User, ",\"7000\":[{\"code\":1,\"results\":[]}]"));
-            Player.Click("UIRoot/AcutionDriverWidget/reflush");
-            Game.Until(() => !Player.Find(AuctionGrid).activeSelf, "the list hidden");
-            Assert.True(Player.Find("UIRoot/AcutionDriverWidget/no_acution_tips").activeSelf);
+            server.SetReplies(Game.Login(User, ",'7000':[{'code':1,'results':[]}]"));
+            Player.Click(Auction + "reflush");
+            Game.Until(() => !Game.Shown(AuctionGrid), "the list hidden");
+            Assert.True(Game.Shown(Auction + "no_acution_tips"));
         }
     }
 
     [Fact]
     public void AnAuctionWithNoTimeLeftLeavesTheList()
     {
-        using (var server = Game.Hall(User, Auctions.Replace(",\"hour\":5", ""), Config))
+        using (var server = Hall(Auctions.Replace(",'hour':5", "")))
         {
-            Transform[] items = OpenAuctions(1);
+            AuctionTab(1);
             Player.Wait(0.5f);
             Assert.Equal(Ferrari, Game.Text(Assert.Single(Game.Items(AuctionGrid)), "labName"));
         }
@@ -533,121 +451,115 @@ public class DriverAuctionTests
     [Fact]
     public void BiddingRefusesATooLowPriceThenSendsTheBidAndShowsTheNewPrice()
     {
-        using (var server = Game.Hall(User, Auctions + ",\"7003\":[{\"code\":1,\"state\":1,\"did\":601,\"price\":135000}]", Config))
+        using (var server = Hall(Auctions + ",'7003':[{'code':1,'state':1,'did':601,'price':135000}]"))
         {
-            Transform[] items = OpenAuctions();
-            Game.Click(items[0].Find("btnAcution"));
-            Assert.True(Player.Find(Bid).activeSelf);
-            Assert.Equal("130000", Game.Input(Bid + "/inputMyPrice"));
-            Assert.Equal("当前价格：12万金币,竟拍1万金币/次", Game.Text(Bid + "/labCurrPrice"));
-            Player.Type(Bid + "/inputMyPrice", "120000");
-            Player.Click(Bid + "/btnAcution");
+            AuctionTab();
+            Player.Click(Item + "/btnAcution");
+            Assert.Equal("130000", Game.Input(Bid + "inputMyPrice"));
+            Assert.Equal("当前价格：12万金币,竟拍1万金币/次", Game.Text(Bid + "labCurrPrice"));
+            Player.Type(Bid + "inputMyPrice", "120000");
+            Assert.Equal("你出的竟价是：12万金币", Game.Text(Bid + "labMyPriceDesc"));
+            Player.Click(Bid + "btnAcution");
             Game.UntilTip("竟拍价不能小于当前价格!");
             Player.Wait(2.5f);
-            Player.Type(Bid + "/inputMyPrice", "125000");
-            Player.Click(Bid + "/btnAcution");
+            Player.Type(Bid + "inputMyPrice", "125000");
+            Player.Click(Bid + "btnAcution");
             Game.UntilTip("竟拍的加价幅度不能小于1万金币!");
             Assert.Empty(server.Received(7003));
             Player.Wait(2.5f);
-            Player.Type(Bid + "/inputMyPrice", "135000");
-            Player.Click(Bid + "/btnAcution");
+            Player.Type(Bid + "inputMyPrice", "135000");
+            Player.Click(Bid + "btnAcution");
             Game.UntilTip("竟拍成功,当前的竟拍价是135000");
-            Assert.False(Player.Find(Bid).activeSelf);
-            Assert.Equal("135K", Game.Text(items[0], "labCurrPrice"));
-            string sent = Assert.Single(server.Received(7003));
-            foreach (string part in new[] { "\"state\":1", "\"did\":601", "\"auctionId\":71", "\"price\":135000" }) Assert.Contains(part, sent);
+            Assert.False(Game.Shown(Bid));
+            Assert.Equal("135K", Game.Text(Item + "/labCurrPrice"));
+            Request(server, 7003, "{'state':1,'uid':1001,'did':601,'auctionId':71,'price':135000}");
         }
     }
 
     [Fact]
     public void BuyingAtTheFixedPriceTakesTheAuctionOffTheList()
     {
-        using (var server = Game.Hall(User, Auctions + ",\"7003\":[{\"code\":1,\"state\":2,\"did\":601,\"price\":500000}]", Config))
+        using (var server = Hall(Auctions + ",'7003':[{'code':1,'state':2,'did':601,'price':500000}]"))
         {
-            Transform[] items = OpenAuctions();
-            Game.Click(items[0].Find("btnAcution"));
-            Player.Wait(0.1f);
-            Player.Click(Bid + "/btnBuy");
+            AuctionTab();
+            Player.Click(Item + "/btnAcution");
+            Player.Click(Bid + "btnBuy");
             Game.UntilTip("购买成功,可在\"背包\"中查看");
+            Request(server, 7003, "{'state':2,'uid':1001,'did':601,'price':0,'auctionId':71}");
             Assert.Equal(Jeep, Game.Text(Assert.Single(Game.Items(AuctionGrid)), "labName"));
-            Assert.Contains("\"state\":2", Assert.Single(server.Received(7003)));
         }
     }
 
     [Fact]
     public void TakingBackMyAuctionAsksFirstAndARefusalSaysWhy()
     {
-        using (var server = Game.Hall(User, Auctions + ",\"7003\":[{\"code\":-502,\"state\":0}]", Config))
+        using (var server = Hall(Auctions + ",'7003':[{'code':-502,'state':0}]"))
         {
-            Transform[] items = OpenAuctions();
-            Game.Click(items[1].Find("btnPutOff"));
-            Confirm("您确定要赎回此拍卖中的座驾？");
+            AuctionTab();
+            Player.Click(Item + "#2/btnPutOff");
+            Answer("您确定要赎回此拍卖中的座驾？");
             Game.UntilTip("该座驾己经被拍卖出去,无法赎回!");
-            string sent = Assert.Single(server.Received(7003));
-            foreach (string part in new[] { "\"state\":0", "\"did\":501", "\"auctionId\":72", "\"price\":0" }) Assert.Contains(part, sent);
+            Request(server, 7003, "{'state':0,'uid':1001,'did':501,'price':0,'auctionId':72}");
             Assert.Equal(2, Game.Items(AuctionGrid).Length);
         }
     }
 
-    // ---- putting my driver up for auction ----
+    // ---- putting my driver up for auction
 
-    const string MyAuctionDrivers = "\"7004\":[{\"code\":1,\"results\":[{\"id\":501,\"drivingid\":3},{\"id\":502,\"drivingid\":1}]}]";
-    const string Mine = "UIRoot/AcutionDriverWidget/myAcutionDriverWidget";
-    const string Price = "UIRoot/SetAcutionPriceWidget";
+    const string MyAuctionDrivers = ",'7004':[{'code':1,'results':[{'id':501,'drivingid':3},{'id':502,'drivingid':1}]}]";
+    const string Pick = Auction + "myAcutionDriverWidget/", Price = "UIRoot/SetAcutionPriceWidget/";
 
-    static Transform[] OpenMyAuctionDrivers()
+    static void MyAuctionDrivers_()
     {
-        OpenAuctions();
-        Player.Click("UIRoot/AcutionDriverWidget/acution");
-        Game.Until(() => Game.Items(Mine + "/Scroll View/Grid").Length == 2, "my drivers");
-        Player.Wait(0.1f);
-        return Game.Items(Mine + "/Scroll View/Grid");
+        AuctionTab();
+        Player.Click(Auction + "acution");
+        Game.Until(() => Game.Items(Pick + "Scroll View/Grid").Length == 2, "my drivers");
     }
 
     [Fact]
-    public void PuttingMyDriverUpChecksThePricesThenSendsThem()
+    public void PuttingTheSecondDriverUpShowsThePricesTypedChecksThemThenSendsThem()
     {
-        using (var server = Game.Hall(User, Auctions + "," + MyAuctionDrivers + ",\"7005\":[{\"code\":1}]", Config))
+        using (var server = Hall(Auctions + MyAuctionDrivers + ",'7005':[{'code':1}]"))
         {
-            Transform[] mine = OpenMyAuctionDrivers();
-            Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(7004)));
-            Assert.True(mine[0].GetComponent<UIToggle>().value);
-            Game.Click(mine[1]);
-            Player.Click(Mine + "/widget/ok");
-            Assert.True(Player.Find(Price).activeSelf && !Player.Find(Mine).activeSelf);
-            Assert.Equal(Bike, Game.Text(Price + "/labName"));
-            Assert.Equal("起拍价10万金币", Game.Text(Price + "/labBasePriceDesc"));
-            Player.Type(Price + "/inputFixPrice", "100000");
-            Player.Click(Price + "/btnOk");
+            MyAuctionDrivers_();
+            Request(server, 7004, "{'uid':1001}");
+            Player.Click(Pick + "Scroll View/Grid/my_acution_item(Clone)#2");
+            Player.Click(Pick + "widget/ok");
+            Assert.True(Game.Shown(Price) && !Game.Shown(Pick));
+            Assert.Equal(Bike, Game.Text(Price + "labName"));
+            Assert.Equal("一口价50万金币", Game.Text(Price + "labFixPriceDesc"));
+            Player.Type(Price + "inputFixPrice", "450000");
+            Assert.Equal("一口价45万金币", Game.Text(Price + "labFixPriceDesc"));
+            Player.Type(Price + "inputFixPrice", "100000");
+            Player.Click(Price + "btnOk");
             Game.UntilTip("一口价必须大于起拍价!");
             Player.Wait(2.5f);
-            Player.Type(Price + "/inputFixPrice", "0");
-            Player.Type(Price + "/inputBasePrice", "0");
-            Player.Click(Price + "/btnOk");
+            Player.Type(Price + "inputFixPrice", "0");
+            Player.Type(Price + "inputBasePrice", "0");
+            Assert.Equal("起拍价0金币", Game.Text(Price + "labBasePriceDesc"));
+            Player.Click(Price + "btnOk");
             Game.UntilTip("起拍价或一口价至少要有一个大于0!");
-            Player.Type(Price + "/inputFixPrice", "300000");
-            Player.Click(Price + "/btnOk");
-            Game.Until(() => server.Received(7000).Length == 2, "the list again");
-            string sent = Assert.Single(server.Received(7005));
-            foreach (string part in new[] { "\"did\":502", "\"fixprice\":\"300000\"", "\"baseprice\":\"0\"" }) Assert.Contains(part, sent);
+            Player.Type(Price + "inputFixPrice", "300000");
+            Player.Click(Price + "btnOk");
+            Request(server, 7005, "{'uid':1001,'did':502,'fixprice':'300000','baseprice':'0'}");
+            Game.Sent(server, 7000, 2);
+            Assert.False(Game.Shown(Price));
         }
     }
 
     [Fact]
     public void PuttingUpTheWornDriverTakesItOffFirst()
     {
-        using (var server = Game.Hall(User, Auctions + "," + MyAuctionDrivers + ",\"3012\":[{\"code\":1,\"id\":0,\"drivid\":0}]", Config))
+        using (var server = Hall(Auctions + MyAuctionDrivers + ",'3012':[{'code':1,'id':0,'drivid':0}]"))
         {
-            OpenMyAuctionDrivers();
-            Player.Click(Mine + "/widget/ok");
-            Confirm("你的座驾\"" + Jeep + "\"正在装备状态,是否卸载并进行拍卖？");
-            Game.Until(() => Player.Find(Price).activeSelf, "the price");
-            Assert.Contains("\"drivid\":0", Assert.Single(server.Received(3012)));
-            Assert.Equal(Jeep, Game.Text(Price + "/labName"));
-            Assert.Equal(0, UserInfo.getInstance().getCurrentDriver());
-            Player.Wait(0.1f);
-            Player.Click(Price + "/btnPrevStep");
-            Assert.True(Player.Find(Mine).activeSelf);
+            MyAuctionDrivers_();
+            Player.Click(Pick + "widget/ok");
+            Answer("你的座驾\"" + Jeep + "\"正在装备状态,是否卸载并进行拍卖？");
+            Game.Until(() => Game.Shown(Price), "the price");
+            Request(server, 3012, "{'id':0,'drivid':0}");
+            Assert.Equal(Jeep, Game.Text(Price + "labName"));
+            Player.Click(Price + "btnPrevStep");
+            Assert.True(Game.Shown(Pick) && !Game.Shown(Price));
         }
     }
 }
