@@ -151,7 +151,7 @@ public class UserSocialTests
     }
 
     /// <summary>The give-driver screen's driver rows.</summary>
-    const string Give = "UIRoot/giveWidgetScript/", GiveGrid = Give + "Scroll View/grid";
+    const string Give = "UIRoot/GiveWidgetScript/", GiveGrid = Give + "Scroll View/grid";
 
     [Fact]
     public void AFriendIsGivenTheDriversPickedFromHisRow()
