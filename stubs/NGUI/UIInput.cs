@@ -21,6 +21,10 @@ public class UIInput : MonoBehaviour
 
     /// <summary>Run when the text changes.</summary>
     public List<EventDelegate> onChange = new List<EventDelegate>();
+    /// <summary>Run when the text is submitted.</summary>
+    public List<EventDelegate> onSubmit = new List<EventDelegate>();
+
+    public void Submit() { EventDelegate.Execute(onSubmit); }
 
     /// <summary>The text in the field: characters the validation refuses are dropped, and it is cut to the limit.</summary>
     public string value

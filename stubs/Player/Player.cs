@@ -34,7 +34,7 @@ public static class Player
     static void BuildScene(string scene)
     {
         var roots = new List<GameObject>();
-        var clicks = new List<(GameObject, MonoBehaviour, string)>();
+        var clicks = new List<(GameObject, MonoBehaviour, string, string)>();
         var fields = new List<(Component, string, string)>();
         EngineLoop.BeginSceneObjects();
         foreach (string[] words in SceneLines().Where(w => w[0] == scene))
@@ -54,7 +54,8 @@ public static class Player
                 if (word == "inactive") { go.SetActive(false); continue; }
                 if (word == "listed") { EngineLoop.ListsAllScripts(go); continue; }
                 int eq = word.IndexOf('=');
-                if (word.StartsWith("onClick=")) { clicks.Add((go, last as MonoBehaviour, word.Substring(8))); continue; }
+                string on = new[] { "onClick=", "onChange=", "onSubmit=" }.FirstOrDefault(word.StartsWith);
+                if (on != null) { clicks.Add((go, last as MonoBehaviour, word.Substring(on.Length), on)); continue; }
                 if (eq > 0 && last != null) { fields.Add((last, word.Substring(0, eq), word.Substring(eq + 1))); continue; }
                 try { last = go.AddComponent(GameType(word)); }
                 catch (InvalidOperationException e) { UnityEngine.Debug.LogError(e.Message); last = null; }
@@ -62,7 +63,7 @@ public static class Player
         }
         foreach (var (script, name, value) in fields) SetField(script, name, value, roots); // once every object is made
         EngineLoop.EndSceneObjects();
-        foreach (var (button, script, binding) in clicks)
+        foreach (var (button, script, binding, on) in clicks)
         {
             // [PATH.]METHOD[(ARG)]: the script before it on the line, else the nearest one above that has the method (the screen
             // holding the button), or above the object at PATH; a method that takes a GameObject gets ARG's object, else the button
@@ -78,7 +79,8 @@ public static class Player
             if (target == null) { UnityEngine.Debug.LogError("no script above " + button.name + " has " + method); continue; }
             var call = new EventDelegate(target, method);
             if (call.parameters.Length == 1) call.parameters[0] = new EventDelegate.Parameter(argument, null);
-            button.GetComponent<UIButton>().onClick.Add(call);
+            (on == "onClick=" ? button.GetComponent<UIButton>().onClick : on == "onChange=" ? button.GetComponent<UIInput>().onChange
+                : button.GetComponent<UIInput>().onSubmit).Add(call);
         }
         if (roots.Count == 0) UnityEngine.Debug.LogError("no scene " + scene);
         foreach (GameObject root in roots) root.SetActive(true);
@@ -89,8 +91,9 @@ public static class Player
     {
         var field = script.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
         if (field == null) { UnityEngine.Debug.LogError("no field " + name + " on " + script.GetType().Name); return; }
-        System.Type element = field.FieldType.GetElementType();
-        if (field.FieldType.IsArray && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
+        bool list = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+        System.Type element = list ? field.FieldType.GetGenericArguments()[0] : field.FieldType.GetElementType();
+        if ((field.FieldType.IsArray || list) && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
         {
             // an array of the object's children, by their paths (or of the scene's objects, by their paths from the root)
             string[] paths = value.Split(',');
@@ -101,7 +104,7 @@ public static class Player
                     : script.transform.Find(paths[i]).gameObject;
                 array.SetValue(element == typeof(GameObject) ? (object)child : child.GetComponent(element), i);
             }
-            field.SetValue(script, array);
+            field.SetValue(script, list ? Activator.CreateInstance(field.FieldType, array) : array);
             return;
         }
         if (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType))
@@ -226,7 +229,7 @@ public static class Player
         return 0;
     }
 
-    /// <summary>Text into the input: it is selected, takes the text, then loses the focus.</summary>
+    /// <summary>Text into the input: it is selected, takes the text, is submitted (as a phone keyboard's Done does), then loses the focus.</summary>
     public static void Type(string path, string text)
     {
         UIInput input = Need(path).GetComponent<UIInput>();
@@ -234,6 +237,7 @@ public static class Player
         UICamera.selectedObject = input.gameObject;
         EngineLoop.Tick();
         input.value = text;
+        input.Submit();
         EngineLoop.Tick();
         UICamera.selectedObject = null;
         EngineLoop.Tick();
