@@ -386,6 +386,16 @@ namespace SYNEVAN
 			// 房间配置
 			parseRoomInfo(user["rooms"]);
 
+			// 服务器给该用户的开关: the code gives no server keys for them, so each is read under its field's own name
+			int nRedPacketSwitch = RedPacketMgr.getInstance().m_nSwitch;
+			if (readInt(user, "m_nSwitch", ref nRedPacketSwitch))
+			{
+				RedPacketMgr.getInstance().m_nSwitch = nRedPacketSwitch;
+			}
+			readBool(user, "m_bOpenPointsLottery", ref m_bOpenPointsLottery);
+			readBool(user, "canSmsRecharge", ref canSmsRecharge);
+			readBool(user, "useRechargeEx", ref useRechargeEx);
+
 			m_bNeedUpdateUserDetailInfo = true;
 
 			foreach (UserInfoEvent kEvent in listEvent)
@@ -449,6 +459,15 @@ namespace SYNEVAN
 
 			lValue = lNew;
 			return true;
+		}
+
+		// 读取布尔项(true/false 或 1/0)
+		private static void readBool(JsonData data, string strKey, ref bool bValue)
+		{
+			if (data[strKey] != null)
+			{
+				bValue = ConvertUtil.ToBoolean(data[strKey]);
+			}
 		}
 
 		// 读取字符串项, 返回值是否有变化

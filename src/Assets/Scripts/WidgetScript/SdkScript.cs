@@ -161,7 +161,6 @@ namespace SYNEVAN
             string[] pArr = param.Split('|');
             String plat = pArr[0];
             String orderId = pArr[1];
-            WidgetMgr.getInstance().showToastWidget("充值失败", false);
         }
         /// <summary>
         /// 登陆成功之后的回调,
