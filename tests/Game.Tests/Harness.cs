@@ -82,6 +82,7 @@ public static class Game
         Application.dataPath = Path.Combine(dir, "Data");
         Directory.CreateDirectory(Application.persistentDataPath);
         Directory.CreateDirectory(Application.dataPath);
+        EngineLoop.Reset(); // the last test's scene ends (its OnDisable) before the statics are reset
         YZSocket.SocketClient.GetInstance().close();
         Statics.Reset();
     }

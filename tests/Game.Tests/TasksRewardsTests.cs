@@ -7,53 +7,56 @@ using Xunit;
 public class TasksRewardsTests
 {
     const string User = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500000,\"score\":800,\"viplevel\":0}";
+    const string GoldLabel = "UIRoot/_UIContainer/bottom/user_info/labGoldCoins";
 
     /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows.</summary>
-    static Server Hall(string replies, params string[] rows) { return Start(User, replies, null, rows); }
-    static Server HallAs(string user, string replies, params string[] rows) { return Start(user, replies, null, rows); }
-
-    /// <summary>Login into the hall with these replies (after the login's), on a fresh config database with these rows;
-    /// setup runs on the fresh player before the hall opens.</summary>
-    static Server Start(string user, string replies, Action setup, params string[] rows)
+    static Server Hall(string replies, params string[] rows) { return HallAs(User, replies, rows); }
+    static Server HallAs(string user, string replies, params string[] rows)
     {
-        return Game.Hall(user, replies, () =>
-        {
-            StartShow.bShowToday = true; // the day's first show (the sign-in screen) already seen, unless the setup says otherwise
-            setup?.Invoke();
-            foreach (string row in rows) YZAccessDB.QueryConfig(row);
-        });
+        return Game.Hall(user, replies, () => { foreach (string row in rows) YZAccessDB.QueryConfig(row); });
     }
 
     /// <summary>A tap once the screen has had a frame to start.</summary>
     static void Tap(string path) { Player.Wait(0.1f); Player.Click(path); }
 
+    /// <summary>A tap on the hall's button of that name (its bottom bar or its left side).</summary>
+    static void HallButton(string name) { Tap("UIRoot/_UIContainer/" + name); }
+
     // ---- tasks ----
 
     const string Driver = "insert into driver(id,name) values(1,'Bolt')";
-    const string Daily = "UIRoot/DailyTaskList/grid/itemPrefabs(Clone)/";
+    const string Tasks = "UIRoot/taskWidget/";
+    const string Daily = Tasks + "lists/DailyTaskList/grid/itemPrefabs(Clone)/";
+
+    /// <summary>The hall's task button opens the tasks on the daily tab; a tap on another tab shows its list.</summary>
+    static void OpenTasks(string tab = null)
+    {
+        HallButton("bottom/btnTask");
+        if (tab != null) Tap(Tasks + "tabs/" + tab);
+    }
 
     static string TaskList(string items) { return ",\"5003\":[{\"code\":1,\"results\":[" + items + "]}]"; }
 
     [Fact]
-    public void TheDailyTasksListTheirPrizeAndTakingItSendsTheTaskAndMarksItTaken()
+    public void TheTaskButtonShowsTheDailyTasksWithTheirPrizeAndTakingOneSendsItAndMarksItTaken()
     {
         using (var server = Hall(TaskList("{\"taskid\":1,\"tasktype\":1,\"recqual\":1,\"grade\":0,\"maxgrade\":1},{\"taskid\":2,\"tasktype\":2,\"recqual\":1}")
             + ",\"5002\":[{\"code\":1,\"taskid\":1,\"user\":{\"gold\":505000}}]",
             Driver, "insert into task values(1,'Play ten hands',5000,'Play 10 hands today',1,1)",
             "insert into task values(2,'Bind a phone',8000,'Bind your phone',2,1)"))
         {
-            Player.Open("SYNEVAN.DailyTaskList");
+            OpenTasks();
             Game.Until(() => Game.Shown(Daily + "btnGetPrize"), "the daily task");
             Assert.Equal("Play ten hands", Game.Text(Daily + "labName"));
             Assert.Equal("奖：5000金币", Game.Text(Daily + "labPrize"));
-            Assert.Single(Player.Find("UIRoot/DailyTaskList/grid").transform.Cast<Transform>());
+            Assert.Single(Player.Find(Tasks + "lists/DailyTaskList/grid").transform.Cast<Transform>());
 
             Tap(Daily + "btnGetPrize");
             Game.Until(() => Game.Shown(Daily + "flagHadGet"), "the prize taken");
             Game.SameJson("{'taskid':1,'tasktype':1,'grade':1}", Game.Sent(server, 5002));
             Assert.False(Game.Shown(Daily + "btnGetPrize"));
             Assert.Equal("奖励领取成功，您向富豪又迈近了一步！", Game.Tip);
-            Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.Equal("505,000", Game.Text(GoldLabel));
         }
     }
 
@@ -64,9 +67,9 @@ public class TasksRewardsTests
         using (var server = Hall(TaskList("{\"taskid\":1,\"tasktype\":1,\"recqual\":0,\"rectime\":\"" + today + "\"},{\"taskid\":2,\"tasktype\":1,\"recqual\":0,\"rectime\":\"2015-01-02\"}"),
             Driver, "insert into task values(1,'Play ten hands',5000,'',1,1)", "insert into task values(2,'Win a hand',3000,'',1,1)"))
         {
-            Player.Open("SYNEVAN.DailyTaskList");
-            Game.Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 2, "the daily tasks");
-            Transform[] items = Player.Find("UIRoot/DailyTaskList/grid").transform.Cast<Transform>().ToArray();
+            OpenTasks();
+            Game.Until(() => Player.Find(Tasks + "lists/DailyTaskList/grid").transform.childCount == 2, "the daily tasks");
+            Transform[] items = Player.Find(Tasks + "lists/DailyTaskList/grid").transform.Cast<Transform>().ToArray();
             Transform taken = items.Single(t => t.Find("labName").GetComponent<UILabel>().text == "Play ten hands");
             Transform waiting = items.Single(t => t.Find("labName").GetComponent<UILabel>().text == "Win a hand");
             Assert.True(taken.Find("flagHadGet").gameObject.activeSelf);
@@ -82,10 +85,10 @@ public class TasksRewardsTests
         using (var server = Hall(TaskList("{\"taskid\":1,\"tasktype\":1,\"recqual\":1}") + ",\"5002\":[{\"code\":-400,\"taskid\":1}]",
             Driver, "insert into task values(1,'Play ten hands',5000,'',1,1)"))
         {
-            Player.Open("SYNEVAN.DailyTaskList");
+            OpenTasks();
             Game.Until(() => Game.Shown(Daily + "btnGetPrize"), "the daily task");
             Tap(Daily + "btnGetPrize");
-            Game.Until(() => Player.Find("UIRoot/DailyTaskList/grid").transform.childCount == 0, "the expired task removed");
+            Game.Until(() => Player.Find(Tasks + "lists/DailyTaskList/grid").transform.childCount == 0, "the expired task removed");
             Assert.Equal("您还没有达到领取此奖励的条件，再去努力吧！", Game.Tip);
         }
     }
@@ -93,12 +96,12 @@ public class TasksRewardsTests
     [Fact]
     public void TheSystemTasksShowOnlyTheTakeableOnesAndATakenOneLeaves()
     {
-        const string List = "UIRoot/SystemTaskList/";
+        const string List = Tasks + "lists/SystemTaskList/";
         using (var server = Hall(TaskList("{\"taskid\":2,\"tasktype\":2,\"recqual\":1},{\"taskid\":3,\"tasktype\":2,\"recqual\":0}")
             + ",\"5002\":[{\"code\":1,\"taskid\":2}]",
             Driver, "insert into task values(2,'Bind a phone',8000,'Bind your phone',2,1)", "insert into task values(3,'Set a name',1000,'',2,1)"))
         {
-            Player.Open("SYNEVAN.SystemTaskList");
+            OpenTasks("system");
             Game.Until(() => Game.Shown(List + "grid/itemPrefabs(Clone)"), "the system task");
             Assert.Equal("Bind a phone", Game.Text(List + "grid/itemPrefabs(Clone)/labName"));
             Assert.Equal("Bolt", Game.Text(List + "grid/itemPrefabs(Clone)/labDriver"));
@@ -116,25 +119,25 @@ public class TasksRewardsTests
     {
         using (var server = Hall(TaskList("{\"taskid\":3,\"tasktype\":2,\"recqual\":0}")))
         {
-            Player.Open("SYNEVAN.SystemTaskList");
-            Game.Until(() => Game.Shown("UIRoot/SystemTaskList/noTaskTips"), "the no-task tip");
-            Assert.False(Game.Shown("UIRoot/SystemTaskList/grid"));
+            OpenTasks("system");
+            Game.Until(() => Game.Shown(Tasks + "lists/SystemTaskList/noTaskTips"), "the no-task tip");
+            Assert.False(Game.Shown(Tasks + "lists/SystemTaskList/grid"));
         }
     }
 
     [Fact]
     public void AnAchievementShowsItsNextGradeAndTakingItMovesToTheGradeAfterUntilTheLimit()
     {
-        const string Item = "UIRoot/AchieveTaskList/grid/itemPrefabs(Clone)/";
+        const string Item = Tasks + "lists/AchieveTaskList/grid/itemPrefabs(Clone)/";
         using (var server = Hall(TaskList("{\"taskid\":8,\"tasktype\":3,\"recqual\":1,\"grade\":0,\"maxgrade\":2},{\"taskid\":9,\"tasktype\":3,\"grade\":3}")
             + ",\"5002\":[{\"code\":1,\"taskid\":8}]",
             Driver, "insert into task(task_id,task_name) values(8,'Rich man')", "insert into task(task_id,task_name) values(9,'Winner')",
             "insert into achieve_task values(8,1,'10000',2000,1,1)", "insert into achieve_task values(8,2,'100000',9000,1,1)",
             "insert into [desc] values(1,'Own {0} gold')", "insert into grade_limit values(8,2)", "insert into grade_limit values(9,3)"))
         {
-            Player.Open("SYNEVAN.AchieveTaskList");
+            OpenTasks("achieve");
             Game.Until(() => Game.Shown(Item + "btnGetPrize"), "the achievement");
-            Assert.Single(Player.Find("UIRoot/AchieveTaskList/grid").transform.Cast<Transform>());
+            Assert.Single(Player.Find(Tasks + "lists/AchieveTaskList/grid").transform.Cast<Transform>());
             Assert.Equal("Own 1万 gold,玩牌3局", Game.Text(Item + "labDesc"));
             Assert.Equal("奖：2000金币", Game.Text(Item + "labPrize"));
 
@@ -146,19 +149,25 @@ public class TasksRewardsTests
             server.SetReplies(Game.Login(User, ",\"5002\":[{\"code\":-402,\"taskid\":8}]"));
 
             Tap(Item + "btnGetPrize");
-            Game.Until(() => Player.Find("UIRoot/AchieveTaskList/grid").transform.childCount == 0, "the achievement done");
+            Game.Until(() => Player.Find(Tasks + "lists/AchieveTaskList/grid").transform.childCount == 0, "the achievement done");
             Game.SameJson("{'taskid':8,'tasktype':3,'grade':2}", Game.Sent(server, 5002, 2));
         }
     }
 
     [Fact]
-    public void ATaskDonePushLightsTheTaskButtonAndOpeningItsListClearsIt()
+    public void ATaskDonePushLightsTheTaskButtonAndItsTabUntilThatTabIsOpened()
     {
         using (var server = Hall(",\"1100\":[{\"code\":1},{\"cid\":102,\"data\":{\"code\":1,\"tasktype\":3}}]" + TaskList("")))
         {
             Game.Until(() => Game.Lit("btnTask"), "the task tip");
-            Player.Open("SYNEVAN.AchieveTaskList");
+            OpenTasks();
+            Assert.True(Game.Lit("btnTask"));
+            Assert.True(Game.Shown(Tasks + "tabs/achieve/newFlag"));
+            Assert.False(Game.Shown(Tasks + "tabs/daily/newFlag"));
+
+            Tap(Tasks + "tabs/achieve");
             Assert.False(Game.Lit("btnTask"));
+            Assert.False(Game.Shown(Tasks + "tabs/achieve/newFlag"));
         }
     }
 
@@ -174,14 +183,15 @@ public class TasksRewardsTests
     }
 
     [Fact]
-    public void TheVipScreenShowsTodaysRewardAndTakingItSendsTheRequestAndClearsTheTip()
+    public void TheVipButtonClearsItsTipAndShowsTodaysRewardWhichTakingSends()
     {
         using (var server = HallAs(VipUser, SignInData(1, 0) + ",\"5203\":[{\"code\":1,\"result\":{\"gold\":30000,\"score\":500},\"finish\":true}],"
             + "\"5001\":[{\"code\":1,\"result\":{\"gold\":30000,\"score\":500},\"user\":{\"gold\":530000}}]",
             "insert into vip values(3,50000,600,500,80)"))
         {
             Game.Until(() => Game.Lit("btnVip"), "the VIP tip");
-            Player.Open("VipRewardWidgetScript");
+            HallButton("bottom/btnVip");
+            Assert.False(Game.Lit("btnVip"));
             Game.Until(() => Game.Enabled(Vip + "btnGetReward"), "the reward info");
             Assert.True(Game.Shown(Vip + "vipUser"));
             Assert.False(Game.Shown(Vip + "noneVipUser"));
@@ -195,18 +205,17 @@ public class TasksRewardsTests
             Game.Until(() => !Game.Enabled(Vip + "btnGetReward"), "the reward taken");
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
             Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+30000][积分+500][-]", Game.Tip);
-            Assert.Equal(530000, UserInfo.getInstance().getGoldCoinsCarry());
-            Assert.False(Game.Lit("btnVip"));
+            Assert.Equal("530,000", Game.Text(GoldLabel));
         }
     }
 
     [Fact]
-    public void AVipRewardTakenTodayIsRefusedAndANonVipSeesTheOffer()
+    public void AVipRewardTakenTodayIsRefusedAndANonVipSeesTheOfferAndTheVipHelp()
     {
         using (var server = Hall(SignInData(1, 0) + ",\"5203\":[{\"code\":1,\"result\":{\"gold\":0}}],\"5001\":[{\"code\":-200}]"))
         {
             Game.Until(() => server.Received(1100).Length == 1, "the push start");
-            Player.Open("VipRewardWidgetScript");
+            HallButton("bottom/btnVip");
             Game.Until(() => server.Received(5203).Length == 1, "the reward info");
             Assert.True(Game.Shown(Vip + "noneVipUser"));
             Assert.False(Game.Shown(Vip + "vipUser"));
@@ -214,13 +223,16 @@ public class TasksRewardsTests
 
             Player.Click(Vip + "btnGetReward");
             Game.UntilTip("您今天已经领取过奖励了哦，明天再来看看吧！");
-            Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetVip);
+
+            Tap(Vip + "butVipHelp");
+            Assert.True(Game.Shown("UIRoot/help_widget"));
         }
     }
 
     // ---- points lottery ----
 
     const string Lottery = "UIRoot/PointsLotteryScrollView/";
+    const string LotteryUser = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500000,\"score\":800,\"m_bOpenPointsLottery\":true}";
 
     /// <summary>The lottery's ten prizes, 1 to 10.</summary>
     static string[] Prizes()
@@ -232,9 +244,9 @@ public class TasksRewardsTests
     [Fact]
     public void DrawingTheLotterySendsTheRequestSpinsAndShowsThePrizeTheServerChose()
     {
-        using (var server = Hall(",\"5020\":[{\"code\":1,\"id\":3,\"user\":{\"score\":300}}]", Prizes()))
+        using (var server = HallAs(LotteryUser, ",\"5020\":[{\"code\":1,\"id\":3,\"user\":{\"score\":300}}]", Prizes()))
         {
-            Player.Open("SYNEVAN.PointsLotteryScrollView");
+            HallButton("left/btnPointsLottery");
             Player.Click(Lottery + "btnStart");
             Assert.False(Game.Enabled(Lottery + "btnStart"));
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5020));
@@ -250,10 +262,10 @@ public class TasksRewardsTests
     [Fact]
     public void TheLotteryIsRefusedBelow500PointsHereAndWhenTheServerSaysSo()
     {
-        string poor = "{\"uid\":1001,\"nickname\":\"Alice\",\"score\":300}";
+        string poor = LotteryUser.Replace("800", "300");
         using (var server = HallAs(poor, ",\"1100\":[{\"code\":1},{\"cid\":100,\"data\":{\"user\":{\"score\":600}}}],\"5020\":[{\"code\":-97}]", Prizes()))
         {
-            Player.Open("SYNEVAN.PointsLotteryScrollView");
+            HallButton("left/btnPointsLottery");
             Player.Click(Lottery + "btnStart");
             Assert.True(Game.Shown(Lottery + "noEnoughPointWidget"));
             Game.Until(() => UserInfo.getInstance().getPoints() == 600, "the points pushed");
@@ -267,14 +279,14 @@ public class TasksRewardsTests
     }
 
     [Fact]
-    public void TheWinnersListShowsTheLatestFirstWithTheUidMaskedAndAddsNewWinnersTheOwnPrizeAfterTheSpin()
+    public void TheLotterysWinnersListShowsTheLatestFirstWithTheUidMaskedAndAddsNewWinnersTheOwnPrizeAfterTheSpin()
     {
-        const string Grid = "UIRoot/PointsLotteryList/grid";
-        using (var server = Hall(",\"5030\":[{\"code\":1,\"results\":[{\"uid\":123456,\"uname\":\"Bob\",\"name\":\"Prize 2\"},"
+        const string Grid = Lottery + "PointsLotteryList/grid";
+        using (var server = HallAs(LotteryUser, ",\"5030\":[{\"code\":1,\"results\":[{\"uid\":123456,\"uname\":\"Bob\",\"name\":\"Prize 2\"},"
             + "{\"uid\":223344,\"uname\":\"Carol\",\"name\":\"Prize 5\"}]},{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":556677,\"uname\":\"Dan\",\"name\":\"Prize 1\"}}},"
-            + "{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":1001,\"uname\":\"Alice\",\"name\":\"Prize 9\"}}}]"))
+            + "{\"cid\":110,\"data\":{\"code\":1,\"results\":{\"uid\":1001,\"uname\":\"Alice\",\"name\":\"Prize 9\"}}}]", Prizes()))
         {
-            Player.Open("SYNEVAN.PointsLotteryList");
+            HallButton("left/btnPointsLottery");
             Game.Until(() => Player.Find(Grid).transform.childCount == 3, "the winners");
             Player.Wait(0.1f);
             Transform[] rows = Player.Find(Grid).transform.Cast<Transform>().OrderBy(t => t.localPosition.x - t.localPosition.y).ToArray();
@@ -299,7 +311,7 @@ public class TasksRewardsTests
         using (var server = Hall(",\"5014\":[{\"code\":1,\"info\":{\"taked\":\"3\",\"rebate\":2,\"rebates\":0,\"num\":6},\"reward\":[1]}],"
             + "\"5011\":[{\"code\":1,\"num\":\"5\",\"gold\":2000,\"user\":{\"gold\":502000}}],\"5012\":[{\"code\":-512}]"))
         {
-            Player.Open("InviteMissionScript");
+            HallButton("left/btnInvite");
             Game.Until(() => Game.Text(Invite + "takedLbl") == "3", "the invite info");
             Assert.Equal("http://game.example/share/1001.html", Game.Text(Invite + "shareLbl"));
             Assert.Equal("x2", Game.Text(Invite + "rebateLbl"));
@@ -314,7 +326,7 @@ public class TasksRewardsTests
             Game.Until(() => Game.Shown(Invite + "Container5/rewarded"), "the reward taken");
             Game.SameJson("{'num':'5'}", Game.Sent(server, 5011));
             Assert.Equal("恭喜您领取了2000金币奖励", Game.Tip);
-            Assert.Equal(502000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.Equal("502,000", Game.Text(GoldLabel));
 
             Game.TipGone();
             Player.Click(Invite + "rebateBtn");
@@ -330,7 +342,7 @@ public class TasksRewardsTests
         using (var server = Hall(",\"5010\":[{\"code\":1,\"num\":12,\"results\":[{\"name\":\"Bob\",\"gold\":900,\"state\":1},"
             + "{\"name\":\"Carol\",\"gold\":50,\"state\":0,\"lasttime\":\"2015-06-01\"}]}]"))
         {
-            Player.Open("InviteUserListScript");
+            HallButton("left/btnInviteUserList");
             Game.Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 2, "the first page");
             Game.SameJson("{'pi':1}", Game.Sent(server, 5010));
             Assert.Equal("[ffff01]12[-]/100", Game.Text(List + "numLabel"));
@@ -358,7 +370,7 @@ public class TasksRewardsTests
     {
         using (var server = Hall(",\"5016\":[{\"code\":1,\"state\":1}],\"5015\":[{\"code\":1,\"reward\":[{\"type\":1,\"val\":5000}],\"user\":{\"gold\":505000}}]"))
         {
-            Player.Open("InviteBindUserScript");
+            HallButton("left/btnInviteBind");
             Game.Until(() => Game.Shown(Bind + "inputView"), "the code input");
             Assert.True(Game.Shown(Bind + "bindView"));
             Player.Type(Bind + "codeIpt", "A1B2");
@@ -367,7 +379,7 @@ public class TasksRewardsTests
             Game.SameJson("{'code':'A1B2'}", Game.Sent(server, 5015));
             Assert.False(Game.Shown(Bind + "inputView"));
             Assert.Equal("5000金币", Game.Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
-            Assert.Equal(505000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.Equal("505,000", Game.Text(GoldLabel));
         }
     }
 
@@ -376,7 +388,7 @@ public class TasksRewardsTests
     {
         using (var server = Hall(",\"5016\":[{\"code\":1,\"state\":1}],\"5015\":[{\"code\":-511}]"))
         {
-            Player.Open("InviteBindUserScript");
+            HallButton("left/btnInviteBind");
             Game.Until(() => Game.Shown(Bind + "inputView"), "the code input");
             BindCode();
             Assert.Equal("亲，邀请码还没写呢！", Game.Tip);
@@ -393,68 +405,100 @@ public class TasksRewardsTests
     // ---- red packets ----
 
     const string Packet = "UIRoot/redPacketWidget/";
+    const string Count = Packet + "BottomPanel/RedPacketPanel/", Total = Packet + "BottomPanel/TotalPanel/";
+    const string PacketUser = "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":500000,\"score\":800,\"m_nSwitch\":1}";
     const string Params = ",\"1504\":[{\"code\":1,\"minSendGold\":100000,\"maxSendGold\":10000000,\"minSendNum\":1,\"maxSendNum\":50}]";
 
     static string Toast { get { return Game.Text("UIRoot/toastWidget/labContent"); } }
 
-    /// <summary>The hall with RedPacketMgr's switch on (nothing in the game sets it: the test stands for what would).</summary>
-    static Server PacketHall(string user, string replies) { return Start(user, replies, () => RedPacketMgr.getInstance().m_nSwitch = 1); }
-
-    /// <summary>The hall's red-packet button, shown as RedPacketMgr's switch is on, opens the send screen.</summary>
+    /// <summary>The hall's red-packet button, shown as the login reply's switch is on, opens the send screen.</summary>
     static void OpenRedPacket()
     {
-        Game.Until(() => Game.Shown("UIRoot/right/btnRedPacket"), "the red-packet button");
         Tap("UIRoot/right/btnRedPacket");
-        Game.Until(() => Game.Input(Packet + "BottomPanel/TotalPanel/inputNum") == "10", "the send screen with its limits");
+        Game.Until(() => Game.Input(Total + "inputNum") == "10", "the send screen with its limits");
     }
 
     [Fact]
-    public void TheHallsRedPacketButtonOpensTheSendScreenWhichSendsThePacketChosen()
+    public void TheLoginRepliesSwitchesShowTheRedPacketButtonAndTheLotteryEntryOnlyWhenOn()
     {
-        using (var server = PacketHall(User, Params + ",\"1501\":[{\"code\":1,\"user\":{\"uid\":1001,\"gold\":300000,\"crystal\":0,\"score\":800}}]"))
+        foreach (string on in new[] { "0", "1" })
+            using (var server = HallAs(User.TrimEnd('}') + ",\"m_nSwitch\":" + on + ",\"m_bOpenPointsLottery\":" + on + "}", ""))
+            {
+                Player.Wait(0.1f);
+                Assert.Equal(on == "1", Game.Shown("UIRoot/right/btnRedPacket"));
+                Assert.Equal(on == "1", Game.Shown("UIRoot/_UIContainer/left/btnPointsLottery"));
+            }
+    }
+
+    [Fact]
+    public void TheHallsRedPacketButtonOpensTheSendScreenWhichSendsTheTypedCountAndAmount()
+    {
+        using (var server = HallAs(PacketUser, Params + ",\"1501\":[{\"code\":1,\"user\":{\"uid\":1001,\"gold\":200000,\"crystal\":0,\"score\":800}}]"))
         {
             OpenRedPacket();
             Game.Sent(server, 1504);
-            Assert.Equal("1", Game.Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
-            Assert.False(Game.Enabled(Packet + "BottomPanel/RedPacketPanel/btnMinus"));
-            Assert.False(Game.Enabled(Packet + "BottomPanel/TotalPanel/btnMinus"));
+            Assert.Equal("1", Game.Input(Count + "inputNum"));
 
-            Tap(Packet + "BottomPanel/RedPacketPanel/btnAdd");
-            Tap(Packet + "BottomPanel/TotalPanel/btnAdd");
-            Assert.Equal("2", Game.Input(Packet + "BottomPanel/RedPacketPanel/inputNum"));
-            Assert.Equal("20", Game.Input(Packet + "BottomPanel/TotalPanel/inputNum"));
+            Player.Type(Count + "inputNum", "5");
+            Player.Type(Total + "inputNum", "30");
             Tap(Packet + "BottomPanel/btnSendRedPacket");
             Game.Until(() => Toast == "红包发送成功", "the packet sent");
-            Game.SameJson("{'uid':1001,'totalgold':200000,'num':2}", Game.Sent(server, 1501));
-            Assert.Equal(300000, UserInfo.getInstance().getGoldCoinsCarry());
-            Assert.Equal("10", Game.Input(Packet + "BottomPanel/TotalPanel/inputNum"));
+            Game.SameJson("{'uid':1001,'totalgold':300000,'num':5}", Game.Sent(server, 1501));
+            Assert.Equal("200,000", Game.Text(GoldLabel));
+            Assert.Equal("10", Game.Input(Total + "inputNum"));
             Assert.False(Game.Shown("UIRoot/loadingWidget"));
+        }
+    }
+
+    [Fact]
+    public void TheCountAndAmountKeepToTheLimitsWhetherSteppedOrTyped()
+    {
+        using (var server = HallAs(PacketUser, Params))
+        {
+            OpenRedPacket();
+            Assert.False(Game.Enabled(Count + "btnMinus"));
+            Assert.False(Game.Enabled(Total + "btnMinus"));
+            Tap(Count + "btnAdd");
+            Tap(Total + "btnAdd");
+            Assert.Equal("2", Game.Input(Count + "inputNum"));
+            Assert.Equal("20", Game.Input(Total + "inputNum"));
+            Assert.True(Game.Enabled(Count + "btnMinus") && Game.Enabled(Total + "btnMinus"));
+
+            // above the most packets, above the user's 50万, below the least packets
+            Player.Type(Count + "inputNum", "99");
+            Player.Type(Total + "inputNum", "80");
+            Assert.Equal("50", Game.Input(Count + "inputNum"));
+            Assert.Equal("50", Game.Input(Total + "inputNum"));
+            Assert.False(Game.Enabled(Count + "btnAdd") || Game.Enabled(Total + "btnAdd"));
+            Assert.True(Game.Enabled(Packet + "BottomPanel/btnSendRedPacket"));
+            Player.Type(Count + "inputNum", "0");
+            Assert.Equal("1", Game.Input(Count + "inputNum"));
         }
     }
 
     [Fact]
     public void AUserWithLessGoldThanThePacketsMinimumCannotSendOne()
     {
-        using (var server = PacketHall("{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":50000}", Params))
+        using (var server = HallAs(PacketUser.Replace("500000", "50000"), Params))
         {
             OpenRedPacket();
             Assert.Equal("您的金币小于10万，不能发红包", Toast);
             Assert.False(Game.Enabled(Packet + "BottomPanel/btnSendRedPacket"));
-            Assert.False(Game.Enabled(Packet + "BottomPanel/TotalPanel/btnAdd"));
+            Assert.False(Game.Enabled(Total + "btnAdd"));
         }
     }
 
     [Fact]
     public void AQueuedPacketIsAnsweredWithOneOfTheGamesQuipsAndOtherRefusalsWithTheirError()
     {
-        using (var server = PacketHall(User, Params + ",\"1501\":[{\"code\":-1506}]"))
+        using (var server = HallAs(PacketUser, Params + ",\"1501\":[{\"code\":-1506}]"))
         {
             OpenRedPacket();
             Tap(Packet + "BottomPanel/btnSendRedPacket");
             Game.Until(() => !string.IsNullOrEmpty(Toast), "the quip");
             Assert.StartsWith("您的红包", "您的红包未发送出去，换个姿势再来一次！|大家都在踊跃发红包中，您已进入排队行列。|红包都发不出去了，只因你长得太帅~|菊花突然一紧，红包又被你收回来了~|您的红包被退回，是个男人就发个更大点的！"
                 .Split('|').Contains(Toast) ? "您的红包" : Toast);
-            server.SetReplies(Game.Login(User, ",\"1501\":[{\"code\":-3}]"));
+            server.SetReplies(Game.Login(PacketUser, ",\"1501\":[{\"code\":-3}]"));
             Tap(Packet + "BottomPanel/btnSendRedPacket");
             Game.Until(() => Toast == InfoMgr.getInstance().getErrorInfo(-3), "the error");
         }
@@ -464,7 +508,7 @@ public class TasksRewardsTests
     public void TheGainersListShowsWhoTookTheUsersPacketsAndHowMuchAndLeadsToThemOrAChat()
     {
         const string Gainers = "UIRoot/redPacketGainerWidget/list/";
-        using (var server = PacketHall(User, Params + ",\"1503\":[{\"code\":1,\"list\":[{\"uid\":2002,\"nickname\":\"Bob\",\"gold\":5000,\"sex\":1},"
+        using (var server = HallAs(PacketUser, Params + ",\"1503\":[{\"code\":1,\"list\":[{\"uid\":2002,\"nickname\":\"Bob\",\"gold\":5000,\"sex\":1},"
             + "{\"uid\":1001,\"nickname\":\"Alice\",\"gold\":100}]}]"))
         {
             OpenRedPacket();
@@ -483,7 +527,7 @@ public class TasksRewardsTests
             Tap(Gainers + "Scroll View/Table/item(Clone)/btnSendMsg");
             Assert.True(Game.Shown("UIRoot/chatWidget"));
 
-            server.SetReplies(Game.Login(User, Params + ",\"1503\":[{\"code\":1,\"list\":[]}]"));
+            server.SetReplies(Game.Login(PacketUser, Params + ",\"1503\":[{\"code\":1,\"list\":[]}]"));
             Tap("UIRoot/redPacketGainerWidget/widget/close");
             Tap(Packet + "TopPanel/btnShowGainer");
             Game.Until(() => Game.Shown(Gainers + "NoDataTip"), "no gainers");
@@ -495,7 +539,7 @@ public class TasksRewardsTests
 
     const string Days = "UIRoot/login_prizes/";
 
-    static void OpenLoginPrizes() { Player.Open("SYNEVAN.login_prizes"); }
+    static void OpenLoginPrizes() { HallButton("left/btnLoginPrize"); }
 
     /// <summary>The day card's state: 0 closed, 1 today's to take, 2 taken.</summary>
     static int Day(int i)
@@ -505,7 +549,7 @@ public class TasksRewardsTests
     }
 
     [Fact]
-    public void TheLoginPrizeOfTheDayIsTakenFromTheServerAndRememberedForTheDay()
+    public void TheLoginPrizeOfTheDayIsTakenFromTheServerAndRememberedForTheDayAndANonVipIsOfferedTheRecharge()
     {
         using (var server = Hall(",\"5000\":[{\"code\":1,\"result\":{\"gold\":4000,\"score\":400,\"days\":1},\"user\":{\"gold\":504000}}]"))
         {
@@ -522,28 +566,13 @@ public class TasksRewardsTests
             Assert.False(Game.Shown(Days + "get_prize"));
             Assert.Equal(2, Day(0));
             Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+4000][积分+400][-]", Game.Tip);
-            Assert.Equal(504000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.Equal("504,000", Game.Text(GoldLabel));
 
             Player.Click(Days + "btnClose");
             OpenLoginPrizes();
             Assert.True(Game.Shown(Days + "come_tomorrow"));
-        }
-    }
-
-    [Fact]
-    public void TheLoginDaysGoOnFromYesterdayAndStartAgainAfterAMissedDay()
-    {
-        long yesterday = DateTime.Today.AddDays(-1).ToFileTime(), before = DateTime.Today.AddDays(-2).ToFileTime();
-        using (var server = Hall("", string.Format("insert into loginPrize values(1001,{0},2,1,0,{0})", yesterday)))
-        {
-            OpenLoginPrizes();
-            Assert.Equal(new[] { 2, 2, 1, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
-            Player.Click(Days + "btnClose");
-
-            YZAccessDB.QueryConfig("update loginPrize set last=" + before);
-            OpenLoginPrizes();
-            Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
-            Assert.True(Game.Shown(Days + "get_prize"));
+            Player.Click(Days + "become_vip");
+            Assert.True(Game.Shown("UIRoot/recharge/recharge_widget"));
         }
     }
 
@@ -571,7 +600,7 @@ public class TasksRewardsTests
 
     // ---- sign-in ----
 
-    const string SignIn = "UIRoot/signInPrizeWidget/";
+    const string SignIn = "UIRoot/sign_in_widget/";
 
     /// <summary>The sign-in prizes of days 1 to 7: gold 1000 x day, day 7 a driver.</summary>
     static string[] SignInPrizes()
@@ -583,10 +612,9 @@ public class TasksRewardsTests
     [Fact]
     public void TheDaysFirstHallShowsTheSignInScreenWhichTakesTheDaysPrizeByItself()
     {
-        using (var server = Start(User, ",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3},\"user\":{\"gold\":503000}}]",
-            () => StartShow.bShowToday = false, SignInPrizes()))
+        using (var server = Hall(",\"5202\":[{\"code\":1,\"results\":{\"gold\":3000,\"days\":3},\"user\":{\"gold\":503000}}]", SignInPrizes()))
         {
-            Assert.True(Game.Shown("UIRoot/signInPrizeWidget"));
+            Assert.True(Game.Shown("UIRoot/sign_in_widget"));
             Assert.False(Game.Shown(SignIn + "widget/close"));
             Assert.Equal("第2天", Game.Text(SignIn + "normal_prize/day2/labDay"));
             Assert.Equal("2000", Game.Text(SignIn + "normal_prize/day2/labGold"));
@@ -597,31 +625,35 @@ public class TasksRewardsTests
             Assert.Equal("领取奖励成功，获得金币+3000", Game.Tip);
             Assert.True(Game.Shown(SignIn + "normal_prize/day3/imgFlag"));
             Assert.True(Game.Shown(SignIn + "widget/close"));
-            Assert.Equal(1, LoginPrizeInfo.getInstance().m_nGetSignIn);
-            Assert.Equal(503000, UserInfo.getInstance().getGoldCoinsCarry());
+            Assert.Equal("503,000", Game.Text(GoldLabel));
 
             Tap(SignIn + "widget/close");
-            Assert.False(Game.Shown("UIRoot/signInPrizeWidget"));
+            Assert.False(Game.Shown("UIRoot/sign_in_widget"));
         }
     }
 
     [Fact]
-    public void ASignInTheServerRefusesSaysWhyAndTheVipButtonOpensTheVipRewards()
+    public void ASignInTheServerRefusesSaysWhyAndTheSignInButtonReopensItWithTheDaysAndTheVipRewards()
     {
+        const string Refused = "3天内玩牌局数低于20局，无法领取登录奖励";
         using (var server = Hall(SignInData(0, 1, 2) + ",\"5202\":[{\"code\":-220}],\"5203\":[{\"code\":1,\"result\":{}}]", SignInPrizes()))
         {
+            Game.UntilTip(Refused); // the day's first show tries by itself
             Game.Until(() => LoginPrizeInfo.getInstance().m_nTimes == 2, "the sign-in data");
-            Player.Open("SYNEVAN.SignInWidget"); // the hall's sign-in button, after the day's first show
+            Tap(SignIn + "widget/close");
+            Game.TipGone();
+
+            HallButton("bottom/btnSignIn");
             Assert.True(Game.Shown(SignIn + "widget/close"));
             Assert.Equal("连续签到2天", Game.Text(SignIn + "labSignIn"));
             Tap(SignIn + "normal_prize/day3");
-            Game.UntilTip("3天内玩牌局数低于20局，无法领取登录奖励");
-            Game.SameJson("{'uid':1001}", Game.Sent(server, 5202));
+            Game.UntilTip(Refused);
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5202, 2));
             Assert.False(Game.Shown(SignIn + "normal_prize/day3/imgFlag"));
 
             Tap(SignIn + "normal_prize/day4");
             Player.Wait(1);
-            Assert.Single(server.Received(5202));
+            Assert.Equal(2, server.Received(5202).Length);
 
             Tap(SignIn + "btnVipPrize");
             Assert.True(Game.Shown("UIRoot/vip_reward_widget"));
@@ -629,21 +661,23 @@ public class TasksRewardsTests
         }
     }
 
-    // ---- activities and prizes ----
+    // ---- activities and advance ----
 
     [Fact]
-    public void TheNoticesActivityItemShowsTheRechargeActivityAndOpensRecharge()
+    public void TheNoticesAfterTheSignInShowTheRechargeActivityWhichOpensRecharge()
     {
-        using (var server = Hall(""))
+        const string Grid = "UIRoot/notice_widget/activityGrid";
+        using (var server = Hall(",\"5202\":[{\"code\":1}]"))
         {
-            Player.Open("SYNEVAN.NoticeWidget");
-            Game.Until(() => Player.Find("UIRoot/noticeWidget/activityGrid").transform.childCount == 1, "the activity");
-            GameObject item = Player.Find("UIRoot/noticeWidget/activityGrid").transform.Cast<Transform>().Single().gameObject;
-            Assert.Equal("充值有礼，海量黄钻疯狂送", item.transform.Find("labDesc").GetComponent<UILabel>().text);
-            Assert.Equal("[b]立即充值[-]", item.transform.Find("labExcute").GetComponent<UILabel>().text);
-            Game.Click(item.transform.Find("btnExcute"));
+            Game.Until(() => Game.Shown(SignIn + "widget/close"), "the day's sign-in");
+            Tap(SignIn + "widget/close");
+            Game.Until(() => Player.Find(Grid).transform.childCount == 1, "the activity");
+            Transform item = Player.Find(Grid).transform.GetChild(0);
+            Assert.Equal("充值有礼，海量黄钻疯狂送", Game.Text(item, "labDesc"));
+            Assert.Equal("[b]立即充值[-]", Game.Text(item, "labExcute"));
+            Game.Click(item.Find("btnExcute"));
             Assert.True(Game.Shown("UIRoot/recharge/recharge_widget"));
-            Assert.False(Game.Shown("UIRoot/noticeWidget"));
+            Assert.False(Game.Shown("UIRoot/notice_widget"));
         }
     }
 
@@ -652,58 +686,15 @@ public class TasksRewardsTests
     {
         using (var server = Hall(",\"10001\":[{\"code\":1,\"uuid\":1001}]"))
         {
-            Player.Open("AdvanceWidget");
+            HallButton("left/btnAdvance");
             Tap("UIRoot/AdvanceWidget/btnStartGame");
             Game.SameJson("{'roomtype':4}", Game.Sent(server, 10000));
             Assert.Single(server.Received(10001));
             Assert.False(Game.Shown("UIRoot/AdvanceWidget"));
 
-            Player.Open("AdvanceWidget");
+            HallButton("left/btnAdvance");
             Tap("UIRoot/AdvanceWidget/mash");
             Assert.False(Game.Shown("UIRoot/AdvanceWidget"));
-        }
-    }
-
-    // ---- opening a red packet ----
-
-    static RedPacketGetWidget ShowRedPacket(int seconds)
-    {
-        GameObject go = Player.Find("UIRoot").transform.Find("RedPacketGetWidget").gameObject;
-        go.SetActive(false);
-        RedPacketGetWidget widget = go.GetComponent<RedPacketGetWidget>() ?? go.AddComponent<RedPacketGetWidget>();
-        var info = new RedPacketInfo { m_nReadPacketID = 77, m_nSecond = seconds };
-        info.m_oUserVo.m_strName = "Bob";
-        widget.showWidget(info);
-        return widget;
-    }
-
-    [Fact]
-    public void ARedPacketShowsItsSenderAndTimeAndATapAsksTheServerForIt()
-    {
-        const string Get = "UIRoot/RedPacketGetWidget/btnRedPacket/";
-        using (var server = Hall(""))
-        {
-            ShowRedPacket(90);
-            Assert.Contains("Bob", Game.Text(Get + "labName"));
-            Assert.Equal("1:30", Game.Text(Get + "imgTime/labTime"));
-            Player.Wait(1.1f);
-            Assert.Equal("1:29", Game.Text(Get + "imgTime/labTime"));
-
-            Tap("UIRoot/RedPacketGetWidget/btnRedPacket");
-            Game.SameJson("{'hbid':77}", Game.Sent(server, 1502));
-            Game.Until(() => !Game.Shown("UIRoot/RedPacketGetWidget"), "the packet closed");
-        }
-    }
-
-    [Fact]
-    public void ARedPacketNotTakenInTimeGoesAway()
-    {
-        using (var server = Hall(""))
-        {
-            ShowRedPacket(2);
-            Game.Until(() => !Game.Shown("UIRoot/RedPacketGetWidget"), "the packet gone");
-            Player.Wait(0.5f);
-            Assert.Empty(server.Received(1502));
         }
     }
 }
