@@ -23,7 +23,7 @@ public class RechargeTests
     }
 
     [Fact]
-    public void TheHallsBuyButtonListsTheRechargeGiftsAndAnUnpaidChoiceCreditsAndShowsNothing()
+    public void TheHallsBuyButtonListsTheGiftsAnUnpaidChoiceCreditsAndShowsNothingAndTheVipHelpOpens()
     {
         using (var server = Recharge(Gifts + ",\"1003\":[" + Order + "]"))
         {
@@ -41,6 +41,10 @@ public class RechargeTests
             Assert.Equal("123,456", Game.Text(GoldLabel));
             Assert.False(Game.Shown("UIRoot/rechargeSucceedWidget"));
             Assert.False(Game.Shown("UIRoot/toastWidget"));
+
+            Player.Click(W + "btnVipHelp");
+            Assert.False(Game.Shown(W));
+            Assert.True(Game.Shown("UIRoot/help_widget"));
         }
     }
 
