@@ -124,6 +124,31 @@ public class DriverAuctionTests
         }
     }
 
+    // ---- the older driver list (the details page of the user centre, from the hall's user picture)
+
+    [Fact]
+    public void TheOlderDriverListShowsTheServersDriversAndPicksUpOrPutsOff()
+    {
+        const string Details = "UIRoot/UserDetailMgr/listRight/", Item = Details + "driver_list/Scroll View/grid/driverPrefabs(Clone)";
+        using (var server = Hall(MyDrivers + ",'3012':[{'code':1,'drivid':3}]"))
+        {
+            Player.Click("UIRoot/_UIContainer/bottom/user_info/texUserIcon");
+            Player.Click("UIRoot/UserCenterWidget/btnDetail");
+            Game.Until(() => Game.Items(Details + "driver_list/Scroll View/grid").Length == 2, "the drivers");
+            Request(server, 3011, "{}");
+            Assert.Equal(Jeep, Game.Text(Item + "/name"));
+            Assert.Equal("7天", Game.Text(Item + "#2/endDay"));
+            Assert.False(Game.Shown(Item + "/endDay") || Game.Shown(Item + "/putoff"));
+
+            Player.Click(Item + "/pickup");
+            Request(server, 3012, "{'drivid':3}");
+            Game.Until(() => Game.Shown(Item + "/putoff"), "the jeep worn");
+            Assert.Equal(Jeep, Game.Text(Details + "base_info/driver_info/driver_bg/name"));
+            Player.Click(Item + "/putoff");
+            Request(server, 3012, "{'drivid':0}", 2);
+        }
+    }
+
     // ---- the driver shop (a tab of the shop)
 
     const string ShopList = ",'7001':[{'code':1,'results':[{'id':11,'drivid':3,'price':500,'days':0,'num':2,'cycle':1},"

@@ -65,6 +65,28 @@ public class FamilyTests
     }
 
     [Fact]
+    public void LeavingAGameForTheFamilyOpensItInTheHallOnce()
+    {
+        using (var server = Game.Hall(Leader, Info + ",'10000':[{'code':1}]"))
+        {
+            Player.Click("UIRoot/_UIContainer/rooms/room_adv");
+            Player.Click("UIRoot/room_widget/bg/midLevel/btn_4");
+            Game.Until(() => Application.loadedLevelName == "game", "the game");
+            Player.Click("UIRoot/playCtx/headTool/btnExit");
+            Player.Click("UIRoot/confirmQuitWidget/panel/widget/family");
+            Game.Until(() => Game.Text(Home + "honour/labName") == "1500", "the family in the hall");
+            Game.Sent(server, 10001);
+
+            Player.Click("UIRoot/_UIContainer/top/btnSwitchAccount");
+            Game.Until(() => server.Received(11000).Length == 2, "the second sign-in");
+            Game.Until(() => Application.loadedLevelName == "hall", "the next hall");
+            Player.Wait(1);
+            Assert.False(Game.Shown(Family + "family_mine_widget"));
+            Assert.Single(server.Received(8008));
+        }
+    }
+
+    [Fact]
     public void TheTitleSwitchesBetweenTheArenaAndMyFamily()
     {
         using (var server = Game.Hall(Leader, Info))

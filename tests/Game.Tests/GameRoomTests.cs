@@ -11,10 +11,10 @@ public class GameRoomTests
     const string AlicePlaying = """{"uid":1001,"idx":0,"nickname":"Alice","color":"ffffff","gold":123356,"sex":1,"playing":true,"bets":100}""";
     const string BobPlaying = """{"uid":2002,"idx":1,"nickname":"Bob","color":"ffffff","gold":49900,"sex":0,"playing":true,"bets":100}""";
 
-    /// <summary>The server's replies: login, room entry and room info, with the test's own cids over them.</summary>
+    /// <summary>The server's replies: login, room entry, room info and the crystal match open, with the test's own cids over them.</summary>
     static string Replies(params (int cid, string replies)[] own)
     {
-        var all = new Dictionary<int, string> { [10000] = """[{"code":1}]""", [10012] = Room(4) };
+        var all = new Dictionary<int, string> { [10000] = """[{"code":1}]""", [10012] = Room(4), [10017] = """[{"code":1}]""" };
         foreach (var (cid, replies) in own) all[cid] = replies;
         return Game.Login("""{"uid":1001,"nickname":"Alice","gold":123456,"sex":1,"rooms":[{"id":3,"minlimit":"1千"},{"id":4,"minlimit":"2万"}]}""",
             string.Join(",", all.Select(p => "\"" + p.Key + "\":" + p.Value)));
@@ -54,10 +54,24 @@ public class GameRoomTests
 
     static void Seated() { Game.Until(() => Game.Text(Ctx + "users/user1/lbl_name") == "[ffffff]Bob[-]", "the seats"); }
 
-    /// <summary>Enters, taps ready and waits until the cards are dealt and the play tools show.</summary>
-    static void Deal(Server server)
+    /// <summary>Login, the hall, the backpack's drivers tab, its crystal match (open once 10017 says so), then its play button.</summary>
+    static void EnterMatch(Server server)
     {
-        Enter(server);
+        Game.Hall(server);
+        Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
+        Player.Click("UIRoot/backpack_widget/list_left/drivers");
+        Player.Click("UIRoot/backpack_widget/list_right/drivers/btnCrystal");
+        Game.Until(() => Game.Enabled("UIRoot/CrystalWidget/btnPlay"), "the open match");
+        Assert.Equal("**活动已开启，请点击参赛报名**", Game.Text("UIRoot/CrystalWidget/labSubTitle"));
+        Player.Click("UIRoot/CrystalWidget/btnPlay");
+        Seated();
+        Assert.Equal("{\"roomtype\":1}", Assert.Single(server.Received(10000)));
+    }
+
+    /// <summary>Enters (a room of the middle ones unless told otherwise), taps ready and waits until the cards are dealt and the play tools show.</summary>
+    static void Deal(Server server, System.Action<Server> enter = null)
+    {
+        (enter ?? Enter)(server);
         Player.Click(Ctx + "playTool/holdBtn/ready");
         Game.Until(() => Game.Shown(Ctx + "playTool/playBtn/follow"), "the dealt hand");
     }
@@ -234,7 +248,7 @@ public class GameRoomTests
     {
         using (var server = new Server(Replies((10012, Room(1)), (10002, """[{"code":-99}]"""))))
         {
-            Enter(server);
+            EnterMatch(server);
             Assert.Equal("还差3人开始比赛", Game.Text(Ctx + "animPerfab(Clone)/waitUser/label"));
             Player.Click(Ctx + "playTool/holdBtn/ready");
             Game.UntilTip("您的金币不足");
@@ -468,14 +482,14 @@ public class GameRoomTests
     }
 
     [Fact]
-    public void TheLastHandOfAMatchShowsTheRankingAndOnlyTheExit()
+    public void TheCrystalMatchIsEnteredFromTheBackpackAndItsLastHandShowsTheRankingAndOnlyTheExit()
     {
         string end = """{"cid":10008,"data":{"code":1,"win":2002,"wg":99900,"win_cid":10005,"uuid":1001,"exit":1,"crystal":4,"score":5,"users":[""" +
             """{"uuid":2002,"nickname":"Bob","bets":1100},{"uuid":1001,"nickname":"Alice","bets":-1100}],""" +
             """ "wins":[{"g":99900,"i":"","n":"Bob","s":"0","u":2002},{"g":0,"i":"","n":"Alice","s":"1","u":1001}]}}""";
         using (var server = new Server(Replies((10012, Room(1)), (10002, "[" + Ready + "," + Start(1, 15, 1) + "]"), (10005, """[{"code":1,"uuid":1001},""" + end + "]"))))
         {
-            Deal(server);
+            Deal(server, EnterMatch);
             Player.Click(Ctx + "playTool/playBtn/giveup");
             Game.Until(() => Game.Shown(Ctx + "winWindowMgr/matchWinMgr"), "the ranking");
             string lines = Ctx + "winWindowMgr/matchWinMgr/lines/";

@@ -442,6 +442,44 @@ public class ShopTradeTests
         }
     }
 
+    // ---- the older wallet (the details page of the user centre, from the hall's user picture)
+
+    [Fact]
+    public void OlderWalletStoresAndTakesOutOrSaysWhyNot()
+    {
+        const string Old = "UIRoot/UserDetailMgr/listRight/wallet_info/", Offer = "UIRoot/recommandRechargeWidget/";
+        using (var server = Hall(",'3003':[{'code':1,'gold':20000,'user':{'gold':103456,'crystal':50,'score':800}}]", Vip, "{'uid':1001,'gold':123456,'bankgold':30000}"))
+        {
+            Player.Click("UIRoot/_UIContainer/bottom/user_info/texUserIcon");
+            Player.Click("UIRoot/UserCenterWidget/btnDetail");
+            Assert.Equal("3万", Game.Text(Old + "goldCoinsStore"));
+            Assert.Equal("钱包可存取的金币上限为：100万", Game.Text(Old + "wallet_bg/limitValue"));
+            Player.Type(Old + "store_in/input", "13");
+            Player.Click(Old + "btnInput");
+            Assert.Equal("存入失败，存入的金币数额大于钱包能存入的最大数值， 充值并提高VIP等级可存入更多金币。", Game.Text(Offer + "labDesc"));
+            Player.Click(Offer + "btnCancle");
+            Assert.False(Game.Shown(Offer.TrimEnd('/')));
+
+            Player.Type(Old + "store_in/input", "2");
+            Player.Click(Old + "btnInput");
+            Request(server, 3003, "{'uid':1001,'gold':20000}");
+            Game.UntilTip("存入金币成功,当前用户级别,还可以存入95万");
+            Assert.Equal("5万", Game.Text(Old + "goldCoinsStore"));
+            Assert.Equal("10.34万", Game.Text(Old + "goldCoinsCarry"));
+
+            Replies(server, ",'3003':[{'code':-1}]");
+            Player.Type(Old + "store_out/input", "6");
+            Player.Click(Old + "btnOutput");
+            Game.UntilTip("取出金币失败，取出的金币数大于钱包的金币数。");
+            Assert.Single(server.Received(3003));
+            Game.TipGone();
+            Player.Type(Old + "store_out/input", "5");
+            Player.Click(Old + "btnOutput");
+            Request(server, 3003, "{'uid':1001,'gold':-50000}", 2);
+            Game.UntilTip("操作失败,请重试!");
+        }
+    }
+
     // ---- crystal game (from the backpack's drivers tab)
 
     [Fact]
