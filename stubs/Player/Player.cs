@@ -169,9 +169,9 @@ public static class Player
         foreach (string step in parts)
         {
             int hash = step.LastIndexOf('#'), nth = 1;
-            string part = hash > 0 && int.TryParse(step.Substring(hash + 1), out nth) ? step.Substring(0, hash) : step;
-            if (part == step) nth = 1;
-            found = level.Where(t => t.name == part).OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).Skip(nth - 1).FirstOrDefault();
+            bool numbered = hash > 0 && int.TryParse(step.Substring(hash + 1), out nth);
+            string part = numbered ? step.Substring(0, hash) : step;
+            found = level.Where(t => t.name == part).OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).Skip(numbered ? nth - 1 : 0).FirstOrDefault();
             if (found == null) return null;
             level = found.Cast<Transform>();
         }

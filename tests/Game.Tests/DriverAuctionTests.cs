@@ -20,14 +20,6 @@ public class DriverAuctionTests
 
     static Server Hall(string replies) { return Game.Hall(User, replies, Config); }
     static void Replies(Server server, string replies) { server.SetReplies(Game.Login(User, replies)); Player.Wait(2.5f); }
-    static void Request(Server server, int cid, string expected, int n = 1) { Game.SameJson(expected, Game.Sent(server, cid, n)); }
-
-    /// <summary>The hall's shop button, then the tab.</summary>
-    static void ShopTab(string tab)
-    {
-        Player.Click("UIRoot/_UIContainer/top/btnShop");
-        Player.Click("UIRoot/shop_widget/list_left/" + tab);
-    }
 
     /// <summary>Waits for the confirm box with that text and taps OK (or Cancel).</summary>
     static void Answer(string contains, bool ok = true)
@@ -43,8 +35,7 @@ public class DriverAuctionTests
 
     static void MyDriversTab(int count = 2)
     {
-        Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
-        Player.Click("UIRoot/backpack_widget/list_left/drivers");
+        Game.BagTab("drivers");
         Game.Until(() => Game.Items(Mine + "Scroll View/drag_widget/Grid").Length == count, "my drivers");
     }
 
@@ -54,7 +45,7 @@ public class DriverAuctionTests
         using (var server = Hall(MyDrivers))
         {
             MyDriversTab();
-            Request(server, 3011, "{}");
+            Game.Request(server, 3011, "{}");
             Assert.Equal(Jeep, Game.Text(Driver + "/driverName"));
             Assert.Equal("driver_bg3", Player.Find(Driver + "/driverBg").GetComponent<UISprite>().spriteName);
             Assert.True(Game.Shown(Driver + "/btnPutoff") && !Game.Shown(Driver + "/btnPickup"));
@@ -70,8 +61,7 @@ public class DriverAuctionTests
     {
         using (var server = Hall(",'3011':[{'code':1,'results':[]}]"))
         {
-            Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
-            Player.Click("UIRoot/backpack_widget/list_left/drivers");
+            Game.BagTab("drivers");
             Game.Until(() => !Game.Shown(Mine + "Scroll View/drag_widget/Grid"), "the list hidden");
             Assert.True(Game.Shown(Mine + "no_driver_tips"));
         }
@@ -84,7 +74,7 @@ public class DriverAuctionTests
         {
             MyDriversTab();
             Player.Click(Driver + "#2/btnPickup");
-            Request(server, 3012, "{'id':502,'drivid':1}");
+            Game.Request(server, 3012, "{'id':502,'drivid':1}");
             Game.Until(() => Game.Shown(Driver + "#2/btnPutoff"), "the worn mark on the bike");
             Assert.True(Game.Shown(Driver + "/btnPickup") && !Game.Shown(Driver + "#2/btnPickup"));
         }
@@ -101,7 +91,7 @@ public class DriverAuctionTests
             Player.Click(Driver + "#2/btnDelete");
             Answer("您确定要删除座驾 " + Bike + " 吗?");
             Game.UntilTip("座驾不存在");
-            Request(server, 7007, "{'uid':1001,'did':502}");
+            Game.Request(server, 7007, "{'uid':1001,'did':502}");
             Assert.Equal(2, Game.Items(Mine + "Scroll View/drag_widget/Grid").Length);
 
             Replies(server, MyDrivers + ",'7007':[{'code':1,'did':502}]");
@@ -135,17 +125,17 @@ public class DriverAuctionTests
             Player.Click("UIRoot/_UIContainer/bottom/user_info/texUserIcon");
             Player.Click("UIRoot/UserCenterWidget/btnDetail");
             Game.Until(() => Game.Items(Details + "driver_list/Scroll View/grid").Length == 2, "the drivers");
-            Request(server, 3011, "{}");
+            Game.Request(server, 3011, "{}");
             Assert.Equal(Jeep, Game.Text(Item + "/name"));
             Assert.Equal("7天", Game.Text(Item + "#2/endDay"));
             Assert.False(Game.Shown(Item + "/endDay") || Game.Shown(Item + "/putoff"));
 
             Player.Click(Item + "/pickup");
-            Request(server, 3012, "{'drivid':3}");
+            Game.Request(server, 3012, "{'drivid':3}");
             Game.Until(() => Game.Shown(Item + "/putoff"), "the jeep worn");
             Assert.Equal(Jeep, Game.Text(Details + "base_info/driver_info/driver_bg/name"));
             Player.Click(Item + "/putoff");
-            Request(server, 3012, "{'drivid':0}", 2);
+            Game.Request(server, 3012, "{'drivid':0}", 2);
         }
     }
 
@@ -157,7 +147,7 @@ public class DriverAuctionTests
 
     static void DriverShop()
     {
-        ShopTab("drivers");
+        Game.ShopTab("drivers");
         Game.Until(() => Game.Items(Shop + "drivers/Scroll View/Grid").Length == 3, "the shop's drivers");
     }
 
@@ -167,7 +157,7 @@ public class DriverAuctionTests
         using (var server = Hall(ShopList))
         {
             DriverShop();
-            Request(server, 7001, "{'state':0}");
+            Game.Request(server, 7001, "{'state':0}");
             Assert.Equal(Jeep, Game.Text(ShopItem + "/name"));
             Assert.Equal("[512605]售价: [ffff00]500[-] 黄钻[-]", Game.Text(ShopItem + "/price"));
             Assert.Equal("本周剩余：2辆", Game.Text(ShopItem + "/remain/num"));
@@ -187,7 +177,7 @@ public class DriverAuctionTests
             Player.Click(ShopItem + "/buy");
             Answer("你确定要消费[ffff00]500[-] 黄钻购买座驾" + Jeep + "吗？");
             Game.UntilTip("购买座驾成功，可以在\"背包\"中查看己购买的座驾。");
-            Request(server, 7002, "{'uid':1001,'drivid':3,'price':500,'state':0}");
+            Game.Request(server, 7002, "{'uid':1001,'drivid':3,'price':500,'state':0}");
             Assert.Equal("本周剩余：1辆", Game.Text(ShopItem + "/remain/num"));
             Assert.Equal("4,000,000", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
         }
@@ -239,7 +229,7 @@ public class DriverAuctionTests
             DriverShop();
             const string Give = "UIRoot/GiveWidgetScript/", Friend = Give + "Scroll View/grid/item(Clone)";
             Player.Click(ShopItem + "/give");
-            Request(server, 7008, "{'uid':1001}");
+            Game.Request(server, 7008, "{'uid':1001}");
             Game.Until(() => Game.Items(Give + "Scroll View/grid").Length == 3, "the friends");
             Assert.Equal("[ff0000]Carol[-]", Game.Text(Friend + "#2/goFriendName"));
 
@@ -253,7 +243,7 @@ public class DriverAuctionTests
             Assert.Equal("[5b2100]花费：[-][fef500]1000黄钻[-]", Game.Text(Give + "labTotalCost"));
             Assert.False(Player.Find(Friend + "#3/goToggle").GetComponent<UIToggle>().enabled);
             Player.Click(Give + "btnGive");
-            Request(server, 7006, "{'uid':1001,'fuid':'2002,2003','marketid':'11'}");
+            Game.Request(server, 7006, "{'uid':1001,'fuid':'2002,2003','marketid':'11'}");
             Game.UntilTip("赠送成功！");
             Assert.False(Game.Shown(Give));
         }
@@ -266,7 +256,7 @@ public class DriverAuctionTests
     {
         using (var server = Hall(""))
         {
-            ShopTab("driver_desc");
+            Game.ShopTab("driver_desc");
             const string Grid = Shop + "driver_desc/Scroll View/Grid";
             Assert.Equal(new[] { Bike, Jeep, Ferrari }, Game.Texts(Grid, "driverName"));
             Player.Click(Grid + "/driver_desc_item(Clone)#3");
@@ -322,7 +312,7 @@ public class DriverAuctionTests
 
     static void FamousDrivers()
     {
-        ShopTab("famous_drivers");
+        Game.ShopTab("famous_drivers");
         Game.Until(() => Game.Items(Shop + "famous_drivers/Scroll View/Grid").Length == 2, "the famous drivers");
     }
 
@@ -332,7 +322,7 @@ public class DriverAuctionTests
         using (var server = Hall(Famous))
         {
             FamousDrivers();
-            Request(server, 7009, "{}");
+            Game.Request(server, 7009, "{}");
             Assert.Equal(new[] { Ferrari, Bike }, Game.Texts(Shop + "famous_drivers/Scroll View/Grid", "labDriverName"));
             Assert.Equal(new[] { "已售数量：3辆", "已售数量：0辆" }, Game.Texts(Shop + "famous_drivers/Scroll View/Grid", "sellNumBg/labSellNum"));
             Assert.True(Game.Enabled(FamousItem + "/btnCheckOwner") && !Game.Enabled(FamousItem + "#2/btnCheckOwner"));
@@ -350,18 +340,18 @@ public class DriverAuctionTests
         {
             FamousDrivers();
             Player.Click(FamousItem + "/btnCheckOwner");
-            Request(server, 7010, "{'pi':1,'id':9,'pagesize':10}");
+            Game.Request(server, 7010, "{'pi':1,'id':9,'pagesize':10}");
             Game.Until(() => Game.Shown(OwnerItem), "the owners");
             Assert.Equal("[ff0000]Bob[-]", Game.Text(OwnerItem + "/labName"));
             Assert.Equal("[ffff00]家族：[-][ffa500]Kings[-]", Game.Text(OwnerItem + "/labFamilyName"));
             Assert.Equal("2016-05-01", Game.Text(OwnerItem + "/labTime"));
             Assert.False(Game.Enabled(Owner + "btnPrevPage"));
             Player.Click(OwnerItem);
-            Request(server, 3014, "{'userid':2002}");
+            Game.Request(server, 3014, "{'userid':2002}");
             Assert.True(Game.Shown("UIRoot/playerInfoWidget"));
 
             Player.Click(Owner + "btnNextPage");
-            Request(server, 7010, "{'pi':2,'id':9,'pagesize':10}", 2);
+            Game.Request(server, 7010, "{'pi':2,'id':9,'pagesize':10}", 2);
         }
     }
 
@@ -387,7 +377,7 @@ public class DriverAuctionTests
             Assert.Equal(new[] { "1000", "5万" }, Game.Texts(grid, "price"));
             Assert.Equal("gift_car", Game.Items(grid)[1].Find("icon").GetComponent<UISprite>().spriteName);
             Game.Click(Game.Items(grid)[1]);
-            Request(server, 3013, "{'fuid':2002,'giftid':2}");
+            Game.Request(server, 3013, "{'fuid':2002,'giftid':2}");
             Game.UntilTip("礼物赠送成功；赠人玫瑰，手有余香哦!");
             Assert.False(Game.Shown("UIRoot/chooseGiftToPlayerWidget"));
             Assert.Equal("4,950,000", Game.Text("UIRoot/_UIContainer/bottom/user_info/labGoldCoins"));
@@ -421,7 +411,7 @@ public class DriverAuctionTests
 
     static void AuctionTab(int count = 2)
     {
-        ShopTab("auction");
+        Game.ShopTab("auction");
         Game.Until(() => Game.Items(AuctionGrid).Length == count, "the auctions");
     }
 
@@ -443,7 +433,7 @@ public class DriverAuctionTests
             // the grid puts my own auctions first
             Assert.Equal(Jeep, Game.Text(Player.Find(AuctionGrid).GetComponent<UIGrid>().GetChildList()[0], "labName"));
             Player.Click(Auction + "next_page");
-            Request(server, 7000, "{'pi':2}", 2);
+            Game.Request(server, 7000, "{'pi':2}", 2);
             Assert.Equal("{\"pi\":1}", server.Received(7000)[0]);
         }
     }
@@ -453,7 +443,7 @@ public class DriverAuctionTests
     {
         using (var server = Hall(",'7000':[{'code':0}]"))
         {
-            ShopTab("auction");
+            Game.ShopTab("auction");
             Game.UntilTip("加载数据时发生错误,请检查网络后重试!");
             server.SetReplies(Game.Login(User, ",'7000':[{'code':1,'results':[]}]"));
             Player.Click(Auction + "reflush");
@@ -497,7 +487,7 @@ public class DriverAuctionTests
             Game.UntilTip("竟拍成功,当前的竟拍价是135000");
             Assert.False(Game.Shown(Bid));
             Assert.Equal("135K", Game.Text(Item + "/labCurrPrice"));
-            Request(server, 7003, "{'state':1,'uid':1001,'did':601,'auctionId':71,'price':135000}");
+            Game.Request(server, 7003, "{'state':1,'uid':1001,'did':601,'auctionId':71,'price':135000}");
         }
     }
 
@@ -510,7 +500,7 @@ public class DriverAuctionTests
             Player.Click(Item + "/btnAcution");
             Player.Click(Bid + "btnBuy");
             Game.UntilTip("购买成功,可在\"背包\"中查看");
-            Request(server, 7003, "{'state':2,'uid':1001,'did':601,'price':0,'auctionId':71}");
+            Game.Request(server, 7003, "{'state':2,'uid':1001,'did':601,'price':0,'auctionId':71}");
             Assert.Equal(Jeep, Game.Text(Assert.Single(Game.Items(AuctionGrid)), "labName"));
         }
     }
@@ -524,7 +514,7 @@ public class DriverAuctionTests
             Player.Click(Item + "#2/btnPutOff");
             Answer("您确定要赎回此拍卖中的座驾？");
             Game.UntilTip("该座驾己经被拍卖出去,无法赎回!");
-            Request(server, 7003, "{'state':0,'uid':1001,'did':501,'price':0,'auctionId':72}");
+            Game.Request(server, 7003, "{'state':0,'uid':1001,'did':501,'price':0,'auctionId':72}");
             Assert.Equal(2, Game.Items(AuctionGrid).Length);
         }
     }
@@ -547,7 +537,7 @@ public class DriverAuctionTests
         using (var server = Hall(Auctions + MyAuctionDrivers + ",'7005':[{'code':1}]"))
         {
             MyAuctionDrivers_();
-            Request(server, 7004, "{'uid':1001}");
+            Game.Request(server, 7004, "{'uid':1001}");
             Player.Click(Pick + "Scroll View/Grid/my_acution_item(Clone)#2");
             Player.Click(Pick + "widget/ok");
             Assert.True(Game.Shown(Price) && !Game.Shown(Pick));
@@ -566,7 +556,7 @@ public class DriverAuctionTests
             Game.UntilTip("起拍价或一口价至少要有一个大于0!");
             Player.Type(Price + "inputFixPrice", "300000");
             Player.Click(Price + "btnOk");
-            Request(server, 7005, "{'uid':1001,'did':502,'fixprice':'300000','baseprice':'0'}");
+            Game.Request(server, 7005, "{'uid':1001,'did':502,'fixprice':'300000','baseprice':'0'}");
             Game.Sent(server, 7000, 2);
             Assert.False(Game.Shown(Price));
         }
@@ -581,7 +571,7 @@ public class DriverAuctionTests
             Player.Click(Pick + "widget/ok");
             Answer("你的座驾\"" + Jeep + "\"正在装备状态,是否卸载并进行拍卖？");
             Game.Until(() => Game.Shown(Price), "the price");
-            Request(server, 3012, "{'id':0,'drivid':0}");
+            Game.Request(server, 3012, "{'id':0,'drivid':0}");
             Assert.Equal(Jeep, Game.Text(Price + "labName"));
             Player.Click(Price + "btnPrevStep");
             Assert.True(Game.Shown(Pick) && !Game.Shown(Price));

@@ -58,8 +58,7 @@ public class GameRoomTests
     static void EnterMatch(Server server)
     {
         Game.Hall(server);
-        Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
-        Player.Click("UIRoot/backpack_widget/list_left/drivers");
+        Game.BagTab("drivers");
         Player.Click("UIRoot/backpack_widget/list_right/drivers/btnCrystal");
         Game.Until(() => Game.Enabled("UIRoot/CrystalWidget/btnPlay"), "the open match");
         Assert.Equal("**活动已开启，请点击参赛报名**", Game.Text("UIRoot/CrystalWidget/labSubTitle"));

@@ -120,6 +120,23 @@ public static class Game
         return server.Received(cid)[n - 1];
     }
 
+    /// <summary>Asserts the data of the n-th request with that cid (keys in any order), once the server has got it.</summary>
+    public static void Request(Server server, int cid, string expected, int n = 1) { SameJson(expected, Sent(server, cid, n)); }
+
+    /// <summary>The hall's shop button, then the tab (the shop opens on the gold).</summary>
+    public static void ShopTab(string tab)
+    {
+        Player.Click("UIRoot/_UIContainer/top/btnShop");
+        Player.Click("UIRoot/shop_widget/list_left/" + tab);
+    }
+
+    /// <summary>The hall's backpack button, then the tab (the backpack opens on the props).</summary>
+    public static void BagTab(string tab)
+    {
+        Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
+        Player.Click("UIRoot/backpack_widget/list_left/" + tab);
+    }
+
     /// <summary>Asserts that the data is this JSON (written with ' for "), its keys in any order (a request's Hashtable keeps none).</summary>
     public static void SameJson(string expected, string data)
     {

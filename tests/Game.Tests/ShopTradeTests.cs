@@ -18,25 +18,9 @@ public class ShopTradeTests
         return Game.Hall(user, replies, () => { if (rows != null) YZAccessDB.QueryConfig(rows); });
     }
 
-    /// <summary>The hall's shop button, then the tab (the shop opens on the gold).</summary>
-    static void ShopTab(string tab)
-    {
-        Player.Click("UIRoot/_UIContainer/top/btnShop");
-        Player.Click("UIRoot/shop_widget/list_left/" + tab);
-    }
-
-    /// <summary>The hall's backpack button, then the tab (the backpack opens on the props).</summary>
-    static void BagTab(string tab)
-    {
-        Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
-        Player.Click("UIRoot/backpack_widget/list_left/" + tab);
-    }
-
     static void UntilGold(string gold) { Game.Until(() => Game.Text(Gold) == gold, "the gold " + gold); }
     /// <summary>New replies; waits for the tip shown to go, as it keeps others out.</summary>
     static void Replies(Server server, string replies) { server.SetReplies(Game.Login(User, replies)); Player.Wait(2.5f); }
-    /// <summary>Asserts the data of the n-th request with that cid (keys in any order).</summary>
-    static void Request(Server server, int cid, string expected, int n = 1) { Game.SameJson(expected, Game.Sent(server, cid, n)); }
     static void UntilShown(string path) { Game.Until(() => Game.Shown(path), path); }
 
     /// <summary>Taps the button, then OK: the server refuses with that tip; then, with the new replies, taps them again.</summary>
@@ -63,7 +47,7 @@ public class ShopTradeTests
             Assert.Equal("10万", Game.Text(Item + "/labGold"));
             Assert.Equal("50万", Game.Text(Item + "#2/labGold"));
             Player.Click(Item + "/buttonBuy");
-            Request(server, 3007, "{'gold':100000}");
+            Game.Request(server, 3007, "{'gold':100000}");
             Game.Until(() => Game.Text(Confirm + "content") == "[512605]你的黄钻不足,购买失败,是否立即充值?[-]", "the recharge offer");
 
             Replies(server, ",'3007':[{'code':1,'gold':100000,'user':{'gold':223456,'crystal':40}}]");
@@ -80,7 +64,7 @@ public class ShopTradeTests
         + "{'id':8,'selluid':1001,'username':'Alice','crystal':60,'gold':500000,'unitprice':8333}]}]";
     const string Trade = Shop + "trade/", Row = Trade + "Scroll View/Grid/user_trade_item(Clone)";
 
-    static void Offers() { ShopTab("trade"); UntilShown(Row); }
+    static void Offers() { Game.ShopTab("trade"); UntilShown(Row); }
 
     [Fact]
     public void MarketListsOffersAndBuysOneAfterConfirming()
@@ -88,14 +72,14 @@ public class ShopTradeTests
         using (var server = Hall(Market + ",'2007':[{'code':1,'user':{'gold':223456,'crystal':40}}]"))
         {
             Offers();
-            Request(server, 2005, "{'pi':1}");
+            Game.Request(server, 2005, "{'pi':1}");
             Assert.Equal("10万", Game.Text(Row + "/labGold"));
             Assert.True(Game.Shown(Row + "/btnPurchase") && !Game.Shown(Row + "/btnPutOff"));
             Assert.True(Game.Shown(Row + "#2/btnPutOff"));
 
             Player.Click(Row + "/btnPurchase");
             Player.Click(Confirm + "ok");
-            Request(server, 2007, "{'marketid':7}");
+            Game.Request(server, 2007, "{'marketid':7}");
             UntilGold("223,456");
             Assert.Equal("购买成功!", Game.Tip);
             Game.Sent(server, 2005, 2);
@@ -110,12 +94,12 @@ public class ShopTradeTests
             Offers();
             Assert.False(Game.Enabled(Trade + "prev_page"));
             Player.Click(Trade + "next_page");
-            Request(server, 2005, "{'pi':2}", 2);
+            Game.Request(server, 2005, "{'pi':2}", 2);
             Player.Click(Trade + "next_page");
-            Request(server, 2005, "{'pi':3}", 3);
+            Game.Request(server, 2005, "{'pi':3}", 3);
             Game.Until(() => !Game.Enabled(Trade + "next_page"), "the last page");
             Player.Click(Trade + "see_can_buy");
-            Request(server, 2005, "{'pi':3,'crystal':1}", 4);
+            Game.Request(server, 2005, "{'pi':3,'crystal':1}", 4);
         }
     }
 
@@ -149,7 +133,7 @@ public class ShopTradeTests
             Player.Click(Trade + "btnSellOff");
             Player.Type(Sell + "inputCrystals", "8");
             Player.Click(Sell + "btnOk");
-            Request(server, 2006, "{'gold':100000,'crystal':8}");
+            Game.Request(server, 2006, "{'gold':100000,'crystal':8}");
             UntilGold("18,456");
             Assert.Equal("金币已经上架，祝早日遇到买家。", Game.Tip);
         }
@@ -163,7 +147,7 @@ public class ShopTradeTests
             Offers();
             Player.Click(Row + "#2/btnPutOff");
             Player.Click(Confirm + "ok");
-            Request(server, 2008, "{'marketid':8}");
+            Game.Request(server, 2008, "{'marketid':8}");
             Game.UntilTip("已经被别的玩家买走了，看看别的吧！");
 
             Replies(server, Market + ",'2008':[{'code':1,'user':{'gold':623456}}]");
@@ -183,8 +167,8 @@ public class ShopTradeTests
     {
         using (var server = Hall(Market + ",'2007':[{'code':-201}]"))
         {
-            ShopTab("gold_trade");
-            Request(server, 2005, "{'pi':1}");
+            Game.ShopTab("gold_trade");
+            Game.Request(server, 2005, "{'pi':1}");
             UntilShown(OtherRow);
             Assert.Equal("10万", Game.Text(OtherRow + "/gold_coins_value"));
             Assert.True(Game.Shown(OtherRow + "/buy_in") && Game.Shown(OtherRow + "#2/put_off") && !Game.Shown(OtherRow + "#2/buy_in"));
@@ -193,7 +177,7 @@ public class ShopTradeTests
             Player.Click(OtherRow + "/buy_in");
             Assert.Equal("请确认此购买信息\r\n[fff100][黄钻-10][-] 换取 [fff100][金币+10万][-]", Game.Text(Other + "purchaseGoldConfirmWidget/content"));
             Player.Click(Other + "purchaseGoldConfirmWidget/btnOk");
-            Request(server, 2007, "{'marketid':7}");
+            Game.Request(server, 2007, "{'marketid':7}");
             Game.UntilTip("已经被别的玩家买走了，看看别的吧！");
 
             Replies(server, Market + ",'2007':[{'code':1,'user':{'gold':223456}}],'2008':[{'code':1,'user':{'gold':723456}}]");
@@ -205,7 +189,7 @@ public class ShopTradeTests
             Player.Wait(2.5f);
             Player.Click(OtherRow + "#2/put_off");
             Player.Click(Other + "putOffConfirmWidget/btnOk");
-            Request(server, 2008, "{'marketid':8}");
+            Game.Request(server, 2008, "{'marketid':8}");
             UntilGold("723,456");
             Assert.Equal("金币已成功下架,返还[fff100][金币+50万][-]", Game.Tip);
         }
@@ -216,7 +200,7 @@ public class ShopTradeTests
     {
         using (var server = Hall(Market + ",'2006':[{'code':1,'user':{'gold':23456}}]"))
         {
-            ShopTab("gold_trade");
+            Game.ShopTab("gold_trade");
             UntilShown(OtherRow);
             const string Sell = Other + "sellOffWidget/";
             Player.Click(Other + "btnSellOff");
@@ -232,7 +216,7 @@ public class ShopTradeTests
             Player.Click(Sell + "btnMinus");
             Player.Type(Sell + "crystalV", "9");
             Player.Click(Sell + "btnOk");
-            Request(server, 2006, "{'gold':100000,'crystal':9}");
+            Game.Request(server, 2006, "{'gold':100000,'crystal':9}");
             UntilGold("23,456");
             Assert.False(Game.Shown(Sell));
             Assert.Single(server.Received(2006));
@@ -249,7 +233,7 @@ public class ShopTradeTests
         using (var server = Hall(",'3008':[{'code':1,'propid':2,'count':3,'user':{'gold':123456,'crystal':35}}]",
             Props + "insert into shop_props values(1,10,1),(2,5,3);"))
         {
-            ShopTab("props");
+            Game.ShopTab("props");
             const string Horn = Shop + "props/Scroll View/Grid/probs_item(Clone)#2", Buy = Shop + "props/confirmBuyPropsWidget/";
             UntilShown(Horn);
             Assert.Equal("喇叭", Game.Text(Horn + "/labName"));
@@ -261,7 +245,7 @@ public class ShopTradeTests
             Player.Click(Buy + "btnAdd");
             Assert.Equal("共需耗费 15 黄钻", Game.Text(Buy + "labelTitle"));
             Player.Click(Buy + "btnOk");
-            Request(server, 3008, "{'marketid':2,'count':3}");
+            Game.Request(server, 3008, "{'marketid':2,'count':3}");
             Game.Until(() => Game.Text(Crystal) == "35", "the crystals paid");
             Assert.Equal("购买成功 已到您的\"背包\"中。", Game.Tip);
             Assert.False(Game.Shown(Buy));
@@ -275,13 +259,13 @@ public class ShopTradeTests
     {
         using (var server = Hall(",'3009':[{'code':-97}]", "insert into shop_points values(1,500,1,4),(7,5000,23,3)"))
         {
-            ShopTab("points");
+            Game.ShopTab("points");
             const string Card = Shop + "points/Scroll View/Grid/points_item(Clone)";
             UntilShown(Card);
             Assert.Equal("500积分", Game.Text(Card + "/labPoints"));
 
             RefusedThenDone(server, Card + "/btnExchange", Confirm + "ok", "对不起，您的积分不足!", ",'3009':[{'code':1,'user':{'score':300}}]");
-            Request(server, 3009, "{'marketid':1}");
+            Game.Request(server, 3009, "{'marketid':1}");
             Game.UntilTip("购买成功 已到您的\"背包\"中。");
             Game.Sent(server, 3009, 2);
         }
@@ -294,7 +278,7 @@ public class ShopTradeTests
     {
         using (var server = Hall(",'3010':[{'code':-92}]", "insert into shop_medal values(1,12,0,0,0,6),(2,0,3,0,0,6),(13,0,5,2,5,5)"))
         {
-            ShopTab("medals");
+            Game.ShopTab("medals");
             const string Copper = Shop + "medals/topContent/copper/Label", Item = Shop + "medals/Scroll View/Grid/medal_item(Clone)";
             UntilShown(Item);
             Assert.Equal("20", Game.Text(Copper));
@@ -303,7 +287,7 @@ public class ShopTradeTests
 
             RefusedThenDone(server, Item + "/btnExchange", Shop + "medals/tipsScript/confirm/yes", "奖章不足",
                 ",'3010':[{'code':1,'usermedal':[{'medaltype':1,'num':8}],'user':{'gold':133456}}]");
-            Request(server, 3010, "{'marketid':1}");
+            Game.Request(server, 3010, "{'marketid':1}");
             Game.Until(() => Game.Text(Copper) == "8", "the medals paid");
             Assert.Equal("133,456", Game.Text(Gold));
             Assert.Equal("兑换成功！", Game.Tip);
@@ -320,7 +304,7 @@ public class ShopTradeTests
             Player.Click("UIRoot/_UIContainer/bottom/btnBackpack");
             const string Grid = Bag + "props/Scroll View/drag_widget/Grid";
             Game.Until(() => Game.Items(Grid).Length == 5, "the props and medals");
-            Request(server, 3004, "{'uid':1001}", 2);
+            Game.Request(server, 3004, "{'uid':1001}", 2);
             Assert.Equal(new[] { "item0", "item2", "medal(Clone)", "medal(Clone)", "medal(Clone)" }, Game.Items(Grid).Select(t => t.name));
             Assert.Equal(new[] { "3", "5", "20", "0", "1" }, Game.Texts(Grid, "num"));
             Assert.Equal("props3", Game.Items(Grid)[1].Find("icon").GetComponent<UISprite>().spriteName);
@@ -336,7 +320,7 @@ public class ShopTradeTests
     {
         using (var server = Hall(HeldGifts, Gifts))
         {
-            BagTab("gifts");
+            Game.BagTab("gifts");
             const string Grid = Bag + "gifts/Scroll View/drag_widget/Grid/";
             UntilShown(Grid + "5");
             Assert.Equal("2", Game.Text(Grid + "5/num"));
@@ -351,7 +335,7 @@ public class ShopTradeTests
     {
         using (var server = Hall(HeldGifts + ",'3005':[{'code':1,'giftid':5,'charm':100,'user':{'gold':171456},'gifts':[{'id':5,'num':1}]}]", Gifts))
         {
-            BagTab("gifts");
+            Game.BagTab("gifts");
             UntilShown(Bag + "gifts/Scroll View/drag_widget/Grid/5");
             Player.Click(Bag + "gifts/btnSellOff");
             const string Grid = "UIRoot/SellOffGiftWidget/Scroll%20View/drag_widget/Grid/", Car = Grid + "5/";
@@ -363,7 +347,7 @@ public class ShopTradeTests
             Assert.Equal("96,000", Game.Text(Car + "prices"));
             Player.Click(Car + "num_minus");
             Player.Click(Car + "sell");
-            Request(server, 3005, "{'giftid':5,'num':1}");
+            Game.Request(server, 3005, "{'giftid':5,'num':1}");
             UntilGold("171,456");
             Assert.Equal("出售成功。", Game.Tip);
             Assert.Equal("1", Game.Text(Bag + "gifts/Scroll View/drag_widget/Grid/5/num"));
@@ -385,7 +369,7 @@ public class ShopTradeTests
             Assert.Equal("亲，兑换码还没填写哦!", Game.Text(Codes + "errorLbl"));
             Player.Type(Codes + "input", "VIP888");
             Player.Click(Codes + "btnExchange");
-            Request(server, 5017, "{'id':'VIP888'}");
+            Game.Request(server, 5017, "{'id':'VIP888'}");
             Game.Until(() => Game.Text(Codes + "errorLbl") == "抱歉，您输入的兑换码错误！", "the refusal");
 
             Replies(server, ",'5017':[{'code':1,'user':{'gold':133456},'results':[{'type':1,'val':10000},{'type':6,'val':2,'resid':'1'}]}]");
@@ -405,14 +389,14 @@ public class ShopTradeTests
     {
         using (var server = Hall(",'3003':[{'code':1,'gold':20000,'user':{'gold':103456,'crystal':50,'score':800}}]", Vip))
         {
-            BagTab("wallet");
+            Game.BagTab("wallet");
             Game.Until(() => Game.Text(Wallet + "limit") == "上限100万", "the wallet");
             Assert.False(Game.Enabled(Wallet + "store_in/store"));
 
             Player.Click(Wallet + "store_in/button_add");
             Player.Click(Wallet + "store_in/button_add");
             Player.Click(Wallet + "store_in/store");
-            Request(server, 3003, "{'uid':1001,'gold':20000}");
+            Game.Request(server, 3003, "{'uid':1001,'gold':20000}");
             Game.Until(() => Game.Text(Wallet + "gold_store/value") == "2万", "the gold stored");
             Assert.Equal("10万3456", Game.Text(Wallet + "gold_carry/value"));
 
@@ -421,7 +405,7 @@ public class ShopTradeTests
             Assert.Equal("2", Game.Input(Wallet + "store_out/num"));
             Player.Click(Wallet + "store_out/button_minus");
             Player.Click(Wallet + "store_out/get");
-            Request(server, 3003, "{'uid':1001,'gold':-10000}", 2);
+            Game.Request(server, 3003, "{'uid':1001,'gold':-10000}", 2);
             Game.Until(() => Game.Text(Wallet + "gold_store/value") == "1万", "the gold taken");
             Assert.Equal(2, server.Received(3003).Length);
         }
@@ -432,7 +416,7 @@ public class ShopTradeTests
     {
         using (var server = Hall("", Vip, "{'uid':1001,'gold':1500000,'bankgold':950000}"))
         {
-            BagTab("wallet");
+            Game.BagTab("wallet");
             Game.Until(() => Game.Text(Wallet + "gold_store/value") == "95万", "the wallet");
             Player.Type(Wallet + "store_in/num", "6");
             Player.Click(Wallet + "store_in/store");
@@ -462,7 +446,7 @@ public class ShopTradeTests
 
             Player.Type(Old + "store_in/input", "2");
             Player.Click(Old + "btnInput");
-            Request(server, 3003, "{'uid':1001,'gold':20000}");
+            Game.Request(server, 3003, "{'uid':1001,'gold':20000}");
             Game.UntilTip("存入金币成功,当前用户级别,还可以存入95万");
             Assert.Equal("5万", Game.Text(Old + "goldCoinsStore"));
             Assert.Equal("10.34万", Game.Text(Old + "goldCoinsCarry"));
@@ -475,7 +459,7 @@ public class ShopTradeTests
             Game.TipGone();
             Player.Type(Old + "store_out/input", "5");
             Player.Click(Old + "btnOutput");
-            Request(server, 3003, "{'uid':1001,'gold':-50000}", 2);
+            Game.Request(server, 3003, "{'uid':1001,'gold':-50000}", 2);
             Game.UntilTip("操作失败,请重试!");
         }
     }
@@ -488,10 +472,10 @@ public class ShopTradeTests
         string rooms = User.Replace("'score':800", "'score':800,'rooms':[{'id':1,'minlimit':'2万','pay':'1万','crystal':5,'score':10}]");
         using (var server = Hall(",'3011':[{'code':1,'results':[]}],'10017':[{'code':1,'p':1}]", null, rooms))
         {
-            BagTab("drivers");
+            Game.BagTab("drivers");
             Player.Click(Bag + "drivers/btnCrystal");
             Assert.Equal("1.报名费1万金币,凑齐5个人自动开场,开场每人发2万金币.", Game.Text("UIRoot/CrystalWidget/labLimit"));
-            Request(server, 10017, "{}");
+            Game.Request(server, 10017, "{}");
             Game.Until(() => Game.Text("UIRoot/CrystalWidget/labSubTitle") == "**您今天比赛次数已用光**", "the games used up");
             Assert.True(Game.Enabled("UIRoot/CrystalWidget/btnPlay"));
         }
@@ -510,13 +494,13 @@ public class ShopTradeTests
             Assert.True(Game.Shown(Mine + "buyView") && Game.Enabled(Mine + "getBtn"));
 
             Player.Click(Mine + "getBtn");
-            Request(server, 5100, "{}");
+            Game.Request(server, 5100, "{}");
             UntilGold("124,456");
             Assert.Equal("恭喜您，领取了1000金币，明天再来吧！", Game.Tip);
             Assert.False(Game.Enabled(Mine + "getBtn"));
 
             Player.Click(Mine + "buyView/btnBuy");
-            Request(server, 1003, "{'amount':30,'nature':2,'golded':2,'os':'android'}");
+            Game.Request(server, 1003, "{'amount':30,'nature':2,'golded':2,'os':'android'}");
             Game.Until(() => Game.Text(Mine + "dayLbl") == "30", "the days bought");
             Assert.True(Game.Shown(Mine + "timeView") && !Game.Shown(Mine + "buyView"));
             Assert.Equal("20", Game.Text(Crystal));
