@@ -213,21 +213,34 @@ public static class Player
     /// <summary>A press held that long (a frame at least), then released as a tap is.</summary>
     public static void Press(string path, float seconds) { Press(Need(path), seconds); }
 
+    /// <summary>A press that stays held while other commands run, until Release.</summary>
+    public static void Press(string path)
+    {
+        Need(path).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        EngineLoop.Tick();
+    }
+
+    /// <summary>The held press let go, as a tap ends: OnPress(false), then OnClick.</summary>
+    public static void Release(string path) { Release(Need(path)); }
+
     static void Press(GameObject go, float seconds)
     {
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         Wait(seconds);
+        Release(go);
+    }
+
+    static void Release(GameObject go)
+    {
         go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         EngineLoop.Tick();
     }
 
-    /// <summary>The end of the program, as Unity quits: OnApplicationQuit to the active scripts, then the process ends.</summary>
+    /// <summary>The end of the program (Application.Quit).</summary>
     static int Quit()
     {
-        foreach (GameObject go in EngineLoop.AllObjects()) go.SendMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
-        Console.Out.Flush();
-        Environment.Exit(0);
+        Application.Quit();
         return 0;
     }
 
@@ -303,8 +316,10 @@ public static class Player
                         break;
                     case "press":
                         int held = rest.LastIndexOf(' ');
-                        Press(rest.Substring(0, held), float.Parse(rest.Substring(held + 1), System.Globalization.CultureInfo.InvariantCulture));
+                        if (held < 0) Press(rest);
+                        else Press(rest.Substring(0, held), float.Parse(rest.Substring(held + 1), System.Globalization.CultureInfo.InvariantCulture));
                         break;
+                    case "release": Release(rest); break;
                     case "wait": Wait(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "dump": Console.Write(Dump(rest)); break;
                     case "quit": return Quit();

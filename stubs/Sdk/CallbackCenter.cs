@@ -1,6 +1,7 @@
 // Plain stand-in for the phone's platform plugin (Java class co.welrivex.game.unity.plugin.CallbackCenter) that the
 // game reaches through AndroidJavaClass: sign-in answers with the account its setting (SDK_ACCOUNT) names; payment
-// always answers unpaid, unless a test's own call sets AnswerPaid. Answers go back as Unity's UnitySendMessage does.
+// always answers unpaid, unless a test's own call sets AnswerPaid; finishing the activity ends the program. Answers go back
+// as Unity's UnitySendMessage does.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -43,6 +44,9 @@ namespace PayCallback
                     return null;
                 case "startPay":
                     Answer((string)args[0], AnswerPaid ? "paySuccess" : "payFail", Plat + "|" + args[2]);
+                    return null;
+                case "onFinish": // the activity finishes: the game ends
+                    Application.Quit();
                     return null;
                 default:
                     return null;

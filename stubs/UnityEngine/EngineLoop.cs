@@ -81,7 +81,8 @@ namespace UnityEngine
 
         /// <summary>Seconds of game time in one frame.</summary>
         public static float FrameSeconds = 1f / 30f;
-        /// <summary>Runs at the start of every frame on the main thread (the player drains the socket here).</summary>
+        /// <summary>Runs every frame on the main thread once the frame's Start calls are done, before Update (the player drains the
+        /// socket here, so that a script enabled the frame before has had its Start, as in Unity).</summary>
         public static event Action BeforeUpdate;
         /// <summary>Builds the root objects of a scene by name; set by the player.</summary>
         public static Action<string> SceneBuilder;
@@ -202,13 +203,13 @@ namespace UnityEngine
                 op.isDone = true;
             }
             Time.Advance(FrameSeconds);
-            BeforeUpdate?.Invoke();
             foreach (Behaviour b in ActiveBehaviours())
             {
                 if (b.destroyed || !b.enabled || !b.gameObject.activeInHierarchy || b.started) continue;
                 b.started = true;
                 Messages.Call(b, "Start");
             }
+            BeforeUpdate?.Invoke();
             for (; fixedTime + Time.fixedDeltaTime <= Time.time; fixedTime += Time.fixedDeltaTime)
                 foreach (Behaviour b in ActiveBehaviours())
                     if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Messages.Call(b, "FixedUpdate");

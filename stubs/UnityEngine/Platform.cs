@@ -23,6 +23,14 @@ namespace UnityEngine
         public static string version = "1.0";
 
         public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.RequestScene(name); }
+
+        /// <summary>The end of the program, as Unity quits: OnApplicationQuit to the scripts, then the process ends.</summary>
+        public static void Quit()
+        {
+            foreach (GameObject go in EngineLoop.AllObjects()) go.SendMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
+            Console.Out.Flush();
+            Environment.Exit(0);
+        }
     }
 
     /// <summary>Keys kept in a file under the player's data path.</summary>

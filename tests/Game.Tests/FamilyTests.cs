@@ -605,14 +605,12 @@ public class FamilyTests
             YZAccessDB.QueryConfig("insert into family_medal values(1,1,'World Cup','Champion {0} times','Won the cup');"
                 + "insert into family_about_level values(1,'L1','five members');insert into family_about_level values(2,'L2','ten members');");
             OpenHome();
-            bool shown = false;
-            EngineLoop.BeforeUpdate += () => shown |= Game.Shown(Family + "medal_tips/panel");
-            Player.Press(Home + "medal/medal1", 0.5f);
-            Assert.True(shown);
-            Assert.False(Game.Shown(Family + "medal_tips/panel"));
-            Assert.Equal("World Cup", Game.Text(Tips + "title"));
+            Player.Press(Home + "medal/medal1");
+            Assert.Contains("title [label \"World Cup\"]", Player.Dump(Tips));
             Assert.Equal("Champion 2 times", Game.Text(Tips + "sub_title"));
             Assert.Equal("medal_1", Player.Find(Tips + "medal").GetComponent<UISprite>().spriteName);
+            Player.Release(Home + "medal/medal1");
+            Assert.False(Game.Shown(Family + "medal_tips/panel"));
 
             Player.Click(Family + "widget/btnAbout");
             Assert.Equal(new[] { "five members", "ten members" },

@@ -19,6 +19,8 @@ public class RechargeTests
         Game.Until(() => Game.Text(GoldLabel) == "123,456", "the user's gold");
         Player.Click("UIRoot/headTool/buy_btn");
         Game.Until(() => Game.Text(W + "Grid/recharge100/imgGiveTips/labGiveTips") == "送100万金币", "the gifts");
+        Player.Wait(0.1f);
+        Assert.True(Game.Shown(W + "Grid/recharge10/imgGiveTips") && Game.Shown(W + "Grid/recharge100/imgGiveTips"));
         return server;
     }
 
