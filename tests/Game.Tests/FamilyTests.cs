@@ -436,6 +436,13 @@ public class FamilyTests
             Game.Until(() => Game.Text(Intro + "familynameConst/familyname") == "[008000]F4[-]", "the introduction");
             Assert.Equal("7", Game.Text(Intro + "honorConst/honor"));
             Assert.Equal(new[] { "[ff0000]H4[-]" }, Game.Texts(Intro + "MemberList/Grid", "labName"));
+
+            // the day rank's award check shows the award, and its ok closes it
+            Player.Click(Arena + "tabs/btnDayRank");
+            Player.Click(Arena + "family_rank_widget/btnAward");
+            Assert.True(Game.Shown(Tips + "alertPic"));
+            Player.Click(Tips + "alertPic/ok");
+            Assert.False(Game.Shown(Tips.TrimEnd('/')));
         }
     }
 
@@ -541,6 +548,12 @@ public class FamilyTests
             Assert.False(Game.Enabled(Intro + "bottom/btnJoin"));
             Assert.True(Game.Shown(RecruitItem + "btnWaitAgree"));
             Assert.False(Game.Shown(RecruitItem + "btnApply"));
+
+            // the number box closes without a search
+            Player.Click(Recruit + "bottom_bg/btnResearch");
+            Assert.True(Game.Shown(Tips + "LIptRBut"));
+            Player.Click(Tips + "LIptRBut/btnClose");
+            Assert.False(Game.Shown(Tips + "LIptRBut"));
         }
     }
 

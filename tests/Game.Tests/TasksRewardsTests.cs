@@ -122,6 +122,9 @@ public class TasksRewardsTests
             OpenTasks("system");
             Game.Until(() => Game.Shown(Tasks + "lists/SystemTaskList/noTaskTips"), "the no-task tip");
             Assert.False(Game.Shown(Tasks + "lists/SystemTaskList/grid"));
+            // the tapped tab is the one checked
+            Assert.Equal(new[] { false, true, false }, new[] { "daily", "system", "achieve" }
+                .Select(t => Player.Find(Tasks + "tabs/" + t).GetComponent<UIToggle>().value));
         }
     }
 
@@ -332,6 +335,14 @@ public class TasksRewardsTests
             Player.Click(Invite + "rebateBtn");
             Game.UntilTip("您还没有奖励可以领取");
             Assert.True(Game.Enabled(Invite + "rebateBtn"));
+
+            // the share link is copied and shared through the platform
+            Game.TipGone();
+            Player.Click(Invite + "copyBtn");
+            Assert.Equal("亲，复制好了哟！", Game.Tip);
+            Assert.Contains("copyString http://game.example/share/1001.html", PayCallback.CallbackCenter.Calls);
+            Player.Click(Invite + "shareBtn");
+            Assert.Contains("startShare http://game.example/share/1001.html", PayCallback.CallbackCenter.Calls);
         }
     }
 
@@ -573,6 +584,7 @@ public class TasksRewardsTests
             Assert.True(Game.Shown(Days + "come_tomorrow"));
             Player.Click(Days + "become_vip");
             Assert.True(Game.Shown("UIRoot/recharge/recharge_widget"));
+            Assert.False(Game.Shown("UIRoot/login_prizes"));
         }
     }
 

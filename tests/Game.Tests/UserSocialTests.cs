@@ -93,6 +93,13 @@ public class UserSocialTests
             Player.Click(FriendGrid + "/friend_item(Clone)");
             InfoOf(2004);
             Assert.True(Game.Shown(Info + "btnDeleteFriend"));
+
+            // the refresh asks for the page on show again
+            Player.Click(Info + "btnClose");
+            server.SetReplies(Game.Login(User, ",'2001':[{'code':1,'tp':2,'results':[{'fuid':2005,'nickname':'Eve','online':0}]}]"));
+            Player.Click(Friends + "reflush");
+            Game.Until(() => Game.Texts(FriendGrid, "labName").SequenceEqual(new[] { "[ffffff]Eve[-]" }), "the page again");
+            Assert.Contains("\"pi\":2", server.Received(2001)[2]);
         }
     }
 
@@ -370,6 +377,12 @@ public class UserSocialTests
             Assert.Equal("删除仇人成功", TipOf(() => Player.Click(Confirm + "ok")));
             Assert.Contains("\"fuid\":2002", Assert.Single(server.Received(2102)));
             Game.Until(() => Game.Shown(Enemies + "no_enemy_tips"), "no enemies left");
+
+            // the refresh asks again and shows what the server has
+            Player.Click(Enemies + "reflush");
+            Game.Until(() => Game.Items(Enemies + "Scroll View/Grid").Length == 1, "the enemies again");
+            Assert.Equal(2, server.Received(2101).Length);
+            Assert.False(Game.Shown(Enemies + "no_enemy_tips"));
         }
     }
 
@@ -399,6 +412,12 @@ public class UserSocialTests
             Player.Click(ApplyGrid + "/apply_item(Clone)/btnRefuse");
             Game.Until(() => Game.Shown(Applies + "no_apply_tips"), "none left");
             Game.SameJson("{'applyid':78,'uid':1001,'flag':1,'fuid':2007}", server.Received(2009)[1]);
+
+            // the refresh asks again and shows the new application
+            server.SetReplies(Game.Login(User, ",'2012':[{'code':1,'tp':1,'results':[{'fuid':2008,'nickname':'Hal','id':79}]}]"));
+            Player.Click(Applies + "reflush");
+            Game.Until(() => Game.Texts(ApplyGrid, "labName").SequenceEqual(new[] { "[ffffff]Hal[-]" }), "the new application");
+            Assert.Equal(2, server.Received(2012).Length);
         }
     }
 
@@ -464,6 +483,10 @@ public class UserSocialTests
             Game.Until(() => Game.Text(Centre + "labTreasureRank") == "[b]7[-]", "the ranks");
             Assert.Equal("????", Game.Text(Centre + "content/top/winTimes/treasure_rank_num"));
             Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(5008)));
+
+            // the picture upload opens the platform's picture editor
+            Player.Click(Centre + "btnUploadIcon");
+            Assert.Contains("startEditHead Camera", PayCallback.CallbackCenter.Calls);
         }
     }
 
@@ -569,6 +592,13 @@ public class UserSocialTests
             Assert.False(Game.Shown(Old));
             Game.Until(() => Game.Text(Base + "commentV") == "good day", "the details to follow");
             Assert.Equal("女生", Game.Text(Base + "sex_value"));
+
+            // a field emptied is sent empty
+            Player.Click(Details + "btnModify");
+            Player.Type(Old + "inputAddr", "");
+            Assert.Equal("", Game.Text(Old + "inputAddr/Label"));
+            Assert.Equal("修改成功", TipOf(() => Player.Click(Old + "btnSubmit")));
+            Assert.Contains("\"addr\":\"\"", server.Received(3001)[2]);
         }
     }
 
