@@ -82,6 +82,8 @@ public class HallCommonTests
             Assert.Equal("hi", Game.Input(Broadcast + "broadcast_text"));
             Player.Click(Broadcast + "btnSend");
             Assert.Equal("{\"msg\":\"hi\"}", Game.Sent(server, 1002, 2));
+            Player.Click(Broadcast + "btnClose");
+            Assert.False(Game.Shown("UIRoot/SendBroadcastWidget"));
         }
     }
 
@@ -100,6 +102,8 @@ public class HallCommonTests
             Player.Click(Page + "system_page");
             Assert.True(Game.Shown(Page + "systemlist"));
             Assert.False(Game.Shown(Page + "worldlist") || Game.Shown(Page + "top"));
+            Player.Click("UIRoot/BroadcastSwitch/btnClose");
+            Assert.False(Game.Shown("UIRoot/BroadcastSwitch"));
         }
     }
 
@@ -117,6 +121,8 @@ public class HallCommonTests
             Game.UntilTip("反馈成功，谢谢您的参与，我们将更努力做得更好！");
             Game.SameJson("{'contact':'qq 123','content':'more tables'}", Game.Sent(server, 1004));
             Assert.Equal("", Game.Input("UIRoot/FeedbackWidget/inputSuggest"));
+            Player.Click("UIRoot/FeedbackWidget/btnClose");
+            Assert.False(Game.Shown("UIRoot/FeedbackWidget"));
         }
     }
 
@@ -159,6 +165,15 @@ public class HallCommonTests
             Tap("btnSetting");
             Assert.True(Game.Shown(Setting + "game_musicV/off") && Game.Shown(Setting + "game_effectV/off"));
             Assert.False(Game.Shown(Setting + "game_musicV/on") || Game.Shown(Setting + "game_effectV/on"));
+
+            // the exit asks first; cancelled, the settings stay, then close
+            Player.Click(Setting + "btnExit");
+            Assert.True(Game.Shown("UIRoot/query_exit_widget"));
+            Player.Click("UIRoot/query_exit_widget/btnCancel");
+            Assert.False(Game.Shown("UIRoot/query_exit_widget"));
+            Assert.True(Game.Shown("UIRoot/SettingWidget"));
+            Player.Click(Setting + "btnClose");
+            Assert.False(Game.Shown("UIRoot/SettingWidget"));
         }
     }
 
@@ -193,6 +208,8 @@ public class HallCommonTests
             Game.Until(() => Game.Text(Likes + "labLikeNum") == "6", "the like");
             Game.SameJson("{'id':7,'flag':1}", Game.Sent(server, 10101));
             Assert.False(Game.Enabled(Likes + "btnDisLike"));
+            Player.Click("UIRoot/notice_widget/btnClose");
+            Assert.False(Game.Shown("UIRoot/notice_widget"));
         }
     }
 

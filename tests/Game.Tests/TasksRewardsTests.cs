@@ -57,6 +57,8 @@ public class TasksRewardsTests
             Assert.False(Game.Shown(Daily + "btnGetPrize"));
             Assert.Equal("奖励领取成功，您向富豪又迈近了一步！", Game.Tip);
             Assert.Equal("505,000", Game.Text(GoldLabel));
+            Tap(Tasks + "btnClose");
+            Assert.False(Game.Shown(Tasks));
         }
     }
 
@@ -206,6 +208,8 @@ public class TasksRewardsTests
             Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
             Assert.Equal("领取奖励成功\r\n您获得[fff100][金币+30000][积分+500][-]", Game.Tip);
             Assert.Equal("530,000", Game.Text(GoldLabel));
+            Player.Click(Vip + "btnClose");
+            Assert.False(Game.Shown(Vip));
         }
     }
 

@@ -93,6 +93,9 @@ public class UserSocialTests
             Player.Click(FriendGrid + "/friend_item(Clone)");
             InfoOf(2004);
             Assert.True(Game.Shown(Info + "btnDeleteFriend"));
+            Player.Click(Info + "btnClose");
+            Player.Click("UIRoot/friendWidget/btnClose");
+            Assert.False(Game.Shown("UIRoot/friendWidget"));
         }
     }
 
@@ -256,6 +259,8 @@ public class UserSocialTests
             Player.Click(Ranks + "charmList/btnWeek");
             Game.Until(() => Rows("charmList").Length == 1 && Game.Text(Rows("charmList")[0], "labelDesc") == "上周魅力 : 20", "last week's charm");
             Assert.Contains("\"week\":-1", server.Received(5004).Last());
+            Player.Click(Ranks + "btnClose");
+            Assert.False(Game.Shown(Ranks));
         }
     }
 
@@ -317,6 +322,8 @@ public class UserSocialTests
             Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
             ChatWith("friend_item(Clone)#2");
             Assert.Empty(Game.Texts(ChatTable));
+            Player.Click(Chat + "btnClose");
+            Assert.False(Game.Shown(Chat));
         }
     }
 
@@ -464,6 +471,8 @@ public class UserSocialTests
             Game.Until(() => Game.Text(Centre + "labTreasureRank") == "[b]7[-]", "the ranks");
             Assert.Equal("????", Game.Text(Centre + "content/top/winTimes/treasure_rank_num"));
             Assert.Equal("{\"uid\":1001}", Assert.Single(server.Received(5008)));
+            Player.Click(Centre + "btnClose");
+            Assert.False(Game.Shown(Centre));
         }
     }
 
@@ -569,6 +578,8 @@ public class UserSocialTests
             Assert.False(Game.Shown(Old));
             Game.Until(() => Game.Text(Base + "commentV") == "good day", "the details to follow");
             Assert.Equal("女生", Game.Text(Base + "sex_value"));
+            Player.Click(Details + "btnClose");
+            Assert.False(Game.Shown(Details));
         }
     }
 
@@ -605,6 +616,8 @@ public class UserSocialTests
             Restart();
             Player.Click(Bottom + "btnMail");
             Assert.Equal(new[] { "Welcome", "News" }, Game.Texts(List));
+            Player.Click("UIRoot/MyMessageWidgetScript/btnClose");
+            Assert.False(Game.Shown("UIRoot/MyMessageWidgetScript"));
         }
     }
 }
