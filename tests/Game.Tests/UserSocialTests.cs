@@ -100,6 +100,8 @@ public class UserSocialTests
             Player.Click(Friends + "reflush");
             Game.Until(() => Game.Texts(FriendGrid, "labName").SequenceEqual(new[] { "[ffffff]Eve[-]" }), "the page again");
             Assert.Contains("\"pi\":2", server.Received(2001)[2]);
+            Player.Click("UIRoot/friendWidget/btnClose");
+            Assert.False(Game.Shown("UIRoot/friendWidget"));
         }
     }
 
@@ -263,6 +265,8 @@ public class UserSocialTests
             Player.Click(Ranks + "charmList/btnWeek");
             Game.Until(() => Rows("charmList").Length == 1 && Game.Text(Rows("charmList")[0], "labelDesc") == "上周魅力 : 20", "last week's charm");
             Assert.Contains("\"week\":-1", server.Received(5004).Last());
+            Player.Click(Ranks + "btnClose");
+            Assert.False(Game.Shown(Ranks));
         }
     }
 
@@ -324,6 +328,8 @@ public class UserSocialTests
             Assert.Equal(new[] { "hello Bob", "hi Alice" }, Game.Texts(ChatTable));
             ChatWith("friend_item(Clone)#2");
             Assert.Empty(Game.Texts(ChatTable));
+            Player.Click(Chat + "btnClose");
+            Assert.False(Game.Shown(Chat));
         }
     }
 
@@ -487,6 +493,8 @@ public class UserSocialTests
             // the picture upload opens the platform's picture editor
             Player.Click(Centre + "btnUploadIcon");
             Assert.Contains("startEditHead Camera", PayCallback.CallbackCenter.Calls);
+            Player.Click(Centre + "btnClose");
+            Assert.False(Game.Shown(Centre));
         }
     }
 
@@ -599,6 +607,8 @@ public class UserSocialTests
             Assert.Equal("", Game.Text(Old + "inputAddr/Label"));
             Assert.Equal("修改成功", TipOf(() => Player.Click(Old + "btnSubmit")));
             Assert.Contains("\"addr\":\"\"", server.Received(3001)[2]);
+            Player.Click(Details + "btnClose");
+            Assert.False(Game.Shown(Details));
         }
     }
 
@@ -635,6 +645,8 @@ public class UserSocialTests
             Restart();
             Player.Click(Bottom + "btnMail");
             Assert.Equal(new[] { "Welcome", "News" }, Game.Texts(List));
+            Player.Click("UIRoot/MyMessageWidgetScript/btnClose");
+            Assert.False(Game.Shown("UIRoot/MyMessageWidgetScript"));
         }
     }
 }
