@@ -61,6 +61,8 @@ public class RechargeTests
             Assert.True(Game.Shown("UIRoot/rechargeSucceedWidget"));
             Assert.Equal("充值成功\r\n您获得[fff100][金币+22.34万][-]", Game.Text("UIRoot/rechargeSucceedWidget/desc"));
             Assert.Equal("level_vip4", Sprite(W + "spriteNextVip"));
+            Player.Click("UIRoot/rechargeSucceedWidget/ok");
+            Assert.False(Game.Shown("UIRoot/rechargeSucceedWidget"));
 
             // above VIP 5 the screen shows the VIP line instead of the tip
             Player.Click(W + "btnClose");
