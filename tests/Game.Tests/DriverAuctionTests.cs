@@ -246,6 +246,10 @@ public class DriverAuctionTests
             Game.Request(server, 7006, "{'uid':1001,'fuid':'2002,2003','marketid':'11'}");
             Game.UntilTip("赠送成功！");
             Assert.False(Game.Shown(Give));
+            Player.Click(ShopItem + "/give");
+            Assert.True(Game.Shown(Give));
+            Player.Click(Give + "btnClose");
+            Assert.False(Game.Shown(Give));
         }
     }
 

@@ -617,6 +617,8 @@ public class FamilyTests
             Player.Click(Family + "widget/btnAbout");
             Assert.Equal(new[] { "five members", "ten members" },
                 Game.Texts(Family + "family_about_widget/Scroll View/drag_widget/desc6", "Label_content"));
+            Player.Click(Family + "family_about_widget/btnClose");
+            Assert.False(Game.Shown(Family + "family_about_widget"));
         }
     }
 

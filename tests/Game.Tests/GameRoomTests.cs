@@ -130,6 +130,8 @@ public class GameRoomTests
             Assert.Equal("2000人在玩", Game.Text("UIRoot/room_widget/bg/higLevel/btn_6/playUserlbl"));
             Assert.Equal("[b]富豪场[-]", Game.Text("UIRoot/room_widget/winTitle"));
             Assert.False(Game.Shown("UIRoot/room_widget/bg/midLevel"));
+            Player.Click("UIRoot/room_widget/btnClose");
+            Assert.False(Game.Shown("UIRoot/room_widget"));
         }
     }
 

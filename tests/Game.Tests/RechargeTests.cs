@@ -106,6 +106,8 @@ public class RechargeTests
 
             Player.Click(R + "btnRecharge");
             Assert.True(Game.Shown(W));
+            Player.Click(R + "btnClose");
+            Assert.False(Game.Shown(R));
         }
     }
 }

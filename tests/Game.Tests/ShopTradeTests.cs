@@ -376,6 +376,8 @@ public class ShopTradeTests
             Player.Click(Codes + "btnExchange");
             UntilGold("133,456");
             Assert.Equal(new[] { "1万金币", "踢人卡 x 2" }, Game.Texts("UIRoot/reward_get_widget/ctx/Scroll View/Grid", "name"));
+            Player.Click(Codes + "btnClose");
+            Assert.False(Game.Shown(Codes));
         }
     }
 
@@ -504,6 +506,8 @@ public class ShopTradeTests
             Game.Until(() => Game.Text(Mine + "dayLbl") == "30", "the days bought");
             Assert.True(Game.Shown(Mine + "timeView") && !Game.Shown(Mine + "buyView"));
             Assert.Equal("20", Game.Text(Crystal));
+            Player.Click(Mine + "btnClose");
+            Assert.False(Game.Shown(Mine));
         }
     }
 }

@@ -256,6 +256,8 @@ public class TasksRewardsTests
             Assert.Equal("icon3", Player.Find(Lottery + "pointsLotteryWidget/spriteIcon").GetComponent<UISprite>().spriteName);
             Assert.True(Game.Enabled(Lottery + "btnStart"));
             Assert.Equal(300, UserInfo.getInstance().getPoints());
+            Player.Click(Lottery + "btnClose");
+            Assert.False(Game.Shown(Lottery));
         }
     }
 
@@ -332,6 +334,8 @@ public class TasksRewardsTests
             Player.Click(Invite + "rebateBtn");
             Game.UntilTip("您还没有奖励可以领取");
             Assert.True(Game.Enabled(Invite + "rebateBtn"));
+            Player.Click(Invite + "btnClose");
+            Assert.False(Game.Shown(Invite));
         }
     }
 
@@ -358,6 +362,8 @@ public class TasksRewardsTests
             Game.SameJson("{'pi':2}", Game.Sent(server, 5010, 2));
             Assert.False(Game.Enabled(List + "next_page"));
             Assert.True(Game.Enabled(List + "prev_page"));
+            Player.Click(List + "btnClose");
+            Assert.False(Game.Shown(List));
         }
     }
 
@@ -380,6 +386,8 @@ public class TasksRewardsTests
             Assert.False(Game.Shown(Bind + "inputView"));
             Assert.Equal("5000金币", Game.Text("UIRoot/reward_get_widget/ctx/Scroll View/Grid/item(Clone)/name"));
             Assert.Equal("505,000", Game.Text(GoldLabel));
+            Player.Click(Bind + "btnClose");
+            Assert.False(Game.Shown(Bind));
         }
     }
 
