@@ -370,6 +370,9 @@ public class GameRoomTests
             Assert.Equal("同花顺", second.Find("Handpatterns").GetComponent<UILabel>().text);
             Assert.Equal("2", second.Find("PokerNumber1").GetComponent<UILabel>().text);
             Assert.True(second.Find("notLook").gameObject.activeSelf);
+
+            Player.Click(w + "btnClose");
+            Assert.False(Game.Shown(Ctx + "situation_widget"));
         }
     }
 
@@ -556,7 +559,8 @@ public class GameRoomTests
         string bag = """[{"code":1,"props":[{"id":6,"num":1},{"id":4,"num":0}]}]""";
         string used = """[{"code":1,"propid":6,"uuid":1001}]""";
         string propsRoom = Room(2).Replace("\"code\":1,", "\"code\":1,\"useProps\":true,");
-        using (var server = new Server(Replies((10012, propsRoom), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used))))
+        using (var server = new Server(Replies((10012, propsRoom), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used),
+            (3008, """[{"code":-98}]"""))))
         {
             Deal(server);
             Assert.True(Game.Shown(Ctx + "usePropBtn"));
@@ -570,6 +574,11 @@ public class GameRoomTests
             Assert.Equal("[512605]道具数量不足，确认购买吗?[-]", Game.Text("UIRoot/ConfirmWidget/panel/widget/content"));
             Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
             Assert.Contains("\"marketid\":\"4\"", Game.Sent(server, 3008));
+            Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content") == "[512605]黄钻不足,确认充值吗?[-]", "the recharge question");
+            Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
+            Assert.True(Game.Shown(Ctx + "recharge_widget"));
+            Player.Click(Ctx + "recharge_widget/btnClose");
+            Assert.False(Game.Shown(Ctx + "recharge_widget"));
 
             Player.Click(Ctx + "propsMgr/btn_prop2");
             Game.Until(() => Player.Find(Ctx + "users/user0/propStat").GetComponent<UISprite>().spriteName == "props6", "the prop's mark");
@@ -612,6 +621,9 @@ public class GameRoomTests
             Player.Click(gifts + "/choosePanel/gift5");
             Game.UntilTip("登录校验失败");
             Assert.Contains("\"giftid\":5", Game.Sent(server, 2002));
+
+            Player.Click(Ctx + "userInfoMgr/btnClose");
+            Assert.False(Game.Shown(Ctx + "userInfoMgr"));
         }
     }
 
