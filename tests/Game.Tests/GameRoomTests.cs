@@ -133,14 +133,15 @@ public class GameRoomTests
         }
     }
 
+    /// <summary>The answer to giving up (10005): taken, then the hand's end (10008) where Bob wins.</summary>
+    const string GivenUp = """[{"code":1,"uuid":1001},{"cid":10008,"data":{"code":1,"win":2002,"wg":50300,"win_cid":10005,"uuid":1001,"expGold":0,"users":[""" +
+        """{"uuid":2002,"nickname":"Bob","bets":200,"cards":[1,2,3]},{"uuid":1001,"nickname":"Alice","bets":-200,"cards":[10,20,30]}]}}]""";
+
     [Fact]
     public void AHandIsDealtThePlayerFollowsRaisesAndGivesUpAndTheWinWindowShowsTheWinner()
     {
         string bet = """[{"code":1,"uuid":1001,"gold":100,"g":123256,"curBetsMoneyIdx":0,"curBetsUserIdx":0,"round":1,"times":15}]""";
-        string win = """{"cid":10008,"data":{"code":1,"win":2002,"wg":50300,"win_cid":10005,"uuid":1001,"expGold":0,"users":[""" +
-            """{"uuid":2002,"nickname":"Bob","bets":200,"cards":[1,2,3]},{"uuid":1001,"nickname":"Alice","bets":-200,"cards":[10,20,30]}]}}""";
-        using (var server = new Server(Replies((10002, "[" + Ready + "," + Start() + "]"), (10010, bet),
-            (10005, """[{"code":1,"uuid":1001},""" + win + "]"))))
+        using (var server = new Server(Replies((10002, "[" + Ready + "," + Start() + "]"), (10010, bet), (10005, GivenUp))))
         {
             Deal(server);
             Assert.Single(server.Received(10002));
@@ -171,6 +172,85 @@ public class GameRoomTests
             Assert.True(Game.Shown(Ctx + "users/user1/head/winAnim"));
             Assert.False(Game.Shown(Ctx + "users/user0/head/winAnim"));
             Assert.True(Game.Shown(Ctx + "playTool/holdBtn/ready"));
+        }
+    }
+
+    [Fact]
+    public void AfterAHandTheWinWindowPlaysAgainClosesChangesTheTableAndOffersTheGoldMine()
+    {
+        // the hall's gold-mine button takes a day from the gold mine each new day: with one day left the mine has run out
+        string replies = Replies((10002, "[" + Ready + "," + Start() + "]"), (10005, GivenUp), (10014, Room(4, Alice + "," + Bob.Replace("50000", "60000"))))
+            .Replace("\"sex\":1,\"rooms\"", "\"sex\":1,\"days\":1,\"rooms\"");
+        string btns = Ctx + "winWindowMgr/btns/";
+        void HandLost()
+        {
+            Game.Until(() => Game.Shown(Ctx + "playTool/playBtn/follow"), "the dealt hand");
+            Player.Click(Ctx + "playTool/playBtn/giveup");
+            Game.Until(() => Game.Shown(Ctx + "winWindowMgr"), "the win window");
+        }
+        using (var server = new Server(replies))
+        {
+            Deal(server);
+            HandLost();
+            Assert.True(new[] { "again", "change", "replace", "exit" }.All(b => Game.Shown(btns + b)));
+            Player.Click(btns + "again");
+            Assert.False(Game.Shown(Ctx + "winWindowMgr"));
+            Game.Sent(server, 10002, 2);
+
+            HandLost();
+            Player.Click(btns + "exit");
+            Assert.False(Game.Shown(Ctx + "winWindowMgr"));
+            Assert.Equal("game", Application.loadedLevelName);
+
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            HandLost();
+            Player.Click(btns + "change");
+            Game.Until(() => Game.Text(Ctx + "users/user1/lbl_coin") == "60,000", "the new table");
+            Game.SameJson("{'grid':7,'roomid':4}", Assert.Single(server.Received(10014)));
+            Assert.False(Game.Shown(Ctx + "winWindowMgr"));
+
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            HandLost();
+            Assert.Empty(server.Received(10001));
+            Player.Click(btns + "replace");
+            Game.Until(() => Game.Shown("UIRoot/goldmine_widget"), "the gold mine in the hall");
+            Game.Sent(server, 10001);
+        }
+    }
+
+    [Fact]
+    public void AutoFollowFollowsWhenThePlayersTurnComes()
+    {
+        string bobFirst = Start().Replace("\"curBetsUserIdx\":0", "\"curBetsUserIdx\":1");
+        string look = """[{"code":1,"uuid":1001,"cards":[12,25,38]},""" +
+            """{"cid":10010,"data":{"code":1,"uuid":2002,"gold":100,"g":49800,"curBetsMoneyIdx":0,"curBetsUserIdx":0,"round":1,"times":15}}]""";
+        string bet = """[{"code":1,"uuid":1001,"gold":200,"g":123156,"curBetsMoneyIdx":0,"curBetsUserIdx":1,"round":1,"times":15}]""";
+        using (var server = new Server(Replies((10002, "[" + Ready + "," + bobFirst + "]"), (10003, look), (10010, bet))))
+        {
+            Deal(server);
+            UISprite auto = Player.Find(Ctx + "autoBetsBtn").GetComponent<UISprite>();
+            Assert.Equal("auto_close", auto.spriteName);
+            Player.Click(Ctx + "autoBetsBtn");
+            Assert.Equal("auto_open", auto.spriteName);
+            Assert.Empty(server.Received(10010)); // Bob's turn
+
+            Player.Click(Ctx + "playTool/playBtn/look"); // the cards come with Bob's bet, which turns to Alice
+            Assert.Equal("{\"idx\":0}", Game.Sent(server, 10010));
+            Game.Until(() => Game.Text(Ctx + "users/user0/lbl_use_coin") == "300", "the bet");
+            Assert.Single(server.Received(10010));
+        }
+    }
+
+    [Fact]
+    public void TheGamesSettingsOpenFromTheTopAndClose()
+    {
+        using (var server = new Server(Replies()))
+        {
+            Enter(server);
+            Player.Click(Ctx + "headTool/btnSetting");
+            Assert.True(Game.Shown(Ctx + "settingMgr"));
+            Player.Click(Ctx + "settingMgr/btnClose");
+            Assert.False(Game.Shown(Ctx + "settingMgr"));
         }
     }
 
@@ -505,6 +585,9 @@ public class GameRoomTests
             Assert.False(Game.Shown(Ctx + "winWindowMgr/btns/again"));
             Assert.Equal("比赛第1局", Game.Text(Ctx + "scoreMgr/lbl_match"));
             Assert.False(Game.Shown(Ctx + "animPerfab(Clone)/waitUser"));
+
+            Player.Click(Ctx + "winWindowMgr/btns/exit");
+            Game.Until(() => Application.loadedLevelName == "hall", "the hall");
         }
     }
 
