@@ -581,6 +581,7 @@ public class FamilyTests
             Assert.Equal("金币余额:123,456", Game.Text(Packet + "labGold"));
             Assert.False(Game.Enabled(Packet + "btnOk"));
             Player.Type(Packet + "inputNum", "999");
+            Assert.True(Game.Enabled(Packet + "btnOk"));
             Player.Click(Packet + "btnOk");
             Assert.Contains("小于1000", Game.Text(Confirm + "content"));
             Player.Type(Packet + "inputNum", "200000");

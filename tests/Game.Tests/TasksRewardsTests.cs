@@ -577,6 +577,24 @@ public class TasksRewardsTests
     }
 
     [Fact]
+    public void AVipsPrizeStaysToTakeAfterTheDaysPrizeIsTakenAndTheScreenReopened()
+    {
+        using (var server = HallAs(VipUser, ",\"5000\":[{\"code\":1,\"result\":{\"gold\":4000,\"score\":400,\"days\":1}}],\"5001\":[{\"code\":1}]"))
+        {
+            OpenLoginPrizes();
+            Player.Click(Days + "get_prize");
+            Game.Until(() => Game.Shown(Days + "come_tomorrow"), "the prize taken");
+            Player.Click(Days + "btnClose");
+            OpenLoginPrizes();
+            Assert.True(Game.Shown(Days + "come_tomorrow"));
+            Assert.True(Game.Enabled(Days + "get_vip_prize"));
+            Player.Click(Days + "get_vip_prize");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
+            Game.Until(() => !Game.Enabled(Days + "get_vip_prize"), "the VIP prize taken");
+        }
+    }
+
+    [Fact]
     public void AVipsLoginPrizeRefusedAsTakenTurnsItsButtonOffAndOtherRefusalsSayTheTakingFailed()
     {
         using (var server = HallAs(VipUser, ",\"5001\":[{\"code\":-200}],\"5000\":[{\"code\":-2}]"))

@@ -225,10 +225,6 @@ namespace SYNEVAN
 
             JArray jArray = JArray.Parse(strJson);
 
-            bool bActivity = (jArray.Count == 0);
-
-            grid.transform.parent.GetComponent<ListViewMgr>().showListView(!bActivity);
-
             for (int i = 0; i < jArray.Count; ++i)
             {
                 JObject jData = JObject.Parse(jArray[i].ToString());
@@ -261,6 +257,10 @@ namespace SYNEVAN
             }
 
             grid.GetComponent<UIGrid>().Reposition();
+
+            bool bActivity = (jArray.Count == 0);
+
+            grid.transform.parent.GetComponent<ListViewMgr>().showListView(!bActivity);
         }
 
         private void hideLoadingWidget()

@@ -65,7 +65,6 @@ namespace SYNEVAN
             btnClose = Extends.findGameObject(transform, "panel/widget/close");
             btnOk = Extends.findGameObject(transform, "panel/btnOk");
             inputGold = Extends.findComponent<UIInput>(transform, "panel/inputNum");
-            inputGold.onChange.Add(new EventDelegate(this, "valueChange"));
             labGold = Extends.findComponent<UILabel>(transform, "panel/labGold");
             panel = Extends.findGameObject(transform, "panel");
 

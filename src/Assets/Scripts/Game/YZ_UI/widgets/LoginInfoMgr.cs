@@ -193,7 +193,7 @@ namespace SYNEVAN
             {
                 reader.Close();
 
-                strSql = string.Format("insert into loginPrize values('{0}','{1}','{2}','{3}','{4}','{5}')", sqlEscape(m_strUid), nToday, m_nLoginDays, 1, 0, nToday);
+                strSql = string.Format("insert into loginPrize values('{0}','{1}','{2}','{3}','{4}','{5}')", sqlEscape(m_strUid), nToday, m_nLoginDays, 1, 0, 0);
                 db.ExecuteQuery(strSql);
             }
 
