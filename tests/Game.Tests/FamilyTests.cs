@@ -426,9 +426,12 @@ public class FamilyTests
             Assert.Equal("[008000]F1[-]", Game.Text(first, "labFamilyName"));
             Assert.Equal("rank1", Game.Child(first, "sprRank").GetComponent<UISprite>().spriteName);
             Assert.False(Game.Child(first, "labRank").gameObject.activeSelf);
+            Assert.DoesNotContain(new[] { "btnApply", "btnOut", "btnWaitAgree" }, b => Game.Child(first, b).gameObject.activeSelf);
+            Assert.Equal(new[] { "btnDayRank" }, Game.On(Arena + "tabs/", "btnDayRank", "btnAllRank", "btnRecruit"));
 
             Player.Click(Arena + "tabs/btnAllRank");
             Assert.False(Game.Shown(Arena + "family_rank_widget"));
+            Assert.Equal(new[] { "btnAllRank" }, Game.On(Arena + "tabs/", "btnDayRank", "btnAllRank", "btnRecruit"));
             Game.SameJson("{'pagesize':20,'state':2,'pi':1}", Game.Sent(server, 8102, 2));
             Game.Until(() => Game.Texts(Arena + "family_all_rank_widget/Scroll View/Grid", "labRank").Contains("4"), "the overall rank");
             Player.Click(Arena + "family_all_rank_widget/Scroll View/Grid/family_rank_item(Clone)#4/btnShowFamilyInfo");

@@ -156,7 +156,7 @@ public class GameRoomTests
 
             Player.Click(Ctx + "playTool/playBtn/add");
             Assert.True(Game.Shown(Ctx + "playTool/betBox"));
-            Player.Click(Ctx + "playTool/betsBtn/btn_2");
+            Player.Click(Ctx + "playTool/betBox/btn_2");
             Assert.Equal("{\"idx\":2}", Game.Sent(server, 10010, 2));
 
             Player.Click(Ctx + "playTool/playBtn/giveup");
@@ -171,6 +171,28 @@ public class GameRoomTests
             Assert.True(Game.Shown(Ctx + "users/user1/head/winAnim"));
             Assert.False(Game.Shown(Ctx + "users/user0/head/winAnim"));
             Assert.True(Game.Shown(Ctx + "playTool/holdBtn/ready"));
+        }
+    }
+
+    [Fact]
+    public void TheChipsShowOnlyAfterAddAndTheirBoxClosesWithOrWithoutABet()
+    {
+        string bet = """[{"code":1,"uuid":1001,"gold":1000,"g":122356,"curBetsMoneyIdx":3,"curBetsUserIdx":1,"round":1,"times":15}]""";
+        using (var server = new Server(Replies((10002, "[" + Ready + "," + Start() + "]"), (10010, bet))))
+        {
+            Deal(server);
+            Assert.False(Game.Shown(Ctx + "playTool/betBox/btn_3"));
+            Player.Click(Ctx + "playTool/playBtn/add");
+            Assert.True(Game.Shown(Ctx + "playTool/betBox/btn_3"));
+            Assert.Equal("chip_1000", Player.Find(Ctx + "playTool/betBox/btn_3").GetComponent<UISprite>().spriteName);
+            Player.Click(Ctx + "playTool/betBox/close");
+            Assert.False(Game.Shown(Ctx + "playTool/betBox"));
+            Assert.Empty(server.Received(10010));
+
+            Player.Click(Ctx + "playTool/playBtn/add");
+            Player.Click(Ctx + "playTool/betBox/btn_3");
+            Assert.Equal("{\"idx\":3}", Game.Sent(server, 10010));
+            Assert.False(Game.Shown(Ctx + "playTool/betBox/btn_3"));
         }
     }
 

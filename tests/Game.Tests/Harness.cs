@@ -155,6 +155,8 @@ public static class Game
     public static bool Shown(string path) { return Player.Find(path)?.activeInHierarchy == true; }
     public static bool Enabled(string path) { return Player.Find(path).GetComponent<UIButton>().isEnabled; }
     public static string Input(string path) { return Player.Find(path).GetComponent<UIInput>().value; }
+    /// <summary>The tabs of those names under the path that are on.</summary>
+    public static string[] On(string tabs, params string[] names) { return names.Where(n => Player.Find(tabs + n).GetComponent<UIToggle>().value).ToArray(); }
 
     /// <summary>The active children of a list, in their order.</summary>
     public static Transform[] Items(string list) { return Player.Find(list).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray(); }

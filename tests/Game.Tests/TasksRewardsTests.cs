@@ -346,6 +346,7 @@ public class TasksRewardsTests
             Game.Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 2, "the first page");
             Game.SameJson("{'pi':1}", Game.Sent(server, 5010));
             Assert.Equal("[ffff01]12[-]/100", Game.Text(List + "numLabel"));
+            Assert.False(Game.Shown(List + "ctx/Scroll View/invite_user_item"));
             Transform[] rows = Player.Find(List + "ctx/Scroll View/Grid").transform.Cast<Transform>().ToArray();
             Assert.Equal("金币：900", rows[0].Find("gold").GetComponent<UILabel>().text);
             Assert.Equal(new[] { "在线", "2015-06-01" }, rows.Select(r => r.Find("state").GetComponent<UILabel>().text));

@@ -244,6 +244,7 @@ public class UserSocialTests
                 // a refusal and another list's rank come first: the list keeps only its own
                 server.SetReplies(Game.Login(User, ",'5004':[{'code':-208}," + rank(n == 1 ? 2 : 1, "1") + "," + rank(n, val) + "]"));
                 Player.Click(Ranks + "tabs/" + tab);
+                Assert.Equal(new[] { tab }, Game.On(Ranks + "tabs/", "wealth", "charm", "earning", "recorder", "ability"));
                 Game.Until(() => Rows(list).Length == 1, list);
                 Player.Wait(0.1f);
                 Assert.Equal(desc, Game.Text(Rows(list)[0], "labelDesc"));
@@ -424,6 +425,7 @@ public class UserSocialTests
         {
             Player.Click(Bottom + "btnFriend");
             Player.Click("UIRoot/friendWidget/tabs/add");
+            Assert.Equal(new[] { "add" }, Game.On("UIRoot/friendWidget/tabs/", "friends", "apply", "enemy", "add"));
             Assert.Equal("请输入要添加的用户ID", TipOf(() => Player.Click(Add + "/btnAdd")));
             Player.Type(Add + "/inputFriendID", "1001");
             Assert.Equal("不能添加自己为好友", TipOf(() => Player.Click(Add + "/btnAdd")));
