@@ -365,6 +365,7 @@ public class TasksRewardsTests
             Game.Until(() => Player.Find(List + "ctx/Scroll View/Grid").transform.childCount == 2, "the first page");
             Game.SameJson("{'pi':1}", Game.Sent(server, 5010));
             Assert.Equal("[ffff01]12[-]/100", Game.Text(List + "numLabel"));
+            Assert.False(Game.Shown(List + "ctx/Scroll View/invite_user_item"));
             Transform[] rows = Player.Find(List + "ctx/Scroll View/Grid").transform.Cast<Transform>().ToArray();
             Assert.Equal("金币：900", rows[0].Find("gold").GetComponent<UILabel>().text);
             Assert.Equal(new[] { "在线", "2015-06-01" }, rows.Select(r => r.Find("state").GetComponent<UILabel>().text));
@@ -597,6 +598,24 @@ public class TasksRewardsTests
             Player.Click(Days + "become_vip");
             Assert.True(Game.Shown("UIRoot/recharge/recharge_widget"));
             Assert.False(Game.Shown("UIRoot/login_prizes"));
+        }
+    }
+
+    [Fact]
+    public void AVipsPrizeStaysToTakeAfterTheDaysPrizeIsTakenAndTheScreenReopened()
+    {
+        using (var server = HallAs(VipUser, ",\"5000\":[{\"code\":1,\"result\":{\"gold\":4000,\"score\":400,\"days\":1}}],\"5001\":[{\"code\":1}]"))
+        {
+            OpenLoginPrizes();
+            Player.Click(Days + "get_prize");
+            Game.Until(() => Game.Shown(Days + "come_tomorrow"), "the prize taken");
+            Player.Click(Days + "btnClose");
+            OpenLoginPrizes();
+            Assert.True(Game.Shown(Days + "come_tomorrow"));
+            Assert.True(Game.Enabled(Days + "get_vip_prize"));
+            Player.Click(Days + "get_vip_prize");
+            Game.SameJson("{'uid':1001}", Game.Sent(server, 5001));
+            Game.Until(() => !Game.Enabled(Days + "get_vip_prize"), "the VIP prize taken");
         }
     }
 
