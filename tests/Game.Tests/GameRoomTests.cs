@@ -667,7 +667,7 @@ public class GameRoomTests
         string used = """[{"code":1,"propid":6,"uuid":1001}]""";
         string propsRoom = Room(2).Replace("\"code\":1,", "\"code\":1,\"useProps\":true,");
         using (var server = new Server(Replies((10012, propsRoom), (10002, "[" + Ready + "," + Start() + "]"), (3004, bag), (10006, used),
-            (3008, """[{"code":-98}]"""))))
+            (3008, """[{"code":-98}]"""), (1003, """[{"orderid":"A1","uid":1001,"amount":10,"nature":2},{"cid":105,"data":{"code":1,"user":{"gold":223456,"crystal":17},"amount":10}}]"""))))
         {
             Deal(server);
             Assert.True(Game.Shown(Ctx + "usePropBtn"));
@@ -684,6 +684,11 @@ public class GameRoomTests
             Game.Until(() => Game.Text("UIRoot/ConfirmWidget/panel/widget/content") == "[512605]黄钻不足,确认充值吗?[-]", "the recharge question");
             Player.Click("UIRoot/ConfirmWidget/panel/widget/ok");
             Assert.True(Game.Shown(Ctx + "recharge_widget"));
+            Player.Click(Ctx + "recharge_widget/Grid/recharge10");
+            Game.Until(() => Game.Shown("UIRoot/rechargeSucceedWidget"), "the recharge success");
+            Assert.Equal("充值成功\r\n您获得[fff100][金币+22.34万][-]", Game.Text("UIRoot/rechargeSucceedWidget/desc"));
+            Player.Click("UIRoot/rechargeSucceedWidget/ok");
+            Assert.False(Game.Shown("UIRoot/rechargeSucceedWidget"));
             Player.Click(Ctx + "recharge_widget/btnClose");
             Assert.False(Game.Shown(Ctx + "recharge_widget"));
 
