@@ -354,6 +354,7 @@ public class UserSocialTests
             Player.Click("UIRoot/friendWidget/tabs/enemy");
             Game.Until(() => Game.Items(Enemies + "Scroll View/Grid").Length == 1, "the enemy");
             Player.Wait(0.1f);
+            Assert.False(Game.Shown(Enemies + "Scroll View/enemy_item"));
             Player.Click(Enemies + "Scroll View/Grid/enemy_item(Clone)");
             Game.Until(() => server.Received(3014).Length == 2 && Game.Shown(Info + "btnDeleteEnemy"), "Bob as an enemy");
             Player.Click(Info + "btnSendMessage");
@@ -406,6 +407,7 @@ public class UserSocialTests
         {
             OpenFriends("apply", ApplyGrid);
             Assert.Equal(new[] { "[ffffff]Fay[-]", "[ffffff]Gus[-]" }, Game.Texts(ApplyGrid, "labName"));
+            Assert.False(Game.Shown(Applies + "Scroll View/apply_item"));
             Assert.Contains("\"pagesize\":10", Assert.Single(server.Received(2012)));
             Player.Click(ApplyGrid + "/apply_item(Clone)/texIcon");
             InfoOf(2006);
