@@ -125,8 +125,7 @@ public class TasksRewardsTests
             Game.Until(() => Game.Shown(Tasks + "lists/SystemTaskList/noTaskTips"), "the no-task tip");
             Assert.False(Game.Shown(Tasks + "lists/SystemTaskList/grid"));
             // the tapped tab is the one checked
-            Assert.Equal(new[] { false, true, false }, new[] { "daily", "system", "achieve" }
-                .Select(t => Player.Find(Tasks + "tabs/" + t).GetComponent<UIToggle>().value));
+            Assert.Equal(new[] { "system" }, Game.On(Tasks + "tabs/", "daily", "system", "achieve"));
         }
     }
 
