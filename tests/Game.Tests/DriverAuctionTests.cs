@@ -217,6 +217,8 @@ public class DriverAuctionTests
             Player.Click(ShopItem + "#3");
             Assert.Equal("不可拍卖", Game.Text(Intro + "labAuctionState"));
             Assert.Equal("座驾等级: 1 \n", Game.Text(Intro + "labDesc"));
+            Player.Click(Intro + "btnClose");
+            Assert.False(Game.Shown(Intro));
         }
     }
 
@@ -356,6 +358,8 @@ public class DriverAuctionTests
 
             Player.Click(Owner + "btnNextPage");
             Game.Request(server, 7010, "{'pi':2,'id':9,'pagesize':10}", 2);
+            Player.Click(Owner + "btnClose");
+            Assert.False(Game.Shown(Owner));
         }
     }
 
@@ -402,6 +406,8 @@ public class DriverAuctionTests
             Game.Click(Game.Items("UIRoot/chooseGiftToPlayerWidget/widget/gift_list/Grid")[0]);
             Answer("由于你的金币不足，赠送礼物失败，是否立即充值？", false);
             Assert.Equal(2, server.Received(3013).Length);
+            Player.Click("UIRoot/chooseGiftToPlayerWidget/btnClose");
+            Assert.False(Game.Shown("UIRoot/chooseGiftToPlayerWidget"));
         }
     }
 

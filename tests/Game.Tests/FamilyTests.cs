@@ -61,6 +61,8 @@ public class FamilyTests
             Assert.False(Game.Shown(Family + "family_arena_widget"));
             Assert.Contains("\"fid\":77", Assert.Single(server.Received(8008)));
             Game.Sent(server, 3004, 2);
+            Player.Click(Family + "btnClose");
+            Assert.False(Game.Shown(Family));
         }
     }
 

@@ -629,7 +629,8 @@ public class GameRoomTests
     public void WhenTheGoldRunsOutTheNoGoldWindowOpensTheGoldShopWhichBuysWithCrystalsOrAQuickRecharge()
     {
         string bought = """[{"code":1,"uid":1001,"user":{"uid":1001,"gold":223456,"crystal":5}}]""";
-        using (var server = new Server(Replies((10002, """[{"code":-99}]"""), (3007, bought))))
+        string paid = """[{"orderid":"Q1","uid":1001,"amount":10,"nature":2},{"cid":105,"data":{"code":1,"user":{"gold":323456,"crystal":5},"amount":10}}]""";
+        using (var server = new Server(Replies((10002, """[{"code":-99}]"""), (3007, bought), (1003, paid))))
         {
             Game.Hall(server);
             YZAccessDB.QueryTask("insert into shop_gold values (10, 100000, 20000)");
@@ -652,11 +653,26 @@ public class GameRoomTests
 
             Player.Click(Ctx + "buyWidget/btnQuickRecharge");
             Assert.Equal("[4f2c0c]充值[ff0000]10[-]元获得[ff0000]10万[-]金币,首次充值赠送以下奖励[-]", Game.Text(Ctx + "quick_recharge_widget/labTitle"));
+            Player.Click(Ctx + "quick_recharge_widget/btnClose");
+            Assert.False(Game.Shown(Ctx + "quick_recharge_widget"));
+            Assert.Empty(server.Received(1003));
+            Player.Click(Ctx + "buyWidget/btnQuickRecharge");
             Player.Click(Ctx + "quick_recharge_widget/btnRecharge");
             string order = Game.Sent(server, 1003);
             Assert.Contains("\"nature\":2", order);
             Assert.Contains("\"amount\":10", order);
             Assert.False(Game.Shown(Ctx + "quick_recharge_widget"));
+            Game.Until(() => Game.Shown("UIRoot/rechargeSucceedWidget"), "the recharge success");
+            Assert.Equal("323,456", Game.Text(Ctx + "users/user0/lbl_coin"));
+            Player.Click("UIRoot/rechargeSucceedWidget/ok");
+            Player.Click(Ctx + "buyWidget/btnClose");
+            Assert.False(Game.Shown(Ctx + "buyWidget"));
+
+            Player.Click(Ctx + "playTool/holdBtn/ready");
+            Game.Until(() => Game.Shown(Ctx + "noGoldMgr"), "the no-gold window again");
+            Player.Click(Ctx + "noGoldMgr/btnClose");
+            Assert.False(Game.Shown(Ctx + "noGoldMgr"));
+            Assert.False(Game.Shown(Ctx + "buyWidget"));
         }
     }
 
@@ -699,6 +715,8 @@ public class GameRoomTests
             Player.Click(Ctx + "usePropBtn");
             Assert.Equal("0", Game.Text(Ctx + "propsMgr/lbl_prop_2"));
             Assert.Equal(2, server.Received(3004).Length);
+            Player.Click(Ctx + "propsMgr/btnClose");
+            Assert.False(Game.Shown(Ctx + "propsMgr"));
         }
     }
 

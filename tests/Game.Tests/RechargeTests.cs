@@ -47,6 +47,8 @@ public class RechargeTests
             Player.Click(W + "btnVipHelp");
             Assert.False(Game.Shown(W));
             Assert.True(Game.Shown("UIRoot/help_widget"));
+            Player.Click("UIRoot/help_widget/btnClose");
+            Assert.False(Game.Shown("UIRoot/help_widget"));
         }
     }
 

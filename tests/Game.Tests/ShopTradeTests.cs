@@ -54,6 +54,8 @@ public class ShopTradeTests
             Player.Click(Item + "/buttonBuy");
             UntilGold("223,456");
             Assert.Equal("恭喜，您成功购买了[fff100]10万[-]金币，您迈向富豪又近了一步！", Game.Tip);
+            Player.Click("UIRoot/shop_widget/btnClose");
+            Assert.False(Game.Shown("UIRoot/shop_widget"));
         }
     }
 
@@ -309,6 +311,8 @@ public class ShopTradeTests
             Assert.Equal(new[] { "3", "5", "20", "0", "1" }, Game.Texts(Grid, "num"));
             Assert.Equal("props3", Game.Items(Grid)[1].Find("icon").GetComponent<UISprite>().spriteName);
             Assert.Equal("123,456", Game.Text(Bag + "props/gold/Label"));
+            Player.Click("UIRoot/backpack_widget/btnClose");
+            Assert.False(Game.Shown("UIRoot/backpack_widget"));
         }
     }
 
@@ -353,6 +357,8 @@ public class ShopTradeTests
             Assert.Equal("1", Game.Text(Bag + "gifts/Scroll View/drag_widget/Grid/5/num"));
             Assert.Equal("魅力: 100", Game.Text(Bag + "gifts/Charms/Label"));
             Assert.Equal("0", Game.Input(Car + "num"));
+            Player.Click("UIRoot/SellOffGiftWidget/btnClose");
+            Assert.False(Game.Shown("UIRoot/SellOffGiftWidget"));
         }
     }
 
@@ -376,6 +382,9 @@ public class ShopTradeTests
             Player.Click(Codes + "btnExchange");
             UntilGold("133,456");
             Assert.Equal(new[] { "1万金币", "踢人卡 x 2" }, Game.Texts("UIRoot/reward_get_widget/ctx/Scroll View/Grid", "name"));
+            Assert.False(Game.Shown("UIRoot/reward_get_widget/ctx/Scroll View/item"));
+            Player.Click("UIRoot/reward_get_widget/btnClose");
+            Assert.False(Game.Shown("UIRoot/reward_get_widget"));
             Player.Click(Codes + "btnClose");
             Assert.False(Game.Shown(Codes));
         }
@@ -480,6 +489,8 @@ public class ShopTradeTests
             Game.Request(server, 10017, "{}");
             Game.Until(() => Game.Text("UIRoot/CrystalWidget/labSubTitle") == "**您今天比赛次数已用光**", "the games used up");
             Assert.True(Game.Enabled("UIRoot/CrystalWidget/btnPlay"));
+            Player.Click("UIRoot/CrystalWidget/btnClose");
+            Assert.False(Game.Shown("UIRoot/CrystalWidget"));
         }
     }
 

@@ -572,6 +572,8 @@ public class UserSocialTests
             Game.SameJson("{'state':1,'uid':1001,'nickname':'Alicia'}", server.Received(3102)[1]);
             Assert.Equal("Alicia", Game.Text(Name + "labName"));
             Assert.Contains("Alicia", Game.Text(Bottom + "user_info/labUserName"));
+            Player.Click(Modify + "btnClose");
+            Assert.False(Game.Shown(Modify));
         }
     }
 
@@ -593,6 +595,9 @@ public class UserSocialTests
             Assert.Equal("hello", Game.Input(Old + "inputComment"));
             Player.Type(Old + "inputComment", "bad word");
             Assert.Equal("修改失败,不能包含敏感字符!", TipOf(() => Player.Click(Old + "btnSubmit")));
+            Player.Click(Old + "btnClose");
+            Assert.False(Game.Shown(Old));
+            Player.Click(Details + "btnModify");
 
             server.SetReplies(Game.Login(Me, ",'3001':[{'code':1}]"));
             Player.Click(Old + "sex");

@@ -43,7 +43,7 @@ using UnityEngine;
 		}
 
 		void Start () {
-
+			callback = WidgetMgr.getInstance().showRechargeSucceedWidget;
 		}
 
         void Update()
