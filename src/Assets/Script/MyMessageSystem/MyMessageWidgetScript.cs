@@ -289,6 +289,7 @@ public class MyMessageWidgetScript : MonoBehaviour
             if(bTurnTheMailPage)
             {
                 SYNEVAN.MyMessageDB.getInstance().m_nMailPages += 1;
+                clearList();
                 showMessageView();
                 scrollbar.value = 0.0f;
                 bTurnTheMailPage = false;
@@ -303,7 +304,10 @@ public class MyMessageWidgetScript : MonoBehaviour
             if (bTurnTheMailPage)
             {
                 SYNEVAN.MyMessageDB.getInstance().m_nMailPages -= 1;
+                clearList();
                 showMessageView();
+                scrollbar.value = 1.0f;
+                bTurnTheMailPage = false;
             }
             else
             {
