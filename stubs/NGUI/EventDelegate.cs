@@ -122,6 +122,14 @@ public class EventDelegate
         return type.IsValueType ? Activator.CreateInstance(type) : null;
     }
 
+    /// <summary>Adds the callback to the list, unless the list holds it already.</summary>
+    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
+    {
+        var d = new EventDelegate(callback);
+        if (!list.Contains(d)) list.Add(d);
+        return d;
+    }
+
     /// <summary>Runs every delegate of the list (a copy of it, so that a callee may change the list).</summary>
     internal static void Execute(List<EventDelegate> list)
     {

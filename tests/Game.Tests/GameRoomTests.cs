@@ -405,6 +405,10 @@ public class GameRoomTests
             string many = Game.Sent(server, 5005, 2);
             Assert.Contains("\"model\":2", many);
             Assert.Contains("\"count\":9", many);
+            Player.Press(w + "btns/poker2", 0.5f);
+            Player.Type(w + "buy_more_bet_widget/num", "25");
+            Player.Click(w + "buy_more_bet_widget/ok");
+            Assert.Contains("\"count\":25", Game.Sent(server, 5005, 3));
         }
     }
 

@@ -63,6 +63,9 @@ public class BuyMoreBetWidget : MonoBehaviour {
 		if (btnClose != null) {
 			UIEventListener.Get (btnClose.gameObject).onClick = close;
 		}
+		if (inputNum != null) {
+			EventDelegate.Add (inputNum.onChange, numberChange);
+		}
 	}
 
 	void OnEnable(){
