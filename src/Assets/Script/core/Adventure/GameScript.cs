@@ -117,6 +117,7 @@ public class GameScript : AbstractNetCallback
             try
             {
                 Message msg = messageList[0];
+                messageList.RemoveAt(0);
                 if (msg != null)
                 {
                     if (init || msg.cid == 10012 || msg.cid == 10014)
@@ -124,7 +125,6 @@ public class GameScript : AbstractNetCallback
                         dataCallbackProcess(msg);
                     }
                 }
-                messageList.RemoveAt(0);
             }
             catch (Exception e)
             {
@@ -1538,7 +1538,11 @@ public class GameScript : AbstractNetCallback
             user.showNewWinAnim();
         }
 
-        if(win == selfuuid && !isBackgroundMsg)
+        if (user == null)
+        {
+            doShowWinWindow(data);
+        }
+        else if(win == selfuuid && !isBackgroundMsg)
         {
             //赢的玩家加动画
             animMgr.doWinChipsAnim(user.user_idx, data,
