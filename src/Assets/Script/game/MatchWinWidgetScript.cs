@@ -8,6 +8,7 @@ public class MatchWinWidgetScript : MonoBehaviour
     public Transform[] lines;
     public GameObject winTitle;
     public GameObject loseTitle;
+    private string[] lineSprites;
     // Use this for initialization
     void Start()
     {
@@ -43,10 +44,16 @@ public class MatchWinWidgetScript : MonoBehaviour
                 Transform line = lines[i];
                 line.gameObject.SetActive(true);
                 bool myself = uuid == UserInfo.getInstance().getUserId();
-                if (myself)
+                UISprite lineSprite = line.GetComponent<UISprite>();
+                if (lineSprites == null)
                 {
-                    line.GetComponent<UISprite>().spriteName = "red_bg";
+                    lineSprites = new string[lines.Length];
                 }
+                if (lineSprites[i] == null)
+                {
+                    lineSprites[i] = lineSprite.spriteName;
+                }
+                lineSprite.spriteName = myself ? "red_bg" : lineSprites[i];
                 if (i == 0)
                 {
                     winTitle.SetActive(myself);
