@@ -81,7 +81,7 @@ namespace SYNEVAN
             else
             {
                 int iIndex = 0;
-                for (int i = minValue; i > maxValue; i--, iIndex++)
+                for (int i = minValue; i >= maxValue; i--, iIndex++)
                 {
                     GameObject newItem = NGUITools.AddChild(grid, item);
                     newItem.SetActive(true);
