@@ -462,6 +462,7 @@ public class TipsScript : MonoBehaviour {
 
 	public	void	Click_yes_Callback() 
 	{
+		callback = null;
 		if(comfirmCallback != null) 
 		{
 			comfirmCallback(true, data);
