@@ -79,6 +79,19 @@ namespace UnityEngine
     /// <summary>A picture (no pixels: nothing is drawn).</summary>
     public class Texture : Object { }
 
+    /// <summary>A picture made in code; LoadImage takes PNG or JPG bytes (still no pixels).</summary>
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { }
+
+        public bool LoadImage(byte[] data)
+        {
+            bool png = data.Length > 8 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
+            bool jpg = data.Length > 3 && data[0] == 0xFF && data[1] == 0xD8;
+            return png || jpg;
+        }
+    }
+
     /// <summary>No art ships: every asset loads as a blank placeholder named after its path.</summary>
     public static class Resources
     {

@@ -60,11 +60,11 @@ namespace SYNEVAN
 
             if (!string.IsNullOrEmpty(strTexture) && System.IO.File.Exists(strTexture) && UserInfo.getFileSize(strTexture) > 0)
             {
-                WWW w = new WWW("file://" + strTexture);
+                Texture2D tex = new Texture2D(2, 2);
 
-                if (string.IsNullOrEmpty(w.error))
+                if (tex.LoadImage(System.IO.File.ReadAllBytes(strTexture)))
                 {
-                    texture = w.texture;
+                    texture = tex;
                 }
             }
 
