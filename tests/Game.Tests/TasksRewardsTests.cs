@@ -619,6 +619,20 @@ public class TasksRewardsTests
     }
 
     [Fact]
+    public void AVipsPrizeTakenFirstLeavesTheFirstDaysPrizeToTakeWhenTheScreenReopens()
+    {
+        using (var server = HallAs(VipUser, ",\"5001\":[{\"code\":1}]"))
+        {
+            OpenLoginPrizes();
+            Player.Click(Days + "get_vip_prize");
+            Game.Until(() => !Game.Enabled(Days + "get_vip_prize"), "the VIP prize taken");
+            Player.Click(Days + "btnClose");
+            OpenLoginPrizes();
+            Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(Day));
+        }
+    }
+
+    [Fact]
     public void AVipsLoginPrizeRefusedAsTakenTurnsItsButtonOffAndOtherRefusalsSayTheTakingFailed()
     {
         using (var server = HallAs(VipUser, ",\"5001\":[{\"code\":-200}],\"5000\":[{\"code\":-2}]"))

@@ -243,7 +243,7 @@ namespace SYNEVAN
             else
             {
                 reader.Close();
-                strSql = string.Format("insert into loginPrize values('{0}','{1}','{2}','{3}','{4}','{5}')", sqlEscape(m_strUid), nToday, 1, 0, 1, nToday);
+                strSql = string.Format("insert into loginPrize values('{0}','{1}','{2}','{3}','{4}','{5}')", sqlEscape(m_strUid), 0, 1, 0, 1, nToday);
                 db.ExecuteQuery(strSql);
             }
 
