@@ -60,6 +60,7 @@ namespace SYNEVAN
 						}
 						return;
 					}
+					m_bWaitForUpdate = false;
 					StartCoroutine(WaitForRequest(path));
 				}
 			}
