@@ -200,7 +200,7 @@ public class ShopTradeTests
     [Fact]
     public void OtherMarketSellKeepsThePriceInLimitsAndTheGoldCovered()
     {
-        using (var server = Hall(Market + ",'2006':[{'code':1,'user':{'gold':23456}}]"))
+        using (var server = Hall(Market + ",'2006':[{'code':1,'user':{'gold':102000}}]"))
         {
             Game.ShopTab("gold_trade");
             UntilShown(OtherRow);
@@ -219,8 +219,16 @@ public class ShopTradeTests
             Player.Type(Sell + "crystalV", "9");
             Player.Click(Sell + "btnOk");
             Game.Request(server, 2006, "{'gold':100000,'crystal':9}");
-            UntilGold("23,456");
+            UntilGold("102,000");
             Assert.False(Game.Shown(Sell));
+            Assert.Single(server.Received(2006));
+
+            // the gold covers the amount but not its fee
+            Player.Wait(2.5f);
+            Player.Click(Other + "btnSellOff");
+            Player.Click(Sell + "btnOk");
+            Assert.Equal("出售金币失败，您的金币不足以支付出售手续费。", Game.Tip);
+            Player.Wait(0.5f);
             Assert.Single(server.Received(2006));
         }
     }

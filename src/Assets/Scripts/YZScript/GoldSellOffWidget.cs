@@ -223,6 +223,7 @@ namespace SYNEVAN
                 {
                     tipsWidget.GetComponent<TipsWidget>().noEnoughtTax();
                 }
+                return ;
             }
 
             Hashtable msgReq = new Hashtable();
