@@ -13,6 +13,7 @@ public class guideScript : MonoBehaviour {
 	
 	// Use this for initialization
 	void Awake () {
+		popupMgr.callback = onQuickChange;
 		int guide = PlayerPrefs.GetInt("guide",0);
 		if (guide == 0){
 			bg.SetActive(true);
