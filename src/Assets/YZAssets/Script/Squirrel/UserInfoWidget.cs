@@ -158,9 +158,9 @@ namespace SYNEVAN
 			m_strTexture = string.Format("{0}/user_{1}.png", strCachePath, strFileName);
 			if (!string.IsNullOrEmpty(m_strTexture)) {
 				if (File.Exists(m_strTexture) && UserInfo.getFileSize(m_strTexture) > 0) {
-					WWW www = new WWW("file://" + m_strTexture);
-					if (string.IsNullOrEmpty(www.error)) {
-						iconTex = www.texture;
+					Texture2D fileTex = new Texture2D(2, 2);
+					if (fileTex.LoadImage(File.ReadAllBytes(m_strTexture))) {
+						iconTex = fileTex;
 				    }
 				}
 			}
