@@ -122,6 +122,7 @@ public class RedPacketGetWidget : MonoBehaviour
     
     void setTimer(int nSecond)
     {
+        CancelInvoke("updateTime");
         if (nSecond > 0)
         {
             m_nSecond = nSecond;
