@@ -30,6 +30,7 @@ public class RedPacketWidget : MonoBehaviour
     int                 m_nUnit             = 10000;
     bool                m_bInitControl      = false;
     bool                m_bInitListener     = false;
+    bool                m_bParamLoaded      = false;
     
     string[]            strTipsMsgArray = {"您的红包未发送出去，换个姿势再来一次！", "大家都在踊跃发红包中，您已进入排队行列。", "红包都发不出去了，只因你长得太帅~", "菊花突然一紧，红包又被你收回来了~", "您的红包被退回，是个男人就发个更大点的！"};
     
@@ -103,10 +104,10 @@ public class RedPacketWidget : MonoBehaviour
     void initData()
     {
         RedPacketMgr pMgr = RedPacketMgr.getInstance();
-        if (pMgr.m_nDefaultValue == pMgr.m_nMaxGold
+        if (!m_bParamLoaded && (pMgr.m_nDefaultValue == pMgr.m_nMaxGold
             || pMgr.m_nDefaultValue == pMgr.m_nMinGold
             || pMgr.m_nDefaultValue == pMgr.m_nMaxNum
-            || pMgr.m_nDefaultValue == pMgr.m_nMinNum)
+            || pMgr.m_nDefaultValue == pMgr.m_nMinNum))
         {// 默认值=当前最大值 || 默认值=当前最小值 || 默认值=当前最大值 || 默认值=当前最小值，获取发送红包最新参数。
 
             getRedPacketParamList();
@@ -349,6 +350,7 @@ public class RedPacketWidget : MonoBehaviour
                 m_nTotalGoldMin     = pMgr.m_nMinGold / m_nUnit;
                 m_nRedPacketMaxNum  = pMgr.m_nMaxNum;
                 m_nRedPacketMinNum  = pMgr.m_nMinNum;
+                m_bParamLoaded      = true;
 
                 initData();
                 break;
