@@ -72,7 +72,7 @@ namespace SYNEVAN
             try
             {
                 string strUserId = UserInfo.getInstance().getUserId().ToString();
-                string sql = string.Format("select * from userMessage where uid ='{0}' order by msgID asc", strUserId);
+                string sql = string.Format("select * from userMessage where uid ='{0}' order by rowid asc", strUserId);
                 SqliteDataReader reader = db.ExecuteQuery(sql);
                 m_nCurrMsgID = 0;
                 while (reader.Read())
@@ -137,12 +137,10 @@ namespace SYNEVAN
                 SqliteDataReader reader = db.ExecuteQuery(sql);
                 if (reader.Read())
                 {
-                    sql = string.Format("update userMessage set msg='{0}' where uid='{1}' and msgID='{2}'", escapeSql(item.m_strMessage), item.m_nUID, item.m_nMessageID);
+                    sql = string.Format("delete from userMessage where uid='{0}' and msgID='{1}'", item.m_nUID, item.m_nMessageID);
+                    db.ExecuteQuery(sql);
                 }
-                else
-                {
-                    sql = string.Format("insert into userMessage values('{0}','{1}','{2}')", item.m_nUID, item.m_nMessageID, escapeSql(item.m_strMessage));
-                }
+                sql = string.Format("insert into userMessage values('{0}','{1}','{2}')", item.m_nUID, item.m_nMessageID, escapeSql(item.m_strMessage));
                 db.ExecuteQuery(sql);
                 reader.Close();
                 closeDB();
@@ -177,6 +175,7 @@ namespace SYNEVAN
                 if (item.m_nMessageID == nMsgID)
                 {
                     messageList.Remove(item);
+                    m_nMessageCount--;
                     break;
                 }
             }
@@ -197,6 +196,7 @@ namespace SYNEVAN
         public void clear()
         {
             messageList.Clear();
+            m_nMessageCount = 0;
         }
     }
 }
