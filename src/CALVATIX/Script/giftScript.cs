@@ -29,6 +29,7 @@ public class giftScript : MonoBehaviour
         {
             bStartInput = false;
             verifyNum();
+            setMoney(m_nGiftNum);
             updateItemState();
         }
     }
