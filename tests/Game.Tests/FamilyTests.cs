@@ -588,6 +588,24 @@ public class FamilyTests
     }
 
     [Fact]
+    public void AnEmptyBidRankFindsAFamilyByItsNumber()
+    {
+        const string Bid = Family + "family_bid_widget/";
+        using (var server = Game.Hall(Loner, "'8019':[{'code':1,'time':3600,'tp':1,'results':[]}],"
+            + "'8008':[{'code':1,'applyfid':0,'results':{'id':12,'fname':'Wolves','level':2},'users':[]}]"))
+        {
+            OpenArena("btnRecruit");
+            Player.Click(Recruit + "bottom_bg/btnCheckNext");
+            Game.Until(() => Game.Shown(Bid + "no_family_bid_tips"), "the empty bid rank");
+            Player.Click(Bid + "no_family_bid_tips/btnResearch");
+            Assert.False(Game.Shown(Bid.TrimEnd('/')));
+            Answer("12");
+            Game.SameJson("{'fid':'12','uid':1001}", Game.Sent(server, 8008));
+            Game.Until(() => Game.Text(Family + "family_intro_widget/family/Scroll View/drag_widget/FamilyIDConst/FamilyID") == "12", "the family found");
+        }
+    }
+
+    [Fact]
     public void TheLeadersRedPacketMustHoldAThousandAndNoMoreThanHisGold()
     {
         const string Packet = Family + "red_packet_widget/panel/";

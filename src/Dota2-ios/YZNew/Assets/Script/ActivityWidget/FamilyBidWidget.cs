@@ -25,6 +25,7 @@ namespace SYNEVAN
 		
 		private bool bInitControl = false;
 		private bool bInitDelegate = false;
+		private bool bInitFamilyInfoDelegate = false;
 		
 		//! 自动生成的物体
 		private GameObject familyRankItem;
@@ -95,7 +96,11 @@ namespace SYNEVAN
 			Invoke("getFamilyRank", 0.5f);
 			
 			scrollView.onDragFinished += OnDragFinished;
-			FamilyArenaWidget.addNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, getFamilyInfoCallback);
+			if(false == bInitFamilyInfoDelegate)
+			{
+				FamilyArenaWidget.addNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, getFamilyInfoCallback);
+				bInitFamilyInfoDelegate = true;
+			}
 			
 			curPage = 0;
 			totalPage = 1;
@@ -113,7 +118,15 @@ namespace SYNEVAN
 			}
 			
 			scrollView.onDragFinished -= OnDragFinished;
-			FamilyArenaWidget.removeNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, getFamilyInfoCallback);
+		}
+		
+		void OnDestroy()
+		{
+			if(true == bInitFamilyInfoDelegate)
+			{
+				FamilyArenaWidget.removeNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, getFamilyInfoCallback);
+				bInitFamilyInfoDelegate = false;
+			}
 		}
 		
 		List<Message> messageList = new List<Message>();
