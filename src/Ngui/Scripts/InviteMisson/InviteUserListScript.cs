@@ -36,7 +36,8 @@ public class InviteUserListScript : YZSocket.AbstractNetCallback {
         }
 
         clearList();
-        loadData(1);
+        m_nPage = 1;
+        loadData(m_nPage);
     }
 
     void initControl() {
