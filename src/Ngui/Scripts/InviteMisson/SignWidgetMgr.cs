@@ -93,7 +93,7 @@ namespace SYNEVAN {
         }
 
         public string getToday() {
-            return string.Format("{0:0000}-{1:00}-{2:00}", m_nYear, m_nMonth, m_nDays);
+            return string.Format("{0:0000}-{1:00}-{2:00}", m_nYear, m_nMonth, m_nToday);
         }
 
         public System.DateTime getTomorrow() {
