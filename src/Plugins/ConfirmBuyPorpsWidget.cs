@@ -97,6 +97,8 @@ namespace SYNEVAN
 			if( string.IsNullOrEmpty(numText))
 			{
 				labelNum.value = "0";
+				m_nNum = 0 ;
+				updateUI();
 				return ;
 			}
 
@@ -105,6 +107,8 @@ namespace SYNEVAN
 			{
 				labelNum.value = "0";
 				num = 0 ;
+				m_nNum = num ;
+				updateUI();
 				return ;
 			}
 
