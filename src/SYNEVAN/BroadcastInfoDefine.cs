@@ -205,6 +205,11 @@ public class LoadScript : MonoBehaviour
             LitJson.JsonData resList = LitJson.JsonMapper.ToObject(www.text);
             www.Dispose();
 
+            if (!resList.IsArray||resList.Count==0)
+            {
+                loader.LoadLoginSence(this);
+                yield break;
+            }
             if (resList.IsArray&&resList.Count>0)
             {
                 LitJson.JsonData changeResList = new LitJson.JsonData();
