@@ -216,6 +216,7 @@ namespace SYNEVAN
 				cards = ConvertUtil.ToString (data ["cards"]);
 			}
 			string[] arrStr = System.Text.RegularExpressions.Regex.Split(cards, ",", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			if (arrStr.Length >= 3) {
 
 			playsituationItem.HandPoker1 = Convert.ToInt32(arrStr [0])/13+1;
 			playsituationItem.HandPoker2 = Convert.ToInt32(arrStr [1])/13+1;
@@ -224,6 +225,7 @@ namespace SYNEVAN
 			playsituationItem.PokerNumber1 =  strPokernumber(Convert.ToInt32(arrStr [0]));
 			playsituationItem.PokerNumber2 = strPokernumber(Convert.ToInt32(arrStr [1]));
 			playsituationItem.PokerNumber3 = strPokernumber(Convert.ToInt32(arrStr [2]));
+			}
 
 			
 			if (data ["gold"] != null) {
