@@ -91,6 +91,10 @@ namespace SYNEVAN
 			{
 				return 1;
 			}
+			else if(nLeftLevel == nRigthLevel)
+			{
+				return 0;
+			}
 			
 			return -1;
 		}
