@@ -142,7 +142,8 @@ public class GoldmineWidgetScript : AbstractNetCallback
         }
 
         int uid = SYNEVAN.UserInfo.getInstance().getUserId();
-        PlayerPrefs.SetString("goldmine_get_" + uid,SYNEVAN.UserInfo.getDate());      
+        if (code == 1 || code == -517)
+            PlayerPrefs.SetString("goldmine_get_" + uid,SYNEVAN.UserInfo.getDate());      
     }
 
     public void openWidget()
