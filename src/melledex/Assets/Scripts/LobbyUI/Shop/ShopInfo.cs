@@ -42,6 +42,8 @@ namespace SYNEVAN
 				return;
 			}
 			
+			scoreList.Clear();
+			
 			Newtonsoft.Json.Linq.JArray arrayData = Newtonsoft.Json.Linq.JArray.Parse( oValue.ToString() ); 
 			for(int i=0;i<arrayData.Count;i++)
 			{
