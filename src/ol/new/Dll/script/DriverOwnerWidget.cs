@@ -222,6 +222,8 @@ public class DriverOwnerWidget : MonoBehaviour
 	public void showWidget(int nDriverID)
 	{
 		m_nDriverID = nDriverID;
+		m_nCurPage = 1;
+		m_nTotalPage = 1;
 		
 		getDriverOwnerList();
 		
