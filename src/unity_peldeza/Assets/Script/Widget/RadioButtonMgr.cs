@@ -19,6 +19,7 @@ public class RadioButtonMgr : YZSocket.AbstractNetCallback
 		if( inputUserID == 1 )
 		{
 			SYNEVAN.TipsWidget.showTip("请输入要添加的用户ID");	
+			inputUserID = 0;
 		}
 	}
 	
