@@ -258,7 +258,7 @@ namespace SYNEVAN
 					}
 					GameObject item = NGUITools.AddChild(grid, itemPrefabs);
 					item.GetComponent<MyAcutionDriverItem>().setItemInfo(info, gameObject);
-					if(i == 0) {
+					if(grid.transform.childCount == 1) {
 						item.GetComponent<UIToggle>().value = true;
 						m_oCurrSelect = info;
 					}
