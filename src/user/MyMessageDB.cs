@@ -65,8 +65,8 @@ namespace SYNEVAN
 						item.m_nMessageID = sdr.GetInt64(0);
 						item.m_nUID = sdr.GetInt64(1);
 						item.m_strMessage = sdr.GetString(2);
-						item.m_gift = sdr.GetString(3);
-						item.m_state = sdr.GetInt32(4);
+						item.m_gift = sdr.IsDBNull(3) ? string.Empty : sdr.GetString(3);
+						item.m_state = sdr.IsDBNull(4) ? 0 : sdr.GetInt32(4);
 
 						list.Add(item);
 					}

@@ -30,6 +30,8 @@ namespace Mono.Data.Sqlite
             }
         }
 
+        public bool IsDBNull(int i) => inner.IsDBNull(i);
+
         public short GetInt16(int i) => checked((short)GetInt64(i));
 
         public int GetInt32(int i) => checked((int)GetInt64(i));
