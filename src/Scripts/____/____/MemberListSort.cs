@@ -45,6 +45,10 @@ namespace SYNEVAN
                 {
                     return 1;
                 }
+                else if (nLeftLevel == nRightLevel)
+                {
+                    return 0;
+                }
                 else
                 {
                     return -1;
