@@ -20,8 +20,6 @@ namespace SYNEVAN
 		private bool bInitControl = false;                   		// 控件是否初始化
 		private bool bInitDelegate = false;							// 是否初始化回调
 		
-		private static ConfirmDelegate kf;
-		
 		private long m_nTotalNum = 0;								// 总笔数
 		private int m_nCurrPage = 1;								// 当前页
 		private int m_nTotalPage = 1;								// 总页数
