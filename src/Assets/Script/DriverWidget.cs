@@ -168,7 +168,7 @@ namespace SYNEVAN
 				if ( data["id"] == null ) {
 					return ;
 				}
-				long endDay = ConvertUtil.ToInt64(data["id"]);
+				long nCurrDriverID = ConvertUtil.ToInt64(data["id"]);
 				int driver_id = ConvertUtil.ToInt32( data["drivid"] );
 				GameObject current_driver = driverInfo.getCurrentDriver();
 				if ( current_driver != null ) {
@@ -177,10 +177,10 @@ namespace SYNEVAN
 				GameObject operate_driver = driverInfo.getOperateDriver();
 				if(operate_driver != null) {
 					DriverItem driver_item = operate_driver.GetComponent<DriverItem>();
-					driver_item.setDriverState( endDay > 0 );
+					driver_item.setDriverState( nCurrDriverID > 0 );
 				}
-				driverInfo.setCurrentDriver( endDay > 0 ? operate_driver : null );
-				UserInfo.getInstance().setCurrentDriver(endDay);
+				driverInfo.setCurrentDriver( nCurrDriverID > 0 ? operate_driver : null );
+				UserInfo.getInstance().setCurrentDriver(nCurrDriverID);
 				UserInfo.getInstance().setCurrentDriverSotrID(driver_id);
 			}
 		}
@@ -205,12 +205,12 @@ namespace SYNEVAN
 				{
 					int endday = -1;
 					long driverID = 0;
-					int nId = 0;
+					int nDriverTypeID = 0;
 					if ( data["endday"] != null ) {
 						endday = ConvertUtil.ToInt32( data["endday"] );
 					}
 					if ( data["id"] != null ) {
-						nId = ConvertUtil.ToInt32( data["id"] );
+						nDriverTypeID = ConvertUtil.ToInt32( data["id"] );
 					}
 					if ( data["drivid"] != null ) {
 						driverID = ConvertUtil.ToInt64( data["drivid"] );
@@ -223,7 +223,7 @@ namespace SYNEVAN
 						GameObject go = NGUITools.AddChild( grid, driverPrefabs );
 						if ( go != null ) {
 							DriverItem item = go.GetComponent<DriverItem>();
-							item.setDriverInfo( driverID, nId, endday, gameObject,state );
+							item.setDriverInfo( driverID, nDriverTypeID, endday, gameObject,state );
 						}
 					}
 				}

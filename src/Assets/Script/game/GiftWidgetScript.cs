@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class GiftWidgetScript : MonoBehaviour
 {
-    public delegate void CallBack_choose_Delegate(string propid, bool bMakeFriends);
-    public delegate void CallBack_sell_Delegate(string propid,int num);
+    public delegate void CallBack_choose_Delegate(string strGiftID, bool bMakeFriends);
+    public delegate void CallBack_sell_Delegate(string strGiftID,int num);
     public CallBack_choose_Delegate callback;
     public CallBack_sell_Delegate sell_callback;
     public UIGrid grid;

@@ -66,9 +66,9 @@ public class NoGoldWidgetScript : MonoBehaviour
         }
         if (gameScript.RoomId == 3)
         {
-            GameObject objj = new GameObject();
-            objj.name = "amount_10";
-            rechargeWidget.click_phone_recharge_callBack(objj);
+            GameObject goAmount = new GameObject();
+            goAmount.name = "amount_10";
+            rechargeWidget.click_phone_recharge_callBack(goAmount);
         }
         else
         {

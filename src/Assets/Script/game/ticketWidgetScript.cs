@@ -279,9 +279,9 @@ public class ticketWidgetScript : MonoBehaviour {
             buyLbl[model - 1].transform.parent.gameObject.SetActive(true);
             disabledBtn(btns[model - 1]);
             
-            int i = poker_1 + poker_2 + poker_3 + poker_4;
-            lbl_my_betsCount.text = i + string.Empty;
-            lbl_bet_state.text = "您已押注，可重复押注目前您已押注金额" + i * 20000 + "金币";
+            int nMyBets = poker_1 + poker_2 + poker_3 + poker_4;
+            lbl_my_betsCount.text = nMyBets + string.Empty;
+            lbl_bet_state.text = "您已押注，可重复押注目前您已押注金额" + nMyBets * 20000 + "金币";
             
             
         }

@@ -893,19 +893,19 @@ public class GameScript : AbstractNetCallback
             GameUserScript targetUser = getUser(targetUuid);
 
 
-            bool flag = user != null;
-            bool flag2 = targetUser != null;
+            bool bHasUser = user != null;
+            bool bHasTarget = targetUser != null;
 
             if (jd["betsAllAnim"] == null)
             {
-                if (flag)
+                if (bHasUser)
                 {
                     user.incr(gold, ConvertUtil.ToInt64(jd["g"]), !scoreMgr.isMatchRoom());
                 }
                 scoreMgr.incr(gold);
 
             }
-            if (flag)
+            if (bHasUser)
             {
                 animMgr.addBets(user.user_idx, gold, isBackgroundMsg);
 
@@ -915,7 +915,7 @@ public class GameScript : AbstractNetCallback
                 }
             }
 
-            if (flag2)
+            if (bHasTarget)
             {
                 targetUser.clearCompareProps();
             }
@@ -926,7 +926,7 @@ public class GameScript : AbstractNetCallback
                 showCardList.Add(uuid);
             }
 
-            if (flag && flag2)
+            if (bHasUser && bHasTarget)
             {
                 animMgr.compareCard(user, targetUser, jd, cb,isBackgroundMsg);
             }
@@ -1094,7 +1094,7 @@ public class GameScript : AbstractNetCallback
         { 
             return;
         } 
-        long scorei = ConvertUtil.ToInt64(data["gold"]);
+        long lBetGold = ConvertUtil.ToInt64(data["gold"]);
         int uuid = ConvertUtil.ToInt32(data["uuid"]);
         int idx = ConvertUtil.ToInt32(data["curBetsMoneyIdx"]);
         bool isAdd = !(curBetsMoneyIdx == idx);
@@ -1104,13 +1104,13 @@ public class GameScript : AbstractNetCallback
             playTool.updateBetsIdx(curBetsMoneyIdx, idx);
             curBetsMoneyIdx = idx;
         } 
-        scoreMgr.incr(scorei);
+        scoreMgr.incr(lBetGold);
 
         GameUserScript betsUser = getUser(uuid);
         if (betsUser != null)
         {
-            animMgr.addBets(betsUser.user_idx, scorei, isBackgroundMsg);
-            betsUser.incr(scorei, ConvertUtil.ToInt64(data["g"]), !scoreMgr.isMatchRoom());
+            animMgr.addBets(betsUser.user_idx, lBetGold, isBackgroundMsg);
+            betsUser.incr(lBetGold, ConvertUtil.ToInt64(data["g"]), !scoreMgr.isMatchRoom());
 
             if (!isBackgroundMsg)
             {
@@ -1175,16 +1175,16 @@ public class GameScript : AbstractNetCallback
         musicMgr.playBattle(false);
 
 
-        long scorei = ConvertUtil.ToInt64(data["gold"]);
+        long lBetGold = ConvertUtil.ToInt64(data["gold"]);
         int uuid = ConvertUtil.ToInt32(data["uuid"]);
         GameUserScript betAllUser = getUser(uuid);
-        scoreMgr.incr(scorei);
+        scoreMgr.incr(lBetGold);
         data["betsAllAnim"] = 1;
         if (betAllUser != null)
         {
-            betAllUser.incr(scorei, ConvertUtil.ToInt64(data["g"]), !scoreMgr.isMatchRoom());
+            betAllUser.incr(lBetGold, ConvertUtil.ToInt64(data["g"]), !scoreMgr.isMatchRoom());
          
-            animMgr.addAllBets(betAllUser, scorei, data, cb,
+            animMgr.addAllBets(betAllUser, lBetGold, data, cb,
                 isBackgroundMsg);
             
             if (!isBackgroundMsg)
@@ -1480,9 +1480,9 @@ public class GameScript : AbstractNetCallback
                 JsonData cmp = data["cmpuser"];
                 for (int i=0;i<cmp.Count;i++)
                 {
-                    int uu = ConvertUtil.ToInt32(cmp[i]);
-                    showCardList.Add(uu);
-                    if(uu != win && selfuuid == uu)
+                    int nUid = ConvertUtil.ToInt32(cmp[i]);
+                    showCardList.Add(nUid);
+                    if(nUid != win && selfuuid == nUid)
                     {
                         SYNEVAN.UserInfo.getInstance().incrLoseTimes();
                     }

@@ -89,12 +89,12 @@ namespace SYNEVAN
             {
                 labHonour.text = string.Format("荣誉点:{0}", nHonour);
             }
-            bool bHonour = m_nHonour >= nHonour;
+            bool bEnough = m_nHonour >= nHonour;
             if(maskHonour != null)
             {
-                maskHonour.SetActive(!bHonour);
+                maskHonour.SetActive(!bEnough);
             }
-            flNum += bHonour ? 0.4f : 0.0f;
+            flNum += bEnough ? 0.4f : 0.0f;
 
             long nCrystal = FamilyWidget.getUpgradeNeedCrystal(m_nLevel);
             if(labCrystal != null)
@@ -103,12 +103,12 @@ namespace SYNEVAN
             }
             UserInfo userInfo = UserInfo.getInstance();
             long nSelfCrystal = userInfo.getCrystals();
-            bHonour = nSelfCrystal >= nCrystal;
+            bEnough = nSelfCrystal >= nCrystal;
             if(maskCrystal != null)
             {
-                maskCrystal.SetActive(!bHonour);
+                maskCrystal.SetActive(!bEnough);
             }
-            flNum += bHonour ? 0.4f : 0.0f;
+            flNum += bEnough ? 0.4f : 0.0f;
 
             long nPlane = FamilyWidget.getUpgradeNeedPlane(m_nLevel);
             if(labPlane != null)
@@ -121,12 +121,12 @@ namespace SYNEVAN
 
             AssetsInfo info = AssetsInfo.getInstance();
             long nSelfPlane = info.getGiftNum(8);
-            bHonour = nSelfPlane >= nPlane;
+            bEnough = nSelfPlane >= nPlane;
             if(maskPlane != null)
             {
-                maskPlane.SetActive(!bHonour);
+                maskPlane.SetActive(!bEnough);
             }
-            flNum += bHonour ? 0.2f : 0.0f;
+            flNum += bEnough ? 0.2f : 0.0f;
 
             
             //计算进度条进度值

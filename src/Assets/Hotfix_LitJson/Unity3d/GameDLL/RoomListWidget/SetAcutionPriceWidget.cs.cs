@@ -66,12 +66,12 @@ namespace SYNEVAN
             // set input price
             if(inputBasePrice != null)
             {
-                long lPabsePrice = 100000;
-                inputBasePrice.value = lPabsePrice.ToString();
+                long lBasePrice = 100000;
+                inputBasePrice.value = lBasePrice.ToString();
 
                 if (labBasePriceDesc != null)
                 {
-                    labBasePriceDesc.text = string.Format("起拍价{0}金币", lPabsePrice.addUnit());
+                    labBasePriceDesc.text = string.Format("起拍价{0}金币", lBasePrice.addUnit());
                 }
             }
 
