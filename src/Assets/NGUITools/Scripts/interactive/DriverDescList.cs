@@ -75,7 +75,7 @@ namespace SYNEVAN
                     }
                 }
 
-                GameObject gridObject = grid as GameObject;
+                GameObject gridObject = grid;
                 gridObject.GetComponent<UIGrid>().repositionNow = true;
 
             });
@@ -85,7 +85,7 @@ namespace SYNEVAN
 
         void clearList()
         {
-            if (grid as GameObject != null)
+            if (grid != null)
             {
                 int nCount = grid.transform.childCount;
 
@@ -101,7 +101,7 @@ namespace SYNEVAN
 
         void flushDriverList()
         {
-            GameObject gridObj = grid as GameObject;
+            GameObject gridObj = grid;
             gridObj.GetComponent<UIGrid>().Reposition();
             gridObj.GetComponent<UIGrid>().repositionNow = true;
             NGUITools.SetDirty(gridObj);

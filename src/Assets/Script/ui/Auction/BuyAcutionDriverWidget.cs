@@ -90,7 +90,7 @@ namespace SYNEVAN
                 if (null != inputMyPrice)
                 {
                     inputMyPrice.enabled = true;
-                    long nMyPrice = info.m_nCurrPrice + (long)(10000);
+                    long nMyPrice = info.m_nCurrPrice + 10000;
                     inputMyPrice.value = nMyPrice.ToString();
                     if (null != labMyPriceDesc)
                     {
@@ -147,7 +147,7 @@ namespace SYNEVAN
                     TipsWidget.showTip("竟拍价不能小于当前价格!");
                     return;
                 }
-                if (nMyPrice < (m_oItemInfo.m_nCurrPrice + (long)(10000)))
+                if (nMyPrice < (m_oItemInfo.m_nCurrPrice + 10000))
                 {
                     TipsWidget.showTip("竟拍的加价幅度不能小于1万金币!");
                     return;
