@@ -32,8 +32,7 @@ public class EnemyInfoMgr : MonoBehaviour {
 		string strIconUrl = item.m_strIconUrl;
 		m_strDefTexture = string.Format("common/user_{0}",item.m_nSex);
 		if ( texIcon != null ) {
-			Texture texture = Resources.Load<Texture>(m_strDefTexture);
-			texIcon.mainTexture = texture;
+			texIcon.mainTexture = Resources.Load<Texture>(m_strDefTexture);
 		}
 		if ( !string.IsNullOrEmpty( strIconUrl ) ) {
 			//此处需要下载头像

@@ -154,8 +154,7 @@ public class GameDataReciver : AbstractNetCallback
 		int code = ConvertUtil.ToInt32(jData["code"]);
 		if( code== -99){//余额不足
 			if(game.scoreMgr.isCrystalRoom()){
-				string msgg = msg.cid==10011?"您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！":"您的金币不足";
-				TipsWidget.showTip(msgg);
+				TipsWidget.showTip(msg.cid==10011?"您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！":"您的金币不足");
 			}else{
 				game.noGoldMgr.showIt(game.users[0].gold!=0);
 			}

@@ -45,8 +45,7 @@ namespace SYNEVAN
             string strDriver = getDriverName(nDriverTypeID);
             string strColor = getDriverNameColor(nDriverTypeID);
 
-            string strResult = string.Format("[{0}]『{1}』[-]", strColor, strDriver);
-            return strResult;
+            return string.Format("[{0}]『{1}』[-]", strColor, strDriver);
         }
 
         public string getDriverNameWithColor(int nDriverTypeID)
@@ -58,9 +57,7 @@ namespace SYNEVAN
             }
 
             string color = getDriverNameColor(nDriverTypeID);
-            string strResult = string.Format("[{0}]{1}[-]", color, strName);
-
-            return strResult;
+            return string.Format("[{0}]{1}[-]", color, strName);
         }
 
         public string getDriverNameColor(int nDriverID)

@@ -70,10 +70,9 @@ namespace SYNEVAN
 
             if (driverName != null)
             {
-                string name = string.Format("[{0}]{1}[-]",
+                driverName.text = string.Format("[{0}]{1}[-]",
                      di.getDriverNameColor(m_nDriverTypeID),
                      di.getDriverName(m_nDriverTypeID));
-                driverName.text = name;
             }
 
             if (driverIcon != null)

@@ -198,8 +198,7 @@ namespace SYNEVAN
                 {
                     nGold += (nDonateHonour + i) * 100000;
                 }
-                string strMoney = string.Format("[ffffff][ffff00]{0}[-]金币[-]", Extends.addUnit(nGold));
-                labMoney.text = strMoney;
+                labMoney.text = string.Format("[ffffff][ffff00]{0}[-]金币[-]", Extends.addUnit(nGold));
             }
             if (btnOK != null)
             {

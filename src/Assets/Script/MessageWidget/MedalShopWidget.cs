@@ -286,8 +286,7 @@ namespace SYNEVAN
 					}					
 				}
 				
-				string strTips = "兑换成功！";
-				TipsWidget.showTip(strTips);
+				TipsWidget.showTip("兑换成功！");
 			}
 			else if(retCode == -1)
 			{

@@ -91,8 +91,7 @@ namespace SYNEVAN
 				labContent.text = m_oItemInfo.m_strContent.addColorTag("6f2700");				
 			}			
 			
-			JsonData goods = JsonMapper.ToObject(m_oItemInfo.m_strGoods);
-			initGoods(goods);
+			initGoods(JsonMapper.ToObject(m_oItemInfo.m_strGoods));
 		}
 		
 		void initGoods(JsonData data)

@@ -340,9 +340,7 @@ public class GameUserScript : MonoBehaviour
         }
         if (o["rc"] != null)
         {
-            string rc = ConvertUtil.ToString(o["rc"]);
-            string[] arr = rc.Split(',');
-            foreach (string s in arr)
+            foreach (string s in ConvertUtil.ToString(o["rc"]).Split(','))
             {
                 setReplaceCard(s);
             }
@@ -489,14 +487,12 @@ public class GameUserScript : MonoBehaviour
             return;
 
         callback = cb;
-        GameObject compare = user_cards.transform.GetChild(0).gameObject;
-        compare.SetActive(true);
+        user_cards.transform.GetChild(0).gameObject.SetActive(true);
 	}
 
     public void hiddenCompareBtn()
     {
-        GameObject compare = user_cards.transform.GetChild(0).gameObject;
-        compare.SetActive(false);
+        user_cards.transform.GetChild(0).gameObject.SetActive(false);
 	}
 
     public void Click_do_Compare()

@@ -37,9 +37,7 @@ namespace SYNEVAN
             
             UserInfo info = UserInfo.getInstance();
             string strColor = info.getUserNameColor(m_nVipLevel);
-            string strShow = string.Format("[{0}]{1}[-]", strColor, m_strName);
-
-            return strShow;
+            return string.Format("[{0}]{1}[-]", strColor, m_strName);
         }
     }
 }

@@ -106,9 +106,7 @@ namespace SYNEVAN
             gridObj.GetComponent<UIGrid>().repositionNow = true;
             NGUITools.SetDirty(gridObj);
 
-            GameObject gridPanelObj = gridObj.transform.parent.gameObject;
-            UIScrollView scrollView = gridPanelObj.GetComponent<UIScrollView>();
-            scrollView.UpdateScrollbars();
+            gridObj.transform.parent.gameObject.GetComponent<UIScrollView>().UpdateScrollbars();
             scrollbar.value = 0.0f;
         }
 

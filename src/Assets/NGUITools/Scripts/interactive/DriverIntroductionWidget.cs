@@ -45,8 +45,7 @@ namespace SYNEVAN
 
             if (labDesc != null)
             {
-                string desc = string.Format("座驾等级: {0} \n{1}", nLevel, di.getDriverDesc(nDriverSotrID));
-                labDesc.text = desc;
+                labDesc.text = string.Format("座驾等级: {0} \n{1}", nLevel, di.getDriverDesc(nDriverSotrID));
             }
 
             gameObject.SetActive(true);
@@ -83,8 +82,7 @@ namespace SYNEVAN
 
             if (labDesc != null)
             {
-                string desc = string.Format("座驾等级: {0} \n{1}", nLevel, di.getDriverDesc(nID));
-                labDesc.text = desc;
+                labDesc.text = string.Format("座驾等级: {0} \n{1}", nLevel, di.getDriverDesc(nID));
             }
 
             gameObject.SetActive(true);
@@ -122,8 +120,7 @@ namespace SYNEVAN
 
             if (labDesc != null)
             {
-                string desc = string.Format("座驾等级: {0} \n{1}", nLevel, di.getDriverDesc(nDriverSotrID));
-                labDesc.text = desc;
+                labDesc.text = string.Format("座驾等级: {0} \n{1}", nLevel, di.getDriverDesc(nDriverSotrID));
             }
 
             gameObject.SetActive(true);

@@ -80,8 +80,7 @@ public class FamousDriverItem : MonoBehaviour
 
         if (m_labDriverName != null)
         {
-            string name = driverInfo.getDriverNameWithColor(m_oInfo.m_nDriverID);
-            m_labDriverName.text = name;
+            m_labDriverName.text = driverInfo.getDriverNameWithColor(m_oInfo.m_nDriverID);
         }
 
         if (m_labSellNum != null)
@@ -94,15 +93,12 @@ public class FamousDriverItem : MonoBehaviour
             // 根据品质等级来得到背景的图片
             int level = driverInfo.GetDriverLevel(m_oInfo.m_nDriverID);
 
-            string strName = string.Format("driver_bg{0}", level);
-
-            m_imgDriveBg.spriteName = strName;
+            m_imgDriveBg.spriteName = string.Format("driver_bg{0}", level);
         }
 
         if (m_imgDrive != null)
         {
-            string strName = string.Format("driver{0}", m_oInfo.m_nDriverID);
-            m_imgDrive.spriteName = strName;
+            m_imgDrive.spriteName = string.Format("driver{0}", m_oInfo.m_nDriverID);
         }
 
         if (m_btnCheckOwner != null)

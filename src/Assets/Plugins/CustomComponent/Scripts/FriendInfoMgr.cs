@@ -101,8 +101,7 @@ namespace SYNEVAN
 			m_strDefTexture = string.Format("common/user_{0}", item.m_nSex);
 			
 			if(texIcon != null){
-				Texture tempTexture = Resources.Load<Texture>(m_strDefTexture);
-				texIcon.mainTexture = tempTexture;
+				texIcon.mainTexture = Resources.Load<Texture>(m_strDefTexture);
 			}
 			
 			if(!string.IsNullOrEmpty(imagePath)){

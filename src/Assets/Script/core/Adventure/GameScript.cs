@@ -250,8 +250,7 @@ public class GameScript : AbstractNetCallback
         {
             if (scoreMgr.isCrystalRoom())
             {
-                string tip_str = msg.cid == 10011 ? "您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！" : "您的金币不足";
-                TipsWidget.showTip(tip_str);
+                TipsWidget.showTip(msg.cid == 10011 ? "您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！" : "您的金币不足");
             }
             else
             {
@@ -882,12 +881,11 @@ public class GameScript : AbstractNetCallback
     /// </summary>
     void compareCards(JsonData data, bool isBackgroundMsg, CardAnimScript.CallBack_anim_Delegate cb, bool bCompare)
     {
-        JsonData jd = data;
-        if (ConvertUtil.ToInt32(jd["code"]) == 1)
+        if (ConvertUtil.ToInt32(data["code"]) == 1)
         {
-            int uuid = ConvertUtil.ToInt32(jd["uuid"]);
-            long gold = ConvertUtil.ToInt64(jd["gold"]);
-            int targetUuid = ConvertUtil.ToInt32(jd["targetUuid"]);
+            int uuid = ConvertUtil.ToInt32(data["uuid"]);
+            long gold = ConvertUtil.ToInt64(data["gold"]);
+            int targetUuid = ConvertUtil.ToInt32(data["targetUuid"]);
 
             GameUserScript user = getUser(uuid);
             GameUserScript targetUser = getUser(targetUuid);
@@ -896,11 +894,11 @@ public class GameScript : AbstractNetCallback
             bool bHasUser = user != null;
             bool bHasTarget = targetUser != null;
 
-            if (jd["betsAllAnim"] == null)
+            if (data["betsAllAnim"] == null)
             {
                 if (bHasUser)
                 {
-                    user.incr(gold, ConvertUtil.ToInt64(jd["g"]), !scoreMgr.isMatchRoom());
+                    user.incr(gold, ConvertUtil.ToInt64(data["g"]), !scoreMgr.isMatchRoom());
                 }
                 scoreMgr.incr(gold);
 
@@ -928,7 +926,7 @@ public class GameScript : AbstractNetCallback
 
             if (bHasUser && bHasTarget)
             {
-                animMgr.compareCard(user, targetUser, jd, cb,isBackgroundMsg);
+                animMgr.compareCard(user, targetUser, data, cb,isBackgroundMsg);
             }
         }
     }
@@ -1221,8 +1219,7 @@ public class GameScript : AbstractNetCallback
     {
         DateTime dt = DateTime.Now;
 
-        long ss = ((dt.Hour * 60) * 60) + ((dt.Minute * 60)) + (dt.Second);
-        return ss;
+        return ((dt.Hour * 60) * 60) + ((dt.Minute * 60)) + (dt.Second);
     }
     /// <summary>
     /// 设置是否轮到自己
