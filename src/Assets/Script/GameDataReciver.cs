@@ -154,7 +154,7 @@ public class GameDataReciver : AbstractNetCallback
 		int code = ConvertUtil.ToInt32(jData["code"]);
 		if( code== -99){//余额不足
 			if(game.scoreMgr.isCrystalRoom()){
-				TipsWidget.showTip(msg.cid==10011?"您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！":"您的金币不足");
+				TipsWidget.showTip(msg.cid==(int)Constant.GameCid.betsAll_10011?"您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！":"您的金币不足");
 			}else{
 				game.noGoldMgr.showIt(game.users[0].gold!=0);
 			}
@@ -173,24 +173,24 @@ public class GameDataReciver : AbstractNetCallback
 			case 3015:{
 				break;
 			}
-			case 3008:{
+			case (int)REQ_COMMANDS.SC_BUY_PROPS:{
 				game.propsMgr.buyProps(msg.getJData());
 				break;
 			}
-			case 10006:{
+			case (int)MAJIANG_CMD.SC_GAME_USE_PROP:{
 				game.propsMgr.useProps(msg.getJData(),msg.isPause);
 				break;
 			}
-			case 3004:{
+			case (int)REQ_COMMANDS.SC_BAG:{
 				game.propsMgr.showByData(msg.getJData());
 				break;
 			}
-			case 5005:{
+			case (int)REQ_COMMANDS.SC_TICKET:{
 				game.ticketMgr.bet(msg.getJData());
 				
 				break;
 			}
-			case 5006:{
+			case (int)REQ_COMMANDS.SC_REG_TICKET_SCREEN:{
 				game.ticketMgr.bind(msg.getJData());
 				
 				break;

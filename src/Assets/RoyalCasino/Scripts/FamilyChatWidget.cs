@@ -34,12 +34,12 @@ namespace SYNEVAN
 
         private void addNetworkDelegate()
         {
-            FamilyMineWidget.addNetworkDelegate(8018, sendFamilyChatCallback);
+            FamilyMineWidget.addNetworkDelegate((int)YZSocket.NewCmd.FAMILY_CHAT_SEND_CID, sendFamilyChatCallback);
         }
 
         private void removeNetworkDelegate()
         {
-            FamilyMineWidget.removeNetworkDelegate(8018, sendFamilyChatCallback);
+            FamilyMineWidget.removeNetworkDelegate((int)YZSocket.NewCmd.FAMILY_CHAT_SEND_CID, sendFamilyChatCallback);
         }
 
         private void OnEnable()
@@ -512,7 +512,7 @@ namespace SYNEVAN
             Hashtable hash = new Hashtable();
             hash.Add("uid", userInfo.getUserId());
             hash.Add("content", inputContent.value);
-            FamilyMineWidget.sendNetworkCmd(8018, hash);
+            FamilyMineWidget.sendNetworkCmd((int)YZSocket.NewCmd.FAMILY_CHAT_SEND_CID, hash);
             if (loadingWidget != null)
             {
                 loadingWidget.SetActive(true);
@@ -533,12 +533,12 @@ namespace SYNEVAN
             int nCode = ConvertUtil.ToInt32(data["code"]);
             switch (nCode)
             {
-                case -2: //参数错误
+                case (int)CMD_ERROR_CODE.CEC_Parameter: //参数错误
                     {
                         TipsWidget.showTip("参数错误,发送失败!");
                     }
                     break;
-                case -615: //没有家族
+                case (int)CMD_ERROR_CODE.CEC_NotInFamily: //没有家族
                     {
                         TipsWidget.showTip("您还没有家族,发送失败!");
                     }

@@ -84,7 +84,7 @@ public class MyMessageReciver : AbstractNetCallback
     {
         switch (msg.cid)
         {
-            case 2014:
+            case (int)SYNEVAN.HandleID.RECEIVE_MESSAGE_GIFT:
                 if (on_Get_Message_Gift_CallBack != null)
                 {
                     on_Get_Message_Gift_CallBack(msg.getJData() );
@@ -101,7 +101,7 @@ public class MyMessageReciver : AbstractNetCallback
     {        
         Hashtable request = new Hashtable();
         request.Add("msgid", id);
-        sclient.send(2014, request);
+        sclient.send((int)SYNEVAN.HandleID.RECEIVE_MESSAGE_GIFT, request);
     }
 
     public void reportMessage(long id)

@@ -63,10 +63,10 @@ public class propsWidgetScript : MonoBehaviour {
 
     public void initData()
     {
-        int p1 = SYNEVAN.AssetsInfo.getInstance().getpropNum(2);
-        int p2 = SYNEVAN.AssetsInfo.getInstance().getpropNum(6);
-        int p3 = SYNEVAN.AssetsInfo.getInstance().getpropNum(4);
-        int p4 = SYNEVAN.AssetsInfo.getInstance().getpropNum(5);
+        int p1 = SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.CHG_CARD);
+        int p2 = SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.FLOWER_PIG);
+        int p3 = SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.CQ_FANS);
+        int p4 = SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.COMPARE_CARD);
         lbl_prop_1.text = p1.ToString();
         lbl_prop_2.text = p2.ToString();
         lbl_prop_3.text = p3.ToString();
@@ -83,7 +83,7 @@ public class propsWidgetScript : MonoBehaviour {
 
     public void useProps_1Callback()
     {
-        if (SYNEVAN.AssetsInfo.getInstance().getpropNum(2) > 0)
+        if (SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.CHG_CARD) > 0)
         {
             showChooseCard();
         }
@@ -116,9 +116,9 @@ public class propsWidgetScript : MonoBehaviour {
 
     public void useProps_2Callback()
     {
-        if (SYNEVAN.AssetsInfo.getInstance().getpropNum(6) > 0)
+        if (SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.FLOWER_PIG) > 0)
         {
-            usePropsCallback(6, string.Empty);
+            usePropsCallback((int)PROP_TYPE.FLOWER_PIG, string.Empty);
         }
         else
         {
@@ -131,9 +131,9 @@ public class propsWidgetScript : MonoBehaviour {
 
     public void useProps_3Callback()
     {
-        if (SYNEVAN.AssetsInfo.getInstance().getpropNum(4) > 0)
+        if (SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.CQ_FANS) > 0)
         {
-            usePropsCallback(4, string.Empty);
+            usePropsCallback((int)PROP_TYPE.CQ_FANS, string.Empty);
         }
         else
         {
@@ -146,9 +146,9 @@ public class propsWidgetScript : MonoBehaviour {
 
     public void useProps_4Callback()
     {
-        if (SYNEVAN.AssetsInfo.getInstance().getpropNum(5) > 0)
+        if (SYNEVAN.AssetsInfo.getInstance().getpropNum((int)PROP_TYPE.COMPARE_CARD) > 0)
         {
-            usePropsCallback(5, string.Empty);
+            usePropsCallback((int)PROP_TYPE.COMPARE_CARD, string.Empty);
         }
         else
         {
@@ -173,7 +173,7 @@ public class propsWidgetScript : MonoBehaviour {
     public void click_choose_card(GameObject o)
     {
         string i = o.name.Replace("poker_",string.Empty);
-        usePropsCallback(2, i);
+        usePropsCallback((int)PROP_TYPE.CHG_CARD, i);
         this.gameObject.SetActive(false);
     }
 
@@ -314,23 +314,23 @@ public class propsWidgetScript : MonoBehaviour {
         int goodid = 0;
         switch (propid)
         {
-            case 1: //踢人卡
+            case (int)PROP_TYPE.TICK_CARD: //踢人卡
                 useProps1(data);
                 goodid = (int)PROP_TYPE.TICK_CARD;
                 break;
-            case 2: //换牌卡
+            case (int)PROP_TYPE.CHG_CARD: //换牌卡
                 goodid = (int)PROP_TYPE.CHG_CARD;
                 useProps2(data);
                 break;
-            case 4:
+            case (int)PROP_TYPE.CQ_FANS:
                 goodid = (int)PROP_TYPE.CQ_FANS;
                 useProps4(data);
                 break;
-            case 5:
+            case (int)PROP_TYPE.COMPARE_CARD:
                 goodid = (int)PROP_TYPE.COMPARE_CARD;
                 useProps5(data);
                 break;
-            case 6:
+            case (int)PROP_TYPE.FLOWER_PIG:
                 goodid = (int)PROP_TYPE.FLOWER_PIG;
                 useProps6(data);
                 break;

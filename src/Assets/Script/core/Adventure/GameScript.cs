@@ -120,7 +120,7 @@ public class GameScript : AbstractNetCallback
                 messageList.RemoveAt(0);
                 if (msg != null)
                 {
-                    if (init || msg.cid == 10012 || msg.cid == 10014)
+                    if (init || msg.cid == (int)Constant.GameCid.get_game_info_10012 || msg.cid == (int)Constant.GameCid.change_room_10014)
                     {
                         dataCallbackProcess(msg);
                     }
@@ -232,7 +232,7 @@ public class GameScript : AbstractNetCallback
         JsonData jd = message.getJData();
         //补充时间戳
         jd["realtimeSinceStartup"] = getTimeSecond();
-        if (message.cid == 10012 || message.cid == 10014)
+        if (message.cid == (int)Constant.GameCid.get_game_info_10012 || message.cid == (int)Constant.GameCid.change_room_10014)
         {
             messageList.Insert(0, message);
         }
@@ -250,7 +250,7 @@ public class GameScript : AbstractNetCallback
         {
             if (scoreMgr.isCrystalRoom())
             {
-                TipsWidget.showTip(msg.cid == 10011 ? "您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！" : "您的金币不足");
+                TipsWidget.showTip(msg.cid == (int)Constant.GameCid.betsAll_10011 ? "您的金币不足！这可能是在对方全押后，您进行了消耗金币的操作！" : "您的金币不足");
             }
             else
             {
@@ -276,19 +276,19 @@ public class GameScript : AbstractNetCallback
             case 10000:
                 joinGamesCallBack(msg.getJData());
                 break;
-            case 10001:
+            case (int)Constant.GameCid.exit_game_10001:
                 exit(msg.getJData());
                 break;
-            case 10002:
+            case (int)Constant.GameCid.ready_game_10002:
                 ready(msg.getJData(), msg.isPause);
                 break; 
-            case 10003:
+            case (int)Constant.GameCid.look_cards_10003:
                 lookCards(msg.getJData(), msg.isPause);
                 break;
-            case 10004:
+            case (int)Constant.GameCid.compare_card_user_10004:
                 compareCards(msg.getJData(), msg.isPause);
                 break;
-            case 10005:
+            case (int)Constant.GameCid.give_up_10005:
                 giveup(msg.getJData(), msg.isPause);
                 break;
 			
@@ -299,15 +299,15 @@ public class GameScript : AbstractNetCallback
                 win(msg.getJData(), msg.isPause);
                 break;
             
-            case 10010:
+            case (int)Constant.GameCid.bets_game_10010:
                 bets(msg.getJData(), msg.isPause);
                 break;
 			 
-            case 10011:
+            case (int)Constant.GameCid.betsAll_10011:
                 betsAll(msg.getJData(),msg.isPause);
                 break;
             
-            case 10012:
+            case (int)Constant.GameCid.get_game_info_10012:
                 int driverIndex = ConvertUtil.ToInt32(map["driver"]);
                 string title = "[" + map["color"] + "][" + map["nickname"] + "][-]";
                 animMgr.joinRoom(title,driverIndex, 0.5f);
@@ -328,10 +328,10 @@ public class GameScript : AbstractNetCallback
             case 10015:
                 forceQuit();
                 break;
-            case 3007:
+            case (int)Constant.GameCid.Purchase_Gold_3007:
                 buyGoldCallback(map);
                 break;
-            case 10014:
+            case (int)Constant.GameCid.change_room_10014:
                 changeRoom(msg.getJData());
                 break;
             case 104:
@@ -340,7 +340,7 @@ public class GameScript : AbstractNetCallback
             case 10018:
                 matchWin(msg.getJData());
                 break;
-			case 10019:
+			case (int)Constant.GameCid.online_reward_10019:
 				onlineReward(msg.getJData());
 				break;
             case 10020:
@@ -1019,7 +1019,7 @@ public class GameScript : AbstractNetCallback
 
         Hashtable param = new Hashtable();
         param.Add("roomid", 0);
-        sclient.send(10014, param);
+        sclient.send((int)YZSocket.Constant.GameCid.change_room_10014, param);
 
     }
     #endregion
