@@ -18,16 +18,16 @@ namespace SYNEVAN
 		}
 		
 		int sortList(Transform left, Transform right) {
-			PointLotteryItem posA = left.GetComponent<PointLotteryItem> ();
-			PointLotteryItem posB = right.GetComponent<PointLotteryItem> ();
+			PointLotteryItem itemA = left.GetComponent<PointLotteryItem> ();
+			PointLotteryItem itemB = right.GetComponent<PointLotteryItem> ();
 			
-			if (posA == null || posB == null) {
+			if (itemA == null || itemB == null) {
 				return 0;
 			}
 			
-			if (posA.m_nResultID >= posB.m_nResultID) {
+			if (itemA.m_nResultID >= itemB.m_nResultID) {
 				return -1;
-			}else if (posA.m_nResultID == posB.m_nResultID) {
+			}else if (itemA.m_nResultID == itemB.m_nResultID) {
 				return 0;
 			}
 			

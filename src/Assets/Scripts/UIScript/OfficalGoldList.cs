@@ -31,7 +31,7 @@ namespace SYNEVAN
                 bInitDelegate = true;
             }
         }
-        private void removeAddDelegate()
+        private void removeDelegate()
         {
             if (bInitDelegate)
             {
@@ -62,7 +62,7 @@ namespace SYNEVAN
         }
         void OnDisable()
         {
-            removeAddDelegate();
+            removeDelegate();
             if (loadingWidget != null)
             {
                 loadingWidget.SetActive(false);

@@ -241,11 +241,11 @@ namespace SYNEVAN
             }
         }
 
-        public void setBirthday(string strContact)
+        public void setBirthday(string strBirthday)
         {
             if (labBirthday != null)
             {
-                labBirthday.text = strContact;
+                labBirthday.text = strBirthday;
             }
         }
 

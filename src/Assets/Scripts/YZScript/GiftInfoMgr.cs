@@ -128,9 +128,9 @@ namespace SYNEVAN
                     continue;
                 }
                 
-                int nGiftID = getGiftID(giftItem);
+                int nGiftIndex = getGiftIndex(giftItem);
                 EnableGiftMinus(giftItem, false);
-                EnableGiftAdd(giftItem, giftMax[nGiftID] > 0);
+                EnableGiftAdd(giftItem, giftMax[nGiftIndex] > 0);
                 resetGiftNum(giftItem);
                 resetGiftMoney(giftItem);
 
@@ -194,7 +194,7 @@ namespace SYNEVAN
             }
         }
 
-        int getGiftID(GameObject giftItem)
+        int getGiftIndex(GameObject giftItem)
         {
             ControlId controlId = giftItem.GetComponent<ControlId>();
             if (controlId != null)
@@ -206,7 +206,7 @@ namespace SYNEVAN
 
         void updateGiftItem(GameObject giftItem, int nNum, long nMoney)
         {
-            int nGiftID = getGiftID(giftItem);
+            int nGiftIndex = getGiftIndex(giftItem);
             Transform labelTrans = giftItem.transform.FindChild("num_value");
             if (labelTrans != null)
             {
@@ -221,41 +221,41 @@ namespace SYNEVAN
 
             EnableGiftMinus(giftItem, nNum > 0);
             enableSellOffButton(giftItem, nNum > 0);
-            EnableGiftAdd(giftItem, nNum < giftMax[nGiftID]);
+            EnableGiftAdd(giftItem, nNum < giftMax[nGiftIndex]);
         }
 
         public void OnNumAddButtonClicked(GameObject giftItem)
         {
-            int nGiftID = getGiftID(giftItem);
-            if (nGiftID < 0 && nGiftID >= giftCount)
+            int nGiftIndex = getGiftIndex(giftItem);
+            if (nGiftIndex < 0 && nGiftIndex >= giftCount)
             {
                 return;
             }
 
-            giftNum[nGiftID]++;
-            long nMoney = giftNum[nGiftID] * giftPrice[nGiftID];
-            updateGiftItem(giftItem, giftNum[nGiftID], nMoney);
+            giftNum[nGiftIndex]++;
+            long nMoney = giftNum[nGiftIndex] * giftPrice[nGiftIndex];
+            updateGiftItem(giftItem, giftNum[nGiftIndex], nMoney);
         }
 
         public void OnNumMinusButtonClicked(GameObject giftItem)
         {
-            int nGiftID = getGiftID(giftItem);
-            if ((nGiftID < 0 && nGiftID >= giftCount) || giftNum[nGiftID] == 0)
+            int nGiftIndex = getGiftIndex(giftItem);
+            if ((nGiftIndex < 0 && nGiftIndex >= giftCount) || giftNum[nGiftIndex] == 0)
             {
                 return;
             }
 
-            giftNum[nGiftID]--;
-            long nMoney = giftNum[nGiftID] * giftPrice[nGiftID];
-            updateGiftItem(giftItem, giftNum[nGiftID], nMoney);
+            giftNum[nGiftIndex]--;
+            long nMoney = giftNum[nGiftIndex] * giftPrice[nGiftIndex];
+            updateGiftItem(giftItem, giftNum[nGiftIndex], nMoney);
         }
 
         public void OnSellOffButtonClicked(GameObject giftItem)
         {
-            int nGiftID = getGiftID(giftItem);
+            int nGiftIndex = getGiftIndex(giftItem);
             Hashtable msgReq = new Hashtable();
-            msgReq.Add("giftid", giftID[nGiftID]);
-            msgReq.Add("num", giftNum[nGiftID]);
+            msgReq.Add("giftid", giftID[nGiftIndex]);
+            msgReq.Add("num", giftNum[nGiftIndex]);
             sclient.send(3005, msgReq);
 
             // the loading set true

@@ -96,8 +96,8 @@ namespace SYNEVAN
             else if (nCode == -99 && recommandRechargeWidget != null)
             {
                 // 你的金币不足，赠送礼物失败，是否立即充值？
-                RecommandRechargeWidget giftWidget = recommandRechargeWidget.GetComponent<RecommandRechargeWidget>();
-                giftWidget.setDesc("由于你的金币不足，赠送礼物失败，是否立即充值？");
+                RecommandRechargeWidget rechargeWidget = recommandRechargeWidget.GetComponent<RecommandRechargeWidget>();
+                rechargeWidget.setDesc("由于你的金币不足，赠送礼物失败，是否立即充值？");
                 recommandRechargeWidget.SetActive(true);
             }
             else if (nCode == 1)

@@ -10,12 +10,12 @@ public class toolItem : MonoBehaviour {
 	{
 		if(bHasInited == false)
 		{
-			createDayTaskItem();
+			createToolItem();
 			bHasInited = true;
 		}
 	}
 
-	private void createDayTaskItem()
+	private void createToolItem()
 	{
 		for(int nIndex = 0; nIndex < 9; nIndex ++)
 			{

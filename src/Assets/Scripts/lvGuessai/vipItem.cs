@@ -10,12 +10,12 @@ public class vipItem : MonoBehaviour {
 	{
 		if(bHasInited == false)
 		{
-			createDayTaskItem();
+			createVipItem();
 			bHasInited = true;
 		}
 	}
 
-	private void createDayTaskItem()
+	private void createVipItem()
 	{
 		for(int nIndex = 0; nIndex < 3; nIndex ++)
 			{

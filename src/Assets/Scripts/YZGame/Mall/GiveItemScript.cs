@@ -19,9 +19,9 @@ public class GiveItemScript : MonoBehaviour {
 	void Update () {
 	}
 
-	public void SetDriverShopInfo(DriverShopInfo driverShopInfo, GameObject gameObject){
+	public void SetDriverShopInfo(DriverShopInfo driverShopInfo, GameObject listener){
 		this.driverShopInfo = driverShopInfo;
-		this.eventListener = gameObject;
+		this.eventListener = listener;
 	}
 
 	public DriverShopInfo GetDriverShopInfo(){

@@ -34,7 +34,7 @@ namespace SYNEVAN
             }
         }
 
-        private void removeAddDelegate()
+        private void removeDelegate()
         {
             if (bInitDelegate)
             {
@@ -77,7 +77,7 @@ namespace SYNEVAN
 
         void OnDisable()
         {
-            removeAddDelegate();
+            removeDelegate();
 
             clearList();
             if (loadingWidget != null)
