@@ -118,7 +118,6 @@ public class GiveWidgetScript :AbstractNetCallback{
 	}
 
 	private void giveDriver(){
-		Hashtable param = new Hashtable ();
 	}
 
 	private void handleUIMessage(Message msg)   //处理接收过来的消息放到这里来处理
