@@ -587,7 +587,7 @@ namespace SYNEVAN
 
         public void viewMemberInfo(MemberInfo oInfo) {
             if (playerInfoWidget != null) {
-                long userID = System.Convert.ToInt32(oInfo.iUserID);
+                long userID = oInfo.iUserID;
                 playerInfoWidget.setPlayerInfo(false, userID);
                 playerInfoWidget.gameObject.SetActive(true);
             }

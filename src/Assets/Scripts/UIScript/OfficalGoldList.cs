@@ -72,14 +72,14 @@ namespace SYNEVAN
         {
             if (messageList.Count > 0)
             {
-                YZSocket.Message msg = (YZSocket.Message)messageList[0];
+                YZSocket.Message msg = messageList[0];
                 handleUIMessage(msg);
                 messageList.Remove(msg);
             }
         }
         void handleUIMessage(YZSocket.Message msg)
         {
-            switch ((int)msg.cid)
+            switch (msg.cid)
             {
                 case 3007:
                     purchaseOfficalGoldCallback(msg.getJData());
@@ -109,7 +109,7 @@ namespace SYNEVAN
         // 消息处理
         public void dataCallback(YZSocket.Message msg)
         {
-            switch ((int)msg.cid)
+            switch (msg.cid)
             {
                 case 3007:
                     messageList.Add(msg);

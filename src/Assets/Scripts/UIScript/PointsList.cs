@@ -45,7 +45,7 @@ namespace SYNEVAN
         // 数据接受回调
         public void dataCallback(YZSocket.Message msg)
         {
-            switch ((int)msg.cid)
+            switch (msg.cid)
             {
                 case 3009:
                     messageList.Add(msg);
@@ -193,7 +193,7 @@ namespace SYNEVAN
         {
             if (messageList.Count > 0)
             {
-                Message msg = (YZSocket.Message)messageList[0];
+                Message msg = messageList[0];
                 handleUIMessage(msg);
                 messageList.Remove(msg);
             }

@@ -113,14 +113,14 @@ namespace SYNEVAN
         {
             if (messageList.Count > 0)
             {
-                YZSocket.Message msg = (YZSocket.Message)messageList[0];
+                YZSocket.Message msg = messageList[0];
                 handleUIMessage(msg);
                 messageList.Remove(msg);
             }
 	    }
         void handleUIMessage(YZSocket.Message msg)
         {
-            switch ((int)msg.cid)
+            switch (msg.cid)
             { 
                 case 3008:
                     purchasePropsCallback(msg.getJData());
@@ -252,7 +252,7 @@ namespace SYNEVAN
         // 数据接受回调
         public void dataCallback(YZSocket.Message msg)
         {
-            switch ((int)msg.cid)
+            switch (msg.cid)
             { 
                 case 3008:
                     messageList.Add(msg);

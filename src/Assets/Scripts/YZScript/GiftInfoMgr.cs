@@ -80,7 +80,7 @@ namespace SYNEVAN
         {
             if (messageList.Count > 0)
             {
-                Message msg = (Message)messageList[0];
+                Message msg = messageList[0];
                 handleUIMessage(msg);
                 messageList.Remove(msg);
             }
