@@ -78,8 +78,7 @@ namespace SYNEVAN
 
             if (labelPoints != null)
             {
-                string strPoint = string.Format("{0}", m_nPoints);
-                labelPoints.GetComponent<UILabel>().text = strPoint;
+                labelPoints.GetComponent<UILabel>().text = string.Format("{0}", m_nPoints);
             }
         }
 

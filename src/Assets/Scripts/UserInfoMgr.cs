@@ -60,16 +60,14 @@ namespace SYNEVAN
 			UserInfo userInfo = UserInfo.getInstance();
 
 			if( labUserName != null ){
-				string nick = userInfo.getNickNameWithColor();
-				labUserName.GetComponent<UILabel>().text = nick;
+				labUserName.GetComponent<UILabel>().text = userInfo.getNickNameWithColor();
 			}
 		}
 
 		private void setUserGold(){
 			UserInfo userInfo = UserInfo.getInstance();
 			if(labGoldCoins != null){
-				string goldCoins = userInfo.getGoldCoinsCarry().ToGold();
-				labGoldCoins.GetComponent<UILabel>().text = goldCoins;
+				labGoldCoins.GetComponent<UILabel>().text = userInfo.getGoldCoinsCarry().ToGold();
 			}
 
 			if(labCrystal != null){

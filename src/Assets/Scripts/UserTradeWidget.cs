@@ -473,8 +473,7 @@ namespace SYNEVAN
 					UserInfo user = UserInfo.getInstance();
 					user.updateUserInfoByJson(data["user"]);
 				}
-				string successMsg = string.Format("金币已成功下架,返还[fff100][金币+{0}][-]", lSellGoldNum.addUnit());
-				TipsWidget.showTip(successMsg);
+				TipsWidget.showTip(string.Format("金币已成功下架,返还[fff100][金币+{0}][-]", lSellGoldNum.addUnit()));
 				break;
 			default:break;
 			}

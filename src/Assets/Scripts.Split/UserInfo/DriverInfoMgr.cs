@@ -103,8 +103,7 @@ namespace SYNEVAN
 
             if (driverName != null)
             {
-                string value = string.Format("[{0}]{1}[-]", di.getDriverNameColor(m_nDriverID), di.getDriverName(m_nDriverID));
-                driverName.GetComponent<UILabel>().text = value;
+                driverName.GetComponent<UILabel>().text = string.Format("[{0}]{1}[-]", di.getDriverNameColor(m_nDriverID), di.getDriverName(m_nDriverID));
             }
 
             if (driver != null)

@@ -50,8 +50,7 @@ namespace SYNEVAN
             labTransform = transform.FindChild("pre_gold_value");
             if (labTransform != null)
             {
-                String strPreGold = String.Format("赠送 {0}金币", m_nPreGold.addUnit());
-                labTransform.GetComponent<UILabel>().text = strPreGold;
+                labTransform.GetComponent<UILabel>().text = String.Format("赠送 {0}金币", m_nPreGold.addUnit());
             }
             // 设置锚定
             UIWidget widget = gameObject.GetComponent<UIWidget>();

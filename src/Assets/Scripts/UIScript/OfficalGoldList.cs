@@ -151,8 +151,7 @@ namespace SYNEVAN
                     nGold = Convert.ToInt64(outValue.ToString());
                 }
 
-                String strTips = String.Format("恭喜，您成功购买了[fff100]{0}[-]金币，您迈向富豪又近了一步！",nGold.addUnit());
-                TipsWidget.showTip(strTips);
+                TipsWidget.showTip(String.Format("恭喜，您成功购买了[fff100]{0}[-]金币，您迈向富豪又近了一步！",nGold.addUnit()));
             }
             else
             {

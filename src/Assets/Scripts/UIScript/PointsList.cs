@@ -76,8 +76,7 @@ namespace SYNEVAN
                 {
                     parseUserInfo(outValue);
                 }
-                String strTips = "购买成功 已到您的\"名下资产\"中。";
-                TipsWidget.showTip(strTips);
+                TipsWidget.showTip("购买成功 已到您的\"名下资产\"中。");
 
                 Int32 nType = 0;
                 if(data.TryGetValue("type",out outValue))

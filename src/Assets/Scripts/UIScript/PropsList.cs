@@ -200,8 +200,7 @@ namespace SYNEVAN
                 if (data.TryGetValue("user",out outValue))                
                 {
                     parseUserInfo(outValue);
-                    String strTips = "购买成功 已到您的\"名下资产\"中。";
-                    TipsWidget.showTip(strTips);
+                    TipsWidget.showTip("购买成功 已到您的\"名下资产\"中。");
                     confirmWidget.SetActive(false);
 
                     FlagInfo flagInfo = new FlagInfo();

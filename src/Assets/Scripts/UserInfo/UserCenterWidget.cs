@@ -153,8 +153,7 @@ namespace SYNEVAN
         {
             if (labGold != null)
             {
-                string str = Extends.ToGold(System.Convert.ToInt64(strGoldCoins));
-                labGold.text = str;
+                labGold.text = Extends.ToGold(System.Convert.ToInt64(strGoldCoins));
             }
         }
 

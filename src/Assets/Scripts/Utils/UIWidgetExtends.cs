@@ -5,7 +5,7 @@ public static class UIWidgetExtends
     public static void show(this MonoBehaviour widget)
     {
         widget.gameObject.transform.localScale = Vector3.zero;
-        TweenScale tween = TweenScale.Begin(widget.gameObject, 1.0f, Vector3.one);
+        TweenScale.Begin(widget.gameObject, 1.0f, Vector3.one);
         widget.gameObject.SetActive(true);
     }
 

@@ -88,14 +88,12 @@ namespace SYNEVAN
 
             if (btnAdd != null)
             {
-                bool isEnabled = nCurrIndex < nGoldCoins.Length - 1;
-                btnAdd.GetComponent<UIButton>().isEnabled = isEnabled;
+                btnAdd.GetComponent<UIButton>().isEnabled = nCurrIndex < nGoldCoins.Length - 1;
             }
 
             if (btnMinus != null)
             {
-                bool isEnabled = nCurrIndex > 0;
-                btnMinus.GetComponent<UIButton>().isEnabled = isEnabled;
+                btnMinus.GetComponent<UIButton>().isEnabled = nCurrIndex > 0;
             }
 
             if (labTax != null)

@@ -317,20 +317,17 @@ namespace SYNEVAN
                     break;
                 case -108:
                     {
-                        string txtContent = string.Format("您的仇人己退出游戏房间，加入游戏失败!");
-                        TipsWidget.showTip(txtContent);
+                        TipsWidget.showTip("您的仇人己退出游戏房间，加入游戏失败!");
                     }
                     break;
                 case -111:
                     {
-                        string txtContent = string.Format("您的仇人所在房间人数己满，加入失败!");
-                        TipsWidget.showTip(txtContent);
+                        TipsWidget.showTip("您的仇人所在房间人数己满，加入失败!");
                     }
                     break;
                 case -128:
                     {
-                        string txtContent = string.Format("您的仇人所在房间已开始比赛，加入失败!");
-                        TipsWidget.showTip(txtContent);
+                        TipsWidget.showTip("您的仇人所在房间已开始比赛，加入失败!");
                     }
                     break;           
                 case -124:

@@ -186,8 +186,7 @@ public class WalletInfoMgr : AbstractNetCallback
     {
         if (labLimitValue != null)
         {
-            string strDesc = string.Format("钱包可存取的金币上限为：{0}", (nLimitValue * 10000).addUnit());
-            labLimitValue.GetComponent<UILabel>().text = strDesc;
+            labLimitValue.GetComponent<UILabel>().text = string.Format("钱包可存取的金币上限为：{0}", (nLimitValue * 10000).addUnit());
         }
     }
 

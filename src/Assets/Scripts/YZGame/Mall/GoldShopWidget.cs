@@ -168,8 +168,7 @@ namespace SYNEVAN
                 {
                     nGold = ConvertUtil.ToInt64(data["gold"]);
                 }
-                string title = string.Format("恭喜，您成功购买了[fff100]{0}[-]金币，您迈向富豪又近了一步！", Extends.addUnit(nGold));
-                TipsWidget.showTip(title);
+                TipsWidget.showTip(string.Format("恭喜，您成功购买了[fff100]{0}[-]金币，您迈向富豪又近了一步！", Extends.addUnit(nGold)));
             }
             else
             {
