@@ -85,8 +85,8 @@ namespace SYNEVAN
                 return;
             }
             TipsStateInfo info = TipsStateInfo.getInstance();
-            info.changeButtonState(m_nCid,m_nIndex,0);
-            m_nState = 0;
+            info.changeButtonState(m_nCid,m_nIndex,NewTipsType.kNone);
+            m_nState = NewTipsType.kNone;
             setButtonState();
         }
     }

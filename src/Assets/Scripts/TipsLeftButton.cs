@@ -26,7 +26,7 @@ namespace SYNEVAN
             // 自动检查本button状态
             if (tog.value)
             {
-                TipsStateInfo.getInstance().changeButtonState(m_nCID,m_nIndex,0);
+                TipsStateInfo.getInstance().changeButtonState(m_nCID,m_nIndex,NewTipsType.kNone);
                 if (tipButton != null)
                 {
                     tipButton.SendMessage("childStateChange", null, SendMessageOptions.DontRequireReceiver);
@@ -48,7 +48,7 @@ namespace SYNEVAN
         void tabWasCheck()
         {
             // 本地点击消除新感叹号
-            TipsStateInfo.getInstance().changeButtonState(m_nCID,m_nIndex,0);
+            TipsStateInfo.getInstance().changeButtonState(m_nCID,m_nIndex,NewTipsType.kNone);
             if (tipButton != null)
             {
                 tipButton.SendMessage("childStateChange", null, SendMessageOptions.DontRequireReceiver);

@@ -488,7 +488,7 @@ namespace SYNEVAN
 			// 1 成功, 0 失败.-10003 操作过于频繁 -98 金币不足 -99 数据库繁忙
 			int nCode = ConvertUtil.ToInt32 (data ["code"]);
 			if (nCode != 1) {
-				TipsWidget.showTip (0);
+				TipsWidget.showTip (TipsWidget.TIPS_OPERATERFAILED);
 				return;
 			}
 

@@ -54,7 +54,7 @@ namespace SYNEVAN
         private int familyId;
         
         // 家族简介
-        private int type = 3;
+        private int type = YZConstant.FAMILY_TOP;
         
         // 事件监听
         private GameObject eventListener;
@@ -102,7 +102,7 @@ namespace SYNEVAN
         /// </summary>
         private void InitControl()
         {
-            if (UserInfo.getInstance().getFamilyID() == 0 && type == 3)
+            if (UserInfo.getInstance().getFamilyID() == 0 && type == YZConstant.FAMILY_TOP)
             {
                 transform.FindChild("noFamily").gameObject.SetActive(true);
                 transform.FindChild("family").gameObject.SetActive(false);
@@ -456,22 +456,22 @@ namespace SYNEVAN
                     btnJoinFamily.transform.findComponent<UILabel>("text").text = "[b]等待审核[-]";
                     btnJoinFamily.isEnabled = false;
                     break;
-                case -2:
+                case (int)FamilyError.kParam:
                     tipsScript.show("参数错误", null);
                     break;
                 case -601:
                     tipsScript.show("您已经申请其他家族", null);
                     break;
-                case -99:
+                case (int)FamilyError.kNoGold:
                     tipsScript.show("加入家族出事需要交付100000金币，购买1荣誉点数赠送给家族，您的金币数量不够！", "进入商城", ShowTheGoldShop);
                     break;
-                    case -603:
+                    case YZConstant.VIP_LOW:
                     tipsScript.show("加入家族初始需要达到VIP1以上，充值6元获得VIP，首冲返双倍黄钻", "充值", ShowRecharge);
                     break;
-                case -613:
+                case (int)FamilyError.kFull:
                     tipsScript.show("家族已满", null);
                     break;
-                case -600:
+                case (int)FamilyError.kNoFamily:
                     tipsScript.show("家族不存在", null);
                     break;
             }

@@ -65,7 +65,7 @@ namespace SYNEVAN
         {
             Hashtable table = new Hashtable();
             table.Add("uid",UserInfo.getInstance().getUserId());
-            sclient.send(3004,table);
+            sclient.send((int)REQ_COMMANDS.SC_BAG,table);
         }
 
         void Update()
@@ -142,7 +142,7 @@ namespace SYNEVAN
             int nCommand = msg.cid;
             switch (nCommand)
             {
-                case 3004:
+                case (int)REQ_COMMANDS.SC_BAG:
                     {
                         getAssetsInfoCallback(msg.getJData());
                     }

@@ -14,7 +14,7 @@ public class charmList : YZSocket.AbstractNetCallback {
 
 	public const int nThisWeek = 0;
 	public const int nLastWeek = -1;
-	private int m_nWeek = 0;
+	private int m_nWeek = nThisWeek;
 	private int m_nRankType = 2;
 	private List<Message> messageList = new List<Message>();
 	bool bInitDelegate = false;
@@ -76,11 +76,11 @@ public class charmList : YZSocket.AbstractNetCallback {
 	{
 		if(bLeftOn)
 		{
-			m_nWeek = 0;
+			m_nWeek = nThisWeek;
 		}
 		else
 		{
-			m_nWeek = -1;
+			m_nWeek = nLastWeek;
 		}
 
 		getCharmList();

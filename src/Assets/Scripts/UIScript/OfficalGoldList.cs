@@ -81,7 +81,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             {
-                case 3007:
+                case (int)REQ_COMMANDS.SC_BUY_GOLD:
                     purchaseOfficalGoldCallback(msg.getJData());
                     if (loadingWidget != null)
                     {
@@ -111,7 +111,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             {
-                case 3007:
+                case (int)REQ_COMMANDS.SC_BUY_GOLD:
                     messageList.Add(msg);
                     break;
 
@@ -217,7 +217,7 @@ namespace SYNEVAN
         {
             System.Collections.Hashtable hashTable = new System.Collections.Hashtable();
             hashTable.Add("gold", nGold);
-            sclient.send(3007, hashTable);
+            sclient.send((int)REQ_COMMANDS.SC_BUY_GOLD, hashTable);
             if (loadingWidget != null)
             {
                 loadingWidget.SetActive(true);

@@ -122,7 +122,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             { 
-                case 3008:
+                case (int)REQ_COMMANDS.SC_BUY_PROPS:
                     purchasePropsCallback(msg.getJData());
                     if (loadingWidget != null)
                     {
@@ -253,7 +253,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             { 
-                case 3008:
+                case (int)REQ_COMMANDS.SC_BUY_PROPS:
                     messageList.Add(msg);
                     break;
 

@@ -110,21 +110,21 @@ namespace YZSocket
                 case 10000:
                     fire(msg, CallBack_Exchange_Enter_Room_Event, CallBack_game_Event);
                     break;
-                case 10001: // exit game
-                case 10002: // ready
-                case 10003: // look cards
-                case 10004: // compare cards
-                case 10005: // give up
+                case (int)Constant.GameCid.exit_game_10001: // exit game
+                case (int)Constant.GameCid.ready_game_10002: // ready
+                case (int)Constant.GameCid.look_cards_10003: // look cards
+                case (int)Constant.GameCid.compare_card_user_10004: // compare cards
+                case (int)Constant.GameCid.give_up_10005: // give up
                 case 10007: // message
                 case 10008: // win
-                case 10010: // bet
-                case 10011: // bet all
-                case 10012: // game info
+                case (int)Constant.GameCid.bets_game_10010: // bet
+                case (int)Constant.GameCid.betsAll_10011: // bet all
+                case (int)Constant.GameCid.get_game_info_10012: // game info
                 case 10013: // start play
-                case 10014: // change room
+                case (int)Constant.GameCid.change_room_10014: // change room
                 case 10015: // force quit
                 case 10018: // match win
-                case 10019: // online reward
+                case (int)Constant.GameCid.online_reward_10019: // online reward
                 case 10020: // play state sync
                     fire(msg, CallBack_game_Event);
                     break;
@@ -134,7 +134,7 @@ namespace YZSocket
                 case 119: // tips push
                     fire(msg, CallBack_Tips_Event);
                     break;
-                case 10006: // use props in game (GameDataReciver)
+                case (int)MAJIANG_CMD.SC_GAME_USE_PROP: // 10006 use props in game (GameDataReciver)
                     fire(msg, CallBack_Use_Props_Event);
                     break;
                 case 999: // reconnect (GameDataReciver)
@@ -155,8 +155,8 @@ namespace YZSocket
 
                 // ticket: 103 ticket data, 5005 bet, 5006 bind
                 case 103:
-                case 5005:
-                case 5006:
+                case (int)REQ_COMMANDS.SC_TICKET:
+                case (int)REQ_COMMANDS.SC_REG_TICKET_SCREEN:
                     fire(msg, CallBack_Ticket_Event);
                     break;
                 case 106: // ticket win
@@ -164,11 +164,11 @@ namespace YZSocket
                     break;
 
                 // shop: 3007 buy gold
-                case 3007:
+                case (int)REQ_COMMANDS.SC_BUY_GOLD:
                     fire(msg, CallBack_Purchase_Gold_Event);
                     break;
                 // 3008 buy props; PushListener marks the backpack from it
-                case 3008:
+                case (int)REQ_COMMANDS.SC_BUY_PROPS:
                     fire(msg, CallBack_Purchase_Props_Event, CallBack_Gold_Change_Event);
                     break;
                 // 7002 buy driver; PushListener marks the backpack from it
@@ -180,7 +180,7 @@ namespace YZSocket
                     break;
 
                 // assets and gifts
-                case 3004: // props / assets list; also MessageID.kGiftList (GiftWidget), REQ_COMMANDS.SC_BAG; CmdID.kGiftInfo (FamilyHomeWidget through FamilyMineWidget)
+                case (int)REQ_COMMANDS.SC_BAG: // 3004 props / assets list; also MessageID.kGiftList (GiftWidget), CmdID.kGiftInfo (FamilyHomeWidget through FamilyMineWidget)
                     fire(msg, CallBack_Assets_Event, CallBack_Search_Family_Event);
                     break;
                 case 3005: // sell gift
@@ -232,7 +232,7 @@ namespace YZSocket
                 case 2002:
                 case 2003:
                 case 2004:
-                case 2010:
+                case (int)MessageID.kJoinFriendGame:
                     fire(msg, CallBack_Friend_Event);
                     break;
                 // enemies: 2101 enemy list, 2102 delete enemy
@@ -256,7 +256,7 @@ namespace YZSocket
                 case 2013: // report messages read
                     fire(msg, CallBack_Message_Report_Event);
                     break;
-                case 2014: // get message gift (TCPGameServerProtocol.AS_RECEIVE_MESSAGE_GIFT)
+                case (int)SYNEVAN.HandleID.RECEIVE_MESSAGE_GIFT: // 2014 get message gift (TCPGameServerProtocol.AS_RECEIVE_MESSAGE_GIFT)
                     fire(msg, CallBack_Get_Message_Gift_Event);
                     break;
                 case 1002: // send broadcast
@@ -356,19 +356,19 @@ namespace YZSocket
                 // NewCmd.GET_FAMILY_JESICA_INFO_CID), 8004 members, 8005 name, 8006 donate, 8007 upgrade, 8009 handle apply, 8010 prefix,
                 // 8011 manifesto, 8012 appoint, 8013 removal, 8014 kick out, 8015 transfer, 8017 prestige, 8018 chat, 8021 notice, 8022 red packet
                 case 8004:
-                case 8005:
-                case 8006:
-                case 8007:
-                case 8008:
+                case (int)SYNEVAN.CmdID.kFamilyModifyName:
+                case (int)SYNEVAN.CmdID.kFamilyDonate:
+                case (int)SYNEVAN.CmdID.kFamilyUpgrade:
+                case (int)SYNEVAN.CmdID.kFamilyInfo:
                 case 8009:
-                case 8010:
-                case 8011:
+                case (int)SYNEVAN.CmdID.kFamilyModifyPrefix:
+                case (int)SYNEVAN.CmdID.kFamilyModifyManifesto:
                 case 8012:
                 case 8013:
-                case 8014:
+                case (int)NewCmd.KICK_OUT_MEMBER_CID:
                 case 8015:
                 case 8017:
-                case 8018:
+                case (int)NewCmd.FAMILY_CHAT_SEND_CID:
                 case 8021:
                 case 8022:
                     fire(msg, CallBack_Search_Family_Event);

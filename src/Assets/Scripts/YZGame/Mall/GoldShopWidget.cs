@@ -102,7 +102,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             {
-                case 3007:
+                case (int)REQ_COMMANDS.SC_BUY_GOLD:
                     YZDebug.Log("purcharse offical gold call back");
                     purchaseOfficalGoldCallback(msg.getJData());
                     if (loadingWidget != null)
@@ -131,7 +131,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             {
-                case 3007:
+                case (int)REQ_COMMANDS.SC_BUY_GOLD:
                     messageList.Add(msg);
                     break;
                 default:
@@ -172,7 +172,7 @@ namespace SYNEVAN
             }
             else
             {
-                TipsWidget.showTip(0);
+                TipsWidget.showTip(TipsWidget.TIPS_OPERATERFAILED);
             }
         }
 
@@ -235,7 +235,7 @@ namespace SYNEVAN
         {
             Hashtable param = new Hashtable();
             param.Add("gold", nGold);
-            sclient.send(3007, param);
+            sclient.send((int)REQ_COMMANDS.SC_BUY_GOLD, param);
             if (loadingWidget != null)
             {
                 loadingWidget.SetActive(true);
