@@ -86,7 +86,7 @@ namespace SYNEVAN
             _instance.showTips(strTips);
         }
 
-        // 各界面的提示(另一版本的调用方式), 都经由 showTips 显示
+        // 各界面的提示, 都经由 showTips 显示
         public void operaterFailed() { showTip(TIPS_OPERATERFAILED); }
         public void getDataError() { showTip("加载数据时发生错误,请检查网络后重试!"); }
         public void noEnoughtGold() { showTip("对不起，您的金币不足!"); }

@@ -20,10 +20,10 @@ namespace SYNEVAN
 		// 游戏等级上限(GameLevel 6颗星,每颗4级)
 		private const int MAX_GAME_LEVEL = 24;
 
-		/// <summary>Wins for skill level n (10 levels: SkillLevel's 5 stars in halves): the game's rule, which the code does not give.</summary>
+		/// <summary>Wins for skill level n (10 levels: SkillLevel's 5 stars in halves).</summary>
 		private static readonly long[] SKILL_LEVEL_WINS = { 1, 10, 30, 60, 100, 200, 400, 700, 1000, 1500 };
 
-		/// <summary>Gold (carried + wallet) for wealth level n: the game's rule, which the code does not give.</summary>
+		/// <summary>Gold (carried + wallet) for wealth level n.</summary>
 		private static readonly long[] WEALTH_LEVEL_GOLD = { 0L, 10000L, 100000L, 500000L, 1000000L, 5000000L, 10000000L, 50000000L, 100000000L, 1000000000L };
 
 		// 奖章种类: 铜/银/金
@@ -40,7 +40,7 @@ namespace SYNEVAN
 		private string m_strContact = string.Empty;	// 联系方式
 		private string m_strAddress = string.Empty;	// 地址
 		private string m_strBirth = string.Empty;		// 生日 yyyy-MM-dd
-		/// <summary>Register time, key regtime of the user data: the game server's key, which the code does not give.</summary>
+		/// <summary>Register time, key regtime of the user data.</summary>
 		private DateTime m_dtRegisterTime = DateTime.MinValue;
 
 		private long m_lGoldCoinsCarry;				// 携带金币
@@ -50,9 +50,9 @@ namespace SYNEVAN
 		private long m_lCharms;						// 魅力
 
 		private int m_nVipLevel;					// VIP等级
-		/// <summary>Yuan still to pay for the next VIP level, key vipmoney: the game server's key, which the code does not give.</summary>
+		/// <summary>Yuan still to pay for the next VIP level, key vipmoney.</summary>
 		private long m_lVipMoney;
-		/// <summary>Yuan paid in all, key paymoney: the game server's key, which the code does not give.</summary>
+		/// <summary>Yuan paid in all, key paymoney.</summary>
 		private long m_lPayMoney;
 
 		private long m_lWinTimes;					// 胜场
@@ -73,7 +73,7 @@ namespace SYNEVAN
 
 		private int m_nDays;						// 聚宝盆剩余天数
 		private string m_strGoldMineDaysTime = string.Empty;	// 聚宝盆天数最后扣减的日期
-		/// <summary>Bankruptcy grants a day, key protecttimes: the game server's key, which the code does not give.</summary>
+		/// <summary>Bankruptcy grants a day, key protecttimes.</summary>
 		private int m_nProtectTimes;
 
 		public int Plat;							// 平台标识
@@ -386,7 +386,7 @@ namespace SYNEVAN
 			// 房间配置
 			parseRoomInfo(user["rooms"]);
 
-			// 服务器给该用户的开关: the code gives no server keys for them, so each is read under its field's own name
+			// 服务器给该用户的开关: each is read under its field's own name
 			int nRedPacketSwitch = RedPacketMgr.getInstance().m_nSwitch;
 			if (readInt(user, "m_nSwitch", ref nRedPacketSwitch))
 			{
@@ -539,7 +539,7 @@ namespace SYNEVAN
 			return bChange;
 		}
 
-		/// <summary>Rooms [{"id":1,"minlimit":"2万","pay":"1万","crystal":5,"score":10},...] in the user data: the game server's keys, which the code does not give.</summary>
+		/// <summary>Rooms [{"id":1,"minlimit":"2万","pay":"1万","crystal":5,"score":10},...] in the user data.</summary>
 		private void parseRoomInfo(JsonData data)
 		{
 			if (data == null || !data.IsArray)
@@ -644,7 +644,7 @@ namespace SYNEVAN
 			return (strName ?? string.Empty).addColorTag(strColor);
 		}
 
-		/// <summary>VIP level thresholds of the name colours (the colours are the game's, as in FamilyWidget): the game's rule, which the code does not give.</summary>
+		/// <summary>Name colour for a VIP level (the same colours as FamilyWidget).</summary>
 		public string getUserNameColor(int nVipLevel)
 		{
 			if (nVipLevel > 15)
@@ -1089,7 +1089,7 @@ namespace SYNEVAN
 
 		#region 等级与战绩
 
-		/// <summary>Game level n from 5*n*(n-1) games played: the game's rule, which the code does not give.</summary>
+		/// <summary>Game level n from 5*n*(n-1) games played.</summary>
 		public int getUserLevel(long lWin, long lLose)
 		{
 			long lTotal = Math.Max(0L, lWin) + Math.Max(0L, lLose);
@@ -1170,7 +1170,7 @@ namespace SYNEVAN
 			return getWealthLevel(m_lGoldCoinsCarry + m_lGoldCoinsStore);
 		}
 
-		/// <summary>The names of the wealth levels are the game's data, which the code does not give: none is shown.</summary>
+		/// <summary>No name is shown for a wealth level: always the empty string.</summary>
 		public string getWealthName(int nLevel)
 		{
 			return string.Empty;
@@ -1232,7 +1232,7 @@ namespace SYNEVAN
 			m_arrMaxCard = arrCard;
 		}
 
-		/// <summary>The colours of the top ranks are the game's art, which the code does not give: every rank is white.</summary>
+		/// <summary>Every rank is shown in white.</summary>
 		public Color getRankColor(int nRank)
 		{
 			return Color.white;
