@@ -118,9 +118,9 @@ namespace SYNEVAN
             eventListener = listener;
 
             int driverSortID = UserInfo.getInstance().getCurrentDriverSortID();
-            int nDriverLevel = DriverInfo.getInstance().getDriverTradeTax(driverSortID);
+            int nDriverTradeTax = DriverInfo.getInstance().getDriverTradeTax(driverSortID);
 
-            m_fTradeTax = m_fTax + (nDriverLevel / 10f);
+            m_fTradeTax = m_fTax + (nDriverTradeTax / 10f);
 
             this.updateUI();
             gameObject.SetActive(true);
@@ -136,16 +136,16 @@ namespace SYNEVAN
             UserInfo user = UserInfo.getInstance();
             //金币判断
             long nGold = user.getGoldCoinsCarry();
-            long nCarryGold = this.getGoldCoins();
-            long nFee = Convert.ToInt64(nCarryGold * m_fTradeTax / 100f);
+            long nSellGold = this.getGoldCoins();
+            long nFee = Convert.ToInt64(nSellGold * m_fTradeTax / 100f);
 
-            if (nGold < nCarryGold)
+            if (nGold < nSellGold)
             {
                 //金币不足
                 TipsWidget.showTip("对不起，您的金币不足!");
                 return;
             }
-            if (nGold < nCarryGold + nFee)
+            if (nGold < nSellGold + nFee)
             {
                 //金币不足
                 TipsWidget.showTip("出售金币失败，您的金币不足以支付出售手续费。");

@@ -85,9 +85,9 @@ namespace SYNEVAN
 						IFormatProvider fp = new CultureInfo("en-us");
 						string format = "yyyy-MM-dd";
 						DateTime time = DateTime.ParseExact(m_oItemInfo.m_strLastTime, format, fp, DateTimeStyles.AllowWhiteSpaces);
-						bool bCreation = DateTime.Today.CompareTo(time) == 0;
+						bool bGotToday = DateTime.Today.CompareTo(time) == 0;
 
-						nTaskState = bCreation ? state_had_get : state_ready_get ;
+						nTaskState = bGotToday ? state_had_get : state_ready_get ;
 					}
 					catch (Exception e)
 					{

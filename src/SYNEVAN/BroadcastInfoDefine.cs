@@ -299,9 +299,9 @@ public class LoadScript : MonoBehaviour
 		string resMD5 = ConvertUtil.ToString(data["md5"]).ToLower();
 		if (www.isDone&&string.IsNullOrEmpty(www.error)) {
 
-			byte[] model = www.bytes;
-			int lenth = model.Length;
-			string md5 = loader.save(name, model,lenth);
+			byte[] bytes = www.bytes;
+			int lenth = bytes.Length;
+			string md5 = loader.save(name, bytes,lenth);
 
 			downSucc = md5.Equals(resMD5);
 		}

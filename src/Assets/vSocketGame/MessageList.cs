@@ -85,9 +85,9 @@ namespace SYNEVAN
             List<MyMessageItem> messageList = msgInfo.getMessageList();
             for (int i = 0; i < messageList.Count; i++)
             {
-                MyMessageItem nullItem = messageList[i];
-                GameObject childNull = NGUITools.AddChild(grid, messagePrefabs);
-                childNull.GetComponent<MessageInfoMgr>().setMessageInfo(nullItem);
+                MyMessageItem item = messageList[i];
+                GameObject child = NGUITools.AddChild(grid, messagePrefabs);
+                child.GetComponent<MessageInfoMgr>().setMessageInfo(item);
             }
 
             uiGrid.Reposition();

@@ -49,9 +49,9 @@ public class playToolScript : MonoBehaviour
         int l = bets.Count;
         for (; i < l; i++)
         {
-            string labName = "chip_" + bets[i].ToJson();
-            betsBtn[i].spriteName = labName;
-            betsBtn[i].GetComponent<UIButton>().normalSprite = labName;
+            string spriteName = "chip_" + bets[i].ToJson();
+            betsBtn[i].spriteName = spriteName;
+            betsBtn[i].GetComponent<UIButton>().normalSprite = spriteName;
         }
     }
 

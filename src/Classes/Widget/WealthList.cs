@@ -174,12 +174,12 @@ namespace SYNEVAN
             {
                 item.m_nUserID = (long)data["uid"].ToInt64();
             }
-            string stype = "ffffff";
+            string strColor = "ffffff";
             if (data["color"] != null)
-                stype = ConvertUtil.ToString(data["color"]);
+                strColor = ConvertUtil.ToString(data["color"]);
             if (data["nickname"] != null)
             {
-                item.m_strUserName = string.Format("[{0}]{1}[-]", stype, ConvertUtil.ToString(data["nickname"]));
+                item.m_strUserName = string.Format("[{0}]{1}[-]", strColor, ConvertUtil.ToString(data["nickname"]));
             }
             if (data["rank"] != null)
             {

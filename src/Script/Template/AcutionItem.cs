@@ -84,8 +84,8 @@ namespace SYNEVAN
             //座驾背景图
             if (spriteDriverBg != null)
             {
-                int nCount = pDriverInfo.GetDriverLevel(m_oItemInfo.m_nDriverSortID);
-                spriteDriverBg.spriteName = string.Format("driver_bg{0}", nCount);
+                int nLevel = pDriverInfo.GetDriverLevel(m_oItemInfo.m_nDriverSortID);
+                spriteDriverBg.spriteName = string.Format("driver_bg{0}", nLevel);
             }
             //座驾图片
             if (spriteDriver != null)

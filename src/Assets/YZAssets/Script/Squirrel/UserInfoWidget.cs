@@ -289,11 +289,11 @@ namespace SYNEVAN
 		private void setRecord(long nWin, long nLose)
 		{
         	int nRateWin = 0;
-        	long nResult = nWin + nLose;
-        	if (nResult == 0) {
+        	long nTotal = nWin + nLose;
+        	if (nTotal == 0) {
         		nRateWin = 100;
         	} else {
-        		nRateWin = (int)(nWin * 100 / (long)nResult);
+        		nRateWin = (int)(nWin * 100 / (long)nTotal);
         	}
 
 			if (ctrlRecordV != null) {

@@ -237,8 +237,8 @@ namespace SYNEVAN
 			}
 
 			if (data ["islooked"] != null) {
-				int type = ConvertUtil.ToInt32 (data ["islooked"]);
-				playsituationItem.bIslook = type == 1;
+				int nIsLooked = ConvertUtil.ToInt32 (data ["islooked"]);
+				playsituationItem.bIslook = nIsLooked == 1;
 			}
 		}
 		// 把点数转换为对应的牌面点

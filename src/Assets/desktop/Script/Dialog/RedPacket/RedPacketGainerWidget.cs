@@ -89,8 +89,8 @@ public class RedPacketGainerWidget : MonoBehaviour
         if (data == null || null == data["code"])
             return;
         
-        int message = Extends.getData<int>(data, "code");
-        switch (message)
+        int nCode = Extends.getData<int>(data, "code");
+        switch (nCode)
         {
             case 1: // 1 = 成功
                 LitJson.JsonData jd = data["list"];

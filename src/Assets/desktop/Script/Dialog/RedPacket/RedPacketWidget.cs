@@ -283,8 +283,8 @@ public class RedPacketWidget : MonoBehaviour
             return;
         }
             
-        int message = Extends.getData<int>(data, "code");
-        switch (message)
+        int nCode = Extends.getData<int>(data, "code");
+        switch (nCode)
         {
             case 1: // 1 = 成功
                 LitJson.JsonData dataUser = data["user"];
@@ -308,7 +308,7 @@ public class RedPacketWidget : MonoBehaviour
                 WidgetMgr.getInstance().showToastWidget(getTips(), true);
                 break;
             default:
-                WidgetMgr.getInstance().showToastWidget(message, true);
+                WidgetMgr.getInstance().showToastWidget(nCode, true);
                 break;
         }
     }
@@ -336,8 +336,8 @@ public class RedPacketWidget : MonoBehaviour
             return;
         }
         
-        int message = Extends.getData<int>(data, "code");
-        switch (message)
+        int nCode = Extends.getData<int>(data, "code");
+        switch (nCode)
         {
             case 1: // 1 = 成功
                 RedPacketMgr pMgr   = RedPacketMgr.getInstance();
@@ -355,7 +355,7 @@ public class RedPacketWidget : MonoBehaviour
                 initData();
                 break;
             default:
-                WidgetMgr.getInstance().showToastWidget(message, true);
+                WidgetMgr.getInstance().showToastWidget(nCode, true);
                 break;
         }
     }

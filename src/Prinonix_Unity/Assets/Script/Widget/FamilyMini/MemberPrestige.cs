@@ -195,10 +195,10 @@ namespace SYNEVAN
                 memberCount++;
             }
 
-            bool bShowTips = memberCount > 0 ? true : false;
+            bool bHasMembers = memberCount > 0 ? true : false;
             if (noDataTips != null)
             {
-                noDataTips.SetActive(!bShowTips);
+                noDataTips.SetActive(!bHasMembers);
             }
 
             refreshList();
