@@ -44,7 +44,6 @@ namespace SYNEVAN
         #endregion
         #region system
 
-        static ConfirmDelegate ln;
         protected List<Message> messageList = new List<Message>();
 
         void addDelegate()

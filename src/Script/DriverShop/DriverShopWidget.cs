@@ -18,7 +18,6 @@ namespace SYNEVAN
 		private UIScrollBar scrollbar;
 		public GameObject loadingWidget;
 		public DriverIntroductionWidget driverIntroductionWidget;
-		static ConfirmDelegate jz;
 		
 		private List<Message> messageList = new List<Message>();
 		
