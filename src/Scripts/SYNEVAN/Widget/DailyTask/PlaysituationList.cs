@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using using1.CmdProto;
 using YZSocket;
 using LitJson;
 using System.Collections;

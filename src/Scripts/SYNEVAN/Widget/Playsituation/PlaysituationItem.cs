@@ -1,5 +1,4 @@
 using UnityEngine;
-using using1.CmdProto;
 using YZSocket;
 using LitJson;
 
