@@ -393,7 +393,7 @@ namespace SYNEVAN
                 return;
             }
 
-            TipsWidget tipsCtrl = (tipsWidget as GameObject).GetComponent<TipsWidget>();
+            TipsWidget tipsCtrl = tipsWidget.GetComponent<TipsWidget>();
 
             int ncode = int.Parse(token.ToString());
             if ( ncode != 1 )

@@ -148,7 +148,7 @@ namespace SYNEVAN
             if (nickName != null)
             {
                 nickName.GetComponent<UILabel>().text = uInfo.getNickName();
-                ((UIInput)nickName.transform.parent.GetComponent<UIInput>()).value = uInfo.getNickName();
+                nickName.transform.parent.GetComponent<UIInput>().value = uInfo.getNickName();
             }
 
             if (sex != null)
@@ -159,19 +159,19 @@ namespace SYNEVAN
             if (comment != null)
             {
                 comment.GetComponent<UILabel>().text = uInfo.getComment();
-                ((UIInput)comment.transform.parent.GetComponent<UIInput>()).value = uInfo.getComment();
+                comment.transform.parent.GetComponent<UIInput>().value = uInfo.getComment();
             }
 
             if (contact != null)
             {
                 contact.GetComponent<UILabel>().text = uInfo.getContact();
-                ((UIInput)contact.transform.parent.GetComponent<UIInput>()).value = uInfo.getContact();
+                contact.transform.parent.GetComponent<UIInput>().value = uInfo.getContact();
             }
 
             if (addr != null)
             {
                 addr.GetComponent<UILabel>().text = uInfo.getAddress();
-                ((UIInput)addr.transform.parent.GetComponent<UIInput>()).value = uInfo.getAddress();
+                addr.transform.parent.GetComponent<UIInput>().value = uInfo.getAddress();
             }
         }
 
@@ -263,7 +263,7 @@ namespace SYNEVAN
             if (string.IsNullOrEmpty(strInputLabel))
             {
                 Transform trfLabel = inputCtrl.transform.FindChild("Label");
-                ((UILabel)trfLabel.GetComponent<UILabel>()).text = string.Empty;
+                trfLabel.GetComponent<UILabel>().text = string.Empty;
                 inputCtrl.GetComponent<UIInput>().defaultText = string.Empty;
             }
         }

@@ -107,7 +107,7 @@ namespace SYNEVAN
             {
                 if (data["gold"] != null)
                 {
-                    long lGold = (long)data["gold"].ToInt64();
+                    long lGold = data["gold"].ToInt64();
                     info.modifyGoldCoinsStore(lGold);
 
                     long lBankLimit = info.getBankLimit() * 10000;
@@ -127,9 +127,9 @@ namespace SYNEVAN
                 if (data["user"] != null)
                 {
                     LitJson.JsonData userData = data["user"];
-                    long lGoldCarry = (long)userData["gold"].ToInt64();
-                    long lCrystalCarry = (long)userData["crystal"].ToInt64();
-                    long lScore = (long)userData["score"].ToInt64();
+                    long lGoldCarry = userData["gold"].ToInt64();
+                    long lCrystalCarry = userData["crystal"].ToInt64();
+                    long lScore = userData["score"].ToInt64();
                     info.setGoldCoinsCarry(lGoldCarry);
 
                     info.setCrystals(lCrystalCarry);
@@ -425,7 +425,7 @@ namespace SYNEVAN
 
                 ht.Add("uid", SYNEVAN.UserInfo.getInstance().getUserId());
                 //数据使用的是万为单位
-                ht.Add("gold", (long)(lStoreIn * 10000));
+                ht.Add("gold", lStoreIn * 10000);
                 sclient.send(3003, ht);
                 if (loadingWidget != null)
                 {
@@ -458,7 +458,7 @@ namespace SYNEVAN
                 Hashtable ht = new Hashtable();
                 ht.Add("uid", SYNEVAN.UserInfo.getInstance().getUserId());
                 //数据使用的是万为单位  所取不到万的会丢失
-                ht.Add("gold", (long)(-lStoreOut * 10000));
+                ht.Add("gold", -lStoreOut * 10000);
                 sclient.send(3003, ht);
                 if (loadingWidget != null)
                 {

@@ -77,8 +77,8 @@ namespace SYNEVAN
                 return;
             }
             Hashtable ht = new Hashtable();
-            ht.Add("ranktype", (int)m_nRankType);
-            ht.Add("week", (int)0);
+            ht.Add("ranktype", m_nRankType);
+            ht.Add("week", 0);
             sclient.send(5004, ht);
             if (loadingWidget != null)
             {
@@ -131,14 +131,14 @@ namespace SYNEVAN
         {
             if (data == null || data["code"] == null)
                 return;
-            int result = (int)data["code"].ToInt32();
+            int result = data["code"].ToInt32();
             if (result == -208)
             {
                 return;
             }
 
             //两个参数都  用了int   不存在精度问题
-            if (data["ranktype"] == null || (int)data["ranktype"].ToInt32() != m_nRankType)
+            if (data["ranktype"] == null || data["ranktype"].ToInt32() != m_nRankType)
             {
                 return;
             }
@@ -172,7 +172,7 @@ namespace SYNEVAN
             item = new RankItem();
             if (data["uid"] != null)
             {
-                item.m_nUserID = (long)data["uid"].ToInt64();
+                item.m_nUserID = data["uid"].ToInt64();
             }
             string strColor = "ffffff";
             if (data["color"] != null)
@@ -183,7 +183,7 @@ namespace SYNEVAN
             }
             if (data["rank"] != null)
             {
-                item.m_nRankID = (int)data["rank"].ToInt32();
+                item.m_nRankID = data["rank"].ToInt32();
             }
 
             if (data["val"] != null)
@@ -197,7 +197,7 @@ namespace SYNEVAN
             }
 			if (data["sex"] != null)
 			{
-				item.m_nUserSex = (int)data["sex"].ToInt32();
+				item.m_nUserSex = data["sex"].ToInt32();
             }
             //大厅财富榜，显示家族
             if (data["familyLevel"] != null && data["familyName"] != null)

@@ -293,7 +293,7 @@ namespace SYNEVAN
         	if (nTotal == 0) {
         		nRateWin = 100;
         	} else {
-        		nRateWin = (int)(nWin * 100 / (long)nTotal);
+        		nRateWin = (int)(nWin * 100 / nTotal);
         	}
 
 			if (ctrlRecordV != null) {

@@ -196,7 +196,7 @@ public class FamilyRecruitWidget :AbstractNetCallback{
 		iTime--;
 		if(iTime >=0)
 		{
-			labTime.text =  string.Format("{0:00}:{1:00}:{2:00}",Convert.ToInt32(iTime/3600),Convert.ToInt32((iTime%3600)/60),Convert.ToInt32((iTime%3600)%60));
+			labTime.text =  string.Format("{0:00}:{1:00}:{2:00}",iTime/3600,(iTime%3600)/60,(iTime%3600)%60);
 			}else{
 			CancelInvoke("Timer");
 			curPage = 0;
