@@ -88,14 +88,12 @@ namespace SYNEVAN
 
             if (btnAdd != null)
             {
-                bool bEnable = nCurrIndex < nGoldCoins.Length - 1 ;
-                btnAdd.isEnabled = bEnable;
+                btnAdd.isEnabled = nCurrIndex < nGoldCoins.Length - 1;
             }
 
             if (btnMinus != null)
             {
-                bool bEnable = nCurrIndex > 0;
-                btnMinus.isEnabled = bEnable;
+                btnMinus.isEnabled = nCurrIndex > 0;
             }
 
 

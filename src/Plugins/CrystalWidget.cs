@@ -92,8 +92,7 @@ namespace SYNEVAN
 			{
 				string strMinLimit = roomInfo.m_strMinLimit.Replace("万" , "0000");
 				string strPay = roomInfo.m_strPay.Replace("万" , "0000");
-				string strTip = string.Format("1.报名费{0}金币,凑齐5个人自动开场,开场每人发2万金币." ,  strPay.addUnit());
-				labLimit.text = strTip ;
+				labLimit.text = string.Format("1.报名费{0}金币,凑齐5个人自动开场,开场每人发2万金币." ,  strPay.addUnit()) ;
 			}
 			if( labPrize != null )
 			{
@@ -102,8 +101,7 @@ namespace SYNEVAN
 				long nPoints = roomInfo.m_nPoints ;
 				if( nCrystal > 0L && nPoints > 0L )
 				{
-					string strPrize = string.Format("活动奖励:最终获胜者,黄钻+{0},积分+{1},并有一定几率获得豪华座驾." , nCrystal , nPoints );
-					labPrize.text  = strPrize ;
+					labPrize.text  = string.Format("活动奖励:最终获胜者,黄钻+{0},积分+{1},并有一定几率获得豪华座驾." , nCrystal , nPoints ) ;
 				}
 			}
 		}

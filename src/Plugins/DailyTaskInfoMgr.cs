@@ -53,8 +53,7 @@ namespace SYNEVAN
 
             if (spriteIcon != null)
             {
-                string icon = string.Format("task{0}", item.m_nID);
-                spriteIcon.spriteName = icon;
+                spriteIcon.spriteName = string.Format("task{0}", item.m_nID);
             }
             if (labName != null)
             {
@@ -66,8 +65,7 @@ namespace SYNEVAN
             }
             if (labPrize != null)
             {
-                string strPrize = string.Format("奖：{0}金币" , desc.strPrize.addUnit() );
-                labPrize.text = strPrize;
+                labPrize.text = string.Format("奖：{0}金币" , desc.strPrize.addUnit() );
             }
 
 			int nTaskState = state_ready_get ;

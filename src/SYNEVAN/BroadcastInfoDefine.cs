@@ -300,8 +300,7 @@ public class LoadScript : MonoBehaviour
 		if (www.isDone&&string.IsNullOrEmpty(www.error)) {
 
 			byte[] bytes = www.bytes;
-			int lenth = bytes.Length;
-			string md5 = loader.save(name, bytes,lenth);
+			string md5 = loader.save(name, bytes,bytes.Length);
 
 			downSucc = md5.Equals(resMD5);
 		}

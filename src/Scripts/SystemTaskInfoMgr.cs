@@ -46,8 +46,7 @@ namespace SYNEVAN
             }
             if (spriteIcon != null)
             {
-                string strIconName = string.Format("task{0}", item.m_nID);
-                spriteIcon.spriteName = strIconName;
+                spriteIcon.spriteName = string.Format("task{0}", item.m_nID);
             }
             if (labName != null)
             {
@@ -59,8 +58,7 @@ namespace SYNEVAN
             }
             if (labPrize != null)
             {
-                string strPrize = string.Format("奖：{0}金币", Extends.addUnit(desc.strPrize));
-                labPrize.text = strPrize;
+                labPrize.text = string.Format("奖：{0}金币", Extends.addUnit(desc.strPrize));
             }
             if (labDriver != null)
             {

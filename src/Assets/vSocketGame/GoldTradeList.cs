@@ -119,8 +119,7 @@ namespace SYNEVAN
             {
                 case 2005:
                     {
-                        JObject GoldTradeList = msg.getJData();
-                        getGoldTradeListCallback(GoldTradeList);
+                        getGoldTradeListCallback(msg.getJData());
                         if (loadingWidgetRight != null)
                         {
                             loadingWidgetRight.SetActive(false);
@@ -129,8 +128,7 @@ namespace SYNEVAN
                     break;
                 case 2006:
                     {
-                        JObject GoldTradeList = msg.getJData();
-                        sellOffGoldCallback(GoldTradeList);
+                        sellOffGoldCallback(msg.getJData());
                         if (loadingWidgetFull != null)
                         {
                             loadingWidgetFull.SetActive(false);
@@ -139,8 +137,7 @@ namespace SYNEVAN
                     break;
                 case 2007:
                     {
-                        JObject GoldTradeList = msg.getJData();
-                        purchaseUserGoldCallback(GoldTradeList);
+                        purchaseUserGoldCallback(msg.getJData());
                         if (loadingWidgetFull != null)
                         {
                             loadingWidgetFull.SetActive(false);
@@ -149,8 +146,7 @@ namespace SYNEVAN
                     break;
                 case 2008:
                     {
-                        JObject GoldTradeList = msg.getJData();
-                        putoffUserGoldCallback(GoldTradeList);
+                        putoffUserGoldCallback(msg.getJData());
                         if (loadingWidgetFull != null)
                         {
                             loadingWidgetFull.SetActive(false);

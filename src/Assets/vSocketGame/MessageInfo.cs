@@ -114,8 +114,7 @@ namespace SYNEVAN
                     m_nMessageCount--;
                 }
 
-                long msgId = m_nCurrMsgID + 1;
-                m_nCurrMsgID = msgId;
+                m_nCurrMsgID = m_nCurrMsgID + 1;
 
                 item.m_nMessageID = m_nCurrMsgID % 50;
 

@@ -94,8 +94,7 @@ namespace SYNEVAN
             {
                 case 3001:
                 {
-                    JObject userInfo = msg.getJData();
-                    modifyUserInfoCallback(userInfo);
+                    modifyUserInfoCallback(msg.getJData());
                     loadingWidget.SetActive(false);
                 }
                 break;

@@ -25,9 +25,7 @@ public class WinWidgetScript : MonoBehaviour {
     {
         if (goldMine != null)
         {
-            int days = SYNEVAN.UserInfo.getInstance().Days;
-            bool active = days == 0;
-            goldMine.SetActive(active);
+            goldMine.SetActive(SYNEVAN.UserInfo.getInstance().Days == 0);
         }
     }
     public void hidden()
@@ -121,8 +119,7 @@ public class WinWidgetScript : MonoBehaviour {
 
 	public void showGoldmine(){
 		if(game != null){
-			string begin = string.Format("start_show_goldmine_{0}", SYNEVAN.UserInfo.getInstance().getUserId());
-			PlayerPrefs.SetInt(begin, 1);
+			PlayerPrefs.SetInt(string.Format("start_show_goldmine_{0}", SYNEVAN.UserInfo.getInstance().getUserId()), 1);
 			game.doExitRoom();
 		}
 	}

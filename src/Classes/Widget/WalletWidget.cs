@@ -208,8 +208,7 @@ namespace SYNEVAN
             long lGoldStore = info.getGoldCoinsStore();
             long lLimitValue = info.getBankLimit();
 
-            UserInfo commonInfo = UserInfo.getInstance();
-            int nCurrLevel = commonInfo.getVipLevel();
+            int nCurrLevel = info.getVipLevel();
             int nNextLevel = nCurrLevel + 1;
             if (nCurrLevel == 18)
             {
@@ -227,8 +226,7 @@ namespace SYNEVAN
             }
             if (labLimitValue != null)
             {
-                string strLimit = string.Format("上限{0}", (lLimitValue*10000).addUnitEx());
-                labLimitValue.text = strLimit;
+                labLimitValue.text = string.Format("上限{0}", (lLimitValue*10000).addUnitEx());
             }
             if (labNextLimitValue != null)
             {

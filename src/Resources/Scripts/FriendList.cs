@@ -414,18 +414,15 @@ namespace SYNEVAN
                     break;
                 case -108:
                     //退出游戏
-                    string tips3 = string.Format("您的好友己退出游戏房间，加入游戏失败!");
-                    TipsWidget.showTip(tips3);
+                    TipsWidget.showTip("您的好友己退出游戏房间，加入游戏失败!");
                     break;
                 case -111:
                     //人数已满
-                    string tips4 = string.Format("您的好友所在房间人数己满，加入失败!");
-                    TipsWidget.showTip(tips4);
+                    TipsWidget.showTip("您的好友所在房间人数己满，加入失败!");
                     break;
                 case -128:
                     //比赛已开始
-                    string tips5 = string.Format("您的好友所在房间已开始比赛，加入失败!");
-                    TipsWidget.showTip(tips5);
+                    TipsWidget.showTip("您的好友所在房间已开始比赛，加入失败!");
                     break;
                 case -124:
                     TipsWidget.showTip("您已超过比赛次数限制，明天再来吧!");

@@ -210,8 +210,7 @@ namespace SYNEVAN
         /// </summary>
         public void resetItem()
         {
-            int giftNum = AssetsInfo.getInstance().getGiftNum(m_nGiftID);
-            m_nMaxNum = giftNum;
+            m_nMaxNum = AssetsInfo.getInstance().getGiftNum(m_nGiftID);
             m_nGiftNum = 0;
             inputNum.value = "0";
             updateItemState();

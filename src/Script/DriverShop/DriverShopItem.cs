@@ -77,9 +77,7 @@ namespace SYNEVAN
 			
 			if (labName != null)
 			{
-				string strName = di.getDriverNameWithColor(m_oItemInfo.m_nDriverSotrID);
-				
-				labName.text = strName;
+				labName.text = di.getDriverNameWithColor(m_oItemInfo.m_nDriverSotrID);
 			}
 			
 			if (labPrice != null)
@@ -140,18 +138,12 @@ namespace SYNEVAN
 			{
 				int nDriverLevel = di.GetDriverLevel(m_oItemInfo.m_nDriverSotrID);
 				
-				string strImage = string
-					.Format("driver_bg{0}", nDriverLevel);
-				
-				spriteDriveBg.spriteName = strImage;
+				spriteDriveBg.spriteName = string.Format("driver_bg{0}", nDriverLevel);
 			}
 			
 			if (spriteDrive != null)
 			{
-				string strImage = string
-					.Format("driver{0}", m_oItemInfo.m_nDriverSotrID);
-				
-				spriteDrive.spriteName = strImage;
+				spriteDrive.spriteName = string.Format("driver{0}", m_oItemInfo.m_nDriverSotrID);
 			}
 		}
 		

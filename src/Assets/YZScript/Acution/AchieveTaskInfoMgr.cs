@@ -54,8 +54,7 @@ namespace SYNEVAN{
 				return;
 			}
 			if(spriteIcon != null){
-				string icon = string.Format("task{0}",m_oItemInfo.m_nID);
-				spriteIcon.spriteName = icon;
+				spriteIcon.spriteName = string.Format("task{0}",m_oItemInfo.m_nID);
 			}
 			if(labName != null){
 				labName.text = desc.strName;
@@ -64,8 +63,7 @@ namespace SYNEVAN{
 				labDesc.text = desc.strDetail;
 			}
 			if(labPrize != null){
-				string prizeStr = string.Format("奖：{0}金币", Extends.addUnit(desc.strPrize));
-				labPrize.text = prizeStr;
+				labPrize.text = string.Format("奖：{0}金币", Extends.addUnit(desc.strPrize));
 			}
 			if(labDriver != null){
 				labDriver.text = desc.strDriver;

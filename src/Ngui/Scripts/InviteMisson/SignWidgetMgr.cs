@@ -88,8 +88,7 @@ namespace SYNEVAN {
         }
 
         public int getMaxTimes() {
-            int times = m_nTimes + (m_nDays - m_nToday) - m_nGetSignIn + 1;
-            return times;
+            return m_nTimes + (m_nDays - m_nToday) - m_nGetSignIn + 1;
         }
 
         public string getToday() {
@@ -97,8 +96,7 @@ namespace SYNEVAN {
         }
 
         public System.DateTime getTomorrow() {
-            System.DateTime dt = new System.DateTime(m_nYear, m_nMonth, m_nToday).AddDays(1.0f);
-            return dt;
+            return new System.DateTime(m_nYear, m_nMonth, m_nToday).AddDays(1.0f);
         }
 
         public bool needUpdate() {

@@ -245,8 +245,7 @@ namespace SYNEVAN
 			}
 
 			if (ctrlWealthN != null) {
-				string strLevelName = UserInfo.getInstance().getlWealthName(nLevel);
-				ctrlWealthN.GetComponent<UILabel>().text = strLevelName;
+				ctrlWealthN.GetComponent<UILabel>().text = UserInfo.getInstance().getlWealthName(nLevel);
 			}
 		}
 		
@@ -509,8 +508,7 @@ namespace SYNEVAN
 		private void setGiftTotlalNum(int nTotal)
 		{
 			if (giftTotalNum != null) {
-				string strNum = string.Format("礼物数量:{0}", nTotal);
-				giftTotalNum.GetComponent<UILabel>().text = strNum;
+				giftTotalNum.GetComponent<UILabel>().text = string.Format("礼物数量:{0}", nTotal);
 			}
 		}
 

@@ -207,14 +207,12 @@ namespace SYNEVAN
 			
 			if(labVipGold != null)
 			{
-				string str = string.Format("+金币{0}", vipGold[level].addUnit());
-				labVipGold.GetComponent<UILabel>().text = str;
+				labVipGold.GetComponent<UILabel>().text = string.Format("+金币{0}", vipGold[level].addUnit());
 			}
 			
 			if(labVipPoints != null)
 			{
-				string str = string.Format("+积分{0}", vipPoints[level].addUnit());
-				labVipPoints.GetComponent<UILabel>().text = str;
+				labVipPoints.GetComponent<UILabel>().text = string.Format("+积分{0}", vipPoints[level].addUnit());
 			}
 			
 			

@@ -260,8 +260,7 @@ namespace SYNEVAN
 					break;
 				default:
 					  
-					int temporary = mod + 2;
-					str = temporary.ToString();
+					str = (mod + 2).ToString();
 					break;
 
 			}

@@ -68,8 +68,7 @@ namespace SYNEVAN
             if (code == 1)
             {
                 if (data["user"] != null) { this.parseUserInfo(data["user"]); }
-                string strTips = "购买成功 已到您的\"背包\"中。";
-                TipsWidget.showTip(strTips);
+                TipsWidget.showTip("购买成功 已到您的\"背包\"中。");
             }
             else if (code == -97)
             {
@@ -219,9 +218,7 @@ namespace SYNEVAN
         //弹出确认兑换窗口
         private void showConfirmExchangeWidget(ScoreItem item)
         {
-            string strValue = string.Empty;
-            strValue =  string.Format("商品名称：[ffffff]{0}[-]\n需要积分：[ffffff]{1}[-]", strItemNameCN[item.id - 1], item.price);
-            ConfirmWidget.query(strValue, delegate(bool bOK)
+            ConfirmWidget.query(string.Format("商品名称：[ffffff]{0}[-]\n需要积分：[ffffff]{1}[-]", strItemNameCN[item.id - 1], item.price), delegate(bool bOK)
             {
                 if (bOK == true)
                 {

@@ -226,15 +226,13 @@ namespace SYNEVAN
                 if (data["user"] != null)
                 {
                     SYNEVAN.UserInfo.getInstance().updateUserInfoByJson(data["user"]);
-                    string strTips = "购买成功 已到您的\"背包\"中。";
-                    TipsWidget.showTip(strTips);
+                    TipsWidget.showTip("购买成功 已到您的\"背包\"中。");
                     confirmBuyPropsWidget.gameObject.SetActive(false);
                 }
             }
             else if (code == -98)
             {
-                string strTips = string.Format("你的黄钻不足,购买失败,是否立即充值?");
-                ConfirmWidget.query(strTips, delegate(bool bOK)
+                ConfirmWidget.query("你的黄钻不足,购买失败,是否立即充值?", delegate(bool bOK)
                 {
                     if (bOK == true)
                     {

@@ -22,8 +22,7 @@ namespace SYNEVAN
         {
             DateTime timeLeft = getItemTime(left);
             DateTime timeRight = getItemTime(right);
-            int nComp = timeLeft.CompareTo(timeRight);
-            return nComp;
+            return timeLeft.CompareTo(timeRight);
         }
         DateTime getItemTime(Transform tf)
         {
