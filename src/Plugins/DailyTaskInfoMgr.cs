@@ -151,7 +151,7 @@ namespace SYNEVAN
             case 1:
                 m_oItemInfo.m_strLastTime = System.DateTime.Today.ToString();
                 m_oItemInfo.m_bCanReceive = false;
-                setTaskState(2);
+                setTaskState(state_had_get);
                 break;
             case -400:
                 UIGrid grid = transform.parent.GetComponent<UIGrid>();
@@ -165,7 +165,7 @@ namespace SYNEVAN
             case -401:
                 m_oItemInfo.m_strLastTime = string.Empty;
                 m_oItemInfo.m_bCanReceive = false;
-                setTaskState(0);
+                setTaskState(state_ready_get);
                 break;
             default:
                 break;

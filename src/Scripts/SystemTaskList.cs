@@ -54,7 +54,7 @@ namespace SYNEVAN
 
             clearList();
 
-            Extends.setTipsState(TipsID.kSystemTask, NewTipsEvent.kTaskTips, 0);
+            Extends.setTipsState(TipsID.kSystemTask, NewTipsEvent.kTaskTips, NewTipsType.kNone);
 
             Invoke("getSystemTaskList", 0.5f);
         }

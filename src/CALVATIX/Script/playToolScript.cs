@@ -177,7 +177,7 @@ public class playToolScript : MonoBehaviour
             game.IsMyRound = false;
             System.Collections.Hashtable data = new System.Collections.Hashtable();
             data.Add("idx", idx);
-            game.send(10010, data);
+            game.send((int)YZSocket.Constant.GameCid.bets_game_10010, data);
         }
     }
 

@@ -28,7 +28,7 @@ namespace SYNEVAN
                 initControl();
                 bInitControl = true;
             }
-            Extends.setTipsState(TipsID.kBackpackGift, NewTipsEvent.kBackpackTips, 0);
+            Extends.setTipsState(TipsID.kBackpackGift, NewTipsEvent.kBackpackTips, NewTipsType.kNone);
 
             UserInfo.addEventListener(UserInfoEvent.kGoldChange, updateUserGold);
             UserInfo.addEventListener(UserInfoEvent.kCharmChange, updateCharm);

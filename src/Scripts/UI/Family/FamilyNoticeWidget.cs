@@ -105,7 +105,7 @@ namespace SYNEVAN
 				int f_status = ui.getFamilyStatus ();
 				string strTips = string.Format ("您还未设置家族公告哦,点击此处可进行设置!");
 				
-				if (f_status == 0) {
+				if (f_status == (int)af_consts.kFamilyStatusNormal) {
 					strTips = string.Format ("族长这家伙很懒,还没有设置家族公告哟!");
 				}
 				
@@ -122,7 +122,7 @@ namespace SYNEVAN
 			UserInfo ui = UserInfo.getInstance ();
 			int iStatus = ui.getFamilyStatus ();
 			
-			if (iStatus == 0) {
+			if (iStatus == (int)af_consts.kFamilyStatusNormal) {
 				return;
 			}
 			
@@ -161,16 +161,16 @@ namespace SYNEVAN
 			case -605:
 				FamilyModifyNoticeWidget.setErrorTips ("公告中含有非法字符,设置失败!");
 				break;
-			case -610:
+			case (int)FamilyError.kNoPermission:
 				FamilyModifyNoticeWidget.setErrorTips ("您没有此操作的权限!");
 				break;
-			case -615:
+			case (int)FamilyError.kNoBelong:
 				FamilyModifyNoticeWidget.setErrorTips ("您还没有家族,设置失败!");
 				break;
 			case -627:
 				FamilyModifyNoticeWidget.setErrorTips ("公告过长,设置失败!");
 				break;
-			case 1:
+			case (int)FamilyError.kSuccess:
 				UserInfo ui = UserInfo.getInstance ();
 				ui.setFamilyNotice (m_strTmp);
 				m_strNotice = m_strTmp;

@@ -229,14 +229,14 @@ namespace SYNEVAN
 			for (int i = 0; i < MAX_DAY; i++) {
 				dayPrizeItem item = dayItem[i].GetComponent<dayPrizeItem>();
 				item.setItemInfo(i, normalPoints[i], normalGold[i]);
-				int state = 0;
+				int state = dayPrizeItem.state_no_priviage;
 				if(i < day - 1)
 				{
-					state = 2;
+					state = dayPrizeItem.state_had_useed_priviage;
 				}else if(i == day - 1)
 				{
 					//当天的奖励
-					state = bGetPrize?2:1;
+					state = bGetPrize?dayPrizeItem.state_had_useed_priviage:dayPrizeItem.state_has_priviage;
 				}
 				item.setItemState(state);
 			}

@@ -26,7 +26,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             {
-                case 3008:
+                case (int)REQ_COMMANDS.SC_BUY_PROPS:
                     messageList.Add(msg);
                     break;
             }
@@ -111,7 +111,7 @@ namespace SYNEVAN
 
         private void handleUIMessage(Message msg)
         {
-            if (msg.cid == 3008)
+            if (msg.cid == (int)REQ_COMMANDS.SC_BUY_PROPS)
             {
                 YZDebug.Log("purchase props call back");
                 purchasePropsCallback(msg.getJData());
@@ -176,7 +176,7 @@ namespace SYNEVAN
             Hashtable ht = new Hashtable();
             ht.Add("marketid", item.getResID());
             ht.Add("count", item.getNum());
-            sclient.send(3008, ht);
+            sclient.send((int)REQ_COMMANDS.SC_BUY_PROPS, ht);
 
             if (loadingWidget != null) { loadingWidget.SetActive(true); }
         }

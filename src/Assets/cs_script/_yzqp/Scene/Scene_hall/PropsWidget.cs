@@ -43,7 +43,7 @@ namespace SYNEVAN
             updateUserGold();
             getProbsList();
 
-            SYNEVAN.Extends.setTipsState(TipsID.kBackpackProps, NewTipsEvent.kBackpackTips, 0);
+            SYNEVAN.Extends.setTipsState(TipsID.kBackpackProps, NewTipsEvent.kBackpackTips, NewTipsType.kNone);
         }
 
         private void initControl()
@@ -112,7 +112,7 @@ namespace SYNEVAN
         {
             Hashtable ht = new Hashtable();
             ht.Add("uid", UserInfo.getInstance().getUserId());
-            sclient.send(3004, ht);
+            sclient.send((int)REQ_COMMANDS.SC_BAG, ht);
 
             if (loadingWidget != null) { loadingWidget.SetActive(true); }
         }
@@ -132,7 +132,7 @@ namespace SYNEVAN
         {
             switch (msg.cid)
             {
-                case 3004:
+                case (int)REQ_COMMANDS.SC_BAG:
                     getPropsListCallback(msg.getJData());
                     if (loadingWidget != null) { loadingWidget.SetActive(false); }
                     break;
@@ -201,7 +201,7 @@ namespace SYNEVAN
         List<Message> messageList = new List<Message>();
         public void dataCallback(Message msg)
         {
-            if (msg.cid == 3004)
+            if (msg.cid == (int)REQ_COMMANDS.SC_BAG)
             {
                 messageList.Add(msg);
             }

@@ -370,7 +370,7 @@ namespace SYNEVAN
 		public void saveInfoToList(FamilyRankInfo info)
 		{
 			FamilyRankInfo rankInfo = info;
-			if(rankType == 1 || rankType == 2) 
+			if(rankType == YZConstant.FAMILY_DAY || rankType == YZConstant.FAMILY_CURRENT_ALL) 
 			{
 				if(UserInfo.getInstance().getFamilyID() == rankInfo.iFamilyID) 
 				{
@@ -380,7 +380,7 @@ namespace SYNEVAN
 					familyRankInfoList.Add(rankInfo);
 				}
 			} 
-			else if(rankType == 3 || rankType == 4) 
+			else if(rankType == YZConstant.FAMILY_TOP || rankType == 4) 
 			{
 				if(UserInfo.getInstance().getFamilyID() == rankInfo.iFamilyID) 
 				{
@@ -408,15 +408,15 @@ namespace SYNEVAN
 			}
 			
 			int code =  ConvertUtil.ToInt32(data["code"]);
-			if(1 == code)
+			if(YZConstant.SUCCEED == code)
 			{
 				familyIntroWidget.setFamilyIntroInfo(data, this.gameObject);
 			}
-			else if(-2 == code)
+			else if(YZConstant.ERROR_PARAM == code)
 			{
 				ConfirmWidget.confirm("参数错误");
 			}
-			else if(-600 == code)
+			else if(YZConstant.FAMILY_IS_NOT_EXIST == code)
 			{
 				ConfirmWidget.confirm("家族不存在");
 			}

@@ -137,7 +137,7 @@ namespace SYNEVAN
 				return;
 			}
 
-			if(-610 == code)
+			if((int)FamilyError.kNoPermission == code)
 			{
 				showTips("您没有此操作权限!");
 			}

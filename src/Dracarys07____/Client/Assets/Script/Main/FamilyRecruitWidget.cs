@@ -327,7 +327,7 @@ public class FamilyRecruitWidget :AbstractNetCallback{
 		}
 		int iCode = ConvertUtil.ToInt32(data["code"]);
 		switch(iCode){
-		case 1:
+		case YZConstant.SUCCEED:
 			tipsScript.show("解散家族成功",null);
 			UserInfo.getInstance().setFamilyID(0);
 			UserInfo.getInstance().setFamilyStatus((int)FamilyStatusEntity.NO_FAMILY);
@@ -370,7 +370,7 @@ public class FamilyRecruitWidget :AbstractNetCallback{
 		}
 		int iCode = ConvertUtil.ToInt32(data["code"]);
 		switch(iCode){
-		case 1:
+		case YZConstant.SUCCEED:
 			//更新金币
 			if(data["user"] != null){
 				JsonData users = data["user"];
@@ -398,7 +398,7 @@ public class FamilyRecruitWidget :AbstractNetCallback{
 		case YZConstant.FAMILY_IS_NOT_EXIST:
 			tipsScript.show("该家族不存在",null);
 			break;
-		case -99:
+		case (int)FamilyError.kNoGold:
 			tipsScript.show("金币不足",null);
 			break;
 		case YZConstant.FAMILY_RECRUIT_CLOSE:
@@ -631,7 +631,7 @@ public class FamilyRecruitWidget :AbstractNetCallback{
 		}
 		int code = ConvertUtil.ToInt32(data["code"]);
 		switch (code) {
-		case 1 :
+		case YZConstant.SUCCEED :
 			string fname = string.Empty;
 			if(data["fname"] != null){
 				fname = ConvertUtil.ToString(data["fname"]);
@@ -720,7 +720,7 @@ public class FamilyRecruitWidget :AbstractNetCallback{
 		}
 		int code = ConvertUtil.ToInt32(data["code"]);
 		switch (code) {
-		case 1 :
+		case YZConstant.SUCCEED :
 			UserInfo.getInstance().setFamilyID(0);
 			UserInfo.getInstance().setFamilyStatus((int)FamilyStatusEntity.NO_FAMILY);
 
