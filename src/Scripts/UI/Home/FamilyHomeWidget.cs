@@ -51,8 +51,6 @@ namespace SYNEVAN
 		private GameObject btnMedal1;
 		private GameObject btnMedal2;
 
-        private static DonateDelegate hg;
-
         void initControl()
 		{
 			labName = this.transform.findComponent<UILabel>("name/labName");
