@@ -149,8 +149,8 @@ namespace SYNEVAN
 
 		private void ok() 
 		{
-			long currDriverSortID = UserInfo.getInstance().getCurrentDriver();
-			if(m_oCurrSelect.m_nDriverID == currDriverSortID) {
+			long currDriverID = UserInfo.getInstance().getCurrentDriver();
+			if(m_oCurrSelect.m_nDriverID == currDriverID) {
 				//装备中的座驾,先取消再拍卖
 				int nDriverSortID=UserInfo.getInstance().getCurrentDriverSortID();
 				string sDriveName=DriverInfo.getInstance().getDriverNameWithColor(nDriverSortID);

@@ -37,19 +37,19 @@ namespace SYNEVAN
 
 		public int MailMessageCount()
 		{
-			int m_MessageCount = 0;
+			int nCount = 0;
 			string strUID = UserInfo.getInstance().getUserId().ToString();
 			string sql1=string.Format("select count(*) from userMessage where uid ='{0}' ",strUID);
 			YZAccessDB.QueryConfig(sql1,delegate(SqliteDataReader sdr) {
 				while(sdr != null && sdr.Read()) {
 					try {
-						m_MessageCount = sdr.GetInt32(0);
+						nCount = sdr.GetInt32(0);
 					}catch(Exception e) {
 						YZDebug.Log("query user message count failed!\n" + e.ToString());
 					}
 				}
 			});
-			return m_MessageCount;
+			return nCount;
 		}
 
 		public List<MyMessageItem> getMessageList() 

@@ -919,7 +919,7 @@ namespace SYNEVAN
 					FamilyDonateWidget.setErrorTips("家族不存在,捐献失败!");
 				}break;
 				
-				case -(int)ResultCode.kFamilyTodaySkillLimit:
+				case -(int)ResultCode.kFamilyTodayDonateLimit:
 				{
 					FamilyDonateWidget.setErrorTips("今日己达到捐献上限了,捐献失败!");
 				}break;

@@ -19,7 +19,7 @@ namespace SYNEVAN
         kFamilyManifestoTooLong = 611,      // 宣言过长
         kFamilyPrefixTooLong = 612,         // 前缀过长
         kNoFamilyError = 615,               // 用户没有家族
-        kFamilyTodaySkillLimit = 616,       // 今日不能再捐献
+        kFamilyTodayDonateLimit = 616,      // 今日不能再捐献
         kNotEnoughHonor = 617,              // 荣誉点不够
         kMaxFamilyLevel = 618,              // 家族等级达到最高
         kFamilyLevelNotReachability = 619,  // 等级不够,暂未开放

@@ -6,7 +6,7 @@ namespace SYNEVAN
     public enum FamilyPosition
     {
         kFamilyPosMember = 0,   // 成员
-        kFamilyPosShaikh = 1,   // 副族长
+        kFamilyPosViceShaikh = 1,   // 副族长
         kFamilyPosCap = 2,      // 族长
     }
 }

@@ -42,7 +42,7 @@ namespace SYNEVAN
             {
                 labPosition.text = "成员";
             }
-            else if (info.iPosition == (int)FamilyPosition.kFamilyPosShaikh)
+            else if (info.iPosition == (int)FamilyPosition.kFamilyPosViceShaikh)
             {
                 labPosition.text = "副族长";
             }

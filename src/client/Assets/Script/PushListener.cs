@@ -716,10 +716,10 @@ namespace SYNEVAN
 
         void deleteFamilyData()
         {
-            long unFID = UserInfo.getInstance().getUserId();
-            string strSql = string.Format("delete from family_chat where ownid = {0};\r\n", unFID);
-            strSql += string.Format("delete from family_broadcast where ownid = {0};\r\n", unFID);
-            strSql += string.Format("delete from family_apply where ownid = {0};\r\n", unFID);
+            long nOwnId = UserInfo.getInstance().getUserId();
+            string strSql = string.Format("delete from family_chat where ownid = {0};\r\n", nOwnId);
+            strSql += string.Format("delete from family_broadcast where ownid = {0};\r\n", nOwnId);
+            strSql += string.Format("delete from family_apply where ownid = {0};\r\n", nOwnId);
             YZAccessDB.QueryConfig(strSql, null);
         }
 

@@ -5,7 +5,7 @@ public class RadioButtonMgr : YZSocket.AbstractNetCallback
 {
 	public int giftIndex = 1;
 	
-	int inputUserID;
+	int nShowInputTip;
 
 	// Use this for initialization
 	void Start ()
@@ -16,10 +16,10 @@ public class RadioButtonMgr : YZSocket.AbstractNetCallback
 	// Update is called once per frame
 	void Update ()
 	{
-		if( inputUserID == 1 )
+		if( nShowInputTip == 1 )
 		{
 			SYNEVAN.TipsWidget.showTip("请输入要添加的用户ID");	
-			inputUserID = 0;
+			nShowInputTip = 0;
 		}
 	}
 	
@@ -72,7 +72,7 @@ public class RadioButtonMgr : YZSocket.AbstractNetCallback
 			
 			if (string.IsNullOrEmpty(friendId))
 			{
-				inputUserID = 1;
+				nShowInputTip = 1;
 			}
 			else
 			{

@@ -134,17 +134,17 @@ namespace SYNEVAN
 			UserInfo user = UserInfo.getInstance();
 			int nVip = user.getVipLevel();
 			long nCost = user.getVipMoney();
-			int nCarBorder = 2;
+			int nDestVip = 2;
 			if(nVip >= 10)
 			{
-				nCarBorder = 3;
+				nDestVip = 3;
 			}
 			
-			bool bIsMaxVip = nVip > 5;
-			labTips.gameObject.SetActive(!bIsMaxVip);
-			vipTips.gameObject.SetActive(bIsMaxVip);
+			bool bVipUser = nVip > 5;
+			labTips.gameObject.SetActive(!bVipUser);
+			vipTips.gameObject.SetActive(bVipUser);
 			
-			if(bIsMaxVip)
+			if(bVipUser)
 			{
 				if(spriteVip != null)
 					spriteVip.spriteName = string.Format("level_vip{0}", nVip);

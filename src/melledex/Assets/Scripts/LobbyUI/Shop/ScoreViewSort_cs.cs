@@ -41,12 +41,12 @@ namespace SYNEVAN
 				return -1;
 			}
 			
-			long	crystal_left = l_GoldTradeInfo.getTradeID ();
-			long	crystal_right = r_GoldTradeInfo.getTradeID ();
+			long	tradeIdLeft = l_GoldTradeInfo.getTradeID ();
+			long	tradeIdRight = r_GoldTradeInfo.getTradeID ();
 			
-			if (crystal_left > crystal_right) {
+			if (tradeIdLeft > tradeIdRight) {
 				return 1;
-			} else if (crystal_left < crystal_right) {
+			} else if (tradeIdLeft < tradeIdRight) {
 				return -1;
 			} else {
 				return 0;

@@ -160,12 +160,12 @@ namespace SYNEVAN
 
             this.clearList();
 
-            JsonData contributionArray = data["results"];
-            for (int i = 0; i < contributionArray.Count; i++)
+            JsonData rankArray = data["results"];
+            for (int i = 0; i < rankArray.Count; i++)
             {
-                JsonData contribution = contributionArray[i];
+                JsonData rankData = rankArray[i];
                 RankItem item = null;
-                addAbilityItemByJson(contribution, out item);
+                addAbilityItemByJson(rankData, out item);
 
                 GameObject itemObj = NGUITools.AddChild(grid, itemPrefabs);
                 itemObj.GetComponent<RankItemInfoMgr>().setItemInfo(item, this.gameObject);

@@ -839,11 +839,11 @@ namespace SYNEVAN
             this.setDriver(ConvertUtil.ToInt32(data["drivid"]));
 
 
-            var bIsCrystal = ConvertUtil.ToInt32(data["uid"]) == UserInfo.getInstance().getUserId();
+            var bSelf = ConvertUtil.ToInt32(data["uid"]) == UserInfo.getInstance().getUserId();
 
-            labCrystal.gameObject.SetActive(bIsCrystal);
+            labCrystal.gameObject.SetActive(bSelf);
 
-            labPoints.gameObject.SetActive(bIsCrystal);
+            labPoints.gameObject.SetActive(bSelf);
         }
 
         //解析礼物数据
