@@ -268,7 +268,7 @@ public class HallticketWidgetScript : AbstractNetCallback {
             {
                 buyMoreBetWidget.gameObject.SetActive(false);
             }
-            SYNEVAN.UserInfo.getInstance().updateUserInfoByJson(data["user"] as LitJson.JsonData);
+            SYNEVAN.UserInfo.getInstance().updateUserInfoByJson(data["user"]);
             totalgold += 20000;
             lbl_total_gold.text = "总奖池：[fff100]" + totalgold + "[-]";
             lbl_bet_count.text = ((int)((totalgold - ponggold) / 20000)).ToString();
@@ -366,7 +366,7 @@ public class HallticketWidgetScript : AbstractNetCallback {
 
     public void ticketWin(LitJson.JsonData data)
     {
-        LitJson.JsonData userData = data["user"] as LitJson.JsonData;
+        LitJson.JsonData userData = data["user"];
         int uid = ConvertUtil.ToInt32(userData["uid"]);
         if (uid == SYNEVAN.UserInfo.getInstance().getUserId())
         {
