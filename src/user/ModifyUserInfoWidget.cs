@@ -140,8 +140,7 @@ namespace SYNEVAN
 				TipsWidget.showTip("你的昵称己修改!");
 				break;
 			case -98: //黄钻不足
-				string msg = string.Format("你的黄钻不足,修改用户名失败，是否立即充值？");
-				ConfirmWidget.query(msg,delegate(bool bOK) {
+				ConfirmWidget.query("你的黄钻不足,修改用户名失败，是否立即充值？",delegate(bool bOK) {
 					if(bOK) {
 						ShowRechargeWidget.showWidgetST();
 					}

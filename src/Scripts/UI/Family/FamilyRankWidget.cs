@@ -313,21 +313,20 @@ namespace SYNEVAN
 				public void saveInfoToList (FamilyRankInfo info)
 				{
 		
-						FamilyRankInfo inf = info;
 						// 1等级榜 2财富榜
 						if (rankType==1 || rankType==2) {
-								if (UserInfo.getInstance ().getFamilyID () == inf.iFamilyID) {
-										myFamilyRankInfo = inf;
+								if (UserInfo.getInstance ().getFamilyID () == info.iFamilyID) {
+										myFamilyRankInfo = info;
 								} else {
-										familyRankInfoList.Add (inf);
+										familyRankInfoList.Add (info);
 								}
 						}
 						else if (rankType == 3) {
-								if (UserInfo.getInstance ().getFamilyID () == inf.iFamilyID) {
-										myFamilyRankInfo = inf;
+								if (UserInfo.getInstance ().getFamilyID () == info.iFamilyID) {
+										myFamilyRankInfo = info;
 								}
 								else {
-										familyRankInfoList.Add (inf);
+										familyRankInfoList.Add (info);
 								}
 						}
 				}

@@ -231,14 +231,9 @@ public class GameRechargeWidget : AbstractNetCallback
     /** 获取充值额外赠送信息 */
     private void getRechargeGiveInfo()
     {
-        string strAmount = string.Empty;
-        {
-            strAmount = "10,30,50,100,500,2000";
-        }
-
         Hashtable table = new Hashtable();
         table.Add("uid", SYNEVAN.UserInfo.getInstance().getUserId());
-        table.Add("amount", strAmount);
+        table.Add("amount", "10,30,50,100,500,2000");
         NetworkMgr.sendNetworkCmd(5204, table);
 
         WidgetMgr.getInstance().showLoading(true);

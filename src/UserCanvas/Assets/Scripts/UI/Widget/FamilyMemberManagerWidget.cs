@@ -540,8 +540,7 @@ namespace SYNEVAN
 				break;
 			case (int)CMD_ERROR_CODE.CEC_NotEnoughProp:
 				//less prop
-				string strText = string.Format("您的道具不足,是否前往商城购买!");
-				ConfirmWidget.query(strText, delegate(bool bOK) 
+				ConfirmWidget.query("您的道具不足,是否前往商城购买!", delegate(bool bOK) 
 				{
 					if(bOK)
 					{

@@ -225,12 +225,10 @@ namespace SYNEVAN
 
 		void getRechargeGiveInfo()
 		{
-			string strAmount = string.Empty;
-			strAmount = "10,30,50,100,500,2000";
 			System.Collections.Hashtable h = new System.Collections.Hashtable();
 			
 			h.Add("uid", UserInfo.getInstance().getUserId());
-			h.Add("amount", strAmount);
+			h.Add("amount", "10,30,50,100,500,2000");
 
 			NetworkMgr.sendNetworkCmd(5204, h);
 

@@ -131,8 +131,7 @@ namespace SYNEVAN
 			}
 			
 			if (labelTitle != null) {
-				string str = string.Format("共需耗费 {0} 黄钻",m_nNum*m_nPrice);
-				labelTitle.GetComponent<UILabel> ().text = str;
+				labelTitle.GetComponent<UILabel> ().text = string.Format("共需耗费 {0} 黄钻",m_nNum*m_nPrice);
 			}
 			
 			if (propsIcon != null) {

@@ -569,9 +569,7 @@ namespace SYNEVAN
 
                 labTreasureRank.gradientBottom = userInfoInstance.getRankColor(nRank);
 
-                string strRank = string.Format("[b]{0}[-]", nRank);                
-
-                labTreasureRank.text = strRank;
+                labTreasureRank.text = string.Format("[b]{0}[-]", nRank);
             }
 
             // 胜场排名
@@ -896,8 +894,7 @@ namespace SYNEVAN
         {
             if (labGiftNum != null)
             {
-                string strTmp = string.Format("礼物数量:{0}", nTotal);
-                labGiftNum.text = strTmp;
+                labGiftNum.text = string.Format("礼物数量:{0}", nTotal);
             }
         }
 
