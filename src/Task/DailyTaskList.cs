@@ -49,7 +49,7 @@ namespace SYNEVAN
 		{
 			addDelegate ();
 			clearList () ;
-            Extends.setTipsState(TipsID.kDailyTask, NewTipsEvent.kTaskTips, 0);
+            Extends.setTipsState(TipsID.kDailyTask, NewTipsEvent.kTaskTips, NewTipsType.kNone);
 
             Invoke("getDailyTaskList" , 0.5f);
 		}

@@ -119,7 +119,7 @@ public class MyChatDetailScript : AbstractNetCallback
 		}
 		refreshList();
 
-		Extends.setTipsState(TipsID.kChatMessage, NewTipsEvent.kFriendTips, 0);
+		Extends.setTipsState(TipsID.kChatMessage, NewTipsEvent.kFriendTips, NewTipsType.kNone);
 	}
 
 	private void clearList()

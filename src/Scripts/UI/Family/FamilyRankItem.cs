@@ -179,7 +179,7 @@ namespace SYNEVAN
 												btnWaitAgree.gameObject.SetActive (false);
 												btnApply.gameObject.SetActive (true);
 												btnOut.gameObject.SetActive (false);
-										} else if (UserInfo.getInstance ().getFamilyID () == familyRankInfo.iFamilyID && UserInfo.getInstance ().getFamilyStatus() != 2) {
+										} else if (UserInfo.getInstance ().getFamilyID () == familyRankInfo.iFamilyID && UserInfo.getInstance ().getFamilyStatus() != (int)af_consts.kFamilyStatusShaikh) {
 												btnWaitAgree.gameObject.SetActive (false);
 												btnApply.gameObject.SetActive (false);
 												btnOut.gameObject.SetActive (true);

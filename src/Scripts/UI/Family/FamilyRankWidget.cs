@@ -69,7 +69,7 @@ namespace SYNEVAN
 						
 						scrollView.onDragFinished += OnDragFinished;
 
-						FamilyArenaWidget.addNetworkDelegate (8008, getFamilyInfoCallback);
+						FamilyArenaWidget.addNetworkDelegate ((int)CmdID.kFamilyInfo, getFamilyInfoCallback);
 
 						curPage = 0;
 						totalPage = 1;
@@ -88,7 +88,7 @@ namespace SYNEVAN
 					
 					scrollView.onDragFinished -= OnDragFinished;
 
-					FamilyArenaWidget.removeNetworkDelegate(8008, getFamilyInfoCallback);
+					FamilyArenaWidget.removeNetworkDelegate((int)CmdID.kFamilyInfo, getFamilyInfoCallback);
 				}
 		
 				void Update ()
@@ -362,9 +362,9 @@ namespace SYNEVAN
 						if (iRet == 1) {
 								familyIntroWidget.setFamilyIntroInfo (data, gameObject);
 						} else {
-								if (iRet == -2) { //表示有参数为空
+								if (iRet == (int)FamilyError.kParam) { //表示有参数为空
 										ConfirmWidget.confirm ("参数错误");
-								} else if (iRet == -600) { //家族ID不存在
+								} else if (iRet == (int)FamilyError.kNoFamily) { //家族ID不存在
 										ConfirmWidget.confirm ("家族不存在");
 								}
 						}
@@ -381,7 +381,7 @@ namespace SYNEVAN
 						if (null != loadingWidget) {
 								loadingWidget.SetActive (true);
 						}
-						FamilyArenaWidget.sendNetworkCmd (8008, reqData);
+						FamilyArenaWidget.sendNetworkCmd ((int)CmdID.kFamilyInfo, reqData);
 				}
 		}
 

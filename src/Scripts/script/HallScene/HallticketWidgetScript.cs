@@ -152,11 +152,11 @@ public class HallticketWidgetScript : AbstractNetCallback {
         int cid = msg.cid;
         switch (cid)
         {
-            case 5005:
+            case (int)REQ_COMMANDS.SC_TICKET:
                 this.bet(msg.getJData());
                 break;
            
-            case 5006:
+            case (int)REQ_COMMANDS.SC_REG_TICKET_SCREEN:
                 this.bind(msg.getJData());
                 break;
             case 103:
@@ -254,7 +254,7 @@ public class HallticketWidgetScript : AbstractNetCallback {
     public void bet(LitJson.JsonData data)
     {
         int code = ConvertUtil.ToInt32(data["code"]);
-        if (code == -403 || code == -404)
+        if (code == (int)RESULT_CODE.HFC_NOT_OPEN || code == (int)RESULT_CODE.HFC_OPEN)
         {
             SYNEVAN.TipsWidget.showTip("彩票暂未开启");
         }
@@ -332,7 +332,7 @@ public class HallticketWidgetScript : AbstractNetCallback {
     {        
         Hashtable data = new Hashtable();
         data.Add("reg", 0);
-        sclient.send(5006, data);
+        sclient.send((int)REQ_COMMANDS.SC_REG_TICKET_SCREEN, data);
         this.gameObject.SetActive(false);
     }
 
@@ -360,7 +360,7 @@ public class HallticketWidgetScript : AbstractNetCallback {
     {
         Hashtable data = new Hashtable();
         data.Add("reg", 1);
-        sclient.send(5006, data);
+        sclient.send((int)REQ_COMMANDS.SC_REG_TICKET_SCREEN, data);
     }
 
 
@@ -420,6 +420,6 @@ public class HallticketWidgetScript : AbstractNetCallback {
         System.Collections.Hashtable data = new System.Collections.Hashtable();
         data.Add("model", nMode);
         data.Add("count", nNum);
-        sclient.send(5005, data);
+        sclient.send((int)REQ_COMMANDS.SC_TICKET, data);
     }
 }

@@ -194,7 +194,7 @@ namespace SYNEVAN
                         }
                     }
                     break;
-                case 3008:
+                case (int)REQ_COMMANDS.SC_BUY_PROPS:
                     {
                         if (jsonData["code"] != null)
                         {

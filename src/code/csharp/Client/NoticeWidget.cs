@@ -63,7 +63,7 @@ namespace SYNEVAN
 
 			Invoke( "initData", 0.3f );
 
-			Extends.setTipsState(TipsID.kNotice,NewTipsEvent.kNoticeTips,0);
+			Extends.setTipsState(TipsID.kNotice,NewTipsEvent.kNoticeTips,NewTipsType.kNone);
 		}
 
 		void OnDisable()
@@ -150,7 +150,7 @@ namespace SYNEVAN
 			activity.SetActive( true );
 
 			ActivityInfoMgr itemMgr = activity.GetComponent<ActivityInfoMgr>();
-			itemMgr.setActivityInfo( 3, true );
+			itemMgr.setActivityInfo( Activity_Recharge, true );
 			m_nActivityCount++;
 
 			if (activityWidget != null)

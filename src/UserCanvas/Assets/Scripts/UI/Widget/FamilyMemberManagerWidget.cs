@@ -193,20 +193,20 @@ namespace SYNEVAN
 
 		private void addNetworkDelegate()
 		{
-			FamilyMineWidget.addNetworkDelegate(8016, dissolutionCallback);
+			FamilyMineWidget.addNetworkDelegate(YZConstant.DISSOLUTION_FAMILY, dissolutionCallback);
 			FamilyMineWidget.addNetworkDelegate(8015, transferCallback);
 			FamilyMineWidget.addNetworkDelegate(8012, appointCallback);
 			FamilyMineWidget.addNetworkDelegate(8013, removalCallback);
-			FamilyMineWidget.addNetworkDelegate(8014, expulsionCallback);
+			FamilyMineWidget.addNetworkDelegate((int)YZSocket.NewCmd.KICK_OUT_MEMBER_CID, expulsionCallback);
 		}
 
 		private void removeNetworkDelegate()
 		{
-			FamilyMineWidget.removeNetworkDelegate(8016, dissolutionCallback);
+			FamilyMineWidget.removeNetworkDelegate(YZConstant.DISSOLUTION_FAMILY, dissolutionCallback);
 			FamilyMineWidget.removeNetworkDelegate(8015, transferCallback);
 			FamilyMineWidget.removeNetworkDelegate(8012, appointCallback);
 			FamilyMineWidget.removeNetworkDelegate(8013, removalCallback);
-			FamilyMineWidget.removeNetworkDelegate(8014, expulsionCallback);
+			FamilyMineWidget.removeNetworkDelegate((int)YZSocket.NewCmd.KICK_OUT_MEMBER_CID, expulsionCallback);
 		}
 
 		private void memberManager(string strUID, int nOption)
@@ -222,7 +222,7 @@ namespace SYNEVAN
 			{
 			case 0:
 				//dissolution
-				nCmd = 8016;
+				nCmd = YZConstant.DISSOLUTION_FAMILY;
 				break;
 			case 1:
 				//transfer
@@ -261,7 +261,7 @@ namespace SYNEVAN
 				break;
 			case 4:
 				//expulsion
-				nCmd = 8014;
+				nCmd = (int)YZSocket.NewCmd.KICK_OUT_MEMBER_CID;
 				data.Add("touid", strUID);
 				break;
 			default:

@@ -194,7 +194,7 @@ namespace SYNEVAN
 			Hashtable data = new Hashtable();
 			data.Add("marketid", m_nPropsID);
 			data.Add ("count", m_nNum);
-			sclient.send (3008, data);
+			sclient.send ((int)REQ_COMMANDS.SC_BUY_PROPS, data);
 			
 			if(loadingWidget != null)
 			{

@@ -40,7 +40,7 @@ public class AdvanceWidget : MonoBehaviour
 
         m_bInitListener = true;
 
-        NetworkMgr.addNetworkDelegate(10001, exitRoomCallback);
+        NetworkMgr.addNetworkDelegate((int)YZSocket.Constant.GameCid.exit_game_10001, exitRoomCallback);
         UIEventListener.Get(m_btnStartGame.gameObject).onClick = onClickStartGame;
         UIEventListener.Get(m_goMash).onClick = onClickClose;
     }
@@ -49,7 +49,7 @@ public class AdvanceWidget : MonoBehaviour
     {
         m_bInitListener = false;
 
-        NetworkMgr.removeNetworkDelegate(10001, exitRoomCallback);
+        NetworkMgr.removeNetworkDelegate((int)YZSocket.Constant.GameCid.exit_game_10001, exitRoomCallback);
         UIEventListener.Get(m_btnStartGame.gameObject).onClick = null;
         UIEventListener.Get(m_goMash).onClick = null;
     }
@@ -87,7 +87,7 @@ public class AdvanceWidget : MonoBehaviour
     #region exit room
     private void exitRoom()
     {
-        NetworkMgr.sendNetworkCmd(10001,new Hashtable());
+        NetworkMgr.sendNetworkCmd((int)YZSocket.Constant.GameCid.exit_game_10001,new Hashtable());
 		WidgetMgr.getInstance().showLoading(true);
     }
 

@@ -162,7 +162,7 @@ public class GoldmineWidgetScript : AbstractNetCallback
 
     public void click_buy()
     {
-        rechargeMgr.doRecharge(2,30,2);
+        rechargeMgr.doRecharge(Common.RECHARGE_SDK,30,2);
     }
 
     public void click_getReward()
