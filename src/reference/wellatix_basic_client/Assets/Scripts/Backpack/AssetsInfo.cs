@@ -257,7 +257,7 @@ namespace SYNEVAN
             return nIconID;
         }
 
-        /** the gift and props data of json.net (the other version's callers), as LitJson */
+        /** the gift and props data as a Json.NET JObject, handed on as LitJson */
         public void addGiftInfoByJsonData(Newtonsoft.Json.Linq.JObject dataObject) { addGiftInfoByJsonData(LitJson.JsonMapper.ToObject(dataObject.ToString())); }
         public void addPropsInfoByJsonData(Newtonsoft.Json.Linq.JObject dataObject) { addPropsInfoByJsonData(LitJson.JsonMapper.ToObject(dataObject.ToString())); }
 
