@@ -353,7 +353,7 @@ namespace YZSocket
                     fire(msg, CallBack_Join_Family_Event);
                     break;
                 // sent through FamilyArenaWidget / FamilyMineWidget (which dispatch by cid): 8008 family info (YZConstant.FAMILY_INFO_GET,
-                // NewCmd.GET_FAMILY_JESICA_INFO_CID), 8004 members, 8005 name, 8006 donate, 8007 upgrade, 8009 handle apply, 8010 prefix,
+                // NewCmd.GET_FAMILY_INFO_CID), 8004 members, 8005 name, 8006 donate, 8007 upgrade, 8009 handle apply, 8010 prefix,
                 // 8011 manifesto, 8012 appoint, 8013 removal, 8014 kick out, 8015 transfer, 8017 prestige, 8018 chat, 8021 notice, 8022 red packet
                 case 8004:
                 case (int)SYNEVAN.CmdID.kFamilyModifyName:

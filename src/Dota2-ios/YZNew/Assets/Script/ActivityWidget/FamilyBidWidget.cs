@@ -98,7 +98,7 @@ namespace SYNEVAN
 			scrollView.onDragFinished += OnDragFinished;
 			if(false == bInitFamilyInfoDelegate)
 			{
-				FamilyArenaWidget.addNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, getFamilyInfoCallback);
+				FamilyArenaWidget.addNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_INFO_CID, getFamilyInfoCallback);
 				bInitFamilyInfoDelegate = true;
 			}
 			
@@ -124,7 +124,7 @@ namespace SYNEVAN
 		{
 			if(true == bInitFamilyInfoDelegate)
 			{
-				FamilyArenaWidget.removeNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, getFamilyInfoCallback);
+				FamilyArenaWidget.removeNetworkDelegate((int)YZSocket.NewCmd.GET_FAMILY_INFO_CID, getFamilyInfoCallback);
 				bInitFamilyInfoDelegate = false;
 			}
 		}
@@ -428,7 +428,7 @@ namespace SYNEVAN
 			Hashtable hash = new Hashtable();
 			hash.Add("fid", iFamilyId);
 			hash.Add("uid", UserInfo.getInstance().getUserId());
-			FamilyArenaWidget.sendNetworkCmd((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, hash);
+			FamilyArenaWidget.sendNetworkCmd((int)YZSocket.NewCmd.GET_FAMILY_INFO_CID, hash);
 			
 			if(null != loadingWidget)
 			{
@@ -447,7 +447,7 @@ namespace SYNEVAN
 				Hashtable hash = new Hashtable();
 				hash.Add("fid", sFamilyId);
 				hash.Add("uid", UserInfo.getInstance().getUserId());
-				FamilyArenaWidget.sendNetworkCmd((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, hash);
+				FamilyArenaWidget.sendNetworkCmd((int)YZSocket.NewCmd.GET_FAMILY_INFO_CID, hash);
 				
 				if(null != loadingWidget)
 				{
@@ -501,7 +501,7 @@ namespace SYNEVAN
 			Hashtable hash = new Hashtable();
 			hash.Add ("fid", familyId);
 			hash.Add ("uid", UserInfo.getInstance ().getUserId ());
-			FamilyArenaWidget.sendNetworkCmd ((int)YZSocket.NewCmd.GET_FAMILY_JESICA_INFO_CID, hash);
+			FamilyArenaWidget.sendNetworkCmd ((int)YZSocket.NewCmd.GET_FAMILY_INFO_CID, hash);
 
 			if (null != loadingWidget) {
 				loadingWidget.SetActive (true);
