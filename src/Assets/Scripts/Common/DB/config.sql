@@ -41,7 +41,7 @@ CREATE TABLE IF NOT EXISTS loginPrize (
 );
 
 -- 家族聊天 (client/Assets/Script/PushListener.cs insert of 10 values, Assets/RoyalCasino/Scripts/FamilyChatWidget.cs,
--- Scripts/UI/Home/FamilyHomeWidget.cs, UserCanvas/.../FamilyMemberManagerWidget.cs, Dracarys07____/.../FamilyRecruitWidget.cs)
+-- Scripts/UI/Home/FamilyHomeWidget.cs, UserCanvas/.../FamilyMemberManagerWidget.cs, SYNEVAN/FamilyRecruitWidget.cs)
 CREATE TABLE IF NOT EXISTS family_chat (
 	send_time TEXT,
 	uid TEXT,
@@ -64,7 +64,7 @@ CREATE TABLE IF NOT EXISTS family_broadcast (
 	ownid INTEGER
 );
 
--- 家族申请 (client/Assets/Script/PushListener.cs insert of 8 values, Scripts/____/____/MemberApplyWidget.cs, and the family deletes above)
+-- 家族申请 (client/Assets/Script/PushListener.cs insert of 8 values, SYNEVAN/MemberApplyWidget.cs, and the family deletes above)
 CREATE TABLE IF NOT EXISTS family_apply (
 	id INTEGER,
 	uid TEXT,
