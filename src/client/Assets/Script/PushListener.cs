@@ -135,12 +135,11 @@ namespace SYNEVAN
             if(messageList.Count > 0)
             {
                 Message message = messageList[0];
+                messageList.RemoveAt(0);
                 if (message != null)
                 {
                     handleUIMessage(message);
                 }            
-
-                messageList.RemoveAt(0);
             }
         }
 
