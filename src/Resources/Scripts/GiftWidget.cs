@@ -133,8 +133,8 @@ namespace SYNEVAN
             if (messageList.Count > 0)
             {
                 Message msg = messageList[0];
-                handleUIMessage(msg);
                 messageList.Remove(msg);
+                handleUIMessage(msg);
             }
         }
 
