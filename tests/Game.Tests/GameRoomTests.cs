@@ -306,9 +306,11 @@ public class GameRoomTests
     [Fact]
     public void LeavingTheRoomTellsTheServerAndReturnsToTheHall()
     {
-        using (var server = new Server(Replies()))
+        using (var server = new Server(Replies((1100, "[{'code':1},{'cid':5201,'data':{'code':1,'days':2,'flag':0,'time':'2026-12-10'}}]"))))
         {
-            Enter(server);
+            Game.Hall(server);
+            Game.Until(() => Game.Lit("btnSignIn"), "the sign-in info of 2026-12-10");
+            EnterFromHall();
             Player.Click(Ctx + "headTool/btnExit");
             Assert.True(Game.Shown("UIRoot/confirmQuitWidget/panel"));
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/cancel");
@@ -319,6 +321,7 @@ public class GameRoomTests
             Player.Click("UIRoot/confirmQuitWidget/panel/widget/quit");
             Game.Until(() => Application.loadedLevelName == "hall", "the hall");
             Game.Sent(server, 10001);
+            Game.Sent(server, 5201); // the day of the sign-in info has passed: the hall asks for it again
         }
     }
 

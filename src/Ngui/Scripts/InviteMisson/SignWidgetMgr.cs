@@ -102,7 +102,7 @@ namespace SYNEVAN {
         public bool needUpdate() {
             System.DateTime tomorrow = new System.DateTime(m_nYear, m_nMonth, m_nToday).AddDays(1.0f);
             System.DateTime today = System.DateTime.Today;
-            if (tomorrow.CompareTo(today) > 0) {
+            if (tomorrow.CompareTo(today) <= 0) {
                 return true;
             }
             return false;
